@@ -1,0 +1,12 @@
+using CallModule.Model;
+using Prism.Events;
+
+namespace CallModule.Events
+{
+    /// <summary>
+    /// Carries no logic: subscribers receive the parameters object as published.
+    /// </summary>
+    public class CallChangeContactDetailsEvent : PubSubEvent<CallChangeContatctsDetailsParameters>
+    {
+    }
+}

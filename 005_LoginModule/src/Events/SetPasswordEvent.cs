@@ -1,0 +1,8 @@
+using Prism.Events;
+
+namespace LoginModule.Events
+{
+    public class SetPasswordEvent : PubSubEvent<string>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Security;
+
+namespace LoginModule.Model
+{
+    interface IHavePassword
+    {
+        SecureString Password { get; }
+    }
+}
