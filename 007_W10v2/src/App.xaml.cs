@@ -18,7 +18,7 @@ using BogheCore.Services.Impl;
 using Prism.Events;
 using Prism.Modularity;
 using Prism.Commands;
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using Infrastructure.Global;
 using WPFLocalizeExtension.Engine;
 using log4net.Config;

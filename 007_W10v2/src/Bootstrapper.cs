@@ -1,4 +1,4 @@
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using ChatModule;
 using ContactsModule;
 using HeaderModule;

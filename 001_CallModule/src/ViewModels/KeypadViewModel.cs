@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;

@@ -7,7 +7,6 @@ using BogheControls;
 using BogheControls.Utils;
 using CallModule.Events;
 using CallModule.Model;
-using CallModule.Support;
 using CallModule.ViewModels;
 using Infrastructure;
 using Infrastructure.Events;

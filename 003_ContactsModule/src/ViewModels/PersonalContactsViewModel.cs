@@ -1,4 +1,5 @@
 using System;
+using Prism;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,7 +14,7 @@ using BogheCore;
 using BogheCore.Events;
 using BogheCore.Events.Contact;
 using BogheCore.Model;
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using BogheCore.Utils;

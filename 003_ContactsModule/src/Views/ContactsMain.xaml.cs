@@ -17,7 +17,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 
-using Microsoft.Exchange.WebServices.Data;
 using BogheCore.Services;
 using Microsoft.Practices.ObjectBuilder2;
 using System.Windows.Threading;

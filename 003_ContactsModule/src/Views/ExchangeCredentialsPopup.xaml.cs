@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media.Effects;
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.Popups;

@@ -1,5 +1,5 @@
 using BogheCore.Helper;
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.Support;

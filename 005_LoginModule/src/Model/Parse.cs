@@ -2,7 +2,7 @@ using LoginModule.Model;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.embedded;

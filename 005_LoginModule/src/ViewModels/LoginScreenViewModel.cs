@@ -10,8 +10,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using BogheCore.Events;
-using BogheCore.Model.Configuration;
-using BogheCore.PresenceStatus;
+using static BogheCore.Model.Configuration;
+using BogheCore;
+using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.BaseClasses;
@@ -308,7 +309,7 @@ namespace LoginModule.ViewModels
 				DoRecover();
 			}
 
-			_eventAggregator.GetEvent<UpdateTrayIconPresenceEvent>().Publish( PresenceStatus.loggedOut );
+			_eventAggregator.GetEvent<UpdateTrayIconPresenceEvent>().Publish( PresenceStatus.LoggedOut );
 			_eventAggregator.GetEvent<LoginProgressVisibilityEvent>().Subscribe( ChangeProgressVibility );
 			_eventAggregator.GetEvent<HideLoadingEvent>().Subscribe( HideLoading );
 			SubscribeToEvents();

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using BogheCore.Model.Configuration;
+using static BogheCore.Model.Configuration;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.Global;

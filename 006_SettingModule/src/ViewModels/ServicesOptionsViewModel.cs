@@ -11,7 +11,7 @@ namespace SettingModule.ViewModels
     using BogheCore.Generated.callcontrol;
     using BogheCore.Generated.parsedPBx;
     using BogheCore.Model;
-    using BogheCore.Model.Configuration;
+    using static BogheCore.Model.Configuration;
     using BogheCore.Services;
     using BogheCore.Services.Impl;
     using ContactsModule.Model;
@@ -30,7 +30,6 @@ namespace SettingModule.ViewModels
     using Prism.Events;
     using Prism.Interactivity.InteractionRequest;
     using Prism.Mvvm;
-    using SettingModule.Services.Impl;
 
     public class ServicesOptionsViewModel : BaseViewModel
     {

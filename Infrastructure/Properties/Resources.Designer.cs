@@ -1,0 +1,52 @@
+// Hand-written designer class for Properties/Resources.resx (public: LoginModule, SettingModule and the application read it).
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Resources;
+
+namespace Infrastructure.Properties
+{
+    /// <summary>
+    /// Non-display resources: the log4net configuration template, the default provisioning document, the build
+    /// date, and the sounds (streams named ringtone_&lt;Name&gt; and notification_&lt;Name&gt;, "_" standing for a space).
+    /// </summary>
+    public class Resources
+    {
+        private static ResourceManager resourceMan;
+        private static CultureInfo resourceCulture;
+
+        internal Resources() { }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        public static ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new ResourceManager("Infrastructure.Properties.Resources", typeof(Resources).Assembly);
+                return resourceMan;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        public static CultureInfo Culture
+        {
+            get { return resourceCulture; }
+            set { resourceCulture = value; }
+        }
+
+        /// <summary>log4net XML configuration; format it with {0} = the data folder.</summary>
+        public static string log4net_xml => ResourceManager.GetString("log4net_xml", resourceCulture);
+
+        /// <summary>The default provisioning document (&lt;dmsresponse&gt;) used when none is cached.</summary>
+        public static string IDMS => ResourceManager.GetString("IDMS", resourceCulture);
+
+        /// <summary>"Built yyyy-MM-dd HH:mm UTC", written at build time.</summary>
+        public static string BuildDate => ResourceManager.GetString("BuildDate", resourceCulture)?.Trim();
+
+        public static UnmanagedMemoryStream ringtone_Classic_Ring => ResourceManager.GetStream("ringtone_Classic_Ring", resourceCulture);
+        public static UnmanagedMemoryStream ringtone_Digital_Phone => ResourceManager.GetStream("ringtone_Digital_Phone", resourceCulture);
+        public static UnmanagedMemoryStream notification_Classic_Notification => ResourceManager.GetStream("notification_Classic_Notification", resourceCulture);
+        public static UnmanagedMemoryStream notification_Soft_Bell => ResourceManager.GetStream("notification_Soft_Bell", resourceCulture);
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Linq;
+using System.Net.NetworkInformation;
+
+namespace Infrastructure.Networking
+{
+    /// <summary>Network availability as Windows reports it.</summary>
+    public static class NetworkStatus
+    {
+        /// <summary>True when any network connection is up.</summary>
+        public static bool IsAvailable
+        {
+            get
+            {
+                try { return NetworkInterface.GetIsNetworkAvailable(); }
+                catch (Exception) { return false; }
+            }
+        }
+
+        /// <summary>True when a mobile broadband (cellular) connection, such as a USB dongle, is up.</summary>
+        public static bool IsThereADongle()
+        {
+            try
+            {
+                return NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up && IsCellular(n.NetworkInterfaceType, n.Description));
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static bool IsCellular(NetworkInterfaceType type, string description)
+            => type == NetworkInterfaceType.Wwanpp || type == NetworkInterfaceType.Wwanpp2
+               || (description ?? string.Empty).IndexOf("Mobile Broadband", StringComparison.OrdinalIgnoreCase) >= 0;
+    }
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using BogheCore;
+using BogheCore.Model;
+using BogheCore.Services;
+using BogheCore.Services.Impl;
+using BogheCore.Sip;
+using BogheCore.Utils;
+using Infrastructure.Events;
+using Infrastructure.Events.Model;
+using Infrastructure.Services.Impl;
+using Prism.Events;
+using static BogheCore.Model.Configuration;
+
+namespace Infrastructure.Services
+{
+    /// <summary>
+    /// Puts sent and received messages into their threads in the history, refreshes the conversation on
+    /// screen (RefreshMessage), counts unread messages, and announces a message that arrives for a
+    /// conversation not on screen (a sound and a small popup that opens it).
+    /// </summary>
+    public class MessagesHelper
+    {
+        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(MessagesHelper));
+        private readonly IEventAggregator _eventAggregator;
+
+        public MessagesHelper(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
+        /// <summary>Messages sent and not yet confirmed delivered.</summary>
+        public List<HistoryEvent> PendingEvents { get; } = new List<HistoryEvent>();
+
+        // Delivery reports asked for on outgoing MSRP sessions.
+        public bool MsrpSuccessReport { get; set; } = true;
+        public bool MsrpFailureReport { get; set; } = true;
+        public bool MsrpOmaFinalDeliveryReport { get; set; }
+
+        /// <summary>Unread incoming messages in all threads (see RefreshMessageCountBubble).</summary>
+        public int UnreadCount { get; private set; }
+        public event EventHandler UnreadCountChanged;
+
+        /// <summary>
+        /// Files a message (short message or file transfer) into its thread (evt.ThreadId and kind), creating
+        /// the thread for <paramref name="remoteUri"/> if needed, and saves it. If that conversation is on screen
+        /// the view gets the event; an incoming one for another conversation is announced.
+        /// </summary>
+        public void AddMessagingEvent(HistoryEvent evt, string remoteUri)
+        {
+            if (evt == null) return;
+            IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
+            string uris = string.IsNullOrEmpty(evt.RemoteParty) ? remoteUri ?? string.Empty : evt.RemoteParty;
+            HistoryMessageThread thread = MessageThreadHelper.GetMessagingThread(evt.ThreadId, evt.ThreadName, uris,
+                StringUtils.GetStringFromList(StringUtils.GetNumbersFromUris(StringUtils.GetListFromString(uris))), evt.IsGroup, evt.MediaType);
+            thread.Status = evt.Status;
+            thread.Date = evt.Date;
+            thread.Seen = evt.Seen;
+            history?.AddEvent(evt);
+
+            bool onScreen = IsOnScreen(remoteUri) || IsOnScreen(thread.ThreadUris);
+            if (onScreen) _eventAggregator?.GetEvent<RefreshMessage>().Publish(evt);
+            if ((evt.Status & HistoryEvent.StatusType.Incoming) != 0)
+            {
+                if (!onScreen) Announce(thread, evt);
+                RefreshMessageCountBubble();
+            }
+        }
+
+        /// <summary>True when the joined URIs are those of the conversation on screen.</summary>
+        public static bool IsOnScreen(string uris)
+            => !string.IsNullOrEmpty(Global.Global.currentMessagingUri) && MessageThreadHelper.SameParticipants(Global.Global.currentMessagingUri, uris);
+
+        /// <summary>
+        /// A pager message received on a SIP account: stored as an incoming SMS (content type
+        /// application/vnd.3gpp.sms) or instant message in the sender's thread.
+        /// </summary>
+        public void OnIncomingMessage(string from, string contentType, byte[] data)
+        {
+            if (string.IsNullOrEmpty(from) || data == null) return;
+            string type = (contentType ?? string.Empty).Split(';')[0].Trim();
+            if (type.Equals("application/im-iscomposing+xml", StringComparison.OrdinalIgnoreCase)) return;
+            MediaType kind = type.Equals("application/vnd.3gpp.sms", StringComparison.OrdinalIgnoreCase) ? MediaType.Sms : MediaType.Message;
+            var evt = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(from, kind), from, kind)
+            {
+                Status = HistoryEvent.StatusType.Incoming,
+                Content = type.Length == 0 || type.StartsWith("text/", StringComparison.OrdinalIgnoreCase) || kind == MediaType.Sms
+                    ? Encoding.UTF8.GetString(data)
+                    : string.Format("{0} not supported as content type", type),
+                Seen = IsOnScreen(from)
+            };
+            AddMessagingEvent(evt, from);
+        }
+
+        /// <summary>Recounts unread incoming messages in all threads and raises UnreadCountChanged when the count changed. Any thread may call it.</summary>
+        public void RefreshMessageCountBubble()
+        {
+            IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
+            int count = 0;
+            if (history != null)
+            {
+                foreach (var list in new[] { history.EventsIm, history.EventsSms, history.EventsChat })
+                    count += CountUnread(list);
+            }
+            if (count == UnreadCount) return;
+            UnreadCount = count;
+            UnreadCountChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public static int CountUnread(IEnumerable<HistoryEvent> threads)
+        {
+            if (threads == null) return 0;
+            return threads.ToList().OfType<HistoryMessageThread>()
+                .Sum(t => t.AllEvents.ToList().Count(e => e != null && !e.Seen && (e.Status & HistoryEvent.StatusType.Incoming) != 0));
+        }
+
+        /// <summary>Closes the new-message popup if it is open.</summary>
+        public void CloseMessagePopup()
+        {
+            try { MessagePopup.Close(); }
+            catch (Exception ex) { Log.Warn("CloseMessagePopup: " + ex.Message); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Announce(HistoryMessageThread thread, HistoryEvent evt)
+        {
+            PlayNotification();
+            var messages = new MessagesData(thread.ThreadId, thread.ThreadName, StringUtils.GetListFromString(thread.ThreadUris), thread.MediaType);
+            string sender = !string.IsNullOrEmpty(thread.DisplayName) ? thread.DisplayName : UriUtils.GetNumberFromUri(evt.RemoteParty);
+            string text = (evt as HistoryShortMessageEvent)?.Content ?? embedded.Strings.FileTransfer;
+            int seconds = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService?
+                .Get(ConfFolder.Sounds, ConfEntry.NewMessagePopupTimeout, DEFAULT_NEW_MESSAGE_POPUP_TIMEOUT) ?? DEFAULT_NEW_MESSAGE_POPUP_TIMEOUT;
+            try
+            {
+                MessagePopup.Show(string.Format(embedded.Strings.NewMessageFrom, sender), text, seconds, () =>
+                {
+                    Global.Global._regionManager?.RequestNavigate("ContentRegion", "ChatMain");
+                    Global.Global._regionManager?.RequestNavigate("ChatContent", "Chat");
+                    _eventAggregator?.GetEvent<OpenMessagesEvent>().Publish(messages);
+                    _eventAggregator?.GetEvent<ChatDetailsOpenCloseEvent>().Publish(1);
+                });
+            }
+            catch (Exception ex)
+            {
+                Log.Warn("New message popup: " + ex.Message);
+            }
+        }
+
+        private static void PlayNotification()
+        {
+            try
+            {
+                var manager = (ServiceManager)Win32ServiceManager.SharedManager;
+                IConfigurationService config = manager.ConfigurationService;
+                if (config == null || manager.SoundService == null) return;
+                if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenOnThePhone, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_ON_THE_PHONE)
+                    && MyAVSessionManager.getNumberOfActiveSessions() > 0) return;
+                string tone = config.Get(ConfFolder.C2DSounds, ConfEntry.NotificationTone, DEFAULT_NOTIFICATION_TONE);
+                Stream sound = Properties.Resources.ResourceManager.GetStream("notification_" + (tone ?? string.Empty).Replace(" ", "_"))
+                               ?? Properties.Resources.ResourceManager.GetStream("notification_" + DEFAULT_NOTIFICATION_TONE.Replace(" ", "_"));
+                if (sound != null) manager.SoundService.PlaySample(sound);
+            }
+            catch (Exception ex)
+            {
+                Log.Warn("Notification sound: " + ex.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Infrastructure.BaseClasses;
+using Infrastructure.Events;
+using Prism.Commands;
+using Prism.Events;
+using Prism.Regions;
+
+namespace MainModule.ViewModels
+{
+    /// <summary>
+    /// The main view's menu: opens the module screens in ContentRegion, marks the entry each
+    /// screen reports through SelectedMenu, and opens or closes the side list (MasterOpenCloseEvent:
+    /// 1 opens, 2 closes).
+    /// </summary>
+    public class MainViewModel : BaseViewModel
+    {
+        /// <summary>Navigation targets of the menu entries 1 to 5, as the screens number them.</summary>
+        public static readonly string[] MenuTargets = { "Keypad", "ContactsMain", "CallMain", "ChatMain", "SettingsMain" };
+
+        private readonly IRegionManager _regionManager;
+        private readonly IEventAggregator _eventAggregator;
+        private int _selectedMenu;
+        private bool _masterOpen = true;
+
+        public MainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
+        {
+            _regionManager = regionManager;
+            _eventAggregator = eventAggregator;
+            MenuCommand = new DelegateCommand<string>(path => Navigate(path));
+            MasterOpenCloseCommand = new DelegateCommand(ToggleMaster);
+            _eventAggregator.GetEvent<SelectedMenu>().Subscribe(menu => SelectedMenu = menu, ThreadOption.UIThread, true);
+        }
+
+        public DelegateCommand<string> MenuCommand { get; }
+        public DelegateCommand MasterOpenCloseCommand { get; }
+
+        /// <summary>The marked menu entry, 1 to 5 (0: none).</summary>
+        public int SelectedMenu
+        {
+            get { return _selectedMenu; }
+            set { SetProperty(ref _selectedMenu, value); }
+        }
+
+        protected override void Navigate(string path)
+        {
+            _regionManager.RequestNavigate("ContentRegion", path);
+        }
+
+        private void ToggleMaster()
+        {
+            _masterOpen = !_masterOpen;
+            _eventAggregator.GetEvent<MasterOpenCloseEvent>().Publish(_masterOpen ? 1 : 2);
+        }
+    }
+}

@@ -1,0 +1,183 @@
+// Stand-in for the SIP client core (BogheCore), written for this project: call and message history kept in history.xml in the data folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BogheCore.Events;
+using BogheCore.Model;
+
+namespace BogheCore.Services.Impl
+{
+    /// <summary>File content of the history service.</summary>
+    public class HistoryStore
+    {
+        public List<HistoryEvent> Events { get; set; } = new List<HistoryEvent>();
+    }
+
+    /// <summary>
+    /// Calls and message threads, newest first. Messages are filed into the thread of their ThreadId
+    /// (SMS, chat, or pager-message/file-transfer threads). Every change is written to the file.
+    /// </summary>
+    public class HistoryService : LocalService, IHistoryService
+    {
+        public const string HistoryFileName = "history.xml";
+        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(HistoryStore));
+
+        private readonly List<HistoryEvent> _events = new List<HistoryEvent>();
+        private readonly IContactService _contacts;
+        private List<MediaType> _missedEventTypes = new List<MediaType>();
+
+        public HistoryService(ServiceManager manager) : base(manager) { }
+
+        /// <summary>A service keeping its file in the given folder; callers are resolved against contacts when given.</summary>
+        public HistoryService(string dataFolder, IContactService contacts = null) : base(dataFolder) => _contacts = contacts;
+
+        protected override string FileName => HistoryFileName;
+
+        public event EventHandler<HistoryEventArgs> onHistoryEvent;
+
+        public List<HistoryEvent> Events { get { Load(); lock (Sync) return _events.ToList(); } }
+        public List<HistoryEvent> EventsIm => Threads(MediaType.Message);
+        public List<HistoryEvent> EventsSms => Threads(MediaType.Sms);
+        public List<HistoryEvent> EventsChat => Threads(MediaType.Chat);
+
+        public bool AreMissedEvents { get; set; }
+
+        public List<MediaType> MissedEventTypes
+        {
+            get => _missedEventTypes;
+            set => _missedEventTypes = value ?? new List<MediaType>();
+        }
+
+        private IContactService ContactService => _contacts ?? Manager?.ContactService;
+
+        public void AddEvent(HistoryEvent historyEvent)
+        {
+            if (historyEvent == null) return;
+            Load();
+            var type = HistoryEventTypes.ADDED;
+            lock (Sync)
+            {
+                if (historyEvent is HistoryMessageThread thread)
+                {
+                    if (FindThread(thread.ThreadId, thread.MediaType, false) != null) return;
+                    _events.Insert(0, thread);
+                }
+                else if ((historyEvent.MediaType & MediaType.Messaging) != 0)
+                {
+                    var owner = FindThread(historyEvent.ThreadId, historyEvent.MediaType, historyEvent.MediaType == MediaType.FileTransfer);
+                    if (owner == null)
+                    {
+                        owner = new HistoryMessageThread(historyEvent.ThreadId, historyEvent.RemoteParty,
+                            historyEvent.MediaType == MediaType.FileTransfer ? MediaType.Message : historyEvent.MediaType)
+                        { IsGroup = historyEvent.IsGroup, ThreadName = historyEvent.ThreadName ?? string.Empty };
+                    }
+                    else
+                    {
+                        _events.Remove(owner);
+                        type = HistoryEventTypes.UPDATED;
+                    }
+                    owner.AllEvents.Insert(0, historyEvent);
+                    owner.Date = historyEvent.Date;
+                    owner.Status = historyEvent.Status;
+                    owner.Seen = historyEvent.Seen;
+                    _events.Insert(0, owner);
+                }
+                else
+                {
+                    (historyEvent as HistoryAVCallEvent)?.Resolve(ContactService);
+                    _events.Insert(0, historyEvent);
+                    if (historyEvent.Status == HistoryEvent.StatusType.Missed)
+                    {
+                        AreMissedEvents = true;
+                        if (!_missedEventTypes.Contains(MediaType.AudioVideo)) _missedEventTypes.Add(MediaType.AudioVideo);
+                    }
+                }
+            }
+            Save();
+            Raise(onHistoryEvent, new HistoryEventArgs(type, historyEvent));
+            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.HistoryCompleteAdded, historyEvent));
+        }
+
+        public void UpdateEvent(HistoryEvent historyEvent) => Save();
+
+        public void DeleteEvent(HistoryEvent historyEvent)
+        {
+            if (historyEvent == null) return;
+            Load();
+            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.REMOVING, historyEvent));
+            bool removed;
+            lock (Sync)
+            {
+                removed = _events.Remove(historyEvent) ||
+                          _events.OfType<HistoryMessageThread>().Any(t => t.AllEvents.Remove(historyEvent));
+            }
+            if (!removed) return;
+            Save();
+            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.DELETED, historyEvent));
+        }
+
+        public void ClearCalls()
+        {
+            AreMissedEvents = false;
+            _missedEventTypes.Clear();
+            ClearWhere(e => !(e is HistoryMessageThread));
+        }
+
+        public void ClearSMS() => ClearWhere(e => e is HistoryMessageThread && ListOf(e.MediaType) == MediaType.Sms);
+
+        /// <summary>Clears the pager-message, file-transfer and chat threads.</summary>
+        public void ClearIM() => ClearWhere(e => e is HistoryMessageThread && ListOf(e.MediaType) != MediaType.Sms);
+
+        public void Clear()
+        {
+            AreMissedEvents = false;
+            _missedEventTypes.Clear();
+            ClearWhere(e => true);
+        }
+
+        protected override void Read(string path)
+        {
+            HistoryStore store = null;
+            if (path != null)
+            {
+                try { using (var stream = File.OpenRead(path)) store = (HistoryStore)Serializer.Deserialize(stream); }
+                catch (Exception) { store = null; }
+            }
+            _events.Clear();
+            _events.AddRange((store ?? new HistoryStore()).Events.Where(e => e != null));
+            foreach (var call in _events.OfType<HistoryAVCallEvent>()) call.Resolve(ContactService);
+        }
+
+        protected override void Write(string path)
+        {
+            using (var stream = File.Create(path)) Serializer.Serialize(stream, new HistoryStore { Events = _events.ToList() });
+        }
+
+        /// <summary>Which list a thread of this media belongs to: Sms, Chat, or Message (pager messages and files).</summary>
+        private static MediaType ListOf(MediaType media) =>
+            media == MediaType.Sms ? MediaType.Sms : media == MediaType.Chat ? MediaType.Chat : MediaType.Message;
+
+        private List<HistoryEvent> Threads(MediaType list)
+        {
+            Load();
+            lock (Sync) return _events.Where(e => e is HistoryMessageThread && ListOf(e.MediaType) == list).ToList();
+        }
+
+        private HistoryMessageThread FindThread(int threadId, MediaType media, bool anyList)
+        {
+            var threads = _events.OfType<HistoryMessageThread>().Where(t => t.ThreadId == threadId).ToList();
+            return threads.FirstOrDefault(t => ListOf(t.MediaType) == ListOf(media)) ?? (anyList ? threads.FirstOrDefault() : null);
+        }
+
+        private void ClearWhere(Predicate<HistoryEvent> match)
+        {
+            Load();
+            lock (Sync) _events.RemoveAll(match);
+            Save();
+            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.RESET));
+            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.CLEARED));
+        }
+    }
+}

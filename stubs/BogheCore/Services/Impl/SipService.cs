@@ -1,0 +1,236 @@
+// Stand-in for the SIP client core (BogheCore), written for this project: the SIP side of one account with no network; it answers as a reachable phone system would and reports through the same events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BogheCore.Generated.parsedPBx;
+using BogheCore.Model;
+using BogheCore.Sip;
+using BogheCore.Sip.Events;
+using org.doubango.tinyWRAP;
+using static BogheCore.Model.Configuration;
+
+namespace BogheCore.Services.Impl
+{
+    /// <summary>
+    /// One account's SIP service. Start reads the account section ("ACCOUNT"+n) of the configuration;
+    /// Register succeeds when an identity can be formed (PublicIdentity, or UserName and RegistrarHost).
+    /// Presence, subscriptions, do-not-disturb and forwarding need registration; their outcome is kept here,
+    /// written to the account and reported by onDoNotDisturbEvent / onForwardingEvent.
+    /// </summary>
+    public class SipService : ISipService
+    {
+        private readonly ServiceManager _manager;
+        private readonly HashSet<string> _subscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> _unsubscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<tdav_codec_id_t, int> _codecPriorities = new Dictionary<tdav_codec_id_t, int>();
+
+        public SipService(ServiceManager manager, bool active, int accountIndex)
+        {
+            _manager = manager;
+            IsActive = active;
+            AccNum = accountIndex;
+            SipStack = new MySipStack(this);
+        }
+
+        public bool IsActive { get; }
+        public bool IsRegistered { get; private set; }
+        public bool IsPublicationEnabled => IsRegistered;
+        public string DisplayName { get; private set; }
+        public string DefaultIdentity { get; private set; }
+        public int AccNum { get; }
+        public MySipStack SipStack { get; }
+        /// <summary>Configuration section of the account, as given to Start.</summary>
+        public string AccountSection { get; private set; }
+
+        public PresenceStatus PublishedStatus { get; private set; } = PresenceStatus.Offline;
+        public string PublishedFreeText { get; private set; }
+        public bool CorporateSubscribed { get; private set; }
+        public bool RccSubscribed { get; private set; }
+        public IList<string> SubscribedUris { get { lock (_subscribed) return _subscribed.ToList(); } }
+        public IDictionary<tdav_codec_id_t, int> CodecPriorities { get { lock (_codecPriorities) return new Dictionary<tdav_codec_id_t, int>(_codecPriorities); } }
+
+        public event EventHandler<RegistrationEventArgs> onRegistrationEvent;
+        public event EventHandler<InviteEventArgs> onInviteEvent;
+        public event EventHandler<MessagingEventArgs> onMessagingEvent;
+        public event EventHandler<DoNotDisturbEvent> onDoNotDisturbEvent;
+        public event EventHandler<ForwardingEvent> onForwardingEvent;
+
+        private ServiceManager Manager => _manager ?? ServiceManager.SharedManager;
+        private IConfigurationService Config => Manager?.ConfigurationService;
+        internal IHistoryService HistoryService => Manager?.HistoryService;
+        internal IContactService ContactService => Manager?.ContactService;
+        private string Section => AccountSection ?? "ACCOUNT" + (AccNum + 1);
+
+        public bool Start(string accountSection)
+        {
+            if (!IsActive) return false;
+            AccountSection = string.IsNullOrEmpty(accountSection) ? Section : accountSection;
+            SipStack.State = MySipStack.STACK_STATE.STARTING;
+            var user = Read(ConfEntry.UserName);
+            var host = Read(ConfEntry.RegistrarHost);
+            var identity = Read(ConfEntry.PublicIdentity);
+            if (string.IsNullOrEmpty(identity) && user.Length > 0 && host.Length > 0) identity = "sip:" + user + "@" + host;
+            DefaultIdentity = identity;
+            SipStack.PublicIdentity = identity;
+            SipStack.Realm = host.Length > 0 ? host : identity.Contains("@") ? identity.Substring(identity.IndexOf('@') + 1) : string.Empty;
+            var name = Read(ConfEntry.DisplayName);
+            DisplayName = name.Length > 0 ? name : user.Length > 0 ? user : identity;
+            SipStack.State = MySipStack.STACK_STATE.STARTED;
+            return true;
+        }
+
+        public bool Register(string accountSection)
+        {
+            if (SipStack.State != MySipStack.STACK_STATE.STARTED && !Start(accountSection)) return false;
+            RaiseRegistration(RegistrationEventTypes.Registering, 100, "Trying");
+            if (string.IsNullOrEmpty(DefaultIdentity) || !DefaultIdentity.Contains("@"))
+            {
+                IsRegistered = false;
+                RaiseRegistration(RegistrationEventTypes.RegistrationFailed, 404, "Not Found");
+                return false;
+            }
+            IsRegistered = true;
+            RaiseRegistration(RegistrationEventTypes.Registered, 200, "OK");
+            return true;
+        }
+
+        public bool UnRegister()
+        {
+            if (!IsRegistered) return false;
+            RaiseRegistration(RegistrationEventTypes.Unregistering, 100, "Trying");
+            IsRegistered = false;
+            RaiseRegistration(RegistrationEventTypes.Unregistered, 200, "OK");
+            return true;
+        }
+
+        /// <summary>Hangs up this account's calls, unregisters and stops the stack.</summary>
+        public bool StopStack()
+        {
+            foreach (var session in MyAVSessionManager.getActiveSessions().Where(s => s.Stack == SipStack)) session.HangUpCall();
+            if (SipStack.State == MySipStack.STACK_STATE.STARTED) SipStack.State = MySipStack.STACK_STATE.STOPPING;
+            UnRegister();
+            lock (_subscribed) { _subscribed.Clear(); _unsubscribed.Clear(); }
+            SipStack.State = MySipStack.STACK_STATE.STOPPED;
+            return true;
+        }
+
+        /// <summary>Ranks a codec for this account and hands the rank to the stack (see tinyWRAP SipStack.CodecPriorities).</summary>
+        public bool SetCodecPriority(tdav_codec_id_t codec, int priority)
+        {
+            lock (_codecPriorities) _codecPriorities[codec] = priority;
+            return org.doubango.tinyWRAP.SipStack.setCodecPriority(codec, priority);
+        }
+
+        /// <summary>Publishes the stored presence of the account (presenceState, pref_freetext), or Offline when removing.</summary>
+        public bool PresencePublish(bool removing)
+        {
+            var status = removing || !Enum.TryParse(Config?.Get(Section, ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()), out PresenceStatus stored)
+                ? (removing ? PresenceStatus.Offline : DEFAULT_RCS_STATUS)
+                : stored;
+            return PresencePublish(status, Config?.Get(Section, ConfEntry.pref_freetext, string.Empty) ?? string.Empty);
+        }
+
+        public bool PresencePublish(PresenceStatus status, string freeText)
+        {
+            if (!IsRegistered) return false;
+            PublishedStatus = status;
+            PublishedFreeText = freeText ?? string.Empty;
+            return true;
+        }
+
+        public void ManageNumbersSubscription(List<string> uris, bool subscribe)
+        {
+            if (uris == null) return;
+            lock (_subscribed)
+            {
+                foreach (var uri in uris.Where(u => !string.IsNullOrEmpty(u)))
+                {
+                    if (subscribe && IsRegistered) _subscribed.Add(uri);
+                    else if (!subscribe) _subscribed.Remove(uri);
+                }
+            }
+        }
+
+        public void SubscribeToCorporate(bool subscribe) => CorporateSubscribed = subscribe && IsRegistered;
+
+        public void UnsubscribeAll()
+        {
+            lock (_subscribed)
+            {
+                _unsubscribed.UnionWith(_subscribed);
+                _subscribed.Clear();
+            }
+        }
+
+        public void ResubscribeAllUnsubscribed()
+        {
+            if (!IsRegistered) return;
+            lock (_subscribed)
+            {
+                _subscribed.UnionWith(_unsubscribed);
+                _unsubscribed.Clear();
+            }
+        }
+
+        public bool SubscibeToDnd(bool enable, int accountIndex)
+        {
+            if (!IsRegistered) return false;
+            var accounts = Manager?.AccountServiceCollection;
+            if (accounts != null && accountIndex >= 0 && accountIndex < accounts.Count && accounts[accountIndex] != null)
+                accounts[accountIndex].IsDoNotDisturbEnabled = enable;
+            Raise(onDoNotDisturbEvent, new DoNotDisturbEvent { doNotDisturbOn = enable ? "true" : "false" });
+            return true;
+        }
+
+        public bool SubscibeToPbxUnconditional(bool enable, string target) =>
+            Forward("forwardImmediate", ConfEntry.pbx_unconditional, enable, target, null, a => a.IsPbxUnconditionalEnabled = enable);
+
+        public bool SubscibeToPbxBusy(bool enable, string target) =>
+            Forward("forwardBusy", ConfEntry.pbx_busy, enable, target, null, a => a.IsPbxBusyEnabled = enable);
+
+        public bool SubscibeToPbxNoReply(bool enable, string target, string delay) =>
+            Forward("forwardNoAns", ConfEntry.pbx_noReply, enable, target, delay, a => a.IsPbxNoReplyEnabled = enable);
+
+        public bool SubscibeToRcc(bool enable, int accountIndex)
+        {
+            if (!IsRegistered) return false;
+            RccSubscribed = enable;
+            return true;
+        }
+
+        /// <summary>Forwarding is refused when not registered, or when switching on with no target.</summary>
+        private bool Forward(string type, string entry, bool enable, string target, string delay, Action<IAccount> setFlag)
+        {
+            if (!IsRegistered || (enable && string.IsNullOrEmpty(target))) return false;
+            var index = Manager?.SipServiceCollection?.IndexOf(this) ?? -1;
+            var accounts = Manager?.AccountServiceCollection;
+            if (accounts != null && index >= 0 && index < accounts.Count && accounts[index] != null) setFlag(accounts[index]);
+            if (!string.IsNullOrEmpty(target)) Config?.Set(Section, entry, target);
+            if (delay != null) Config?.Set(Section, ConfEntry.pbx_noReplyTimeout, delay);
+            Raise(onForwardingEvent, new ForwardingEvent
+            {
+                forwardingType = type,
+                forwardStatus = enable ? "true" : "false",
+                forwardTo = target ?? string.Empty,
+                ringCount = delay,
+            });
+            return true;
+        }
+
+        private string Read(string entry) => Config?.Get(Section, entry, string.Empty) ?? string.Empty;
+
+        private void RaiseRegistration(RegistrationEventTypes type, short code, string phrase) =>
+            Raise(onRegistrationEvent, new RegistrationEventArgs(type, code, phrase));
+
+        internal void RaiseInvite(InviteEventArgs args) => Raise(onInviteEvent, args);
+
+        internal void RaiseMessaging(MessagingEventArgs args) => Raise(onMessagingEvent, args);
+
+        private void Raise<T>(EventHandler<T> handler, T args)
+        {
+            if (handler == null) return;
+            if (Manager != null) Manager.Raise(() => handler(this, args));
+            else handler(this, args);
+        }
+    }
+}

@@ -1,0 +1,322 @@
+// Stand-in for the SIP client core (BogheCore), written for this project: SIP stack and sessions with no network; outcomes are reported through the same events a network stack raises.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using BogheCore.Model;
+using BogheCore.Services.Impl;
+using BogheCore.Sip.Events;
+using BogheCore.Utils;
+using org.doubango.tinyWRAP;
+
+namespace BogheCore.Sip
+{
+    /// <summary>The SIP stack of one account (owned by its SipService).</summary>
+    public class MySipStack
+    {
+        public enum STACK_STATE { NONE, STARTING, STARTED, STOPPING, STOPPED }
+
+        internal MySipStack(SipService service) => Service = service;
+
+        public SipService Service { get; }
+        public STACK_STATE State { get; internal set; } = STACK_STATE.NONE;
+        /// <summary>Host of the account's identity (the registrar).</summary>
+        public string Realm { get; internal set; }
+        public string PublicIdentity { get; internal set; }
+    }
+
+    public enum InviteState { None, Incoming, InProgress, InCall, Terminated }
+
+    /// <summary>A session set up by INVITE (calls and MSRP sessions).</summary>
+    public abstract class MyInviteSession
+    {
+        private static long _lastId;
+
+        protected MyInviteSession(MySipStack stack, string remoteUri, MediaType mediaType)
+        {
+            Id = Interlocked.Increment(ref _lastId);
+            Stack = stack ?? throw new ArgumentNullException(nameof(stack));
+            RemotePartyUri = remoteUri ?? string.Empty;
+            MediaType = mediaType;
+        }
+
+        public long Id { get; }
+        public MySipStack Stack { get; }
+        public MediaType MediaType { get; protected set; }
+        public string RemotePartyUri { get; }
+        public string RemotePartyDisplayName => UriUtils.GetNameFromUri(RemotePartyUri);
+        public InviteState State { get; protected set; }
+        public bool IsConnected => State == InviteState.InCall;
+
+        protected void RaiseInvite(InviteEventTypes type, string phrase = null)
+        {
+            var args = new InviteEventArgs(Id, type, phrase);
+            args.AddExtra("session", this);
+            Stack.Service.RaiseInvite(args);
+        }
+    }
+
+    /// <summary>An audio or audio/video call. The far end answers at once (no network).</summary>
+    public class MyAVSession : MyInviteSession
+    {
+        private readonly StringBuilder _dtmf = new StringBuilder(), _dtmfInfo = new StringBuilder();
+        private readonly List<string> _uiccCodes = new List<string>();
+
+        private MyAVSession(MySipStack stack, string remoteUri, MediaType mediaType, HistoryEvent.StatusType direction)
+            : base(stack, remoteUri, mediaType)
+        {
+            AvHistoryEvent = new HistoryAVCallEvent((mediaType & MediaType.Video) != 0, remoteUri) { Status = direction, SipSessionId = Id };
+            AvHistoryEvent.Resolve(stack.Service.ContactService);
+            if (string.IsNullOrEmpty(AvHistoryEvent.DisplayName)) AvHistoryEvent.DisplayName = RemotePartyDisplayName;
+        }
+
+        public MediaSessionMgr MediaSessionMgr { get; } = new MediaSessionMgr();
+        /// <summary>The history record, added to the history when the call ends.</summary>
+        public HistoryAVCallEvent AvHistoryEvent { get; }
+        public bool IsLocalHold { get; private set; }
+        /// <summary>DTMF digits sent in the media ("*" and "#" for 10 and 11), and those sent by SIP INFO.</summary>
+        public string DtmfSent => _dtmf.ToString();
+        public string DtmfInfoSent => _dtmfInfo.ToString();
+        public IList<string> UiccCodesSent => _uiccCodes.ToList();
+
+        public static MyAVSession MakeAudioCall(MySipStack stack, string remoteUri) => MakeCall(stack, remoteUri, MediaType.Audio);
+
+        public static MyAVSession MakeVideoCall(MySipStack stack, string remoteUri) => MakeCall(stack, remoteUri, MediaType.AudioVideo);
+
+        /// <summary>Places a call; null when the stack is not started or the URI is empty. The call is connected on return.</summary>
+        public static MyAVSession MakeCall(MySipStack stack, string remoteUri, MediaType mediaType)
+        {
+            if (stack == null || stack.State != MySipStack.STACK_STATE.STARTED || string.IsNullOrEmpty(remoteUri)) return null;
+            var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Outgoing) { State = InviteState.InProgress };
+            MyAVSessionManager.Add(session);
+            session.RaiseInvite(InviteEventTypes.InProgress);
+            session.Connect();
+            return session;
+        }
+
+        /// <summary>A call coming in from remoteUri (for code that simulates the network); ringing until accepted or hung up.</summary>
+        public static MyAVSession CreateIncomingSession(MySipStack stack, string remoteUri, MediaType mediaType)
+        {
+            var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Incoming) { State = InviteState.Incoming };
+            MyAVSessionManager.Add(session);
+            session.RaiseInvite(InviteEventTypes.Incoming);
+            return session;
+        }
+
+        public bool AcceptCall()
+        {
+            if (State != InviteState.Incoming) return false;
+            Connect();
+            return true;
+        }
+
+        /// <summary>Ends the call and adds it to the history (an incoming call never accepted is recorded as rejected).</summary>
+        public bool HangUpCall() => End(HistoryEvent.StatusType.Rejected);
+
+        /// <summary>The far end ended the call (an incoming call never accepted is recorded as missed).</summary>
+        public bool RemoteHangUp() => End(HistoryEvent.StatusType.Missed);
+
+        public bool HoldCall() => SetHold(true);
+
+        public bool ResumeCall() => SetHold(false);
+
+        /// <summary>Sends a DTMF digit in the media: 0-9, 10 = "*", 11 = "#".</summary>
+        public bool SendDTMF(int digit) => AddDigit(_dtmf, digit);
+
+        /// <summary>Sends a DTMF digit by SIP INFO: 0-9, 10 = "*", 11 = "#".</summary>
+        public bool SendDtmfInfo(int digit) => AddDigit(_dtmfInfo, digit);
+
+        /// <summary>Sends a phone-system code (call pick-up or transfer) in the call.</summary>
+        public bool SendUICC(string code)
+        {
+            if (!IsConnected || string.IsNullOrEmpty(code)) return false;
+            lock (_uiccCodes) _uiccCodes.Add(code);
+            return true;
+        }
+
+        private void Connect()
+        {
+            State = InviteState.InCall;
+            AvHistoryEvent.StartTime = AvHistoryEvent.EndTime = DateTime.Now;
+            RaiseInvite(InviteEventTypes.Connected);
+        }
+
+        private bool End(HistoryEvent.StatusType ifNeverAnswered)
+        {
+            if (State == InviteState.Terminated) return false;
+            if (State == InviteState.Incoming) AvHistoryEvent.Status = ifNeverAnswered;
+            State = InviteState.Terminated;
+            AvHistoryEvent.EndTime = DateTime.Now;
+            if (AvHistoryEvent.StartTime == default(DateTime)) AvHistoryEvent.StartTime = AvHistoryEvent.EndTime;
+            MyAVSessionManager.Remove(this);
+            RaiseInvite(InviteEventTypes.Terminated);
+            Stack.Service.HistoryService?.AddEvent(AvHistoryEvent);
+            return true;
+        }
+
+        private bool SetHold(bool hold)
+        {
+            if (!IsConnected || IsLocalHold == hold) return false;
+            IsLocalHold = hold;
+            RaiseInvite(hold ? InviteEventTypes.LocalHold : InviteEventTypes.LocalResume);
+            return true;
+        }
+
+        private bool AddDigit(StringBuilder sent, int digit)
+        {
+            if (!IsConnected || digit < 0 || digit > 11) return false;
+            lock (sent) sent.Append(digit == 10 ? '*' : digit == 11 ? '#' : (char)('0' + digit));
+            return true;
+        }
+    }
+
+    /// <summary>The calls in progress and the one selected in the user interface.</summary>
+    public static class MyAVSessionManager
+    {
+        private static readonly List<MyAVSession> Sessions = new List<MyAVSession>();
+        private static MyAVSession _selected;
+
+        public static IEnumerable<MyAVSession> getActiveSessions()
+        {
+            lock (Sessions) return Sessions.ToList();
+        }
+
+        public static int getNumberOfActiveSessions()
+        {
+            lock (Sessions) return Sessions.Count;
+        }
+
+        public static MyAVSession getSelectedSession()
+        {
+            lock (Sessions) return _selected;
+        }
+
+        public static void selectSession(MyAVSession session)
+        {
+            lock (Sessions) _selected = session != null && Sessions.Contains(session) ? session : _selected;
+        }
+
+        /// <summary>Hangs up every call.</summary>
+        public static void hangupCall()
+        {
+            foreach (var session in getActiveSessions()) session.HangUpCall();
+        }
+
+        internal static void Add(MyAVSession session)
+        {
+            lock (Sessions)
+            {
+                Sessions.Add(session);
+                _selected = session;
+            }
+        }
+
+        internal static void Remove(MyAVSession session)
+        {
+            lock (Sessions)
+            {
+                Sessions.Remove(session);
+                if (_selected == session) _selected = Sessions.LastOrDefault();
+            }
+        }
+    }
+
+    /// <summary>
+    /// An MSRP session (chat or file transfer). With no network a sent file is reported as fully transferred
+    /// (or as a 404 error response when the file does not exist); nothing comes back from the far end.
+    /// </summary>
+    public class MyMsrpSession : MyInviteSession
+    {
+        private readonly List<string> _sentMessages = new List<string>();
+
+        private MyMsrpSession(MySipStack stack, MediaType mediaType, string remoteUri) : base(stack, remoteUri, mediaType) { }
+
+        public event EventHandler<MsrpEventArgs> mOnMsrpEvent;
+
+        public bool SuccessReport { get; set; }
+        public bool FailureReport { get; set; }
+        public bool OmaFinalDeliveryReport { get; set; }
+        public string FilePath { get; private set; }
+        public IList<string> SentMessages { get { lock (_sentMessages) return _sentMessages.ToList(); } }
+
+        public static MyMsrpSession CreateOutgoingSession(MySipStack stack, MediaType mediaType, string remoteUri) =>
+            new MyMsrpSession(stack, mediaType, remoteUri) { State = InviteState.InCall };
+
+        public bool SendMessage(string text)
+        {
+            if (State == InviteState.Terminated || text == null) return false;
+            lock (_sentMessages) _sentMessages.Add(text);
+            return true;
+        }
+
+        public bool SendFile(string filePath)
+        {
+            if (State == InviteState.Terminated) return false;
+            FilePath = filePath;
+            if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+            {
+                RaiseMsrp(MsrpEventTypes.ErrorResponse, e => e.AddExtra("response-code", (short)404));
+                return false;
+            }
+            var length = new FileInfo(filePath).Length;
+            RaiseMsrp(MsrpEventTypes.DataTransfer, e => e.AddExtra("byte-start", 1L).AddExtra("byte-end", length).AddExtra("byte-total", length));
+            return true;
+        }
+
+        public bool HangUp()
+        {
+            if (State == InviteState.Terminated) return false;
+            State = InviteState.Terminated;
+            RaiseMsrp(MsrpEventTypes.Closed);
+            RaiseInvite(InviteEventTypes.Terminated);
+            return true;
+        }
+
+        private MsrpEventArgs RaiseMsrp(MsrpEventTypes type, Action<MsrpEventArgs> fill = null)
+        {
+            var args = new MsrpEventArgs(Id, type);
+            args.AddExtra("session", this).AddExtra("from", Stack.PublicIdentity).AddExtra("to", RemotePartyUri);
+            fill?.Invoke(args);
+            mOnMsrpEvent?.Invoke(this, args);
+            return args;
+        }
+    }
+
+    /// <summary>A pager-mode message (SIP MESSAGE); success is reported through the service's messaging event.</summary>
+    public class MyMessagingSession : IDisposable
+    {
+        private static long _lastId;
+
+        public MyMessagingSession(MySipStack stack, string remoteUri)
+        {
+            Id = Interlocked.Increment(ref _lastId);
+            Stack = stack ?? throw new ArgumentNullException(nameof(stack));
+            RemoteUri = remoteUri ?? string.Empty;
+        }
+
+        public long Id { get; }
+        public MySipStack Stack { get; }
+        public string RemoteUri { get; }
+        public string LastContent { get; private set; }
+        public string LastContentType { get; private set; }
+
+        public bool SendTextMessage(string text) => SendTextMessage(text, "text/plain");
+
+        /// <summary>Sends; fails (Failure event) when the stack is not started or there is no recipient.</summary>
+        public bool SendTextMessage(string text, string contentType)
+        {
+            LastContent = text ?? string.Empty;
+            LastContentType = contentType;
+            var ok = Stack.State == MySipStack.STACK_STATE.STARTED && RemoteUri.Length > 0;
+            var args = new MessagingEventArgs(Id, ok ? MessagingEventTypes.Success : MessagingEventTypes.Failure);
+            args.AddExtra("from", Stack.PublicIdentity).AddExtra("to", RemoteUri).AddExtra("content-type", contentType)
+                .AddExtra("data", Encoding.UTF8.GetBytes(LastContent));
+            Stack.Service.RaiseMessaging(args);
+            return ok;
+        }
+
+        public void Dispose() { }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for Prism written for this project: the Prism.Logging namespace exists so its using compiles.
+namespace Prism.Logging
+{
+    internal enum Category
+    {
+        Debug,
+        Exception,
+        Info,
+        Warn
+    }
+}

@@ -1,0 +1,167 @@
+// Stand-in for the SIP client core's native SIP/media stack wrapper (org.doubango.tinyWRAP), written for this project: no native code, settings are kept in memory.
+using System.Collections.Generic;
+
+namespace org.doubango.tinyWRAP
+{
+    /// <summary>Audio and video codecs as flag bits, so several can be OR-ed into one value.</summary>
+    [System.Flags]
+    public enum tdav_codec_id_t
+    {
+        tdav_codec_id_none = 0,
+        tdav_codec_id_amr_nb_oa = 1 << 0,
+        tdav_codec_id_amr_nb_be = 1 << 1,
+        tdav_codec_id_amr_wb_oa = 1 << 2,
+        tdav_codec_id_amr_wb_be = 1 << 3,
+        tdav_codec_id_gsm = 1 << 4,
+        tdav_codec_id_pcma = 1 << 5,
+        tdav_codec_id_pcmu = 1 << 6,
+        tdav_codec_id_ilbc = 1 << 7,
+        tdav_codec_id_speex_nb = 1 << 8,
+        tdav_codec_id_speex_wb = 1 << 9,
+        tdav_codec_id_speex_uwb = 1 << 10,
+        tdav_codec_id_g729ab = 1 << 11,
+        tdav_codec_id_g722 = 1 << 12,
+        tdav_codec_id_opus = 1 << 13,
+        tdav_codec_id_h261 = 1 << 14,
+        tdav_codec_id_h263 = 1 << 15,
+        tdav_codec_id_h263p = 1 << 16,
+        tdav_codec_id_h263pp = 1 << 17,
+        tdav_codec_id_h264_bp = 1 << 18,
+        tdav_codec_id_h264_mp = 1 << 19,
+        tdav_codec_id_h264_hp = 1 << 20,
+        tdav_codec_id_theora = 1 << 21,
+        tdav_codec_id_mp4ves_es = 1 << 22,
+        tdav_codec_id_vp8 = 1 << 23,
+        tdav_codec_id_t140 = 1 << 24,
+        tdav_codec_id_red = 1 << 25,
+    }
+
+    /// <summary>Codec ids as the media layer names them.</summary>
+    public enum tmedia_codec_id_t
+    {
+        tmedia_codec_id_none = 0,
+        tmedia_codec_id_pcma,
+        tmedia_codec_id_pcmu,
+        tmedia_codec_id_g722,
+        tmedia_codec_id_opus,
+        tmedia_codec_id_h263,
+        tmedia_codec_id_h264_bp,
+        tmedia_codec_id_h264_mp,
+        tmedia_codec_id_theora,
+        tmedia_codec_id_mp4ves_es,
+        tmedia_codec_id_vp8,
+    }
+
+    public enum tmedia_pref_video_size_t
+    {
+        tmedia_pref_video_size_sqcif,
+        tmedia_pref_video_size_qcif,
+        tmedia_pref_video_size_qvga,
+        tmedia_pref_video_size_cif,
+        tmedia_pref_video_size_vga,
+        tmedia_pref_video_size_4cif,
+        tmedia_pref_video_size_svga,
+        tmedia_pref_video_size_xga,
+        tmedia_pref_video_size_720p,
+        tmedia_pref_video_size_16cif,
+        tmedia_pref_video_size_1080p,
+    }
+
+    public enum twrap_media_type_t
+    {
+        twrap_media_none = 0,
+        twrap_media_audio = 1,
+        twrap_media_video = 2,
+        twrap_media_audiovideo = 3,
+        twrap_media_msrp = 4,
+    }
+
+    /// <summary>Media settings of one session, plus the process-wide defaults and codec priorities.</summary>
+    public class MediaSessionMgr
+    {
+        private static readonly object Sync = new object();
+        private static readonly Dictionary<tmedia_codec_id_t, int> Priorities = new Dictionary<tmedia_codec_id_t, int>();
+        private readonly Dictionary<string, long> _consumer = new Dictionary<string, long>();
+        private readonly Dictionary<string, long> _producer = new Dictionary<string, long>();
+
+        /// <summary>Preferred video size last set as the default (VGA until set).</summary>
+        public static tmedia_pref_video_size_t DefaultPrefVideoSize { get; private set; } = tmedia_pref_video_size_t.tmedia_pref_video_size_vga;
+
+        public static bool setCodecPriority(tmedia_codec_id_t codec, int priority)
+        {
+            if (codec == tmedia_codec_id_t.tmedia_codec_id_none || priority < 0) return false;
+            lock (Sync) Priorities[codec] = priority;
+            return true;
+        }
+
+        /// <summary>Priority set for the codec, or -1 when none was set.</summary>
+        public static int getCodecPriority(tmedia_codec_id_t codec)
+        {
+            lock (Sync) return Priorities.TryGetValue(codec, out var p) ? p : -1;
+        }
+
+        public static IDictionary<tmedia_codec_id_t, int> CodecPriorities
+        {
+            get { lock (Sync) return new Dictionary<tmedia_codec_id_t, int>(Priorities); }
+        }
+
+        public static bool defaultsSetPrefVideoSize(tmedia_pref_video_size_t size)
+        {
+            DefaultPrefVideoSize = size;
+            return true;
+        }
+
+        public bool consumerSetInt64(twrap_media_type_t media, string key, long value) => Put(_consumer, media, key, value);
+
+        public bool producerSetInt64(twrap_media_type_t media, string key, long value) => Put(_producer, media, key, value);
+
+        /// <summary>Value last set on the consumer (remote side) for media and key, or null.</summary>
+        public long? consumerGetInt64(twrap_media_type_t media, string key) => Get(_consumer, media, key);
+
+        public long? producerGetInt64(twrap_media_type_t media, string key) => Get(_producer, media, key);
+
+        private static bool Put(Dictionary<string, long> map, twrap_media_type_t media, string key, long value)
+        {
+            if (string.IsNullOrEmpty(key)) return false;
+            lock (map) map[media + "/" + key] = value;
+            return true;
+        }
+
+        private static long? Get(Dictionary<string, long> map, twrap_media_type_t media, string key)
+        {
+            lock (map) return map.TryGetValue(media + "/" + key, out var v) ? v : (long?)null;
+        }
+    }
+
+    /// <summary>Process-wide stack facts: which codecs exist and their priorities.</summary>
+    public class SipStack
+    {
+        private static readonly object Sync = new object();
+        private static readonly Dictionary<tdav_codec_id_t, int> Priorities = new Dictionary<tdav_codec_id_t, int>();
+
+        /// <summary>Codecs this stack offers; every known codec unless narrowed.</summary>
+        public static tdav_codec_id_t SupportedCodecs { get; set; } = (tdav_codec_id_t)((1 << 26) - 1);
+
+        public static bool isCodecSupported(tdav_codec_id_t codec) =>
+            codec != tdav_codec_id_t.tdav_codec_id_none && (SupportedCodecs & codec) == codec;
+
+        /// <summary>Sets the rank of one codec (0 = first choice); refused for none, unsupported or several at once.</summary>
+        public static bool setCodecPriority(tdav_codec_id_t codec, int priority)
+        {
+            if (!isCodecSupported(codec) || ((int)codec & ((int)codec - 1)) != 0 || priority < 0) return false;
+            lock (Sync) Priorities[codec] = priority;
+            return true;
+        }
+
+        /// <summary>Priority set for the codec, or -1 when none was set.</summary>
+        public static int getCodecPriority(tdav_codec_id_t codec)
+        {
+            lock (Sync) return Priorities.TryGetValue(codec, out var p) ? p : -1;
+        }
+
+        public static IDictionary<tdav_codec_id_t, int> CodecPriorities
+        {
+            get { lock (Sync) return new Dictionary<tdav_codec_id_t, int>(Priorities); }
+        }
+    }
+}
