@@ -22,13 +22,15 @@ namespace DraratorWatchdog
         {
             if (args.Length < 3)
                 return 2;
-            string appName = args[0], heartbeat = Path.Combine(args[2], "heartbeat");
+            string appName = args[0], heartbeat = HeartbeatPath(args[2]);
             bool first;
             using (new Mutex(true, args[1], out first))
             {
                 if (!first)
                     return 0;
                 var app = Process.GetProcessesByName(appName).FirstOrDefault();
+                // Opened now, the handle keeps the exit code readable once the application has ended.
+                IntPtr handle = app?.Handle ?? IntPtr.Zero;
                 while (app != null)
                 {
                     Thread.Sleep(1000);
@@ -39,12 +41,24 @@ namespace DraratorWatchdog
                     if (crashed || hung)
                     {
                         if (hung)
+                        {
                             app.Kill();
+                            app.WaitForExit();
+                        }
                         app = Restart(appName);
                     }
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The heartbeat file in the data folder App passes as "FOLDER\": Windows reads the closing
+        /// backslash-quote as a literal quote, which is dropped here.
+        /// </summary>
+        public static string HeartbeatPath(string dataFolder)
+        {
+            return Path.Combine(dataFolder.TrimEnd('"'), "heartbeat");
         }
 
         /// <summary>True when the heartbeat file is missing or was last written too long ago.</summary>

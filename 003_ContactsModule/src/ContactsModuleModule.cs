@@ -40,6 +40,7 @@ namespace ContactsModule
             _container.RegisterTypeForNavigation<Views.CorporateContacts>("CorporateContacts");
             _container.RegisterTypeForNavigation<Views.AllContacts>("AllContacts");
             _container.RegisterTypeForNavigation<Views.ContactDetails>("ContactDetails");
+            _container.RegisterTypeForNavigation<Views.ContactEdit>("ContactEdit");
 
             // This is registered last, so every navigation type above is already known by the time
             // the region creates ContactsMain.

@@ -228,6 +228,8 @@ namespace W10_v2
                     Thread.Sleep(1000);
                 }
             });
+            // A background thread, so the process can end once the application has exited.
+            thread.IsBackground = true;
 
             thread.Start();
         }

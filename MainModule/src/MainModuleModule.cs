@@ -36,6 +36,8 @@ namespace MainModule
             _container.RegisterTypeForNavigation<ChatMain>("ChatMain");
             _container.RegisterTypeForNavigation<Chat>("Chat");
             _container.RegisterTypeForNavigation<CallWindow>("CallWindow");
+            _container.RegisterTypeForNavigation<Keypad>("Keypad");
+            _container.RegisterTypeForNavigation<CallContactDetails>("CallContactDetails");
             _container.RegisterTypeForNavigation<SettingsMain>("SettingsMain");
             _container.RegisterTypeForNavigation<Settings>("Settings");
             _container.RegisterTypeForNavigation<ServicesOptions>("ServicesOptions");

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using CallModule.ViewModels;
 using Infrastructure.Animations;
 using Infrastructure.Events;
 using Infrastructure.Global;
@@ -217,6 +218,30 @@ namespace CallModule.Views
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             SearchTermTextBox.Focus();
+            ViewModel?.ScreenLoadedCommand.Execute();
+        }
+
+        // The view model's commands and scroll handler, for the events the layout raises.
+        private CallMainViewModel ViewModel => DataContext as CallMainViewModel;
+
+        private void ComboBoxFilterCriteria_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModel?.ComboBoxFilterCriteriaSelectionChangedCommand.Execute();
+        }
+
+        private void ListBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            ViewModel?.ListBoxLoadedCommand.Execute();
+        }
+
+        private void ListBox_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ViewModel?.SizeChangedCommand.Execute(e.NewSize);
+        }
+
+        private void ListBox_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            ViewModel?.ListBoxScrollChanged(sender, e);
         }
 
         private void HideExpandButton(object sender, EventArgs e)

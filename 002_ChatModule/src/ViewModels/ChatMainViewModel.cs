@@ -138,10 +138,11 @@ namespace ChatModule.ViewModels
                     if ((tmp.Status & _statusToDisplay) == tmp.Status && (tmp.MediaType & _mediaTypeToDisplay) == tmp.MediaType)
                     {
                         searchItem = TextBoxSearchCriteriaText.ToLower();
-                        if (tmp.MediaType == MediaType.Messaging)
+                        if ((tmp.MediaType & MediaType.Messaging) != 0)
                         {
-                            // Messaging threads with no display name fall back to the URL-decoded
-                            // thread name. This writes into the history event itself.
+                            // Messaging threads (each carries its kind: Message, Sms or Chat) with no
+                            // display name fall back to the URL-decoded thread name. This writes into
+                            // the history event itself.
                             if (string.IsNullOrEmpty(tmp.DisplayName.ToLower()))
                             {
                                 tmp.DisplayName = System.Web.HttpUtility.UrlDecode(tmp.ThreadName);

@@ -253,6 +253,18 @@ namespace ChatModule.Views
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             TextBoxInput.Focus();
+            vm?.ScreenLoadedCommand.Execute();
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            vm?.ScreenUnloadedCommand.Execute();
+        }
+
+        private void TextBoxInput_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // The box's Text (bound to the view model) follows the document only after this event.
+            Dispatcher.BeginInvoke(new Action(() => vm?.TextBoxInputTextChangedCommand.Execute()));
         }
 
         private void ParticipiantChanged()

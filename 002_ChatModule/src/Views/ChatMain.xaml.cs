@@ -365,6 +365,25 @@ namespace ChatModule.Views
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             SearchTermTextBox.Focus();
+            vm?.ScreenLoadedCommand.Execute();
+        }
+
+        // The view model's commands and scroll handler, for the events the layout raises.
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            vm?.ScreenUnloadedCommand.Execute();
+        }
+
+        private void ListBox_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            vm?.SizeChangedCommand.Execute(e.NewSize);
+        }
+
+        private void ListBox_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            // Only the list's own scrolling; the rows' text boxes raise this event too.
+            if ((e.OriginalSource as ScrollViewer)?.TemplatedParent == ListBox)
+                vm?.ListBoxScrollChanged(sender, e);
         }
 
         private void GridSplitter_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)

@@ -63,7 +63,7 @@ namespace ContactsModule.Model {
 
     /// <summary>
     /// Orders corporate contacts; its indices follow the four-entry corporate list that includes
-    /// status.
+    /// status (the view model shifts the indices of the three-entry list).
     /// </summary>
     internal class ContactsSorterCorporate : IComparer
     {

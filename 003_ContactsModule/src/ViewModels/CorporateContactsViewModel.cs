@@ -473,7 +473,8 @@ namespace ContactsModule.ViewModels
             ListCollectionView _listItemView = _contactsView as ListCollectionView;
             if (_listItemView != null)
             {
-                _listItemView.CustomSort = new ContactsSorterCorporate(_sortingIndex);
+                // Without presence the list lacks "Status", so Title and Department sit one index below the sorter's.
+                _listItemView.CustomSort = new ContactsSorterCorporate(_sortingMode.Count == 3 && _sortingIndex > 0 ? _sortingIndex + 1 : _sortingIndex);
             }
         }
 

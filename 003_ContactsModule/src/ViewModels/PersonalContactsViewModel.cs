@@ -220,8 +220,8 @@ namespace ContactsModule.ViewModels{
 			_firstTimeLoaded = true;
 			Title = BogheCore.Utils.ResourceUtils.GetString("Strings", "PersonalContacts");
 			_eventAggregator = eventAggregator;
-			_contactService = ServiceManager.SharedManager.ContactService;
-			_configurationService = ServiceManager.SharedManager.ConfigurationService;
+			_contactService = Win32ServiceManager.SharedManager.ContactService;
+			_configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
 			_contactService.onContactEvent += new EventHandler<ContactEventArgs>(contactService_onContactEvent);
 			_contactService.onExchangeSyncEvent += ContactServiceOnOnExchangeSyncEvent;
 			
@@ -407,7 +407,7 @@ namespace ContactsModule.ViewModels{
 		}
 
 		private void SyncExchangeIfPossible() {
-			var hasToSync =_configurationService.Get(ConfFolder.General, ConfEntry.SYNC_WITH_EXCHANGE, Constants.SyncWithMicrosoftExchange);
+			var hasToSync =_configurationService.Get(ConfFolder.GUI, ConfEntry.SyncWithExchangeIsChecked, Constants.SyncWithMicrosoftExchange);
 			// Both the build constant and the stored setting must allow syncing, and the constant
 			// also serves as the setting's default.
 			if(!Constants.SyncWithMicrosoftExchange || !hasToSync){return;}
@@ -419,7 +419,7 @@ namespace ContactsModule.ViewModels{
 			if (exchangeCreds == null) {
 				exchangeCreds = new ExchangeCredentialsPopup();
 			}
-			string never = _configurationService.Get(ConfFolder.General, ConfEntry.EXCHANGE_USERNAME, string.Empty);
+			string never = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
 			// The popup is shown only when no username is stored and it is not already open. A
 			// stored NeverAsk value or any stored username suppresses it.
 			if (exchangeCreds == null || exchangeCreds.IsLoaded || never.Equals(ExchangeCredentialsPopup.NeverAsk) || !never.Equals(string.Empty)) {
@@ -441,8 +441,8 @@ namespace ContactsModule.ViewModels{
 			if (!syncing) {
 				syncing = true;
 				var hashSync = _configurationService.Get(ConfFolder.General, ConfEntry.EXCHANGE_SYNC_HASH, (string) null);
-				var mail = _configurationService.Get(ConfFolder.General, ConfEntry.EXCHANGE_USERNAME, (string) null);
-				var password = _configurationService.Get(ConfFolder.General, ConfEntry.EXCHANGE_PASSWORD, (string) null);
+				var mail = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, (string) null);
+				var password = _configurationService.Get(ConfFolder.USER, ConfEntry.exchangePass, (string) null);
 				if (string.IsNullOrEmpty(mail) || string.IsNullOrEmpty(password) || mail.Equals(ExchangeCredentialsPopup.NeverAsk) || password.Equals(ExchangeCredentialsPopup.NeverAsk)) {
 					syncing = false;
 					return;

@@ -60,6 +60,12 @@ namespace ContactsModule.Views
             _eventAggregator?.GetEvent<Infrastructure.Events.ContactsDetailsOpenCloseEvent>().Subscribe(OpenCloseMenu, ThreadOption.UIThread);
             timer = new DispatcherTimer();
             InitializeComponent();
+
+            // The sort list and the search box hand their events to the view model's commands.
+            var viewModel = (ViewModels.ContactsMainViewModel)DataContext;
+            SortinComboBox.SelectionChanged += (sender, e) => viewModel.ComboBoxSortingSelectionChangedCommand.Execute();
+            SearchTermTextBox.GotFocus += (sender, e) => viewModel.SearchBoxGotFocus.Execute();
+            SearchTermTextBox.LostFocus += (sender, e) => viewModel.SearchBoxLostFocus.Execute();
         }
 
         private String _title;
@@ -267,6 +273,7 @@ namespace ContactsModule.Views
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            ((ViewModels.ContactsMainViewModel)DataContext).ScreenLoadedCommand.Execute();
             SearchTermTextBox.Focus();
         }
 

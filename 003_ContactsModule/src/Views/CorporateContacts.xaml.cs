@@ -11,6 +11,13 @@ namespace ContactsModule.Views
         {
             // Builds the XAML tree; ListBox field is null before this.
             InitializeComponent();
+
+            // Showing, leaving, sizing and scrolling the list run the view model's handlers.
+            var viewModel = (ViewModels.CorporateContactsViewModel)DataContext;
+            Loaded += (sender, e) => viewModel.ScreenLoadedCommand.Execute();
+            Unloaded += (sender, e) => viewModel.ScreenUnloadedCommand.Execute();
+            ListBox.SizeChanged += (sender, e) => viewModel.SizeChangedCommand.Execute(e.NewSize);
+            ListBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(viewModel.ListBoxScrollChanged));
         }
     }
 }

@@ -47,7 +47,7 @@ namespace ContactsModule.Views
         private void SetCredentials()
         {
             // Restore setting values
-            TextBoxExchangeEmail.Text = _configurationService.Get(ConfFolder.USER, ConfEntry.exchangeEmail, string.Empty);
+            TextBoxExchangeEmail.Text = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
             // Missing settings fall back to empty strings, which leaves both fields blank on first
             // use.
             PasswordBoxExchange.Password = _configurationService.Get(ConfFolder.USER, ConfEntry.exchangePass, string.Empty);
@@ -67,7 +67,7 @@ namespace ContactsModule.Views
                     return;
 	            }
                 //Saves credentials
-                var usr = _configurationService.Set(ConfFolder.USER, ConfEntry.exchangeEmail, TextBoxExchangeEmail.Text);
+                var usr = _configurationService.Set(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, TextBoxExchangeEmail.Text);
                 // The non-short-circuit & below still checks both results, and the password is
                 // written even if the email save fails.
                 var pss = _configurationService.Set(ConfFolder.USER, ConfEntry.exchangePass, PasswordBoxExchange.Password);

@@ -124,7 +124,7 @@ namespace ContactsModule.Views
 
             // The avatar is decoded only when the setting allows it and the string is non-empty.
             // Otherwise ImageAvatar is left as it was.
-            if (_configurationService.Get(ConfFolder.GUI, ConfEntry.GUI_CONTACTS_SHOW_AVATARS, DEFAULT_CONTACTS_SHOW_AVATARS)
+            if (_configurationService.Get(ConfFolder.GUI, ConfEntry.ContactsShowAvatars, DEFAULT_CONTACTS_SHOW_AVATARS)
                 && !String.IsNullOrEmpty(_contactValue.Avatar))
             {
                 MyImageConverter.FromLdapBase64(_contactValue.Avatar, ImageAvatar);

@@ -135,7 +135,7 @@ namespace ContactsModule.Views
 
             // When avatars are turned off the row keeps an empty image; presence is already drawn
             // above.
-            if (!_configurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.DEFAULT_ADDRESS_BOOK_SHOW_AVATARS,
+            if (!_configurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.AddressBookShowAvatars,
                 Configuration.DEFAULT_ADDRESS_BOOK_SHOW_AVATARS))
                 return;
 

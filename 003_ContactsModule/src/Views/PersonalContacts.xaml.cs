@@ -22,6 +22,11 @@ namespace ContactsModule.Views
             // Passing false lets the aggregator hold the subscription weakly, so this screen can
             // still be collected.
             eventAggregator.GetEvent<PersonalContactsRefreshEvent>().Subscribe(ListBox.Items.Refresh, ThreadOption.UIThread, false);
+
+            // Showing and leaving the screen run the view model's commands (Exchange sync, sync state).
+            var viewModel = (ViewModels.PersonalContactsViewModel)DataContext;
+            Loaded += (sender, e) => viewModel.ScreenLoadedCommand.Execute();
+            Unloaded += (sender, e) => viewModel.ScreenUnloadedCommand.Execute();
         }
 
 

@@ -285,7 +285,7 @@ namespace HeaderModule.ViewModels
 
         private void FillComboboxes()
         {
-            ComboBoxChooseAccountDataSource = new List<string>();
+            ComboBoxChooseAccountDataSource = new ObservableCollection<string>();
             foreach (ISipService sipService in _sipServiceCollection)
             {
                 if (sipService.IsActive)
@@ -584,8 +584,8 @@ namespace HeaderModule.ViewModels
             data.Add("status", System.Convert.ToString(CallForwardingNoReplyChecked));
             HockeyApp.SendEvent(HockeyApp.EVENT_SET_FORWARDING, data);
 
-            String target = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.pbx_noReply, "");
-            String timeout = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.pbx_noReplyTimeout, "1");
+            String target = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.ForwardNoReplyNumber, "");
+            String timeout = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.ForwardNoReplyDelay, "1");
             if (!this._sipServiceCollection[Global.SipAccountNumber].SubscibeToPbxNoReply(!_accountServiceCollection[Global.SipAccountNumber].IsPbxNoReplyEnabled, target, timeout))
             {
                 CallForwardingNoReplyChecked = false;
@@ -604,7 +604,7 @@ namespace HeaderModule.ViewModels
             data.Add("status", System.Convert.ToString(CallForwardingBusyChecked));
             HockeyApp.SendEvent(HockeyApp.EVENT_SET_FORWARDING, data);
 
-            String target = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.pbx_busy, "");
+            String target = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.ForwardBusyNumber, "");
             if (!this._sipServiceCollection[Global.SipAccountNumber].SubscibeToPbxBusy(!_accountServiceCollection[Global.SipAccountNumber].IsPbxBusyEnabled, target))
             {
                 CallForwardingBusyChecked = false;
@@ -622,7 +622,7 @@ namespace HeaderModule.ViewModels
             data.Add("status", System.Convert.ToString(CallForwardingUnconditionalChecked));
             HockeyApp.SendEvent(HockeyApp.EVENT_SET_FORWARDING, data);
 
-            String target = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.pbx_unconditional, "");
+            String target = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1), Configuration.ConfEntry.ForwardUnconditionalNumber, "");
             if (!_sipServiceCollection[Global.SipAccountNumber].SubscibeToPbxUnconditional(!_accountServiceCollection[Global.SipAccountNumber].IsPbxUnconditionalEnabled, target))
             {
                 CallForwardingUnconditionalChecked = false;
@@ -799,7 +799,7 @@ namespace HeaderModule.ViewModels
         void OnGlobalInactivity(object sender, EventArgs e)
         {
             uint idletime = ActivityManager.GetIdleTime();
-            var awayTimeout = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Get(Configuration.ConfFolder.GENERAL, Configuration.ConfEntry.away_timeout, Configuration.DEFAULT_AWAY_TIMEOUT_DELAY);
+            var awayTimeout = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.AwayTimeoutDelay, Configuration.DEFAULT_AWAY_TIMEOUT_DELAY);
             // Idle time is compared in milliseconds against a timeout read in minutes, so a
             // timeout of 5 means more than 300000 ms of idle input before the account is treated
             // as inactive. Every tick that falls under this threshold calls DeclareActivity
@@ -895,8 +895,8 @@ namespace HeaderModule.ViewModels
 
         /// <summary>
         /// Called on every non-idle tick. A stack that is neither STARTED nor STARTING, for example
-        /// one stopped by suspend, is stopped and started again with its configuration folder name.
-        /// For index 0 that name is ACCOUNT1.
+        /// one stopped by suspend, is stopped and started again with its configuration folder name,
+        /// ACCOUNT + (AccNum + 1), the one login started it with.
         /// </summary>
         private void DeclareActivity()
         {
@@ -906,7 +906,7 @@ namespace HeaderModule.ViewModels
                 {
                     Log.Info("DeclareActivity: Restart SIP Stack for account: ACCOUNT" + (x + 1));
                     _sipServiceCollection[x].StopStack();
-                    _sipServiceCollection[x].Start("ACCOUNT" + (x + 1));
+                    _sipServiceCollection[x].Start("ACCOUNT" + (_sipServiceCollection[x].AccNum + 1));
                 }
             }
 

@@ -116,6 +116,10 @@ namespace LoginModule.Model
         public void SetCodecsPriority(int NumOfSipServices)
         {
             char[] sep = new char[1] { ',' };
+            // The services are made at login, after this helper: take the current list. The
+            // container gives Parse its own helper, so this one may not have loaded the codecs yet.
+            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+            if (_codecs.Count == 0) LoadAllCodecList();
 
             
             for (int i = 0; i < NumOfSipServices; i++)
@@ -123,8 +127,8 @@ namespace LoginModule.Model
                 string codecPriority;
                 string videoPriority;
 
-                codecPriority = _configurationService.Get("ACCOUNT" + (i + 1), ConfEntry.codec_priority, string.Empty);
-                videoPriority = _configurationService.Get("ACCOUNT" + (i + 1), ConfEntry.video_codec_priority, string.Empty);
+                codecPriority = _configurationService.Get("ACCOUNT" + (i + 1), ConfEntry.AudioCodecs, string.Empty);
+                videoPriority = _configurationService.Get("ACCOUNT" + (i + 1), ConfEntry.VideoCodecs, string.Empty);
                    
                 
 

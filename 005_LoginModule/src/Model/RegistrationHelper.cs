@@ -148,7 +148,7 @@ namespace LoginModule.Model
 
             _accountServiceCollection = new List<IAccount>();
             _sipServiceCollection = new List<ISipService>();
-            _configurationService.Set(ConfFolder.Gui, ConfEntry.selectedAccount, 1);
+            _configurationService.Set(ConfFolder.GUI, ConfEntry.selectedAccount, 1);
 
             for (var i = 0; i < NumOfSipServices; i++)
             {
@@ -282,7 +282,7 @@ namespace LoginModule.Model
             }
 
             _eventAggregator.GetEvent<SipAccountsEvent>().Publish(true);
-            int SelectedAccount = _configurationService.Get(ConfFolder.Gui, ConfEntry.selectedAccount, Configuration.DEFAULT_SELECTED_ACCOUNT);
+            int SelectedAccount = _configurationService.Get(ConfFolder.GUI, ConfEntry.selectedAccount, Configuration.DEFAULT_SELECTED_ACCOUNT);
 
             for (int i = NumOfSipServices - 1; i >= 0; i--)
             {
@@ -314,7 +314,7 @@ namespace LoginModule.Model
         public string SendIdmsRequest(string username, string password)
         {
             var resultStr = string.Empty;
-            string license = _configurationService.Get(ConfFolder.License, ConfEntry.license, String.Empty);
+            string license = _configurationService.Get(ConfFolder.GENERAL_SETTINGS, ConfEntry.LICENSE_KEY, String.Empty);
             var POSTParam =
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><dmsrequest><client firmwareVersion=\"Microsoft Windows\" " +
                 "languageCode=\"" + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName + "\" uuid=\"" + Constants.UniqueUserId + "\" mac=\"" + Util.GetSystemMacAddress() + "\" " +

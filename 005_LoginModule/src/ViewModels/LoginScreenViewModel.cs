@@ -338,7 +338,7 @@ namespace LoginModule.ViewModels
 		{
 			try
 			{
-				string lang = _configurationService.Get( ConfFolder.GENERAL, ConfEntry.LANGUAGE, "en-US" );
+				string lang = _configurationService.Get( ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, "en-US" );
 
 				if ( lang == "sr-Cyrl-RS" )
 				{
@@ -523,7 +523,7 @@ namespace LoginModule.ViewModels
 
 		private void DoAutoLogin()
 		{
-			AutoLogin = _configurationService.Get( ConfFolder.GENERAL, ConfEntry.AUTO_LOGIN, Configuration.DEFAULT_AUTO_LOGIN );
+			AutoLogin = _configurationService.Get( ConfFolder.GUI, ConfEntry.AutoLogin, Configuration.DEFAULT_AUTO_LOGIN );
 			Password = _configurationService.Get( ConfFolder.GENERAL, ConfEntry.ACCOUNT_PASSWORD, string.Empty );
 
 			if ( AutoLogin || WatchdogRecover )

@@ -56,7 +56,7 @@ namespace LoginModule.Views
             // "ACCOUNT" + (i+1). An account without a username shows as an empty entry.
             for (int i = 0; i < _NumOfSipServices; i++)
             {
-                string anAccountName = _configurationService.Get("ACCOUNT" + (i+1), ConfEntry.ACCOUNT_USERNAME,
+                string anAccountName = _configurationService.Get("ACCOUNT" + (i+1), ConfEntry.UserName,
                     string.Empty);
 
                 ComboBoxAccountSelect.Items.Add(anAccountName);
@@ -75,7 +75,7 @@ namespace LoginModule.Views
         private void OK_Click(object sender, RoutedEventArgs e)
         {
             // Save the selected account
-            _configurationService.Set(ConfFolder.APPLICATION, ConfEntry.ACCOUNT_CURRENT, ComboBoxAccountSelect.SelectedIndex + 1);
+            _configurationService.Set(ConfFolder.GUI, ConfEntry.selectedAccount, ComboBoxAccountSelect.SelectedIndex + 1);
 
             // Remove all SipServices except the selected one
             for (int i = _NumOfSipServices - 1; i >= 0; i--)

@@ -60,8 +60,13 @@ namespace LoginModule.Views
             {
                 // trigger the storyboard
                 this.IDMSsection.Opacity = 0;
-                (this.Resources["sbShowdIDMS"] as System.Windows.Media.Animation.Storyboard).Begin();
+                (this.Resources["sbShowdIDMS"] as System.Windows.Media.Animation.Storyboard).Begin(this);
             }
+        }
+
+        private void This_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ViewModels.LoginScreenViewModel)?.ScreenLoadedDelegateCommand.Execute();
         }
 
 

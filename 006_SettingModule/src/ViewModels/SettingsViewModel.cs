@@ -1059,11 +1059,10 @@ namespace SettingModule.ViewModels
                 try
                 {
                     string friendlyNameLang = rm.GetString("ScreenHome_MenuOptionsLanguage_" + lang.Replace("-", "_"));
-                    availableLanguages.Add(friendlyNameLang);
-                    // A language listed twice makes Add throw; the catch logs it and the first
-                    // entry is kept, but the display name has already been added to the list by
-                    // then.
+                    // A language listed twice (or met again when Save rebuilds the lists) makes
+                    // Add throw; the catch logs it and the first entry is kept, not listed twice.
                     languageKeys.Add(lang, friendlyNameLang);
+                    availableLanguages.Add(friendlyNameLang);
                 }
                 catch (Exception e)
                 {
@@ -1071,7 +1070,7 @@ namespace SettingModule.ViewModels
                 }
             }
             ComboBoxLanguagesItemsSource = availableLanguages;
-            string selectedLanguage = _configurationService.Get(ConfFolder.GUI, ConfEntry.Language, "en-US");
+            string selectedLanguage = _configurationService.Get(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, "en-US");
             // An unknown stored language falls back to "en-US", which must be in the configured
             // list, or the lookup on the next line throws.
             if (!languageKeys.ContainsKey(selectedLanguage))
@@ -1299,9 +1298,8 @@ namespace SettingModule.ViewModels
 
         private void TestCall()
         {
-            // The guard checks CallCentreNumber but dials TestCallNumber, so both numbers are
-            // needed for the call to be placed.
-            if (!string.IsNullOrEmpty(Constants.CallCentreNumber))
+            // The call is placed only when a test-call number is provisioned.
+            if (!string.IsNullOrEmpty(Constants.TestCallNumber))
             {
                 Global.MakeAudioCall(UriUtils.GetValidSipUri(Constants.TestCallNumber), false);
             }
@@ -1479,9 +1477,9 @@ namespace SettingModule.ViewModels
                 // The combo box holds display names, so the culture key is found by reverse
                 // lookup; the language is switched only when it really changed.
                 string selectedLanguage = languageKeys.FirstOrDefault(x => x.Value.Equals(ComboBoxLanguagesSelectedItem)).Key;
-                if (!_configurationService.Get(ConfFolder.GUI, ConfEntry.Language, string.Empty).Equals(selectedLanguage))
+                if (!_configurationService.Get(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, string.Empty).Equals(selectedLanguage))
                 {
-                    _configurationService.Set(ConfFolder.GUI, ConfEntry.Language, selectedLanguage);
+                    _configurationService.Set(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, selectedLanguage);
                     ToggleLanguageTick(selectedLanguage);
                 }
                 Log.Debug("ScreenSettings: Button, Saved");

@@ -8,7 +8,7 @@ namespace SettingModule.Views
     public partial class Help : UserControl
     {
         /// <summary>
-        /// View has an empty grid and no handlers; nothing else runs.
+        /// The buttons are bound to the view model (AutoWire); no handlers are attached here.
         /// </summary>
         public Help()
         {

@@ -13,6 +13,7 @@ using Infrastructure.Properties;
 using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Prism.Events;
+using SettingModule.ViewModels;
 
 namespace SettingModule.Views
 {
@@ -155,6 +156,11 @@ namespace SettingModule.Views
                 Expand.Visibility = Visibility.Hidden;
                 DNDCheckBox.Visibility = Visibility.Visible;
             }
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as SettingsMainViewModel)?.ScreenLoadedCommand.Execute();
         }
 
         private void Expand_Click(object sender, RoutedEventArgs e)

@@ -136,16 +136,16 @@ namespace Infrastructure.Global
                 string entry = null;
                 switch (e.forwardingType)
                 {
-                    case "forwardImmediate": entry = ConfEntry.pbx_unconditional; break;
-                    case "forwardBusy": entry = ConfEntry.pbx_busy; break;
-                    case "forwardNoAns": entry = ConfEntry.pbx_noReply; break;
+                    case "forwardImmediate": entry = ConfEntry.ForwardUnconditionalNumber; break;
+                    case "forwardBusy": entry = ConfEntry.ForwardBusyNumber; break;
+                    case "forwardNoAns": entry = ConfEntry.ForwardNoReplyNumber; break;
                 }
-                // The target the phone system reports is what the header toggles with next time.
+                // The target the phone system reports is stored as the services page's number, which the header toggles with.
                 if (entry != null && !string.IsNullOrEmpty(e.forwardTo) && account is Account own)
                 {
                     IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
                     config.Set(own.Section, entry, e.forwardTo);
-                    if (entry == ConfEntry.pbx_noReply && !string.IsNullOrEmpty(e.ringCount)) config.Set(own.Section, ConfEntry.pbx_noReplyTimeout, e.ringCount);
+                    if (entry == ConfEntry.ForwardNoReplyNumber && !string.IsNullOrEmpty(e.ringCount)) config.Set(own.Section, ConfEntry.ForwardNoReplyDelay, e.ringCount);
                 }
                 switch (e.forwardingType)
                 {

@@ -98,7 +98,7 @@ namespace Infrastructure.Support
 
         public enum ForwardingKind { Unconditional, Busy, NoReply }
 
-        /// <summary>The forwarding target stored for this account: the number set on the services page, else the one the header used.</summary>
+        /// <summary>The forwarding target stored for this account: the number of the services page (the header toggles with it).</summary>
         public string ForwardingTarget(ForwardingKind kind)
         {
             IConfigurationService config = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
@@ -106,11 +106,11 @@ namespace Infrastructure.Support
             switch (kind)
             {
                 case ForwardingKind.Busy:
-                    return FirstNonEmpty(config.Get(Section, ConfEntry.ForwardBusyNumber, string.Empty), config.Get(Section, ConfEntry.pbx_busy, string.Empty));
+                    return config.Get(Section, ConfEntry.ForwardBusyNumber, string.Empty);
                 case ForwardingKind.NoReply:
-                    return FirstNonEmpty(config.Get(Section, ConfEntry.ForwardNoReplyNumber, string.Empty), config.Get(Section, ConfEntry.pbx_noReply, string.Empty));
+                    return config.Get(Section, ConfEntry.ForwardNoReplyNumber, string.Empty);
                 default:
-                    return FirstNonEmpty(config.Get(Section, ConfEntry.ForwardUnconditionalNumber, string.Empty), config.Get(Section, ConfEntry.pbx_unconditional, string.Empty));
+                    return config.Get(Section, ConfEntry.ForwardUnconditionalNumber, string.Empty);
             }
         }
 
@@ -127,8 +127,6 @@ namespace Infrastructure.Support
                 default: _eventAggregator.GetEvent<CallForwardingUnconditionalEvent>().Publish(status); break;
             }
         }
-
-        private static string FirstNonEmpty(string a, string b) => string.IsNullOrEmpty(a) ? (b ?? string.Empty) : a;
 
         private static bool Change(ref bool field, bool value)
         {

@@ -13,9 +13,6 @@ namespace MainModule.ViewModels
     /// </summary>
     public class MainViewModel : BaseViewModel
     {
-        /// <summary>Navigation targets of the menu entries 1 to 5, as the screens number them.</summary>
-        public static readonly string[] MenuTargets = { "Keypad", "ContactsMain", "CallMain", "ChatMain", "SettingsMain" };
-
         private readonly IRegionManager _regionManager;
         private readonly IEventAggregator _eventAggregator;
         private int _selectedMenu;

@@ -13,12 +13,13 @@ namespace MainModule.Views
     {
         public MainView()
         {
-            InitializeComponent();
+            // Hooked first: AutoWireViewModel sets the DataContext while the XAML loads.
             DataContextChanged += (s, e) =>
             {
                 if (e.NewValue is MainViewModel viewModel)
                     viewModel.PropertyChanged += MarkMenu;
             };
+            InitializeComponent();
         }
 
         private void MarkMenu(object sender, PropertyChangedEventArgs e)

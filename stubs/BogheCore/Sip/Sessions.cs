@@ -304,7 +304,10 @@ namespace BogheCore.Sip
 
         public bool SendTextMessage(string text) => SendTextMessage(text, "text/plain");
 
-        /// <summary>Sends; fails (Failure event) when the stack is not started or there is no recipient.</summary>
+        /// <summary>
+        /// Sends; fails (Failure event) when the stack is not started or there is no recipient. The outcome is
+        /// reported after the call returns, from another thread, as a network's answer is.
+        /// </summary>
         public bool SendTextMessage(string text, string contentType)
         {
             LastContent = text ?? string.Empty;
@@ -313,7 +316,7 @@ namespace BogheCore.Sip
             var args = new MessagingEventArgs(Id, ok ? MessagingEventTypes.Success : MessagingEventTypes.Failure);
             args.AddExtra("from", Stack.PublicIdentity).AddExtra("to", RemoteUri).AddExtra("content-type", contentType)
                 .AddExtra("data", Encoding.UTF8.GetBytes(LastContent));
-            Stack.Service.RaiseMessaging(args);
+            ThreadPool.QueueUserWorkItem(_ => Stack.Service.RaiseMessaging(args));
             return ok;
         }
 

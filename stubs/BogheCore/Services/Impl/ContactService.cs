@@ -21,7 +21,7 @@ namespace BogheCore.Services.Impl
     /// <summary>
     /// Personal contacts, corporate contacts kept as favourites, and groups (found by position: index 0 is the
     /// default group). Every change is written to the file and raised as a contact event.
-    /// Exchange synchronisation has no server here: it fetches nothing and raises no event.
+    /// Exchange contacts come from the ExchangeServer stand-in and are stored as personal contacts.
     /// </summary>
     public class ContactService : LocalService, IContactService
     {
@@ -160,9 +160,20 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        public void GetExchangeContacts(string user, string mail, string password) => Load();
+        /// <summary>Stores every contact of the mailbox.</summary>
+        public void GetExchangeContacts(string user, string mail, string password)
+        {
+            string none = null;
+            ImportExchange(mail, password, ref none);
+        }
 
-        public void SyncExchangeContacts(string user, string mail, string password) => Load();
+        /// <summary>Stores the mailbox's changes since ExchangeServer.SyncState and moves that state on.</summary>
+        public void SyncExchangeContacts(string user, string mail, string password)
+        {
+            var state = ExchangeServer.SyncState;
+            ImportExchange(mail, password, ref state);
+            ExchangeServer.SyncState = state;
+        }
 
         public void StartWithSip() => Load();
 
@@ -186,6 +197,20 @@ namespace BogheCore.Services.Impl
         {
             var store = new ContactStore { Contacts = _contacts.ToList(), CorporateContacts = _corporate.ToList(), Groups = _groups.ToList() };
             using (var stream = File.Create(path)) Serializer.Serialize(stream, store);
+        }
+
+        /// <summary>
+        /// Stores the fetched contacts as personal contacts (replacing those with the same UniqueId), raising
+        /// onExchangeSyncEvent after each; wrong credentials fetch nothing and raise nothing.
+        /// </summary>
+        private void ImportExchange(string mail, string password, ref string state)
+        {
+            var fetched = ExchangeServer.GetContacts(mail, password, ref state);
+            for (var i = 0; i < (fetched?.Count ?? 0); i++)
+            {
+                if (!ContactUpdate(fetched[i])) ContactAdd(fetched[i]);
+                Raise(onExchangeSyncEvent, new ContactSyncEventArgs(i + 1, fetched.Count, i + 1 == fetched.Count));
+            }
         }
 
         /// <summary>Position of the same object, else of a contact with the same UniqueId; -1 if none.</summary>

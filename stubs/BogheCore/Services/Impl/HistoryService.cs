@@ -106,7 +106,6 @@ namespace BogheCore.Services.Impl
         {
             if (historyEvent == null) return;
             Load();
-            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.REMOVING, historyEvent));
             bool removed;
             lock (Sync)
             {
@@ -115,6 +114,8 @@ namespace BogheCore.Services.Impl
             }
             if (!removed) return;
             Save();
+            // Raised once the event is gone, so a list that reloads on it no longer shows it.
+            Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.REMOVING, historyEvent));
             Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.DELETED, historyEvent));
         }
 

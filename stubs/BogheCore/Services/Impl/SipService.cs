@@ -60,6 +60,8 @@ namespace BogheCore.Services.Impl
         internal IHistoryService HistoryService => Manager?.HistoryService;
         internal IContactService ContactService => Manager?.ContactService;
         private string Section => AccountSection ?? "ACCOUNT" + (AccNum + 1);
+        /// <summary>Section the client keeps the account's presence and mood in: "ACCOUNT" + (position in the manager's list + 1).</summary>
+        private string PresenceSection { get { var i = Manager?.SipServiceCollection?.IndexOf(this) ?? -1; return i >= 0 ? "ACCOUNT" + (i + 1) : Section; } }
 
         public bool Start(string accountSection)
         {
@@ -124,10 +126,10 @@ namespace BogheCore.Services.Impl
         /// <summary>Publishes the stored presence of the account (presenceState, pref_freetext), or Offline when removing.</summary>
         public bool PresencePublish(bool removing)
         {
-            var status = removing || !Enum.TryParse(Config?.Get(Section, ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()), out PresenceStatus stored)
+            var status = removing || !Enum.TryParse(Config?.Get(PresenceSection, ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()), out PresenceStatus stored)
                 ? (removing ? PresenceStatus.Offline : DEFAULT_RCS_STATUS)
                 : stored;
-            return PresencePublish(status, Config?.Get(Section, ConfEntry.pref_freetext, string.Empty) ?? string.Empty);
+            return PresencePublish(status, Config?.Get(PresenceSection, ConfEntry.pref_freetext, string.Empty) ?? string.Empty);
         }
 
         public bool PresencePublish(PresenceStatus status, string freeText)
@@ -183,13 +185,13 @@ namespace BogheCore.Services.Impl
         }
 
         public bool SubscibeToPbxUnconditional(bool enable, string target) =>
-            Forward("forwardImmediate", ConfEntry.pbx_unconditional, enable, target, null, a => a.IsPbxUnconditionalEnabled = enable);
+            Forward("forwardImmediate", enable, target, null, a => a.IsPbxUnconditionalEnabled = enable);
 
         public bool SubscibeToPbxBusy(bool enable, string target) =>
-            Forward("forwardBusy", ConfEntry.pbx_busy, enable, target, null, a => a.IsPbxBusyEnabled = enable);
+            Forward("forwardBusy", enable, target, null, a => a.IsPbxBusyEnabled = enable);
 
         public bool SubscibeToPbxNoReply(bool enable, string target, string delay) =>
-            Forward("forwardNoAns", ConfEntry.pbx_noReply, enable, target, delay, a => a.IsPbxNoReplyEnabled = enable);
+            Forward("forwardNoAns", enable, target, delay, a => a.IsPbxNoReplyEnabled = enable);
 
         public bool SubscibeToRcc(bool enable, int accountIndex)
         {
@@ -198,15 +200,13 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Forwarding is refused when not registered, or when switching on with no target.</summary>
-        private bool Forward(string type, string entry, bool enable, string target, string delay, Action<IAccount> setFlag)
+        /// <summary>Forwarding is refused when not registered, or when switching on with no target; the state is reported, not stored here.</summary>
+        private bool Forward(string type, bool enable, string target, string delay, Action<IAccount> setFlag)
         {
             if (!IsRegistered || (enable && string.IsNullOrEmpty(target))) return false;
             var index = Manager?.SipServiceCollection?.IndexOf(this) ?? -1;
             var accounts = Manager?.AccountServiceCollection;
             if (accounts != null && index >= 0 && index < accounts.Count && accounts[index] != null) setFlag(accounts[index]);
-            if (!string.IsNullOrEmpty(target)) Config?.Set(Section, entry, target);
-            if (delay != null) Config?.Set(Section, ConfEntry.pbx_noReplyTimeout, delay);
             Raise(onForwardingEvent, new ForwardingEvent
             {
                 forwardingType = type,

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using BogheCore;
+using BogheCore.Model;
+using BogheCore.Services;
+using BogheCore.Services.Impl;
+using BogheCore.Sip;
+using CallModule.ViewModels;
+using Infrastructure.Global;
+using Infrastructure.Services.Impl;
+using Infrastructure.Support;
+using Prism.Events;
+using Xunit;
+using static BogheCore.Model.Configuration;
+
+namespace W10v2.Tests
+{
+    /// <summary>The call module's dial pad, in-call keypad and call placing, on a started SIP account of the SIP core stand-in.</summary>
+    public class CallTests : IDisposable
+    {
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly string _registrarHost = Constants.RegistrarHost;
+
+        public CallTests()
+        {
+            TestEnvironment.Init();
+            Win32ServiceManager manager = Win32ServiceManager.SharedManager;
+            MyAVSessionManager.hangupCall();
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.UserName, "100");
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.RegistrarHost, "pbx.test");
+            var sip = new SipService(manager, true, 0);
+            sip.Start("ACCOUNT1");
+            manager.SipServiceCollection = new List<ISipService> { sip };
+            Global.SipAccountNumber = 0;
+            Constants.RegistrarHost = "pbx.test";
+            manager.HistoryService.Clear();
+        }
+
+        public void Dispose()
+        {
+            MyAVSessionManager.hangupCall();
+            Win32ServiceManager.SharedManager.SipServiceCollection = new List<ISipService>();
+            Constants.RegistrarHost = _registrarHost;
+        }
+
+        private static IHistoryService History => Win32ServiceManager.SharedManager.HistoryService;
+
+        [Fact]
+        public void DialledNumber_IsCalled_ListedAsOngoing_AndRecordedWhenTheCallEnds()
+        {
+            var pad = new KeypadViewModel(_events);
+            foreach (string key in new[] { "1", "2", "3", "4" }) pad.KeypadPressDelegateCommand.Execute(key);
+            pad.MakeVoiceCallCommand.Execute("false");
+
+            MyAVSession session = Assert.Single(MyAVSessionManager.getActiveSessions());
+            Assert.Equal("sip:1234@pbx.test", session.RemotePartyUri);
+            Assert.Equal(MediaType.Audio, session.MediaType);
+            Assert.Same(session, MyAVSessionManager.getSelectedSession());
+            Assert.Equal(string.Empty, pad.KeypadNumber);
+
+            session.HangUpCall();
+            Assert.Empty(MyAVSessionManager.getActiveSessions());
+            var recorded = Assert.IsType<HistoryAVCallEvent>(History.Events[0]);
+            Assert.Equal("1234", recorded.Number);
+            Assert.Equal(HistoryEvent.StatusType.Outgoing, recorded.Status);
+        }
+
+        [Fact]
+        public void DialPad_EditsTheNumber_GivesPlusOnALongZero_AndClearsOnALongDelete()
+        {
+            var pad = new KeypadViewModel(_events);
+            pad.KeypadLongPressDelegateCommand.Execute("ButtonDown");
+            pad.KeypadPressDelegateCommand.Execute("0");
+            pad.KeypadPressDelegateCommand.Execute("5");
+            pad.KeypadDeleteDelegateCommand.Execute();
+            pad.FullDeleteDelegateCommand.Execute("ButtonDown");
+            pad.FullDeleteDelegateCommand.Execute("ButtonUp");
+            Assert.Equal("0", pad.KeypadNumber);
+
+            // One press held past half a second: 0 gives '+', the delete button clears all.
+            pad.KeypadLongPressDelegateCommand.Execute("ButtonDown");
+            Thread.Sleep(600);
+            pad.KeypadPressDelegateCommand.Execute("0");
+            Assert.Equal("0+", pad.KeypadNumber);
+            pad.FullDeleteDelegateCommand.Execute("ButtonUp");
+            Assert.Equal(string.Empty, pad.KeypadNumber);
+            pad.KeypadDeleteDelegateCommand.Execute();
+            Assert.Equal(string.Empty, pad.KeypadNumber);
+        }
+
+        [Fact]
+        public void EmptyPad_RedialFillsTheNumberOfTheNewestCall_SkippingMessages_AndPlacesNoCall()
+        {
+            History.AddEvent(new HistoryAVCallEvent(false, "sip:5555@pbx.test"));
+            History.AddEvent(new HistoryMessageThread(7, "sip:6666@pbx.test", MediaType.Sms));
+            var pad = new KeypadViewModel(_events);
+
+            pad.MakeVoiceCallCommand.Execute("false");
+            Assert.Equal("5555", pad.KeypadNumber);
+            // The placeholder text counts as an empty pad.
+            pad.KeypadNumber = Infrastructure.embedded.Strings.CallNumber;
+            pad.MakeVoiceCallCommand.Execute("true");
+            Assert.Equal("5555", pad.KeypadNumber);
+            Assert.Empty(MyAVSessionManager.getActiveSessions());
+        }
+
+        [Fact]
+        public void NoCall_ForTextThatIsNoNumber_OrWithoutASipAccount()
+        {
+            var pad = new KeypadViewModel(_events);
+            pad.KeypadNumber = "ab cd";
+            pad.MakeVoiceCallCommand.Execute("false");
+            Assert.Equal("ab cd", pad.KeypadNumber);
+
+            Win32ServiceManager.SharedManager.SipServiceCollection = new List<ISipService>();
+            Global.MakeAudioCall("1234", false);
+            Global.MakeVideoCall("sip:1234@pbx.test");
+            Assert.Empty(MyAVSessionManager.getActiveSessions());
+        }
+
+        [Fact]
+        public void InCallKeypad_SendsEachKeyAsDtmfOnTheSelectedCall()
+        {
+            Global.MakeAudioCall("1234", false);
+            MyAVSession session = MyAVSessionManager.getSelectedSession();
+            var keypad = new CallKeypadViewModel();
+
+            keypad.KeypadLongPressDelegateCommand.Execute("ButtonDown");
+            foreach (string key in new[] { "1", "*", "#", "0" }) keypad.KeypadPressDelegateCommand.Execute(key);
+
+            Assert.Equal("1*#0", session.DtmfSent);
+            Assert.Equal("1*#0", session.DtmfInfoSent);
+            Assert.Equal("1*#0", keypad.KeypadNumber);
+        }
+    }
+}

@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using BogheCore;
+using BogheCore.Model;
+using BogheCore.Services;
+using BogheCore.Services.Impl;
+using BogheCore.Sip;
+using BogheCore.Sip.Events;
+using BogheCore.Utils;
+using Infrastructure.Events;
+using Infrastructure.Events.Model;
+using Infrastructure.Global;
+using Infrastructure.Services;
+using Infrastructure.Services.Impl;
+using Infrastructure.Support;
+using Prism.Events;
+using Xunit;
+using static BogheCore.Model.Configuration;
+
+namespace W10v2.Tests
+{
+    /// <summary>
+    /// The chat module's message threads, sending and receiving, done as ChatViewModel and the SIP event bridge
+    /// do it (the view models hold DispatcherTimers and WPF views, so they do not load under Mono).
+    /// </summary>
+    public class ChatTests : IDisposable
+    {
+        private const string Bob = "sip:200@pbx.test", Eve = "sip:300@pbx.test";
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly MessagesHelper _helper;
+        private readonly SipService _sip;
+        private readonly string _registrarHost = Constants.RegistrarHost;
+
+        public ChatTests()
+        {
+            TestEnvironment.Init();
+            Win32ServiceManager manager = Win32ServiceManager.SharedManager;
+            manager.UiContext = null;
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.UserName, "100");
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.RegistrarHost, "pbx.test");
+            _sip = new SipService(manager, true, 0);
+            _sip.Start("ACCOUNT1");
+            manager.SipServiceCollection = new List<ISipService> { _sip };
+            Global.SipAccountNumber = 0;
+            Global.currentMessagingUri = string.Empty;
+            Constants.RegistrarHost = "pbx.test";
+            manager.HistoryService.Clear();
+            _helper = new MessagesHelper(_events);
+            new SipEvents(_events, _helper);
+        }
+
+        public void Dispose()
+        {
+            Global.currentMessagingUri = string.Empty;
+            Win32ServiceManager.SharedManager.SipServiceCollection = new List<ISipService>();
+            Constants.RegistrarHost = _registrarHost;
+        }
+
+        private static IHistoryService History => Win32ServiceManager.SharedManager.HistoryService;
+
+        private static HistoryMessageThread ThreadOf(List<HistoryEvent> list, string uris) =>
+            list.OfType<HistoryMessageThread>().Single(t => MessageThreadHelper.SameParticipants(t.ThreadUris, uris));
+
+        private List<HistoryEvent> Refreshed()
+        {
+            var shown = new List<HistoryEvent>();
+            _events.GetEvent<RefreshMessage>().Subscribe(shown.Add, ThreadOption.PublisherThread, true);
+            return shown;
+        }
+
+        [Fact]
+        public void Threads_AreOnePerParticipantsAndKind_NewestFirst()
+        {
+            // Opening a group conversation makes its thread (ChatViewModel.OpenMessages).
+            int group = MessageThreadHelper.GetThreadId(Bob + "," + Eve, MediaType.Message);
+            MessageThreadHelper.GetMessagingThread(group, "Team", Bob + "," + Eve, "200,300", true, MediaType.Message);
+            Assert.Equal(group, MessageThreadHelper.GetThreadId(Eve + "," + Bob, MediaType.Message));
+
+            var sms = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), Bob, MediaType.Sms)
+            { Status = HistoryEvent.StatusType.Incoming, Content = "sms" };
+            _helper.AddMessagingEvent(sms, Bob);
+            var im = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Message), Bob, MediaType.Message)
+            { Status = HistoryEvent.StatusType.Outgoing, Content = "im", Seen = true };
+            _helper.AddMessagingEvent(im, Bob);
+
+            Assert.NotEqual(group, im.ThreadId);
+            Assert.NotEqual(sms.ThreadId, im.ThreadId);
+            Assert.Same(sms, ThreadOf(History.EventsSms, Bob).AllEvents.Single());
+            Assert.Same(im, ThreadOf(History.EventsIm, Bob).AllEvents.Single());
+            // The thread with the newest message comes first in the list ChatMainViewModel shows.
+            Assert.Equal(im.ThreadId, History.EventsIm[0].ThreadId);
+            Assert.Empty(ThreadOf(History.EventsIm, Bob + "," + Eve).AllEvents);
+        }
+
+        [Theory]
+        [InlineData("200", Bob)]
+        [InlineData(Eve + "," + Bob, Bob + "," + Eve)]
+        public void SendInstantMessage_OpensTheConversationOnTheThreadOfThoseParticipants(string numberOrUris, string threadUris)
+        {
+            new Global(_events, null);
+            int id = MessageThreadHelper.GetThreadId(threadUris, MediaType.Message);
+            MessageThreadHelper.GetMessagingThread(id, string.Empty, threadUris, null, threadUris.Contains(","), MediaType.Message);
+            MessagesData opened = null;
+            int details = 0;
+            _events.GetEvent<OpenMessagesEvent>().Subscribe(d => opened = d, ThreadOption.PublisherThread, true);
+            _events.GetEvent<ChatDetailsOpenCloseEvent>().Subscribe(d => details = d, ThreadOption.PublisherThread, true);
+
+            Global.SendInstantMessage(numberOrUris);
+
+            Assert.NotNull(opened);
+            Assert.Equal(id, opened.ThreadId);
+            Assert.Equal(MediaType.Message, opened.Type);
+            Assert.True(MessageThreadHelper.SameParticipants(threadUris, StringUtils.GetStringFromList(opened.RemotePartyUris)));
+            Assert.Equal(1, details);
+        }
+
+        [Theory]
+        [InlineData(true, HistoryEvent.StatusType.Outgoing)]
+        [InlineData(false, HistoryEvent.StatusType.OutgoigFailed)]
+        public void SentText_IsFiledShownAndSettledByTheSipAnswer(bool stackStarted, HistoryEvent.StatusType settled)
+        {
+            if (!stackStarted) _sip.StopStack();
+            Global.currentMessagingUri = Bob;
+            var shown = Refreshed();
+            var answered = new ManualResetEventSlim();
+            _sip.onMessagingEvent += (s, e) => answered.Set();
+            HistoryShortMessageEvent sent;
+
+            // ChatViewModel.SendText for a pager message; the bridge takes the answer under this lock.
+            lock (_helper.PendingEvents)
+            {
+                var session = new MyMessagingSession(_sip.SipStack, Bob);
+                Assert.Equal(stackStarted, session.SendTextMessage("hello"));
+                session.Dispose();
+                sent = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Message), Bob, MediaType.Message)
+                { Status = HistoryEvent.StatusType.Outgoing, Content = "hello", Seen = true };
+                _helper.PendingEvents.Add(sent);
+                _helper.AddMessagingEvent(sent, Bob);
+            }
+
+            Assert.True(answered.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Empty(_helper.PendingEvents);
+            Assert.Equal(settled, sent.Status);
+            Assert.Same(sent, ThreadOf(History.EventsIm, Bob).AllEvents.Single());
+            Assert.Same(sent, shown.Single());
+        }
+
+        [Fact]
+        public void SentFile_IsTransferredAndFiledInTheConversationsThread()
+        {
+            string path = Path.Combine(TestEnvironment.DataFolder, "chat-file.bin");
+            File.WriteAllBytes(path, new byte[3000]);
+            int thread = MessageThreadHelper.GetThreadId(Bob, MediaType.Message);
+            MessageThreadHelper.GetMessagingThread(thread, string.Empty, Bob, "200", false, MediaType.Message);
+
+            // ChatViewModel.SendFile(path, uri) and its transfer handler.
+            MyMsrpSession session = MyMsrpSession.CreateOutgoingSession(_sip.SipStack, MediaType.FileTransfer, Bob);
+            session.SuccessReport = _helper.MsrpSuccessReport;
+            var seen = new List<MsrpEventTypes>();
+            session.mOnMsrpEvent += (s, e) =>
+            {
+                seen.Add(e.Type);
+                if (e.Type == MsrpEventTypes.DataTransfer && (long)e.GetExtra("byte-end") >= (long)e.GetExtra("byte-total")) session.HangUp();
+            };
+            Assert.True(session.SendFile(path));
+            var sent = new HistoryFileTransferEvent(thread, path, Bob, TransferStatus.Outgoing)
+            { Status = HistoryEvent.StatusType.Outgoing, SipSessionId = session.Id, MsrpSession = session, Seen = true };
+            _helper.AddMessagingEvent(sent, Bob);
+
+            Assert.Equal(new[] { MsrpEventTypes.DataTransfer, MsrpEventTypes.Closed }, seen.ToArray());
+            HistoryMessageThread filed = ThreadOf(History.EventsIm, Bob);
+            Assert.Equal(thread, filed.ThreadId);
+            Assert.Same(sent, filed.AllEvents.Single());
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ReceivedMessage_GoesToTheSendersThread_UnreadUnlessOnScreen(bool onScreen)
+        {
+            if (onScreen) Global.currentMessagingUri = Bob;
+            var shown = Refreshed();
+
+            // What SipEvents does with an incoming pager message.
+            _helper.OnIncomingMessage(Bob, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes("hi"));
+
+            var received = (HistoryShortMessageEvent)ThreadOf(History.EventsIm, Bob).AllEvents.Single();
+            Assert.Equal("hi", received.Content);
+            Assert.Equal(HistoryEvent.StatusType.Incoming, received.Status);
+            Assert.Equal(onScreen, received.Seen);
+            Assert.Equal(onScreen ? 1 : 0, shown.Count);
+            Assert.Equal(onScreen ? 0 : 1, _helper.UnreadCount);
+
+            // Scrolled to the end: ChatViewModel.UpdateData marks it read and recounts.
+            received.Seen = true;
+            _helper.RefreshMessageCountBubble();
+            Assert.Equal(0, _helper.UnreadCount);
+        }
+
+        [Theory]
+        [InlineData("application/vnd.3gpp.sms", MediaType.Sms, "hi")]
+        [InlineData("image/png", MediaType.Message, "image/png not supported as content type")]
+        [InlineData("application/im-iscomposing+xml", MediaType.None, null)]
+        public void ReceivedContentTypes_AreFiledByKind_AndTypingNoticesDropped(string contentType, MediaType kind, string content)
+        {
+            _helper.OnIncomingMessage(Eve, contentType, Encoding.UTF8.GetBytes("hi"));
+
+            List<HistoryEvent> threads = History.EventsIm.Concat(History.EventsSms).ToList();
+            if (content == null)
+            {
+                Assert.Empty(threads);
+                return;
+            }
+            var thread = (HistoryMessageThread)Assert.Single(threads);
+            Assert.Equal(kind, thread.MediaType);
+            Assert.Equal(content, ((HistoryShortMessageEvent)thread.AllEvents.Single()).Content);
+        }
+
+        [Theory]
+        [InlineData("", 1, "")]
+        [InlineData("a€", 1, "3/160")]
+        [InlineData("Привет", 1, "6/70")]
+        [InlineData("a", 160, "160/160")]
+        [InlineData("a", 161, "161/306")]
+        public void SmsCounter_CountsGsmAndUnicodeTextAndItsParts(string text, int times, string shown)
+        {
+            // What ChatViewModel.TextBoxInputTextChanged shows under the input of an SMS thread.
+            Assert.Equal(shown, Util.GetNumberOfCharacters(string.Concat(Enumerable.Repeat(text, times))));
+        }
+    }
+}

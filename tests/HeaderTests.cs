@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using BogheCore;
+using BogheCore.Model;
+using BogheCore.Services;
+using BogheCore.Services.Impl;
+using BogheCore.Sip;
+using BogheCore.Utils;
+using Infrastructure.Events;
+using Infrastructure.Events.Model;
+using Infrastructure.Global;
+using Infrastructure.Services.Impl;
+using Infrastructure.Support;
+using Prism.Events;
+using Xunit;
+using static BogheCore.Model.Configuration;
+
+namespace W10v2.Tests
+{
+    /// <summary>
+    /// The header's jobs through the Infrastructure and SIP-core paths its view model drives (the view model
+    /// itself holds brushes and a DispatcherTimer, so it does not load under Mono). The set-up is the state
+    /// after login with the second provisioned account chosen: one SIP service at index 0, started with
+    /// ACCOUNT2, while the client keeps that account's settings in "ACCOUNT" + (SipAccountNumber + 1).
+    /// </summary>
+    public class HeaderTests
+    {
+        private const string Section = "ACCOUNT1";
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly Win32ServiceManager _manager = Win32ServiceManager.SharedManager;
+        private readonly IConfigurationService _config;
+        private readonly SipService _sip;
+        private readonly Account _account;
+        private readonly SipEvents _sipEvents;
+
+        public HeaderTests()
+        {
+            TestEnvironment.Init();
+            _manager.UiContext = null;
+            _config = _manager.ConfigurationService;
+            _config.Set("ACCOUNT2", ConfEntry.UserName, "2000");
+            _config.Set("ACCOUNT2", ConfEntry.RegistrarHost, "pbx.test");
+            foreach (var entry in new[] { ConfEntry.presenceState, ConfEntry.pref_freetext, ConfEntry.ForwardUnconditionalNumber,
+                         ConfEntry.ForwardBusyNumber, ConfEntry.ForwardNoReplyNumber, ConfEntry.ForwardNoReplyDelay })
+                _config.Remove(Section, entry);
+            _sip = new SipService(_manager, true, 1);
+            _account = new Account(1, _events);
+            _manager.AccountServiceCollection = new List<IAccount> { _account };
+            _manager.SipServiceCollection = new List<ISipService> { _sip };
+            _sipEvents = new SipEvents(_events, null);
+            _sipEvents.SetSipAccountNumber(0);
+            _sip.Start("ACCOUNT2");
+            _sip.Register("ACCOUNT2");
+        }
+
+        // Job 2: choosing an account makes it current and shows its forwarding states in the header.
+        [Fact]
+        public void ChoosingAnAccount_MakesItCurrent_AndShowsItsForwarding()
+        {
+            var second = new Account(2, _events);
+            _manager.AccountServiceCollection.Add(second);
+            _manager.SipServiceCollection.Add(new SipService(_manager, true, 2));
+            _config.Set("ACCOUNT2", ConfEntry.ForwardBusyNumber, "3001");
+            second.IsPbxBusyEnabled = true;
+            ForwardingStatus shown = null;
+            _events.GetEvent<CallForwardingBusyEvent>().Subscribe(s => shown = s, ThreadOption.PublisherThread, true);
+
+            _sipEvents.SetSipAccountNumber(1);
+
+            Assert.Equal(1, Global.SipAccountNumber);
+            Assert.Equal(1, _sipEvents.SipAccountNumber);
+            Assert.True(shown.Status);
+            Assert.Equal(" 3001", shown.ToolTip);
+        }
+
+        // Jobs 3 and 4: the presence and mood the header stores for the current account are what is published.
+        [Fact]
+        public void StoredPresenceAndMood_ArePublishedOnTheAccount()
+        {
+            _config.Set(Section, ConfEntry.presenceState, PresenceStatus.Busy.ToString());
+            _config.Set(Section, ConfEntry.pref_freetext, "In a meeting");
+
+            Assert.True(_sip.PresencePublish(false));
+
+            Assert.Equal(PresenceStatus.Busy, _sip.PublishedStatus);
+            Assert.Equal("In a meeting", _sip.PublishedFreeText);
+        }
+
+        // Job 3: Do-not-disturb toggles on the server and makes the header redraw; unregistered it fails (error box).
+        [Fact]
+        public void DoNotDisturb_TogglesOnTheServer_AndRefreshesPresence()
+        {
+            int refreshes = 0;
+            _events.GetEvent<RefreshPresenceEvent>().Subscribe(() => refreshes++, ThreadOption.PublisherThread, true);
+
+            Assert.True(_sip.SubscibeToDnd(!_account.IsDoNotDisturbEnabled, Global.SipAccountNumber));
+            Assert.True(_account.IsDoNotDisturbEnabled);
+            Assert.Equal(1, refreshes);
+
+            _sip.UnRegister();
+            Assert.False(_sip.SubscibeToDnd(!_account.IsDoNotDisturbEnabled, Global.SipAccountNumber));
+            Assert.True(_account.IsDoNotDisturbEnabled);
+        }
+
+        // Job 5: the toggle sends the number saved on the services page; none is refused; the state sets toggle and tooltip.
+        [Theory]
+        [InlineData(ConfEntry.ForwardUnconditionalNumber)]
+        [InlineData(ConfEntry.ForwardBusyNumber)]
+        [InlineData(ConfEntry.ForwardNoReplyNumber)]
+        public void ForwardingToggle_SendsTheServicesPageNumber(string entry)
+        {
+            var shown = new Dictionary<string, ForwardingStatus>();
+            _events.GetEvent<CallForwardingUnconditionalEvent>().Subscribe(s => shown[ConfEntry.ForwardUnconditionalNumber] = s, ThreadOption.PublisherThread, true);
+            _events.GetEvent<CallForwardingBusyEvent>().Subscribe(s => shown[ConfEntry.ForwardBusyNumber] = s, ThreadOption.PublisherThread, true);
+            _events.GetEvent<CallForwardingNoReplyEvent>().Subscribe(s => shown[ConfEntry.ForwardNoReplyNumber] = s, ThreadOption.PublisherThread, true);
+
+            Assert.False(Toggle(entry, true));
+            Assert.False(shown.ContainsKey(entry));
+
+            _config.Set(Section, entry, "2001");
+            Assert.True(Toggle(entry, true));
+            Assert.True(shown[entry].Status);
+            Assert.Equal(" 2001", shown[entry].ToolTip);
+
+            Assert.True(Toggle(entry, false));
+            Assert.False(shown[entry].Status);
+        }
+
+        /// <summary>What the header's toggle sends: the stored number (and no-reply delay) of the current account.</summary>
+        private bool Toggle(string entry, bool enable)
+        {
+            string target = _config.Get(Section, entry, "");
+            if (entry == ConfEntry.ForwardBusyNumber) return _sip.SubscibeToPbxBusy(enable, target);
+            if (entry == ConfEntry.ForwardNoReplyNumber) return _sip.SubscibeToPbxNoReply(enable, target, _config.Get(Section, ConfEntry.ForwardNoReplyDelay, "1"));
+            return _sip.SubscibeToPbxUnconditional(enable, target);
+        }
+
+        // Job 5: a target the phone system reports (e.g. set on the services page) becomes the stored number.
+        [Fact]
+        public void ReportedForwardingTarget_IsStoredAsTheServicesPageNumber()
+        {
+            Assert.True(_sip.SubscibeToPbxNoReply(true, "2002", "15"));
+
+            Assert.Equal("2002", _config.Get(Section, ConfEntry.ForwardNoReplyNumber, ""));
+            Assert.Equal(15, _config.Get(Section, ConfEntry.ForwardNoReplyDelay, 0));
+            Assert.True(_account.IsPbxNoReplyEnabled);
+        }
+
+        // Job 6: without calls the UICC button dials the pickup code on the current account.
+        [Fact]
+        public void Uicc_WithoutCalls_DialsThePickupCode()
+        {
+            MyAVSessionManager.hangupCall();
+            _account.UiccIdentifier = new UICC_Code("*8", "*9");
+
+            Global.MakeAudioCall(UriUtils.GetValidSipUri(_account.UiccIdentifier.Pickup), false);
+
+            MyAVSession call = Assert.Single(MyAVSessionManager.getActiveSessions());
+            Assert.Same(_sip.SipStack, call.Stack);
+            Assert.StartsWith("sip:*8@", call.RemotePartyUri);
+            MyAVSessionManager.hangupCall();
+        }
+    }
+}

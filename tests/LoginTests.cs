@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Serialization;
+using BogheCore.Utils;
+using BogheCore.Services;
+using BogheCore.Services.Impl;
+using IdmsServer;
+using Infrastructure.embedded;
+using Infrastructure.Services.Impl;
+using Infrastructure.Support;
+using LoginModule.Model;
+using org.doubango.tinyWRAP;
+using Prism.Events;
+using Xunit;
+using static BogheCore.Model.Configuration;
+
+namespace W10v2.Tests
+{
+    /// <summary>The login module's provisioning (IDMS) sign-in and its cache, the bundled default document, codec ranking and the upgrade check.</summary>
+    public class LoginTests : IDisposable
+    {
+        private const string Document =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><dmsresponse><license>LIC-7</license><configuration><sip_accounts><account>" +
+            "<registrar>pbx.test</registrar><username>{0}</username><authentication_password>pw</authentication_password>" +
+            "<audio_codecs><audio_codec>PCMU</audio_codec><audio_codec>G729A</audio_codec><audio_codec>PCMA</audio_codec></audio_codecs>" +
+            "<video_codecs><video_codec>VP8</video_codec><video_codec>H264BP</video_codec></video_codecs>" +
+            "</account></sip_accounts><upgrade><version>9.1.0.0</version></upgrade></configuration></dmsresponse>";
+
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly string _key = Constants.xmlEncryptionKey, _server = Constants.IdmsServer;
+        private readonly IConfigurationService _config = Win32ServiceManager.SharedManager.ConfigurationService;
+        private readonly string _cache;
+
+        public LoginTests()
+        {
+            TestEnvironment.Init();
+            _cache = _config.GetFullPath("IDMS.xml");
+            File.Delete(_cache);
+        }
+
+        public void Dispose()
+        {
+            Constants.xmlEncryptionKey = _key;
+            Constants.IdmsServer = _server;
+            Win32ServiceManager.SharedManager.SipServiceCollection = new List<ISipService>();
+            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount>();
+            File.Delete(_cache);
+        }
+
+        /// <summary>As the container builds it: Parse and the helper each get their own CodecHelper.</summary>
+        private RegistrationHelper NewHelper()
+        {
+            return new RegistrationHelper(new Parse(new CodecHelper()), new CodecHelper(), _events);
+        }
+
+        private static StandInServer StartServer(string document, string error = null)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Constants.IdmsServer = "http://127.0.0.1:" + port + "/";
+            var server = new StandInServer(Constants.IdmsServer, "alice", "secret", document) { Error = error };
+            server.Start();
+            return server;
+        }
+
+        /// <summary>The cached reply read back as ConnectWithoutIdms reads it (that method shows a WPF MessageBox, so it can't run here).</summary>
+        private XmlDocument ReadCache()
+        {
+            var doc = new XmlDocument();
+            if (Constants.xmlEncryptionKey.Length != 8) doc.Load(_cache);
+            else using (var s = EncryptionUtils.GetDecryptedXmlStream(File.OpenRead(_cache), Constants.xmlEncryptionKey))
+                doc.LoadXml((string)new XmlSerializer(typeof(string)).Deserialize(s));
+            return doc;
+        }
+
+        /// <summary>PrepareDataAndEstablishConnection's steps up to registration (RegisterAccounts shows WPF windows).</summary>
+        private void Provision(XmlDocument doc, Parse parse, CodecHelper codecHelper)
+        {
+            int n = parse.SetNumberOfAccounts(doc);
+            var accounts = Enumerable.Range(0, n).Select(i => (IAccount)new Account(i, _events)).ToList();
+            Win32ServiceManager.SharedManager.SipServiceCollection = Enumerable.Range(0, n)
+                .Select(i => (ISipService)new SipService(Win32ServiceManager.SharedManager, true, i)).ToList();
+            parse.UpdateIdmsPreferences(doc, new List<string>(), accounts);
+            codecHelper.SetCodecsPriority(n);
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("Dr4r4t0r")]
+        public async Task SignIn_CachesTheReply_WhichProvisionsAccountAndCodecRanks(string key)
+        {
+            Constants.xmlEncryptionKey = key;
+            var codecHelper = new CodecHelper();
+            var parse = new Parse(new CodecHelper());
+            var helper = new RegistrationHelper(parse, codecHelper, _events);
+            using (var server = StartServer(string.Format(Document, "alice-sip")))
+            {
+                Assert.Equal(string.Empty, await helper.ConnectToIdms("alice", "secret"));
+                Assert.Equal(key.Length == 8, !File.ReadAllText(_cache).Contains("alice-sip"));
+                Provision(ReadCache(), parse, codecHelper);
+
+                Assert.Equal("alice-sip", _config.Get("ACCOUNT1", ConfEntry.UserName, string.Empty));
+                Assert.Equal(",PCMU,G729AB,PCMA", _config.Get("ACCOUNT1", ConfEntry.AudioCodecs, string.Empty));
+                Assert.Equal("9.1.0.0", Constants.AppVersion);
+                // Ranks in the provisioned order (audio and video each from 0), as the stack stand-in keeps them.
+                Assert.Equal(new[] { 0, 1, 2, 0, 1 }, new[] { tdav_codec_id_t.tdav_codec_id_pcmu, tdav_codec_id_t.tdav_codec_id_g729ab,
+                    tdav_codec_id_t.tdav_codec_id_pcma, tdav_codec_id_t.tdav_codec_id_vp8, tdav_codec_id_t.tdav_codec_id_h264_bp }
+                    .Select(SipStack.getCodecPriority));
+
+                // The next request sends back the provisioned licence.
+                helper.SendIdmsRequest("alice", "secret");
+                Assert.Contains("<license>LIC-7</license>", server.LastRequest);
+            }
+        }
+
+        [Fact]
+        public void BundledDefault_ProvisionsAWorkingAccount()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(Infrastructure.Properties.Resources.IDMS);
+            var codecHelper = new CodecHelper();
+            Provision(doc, new Parse(codecHelper), codecHelper);
+            ISipService sip = Assert.Single(Win32ServiceManager.SharedManager.SipServiceCollection);
+            Assert.True(sip.Start("ACCOUNT1") && sip.Register("ACCOUNT1"));
+            Assert.Equal("sip:user@127.0.0.1", sip.DefaultIdentity);
+        }
+
+        [Theory]
+        [InlineData("wrong", null, nameof(Strings.WrongCredentials))]
+        [InlineData("secret", "Licence expired", null)]
+        [InlineData("secret", "", nameof(Strings.ErrorServiceCannotBePerformed))]
+        public async Task SignIn_Refused_ShowsTheReason(string password, string error, string text)
+        {
+            using (StartServer(string.Format(Document, "x"), error))
+            {
+                string shown = await NewHelper().ConnectToIdms("alice", password);
+                Assert.Equal(text == null ? error : Strings.ResourceManager.GetString(text), shown);
+            }
+            Assert.False(File.Exists(_cache));
+        }
+
+        [Fact]
+        public void SignIn_BadReplyOrNoServer_GiveErrors()
+        {
+            using (StartServer("not xml"))
+                Assert.Equal(Strings.ErrorServiceCannotBePerformed, NewHelper().SendIdmsRequest("alice", "secret"));
+            // The server is gone now: nothing answers on its port.
+            Assert.Equal(Strings.ErrorNoConnectionToInternet, NewHelper().SendIdmsRequest("alice", "secret"));
+        }
+
+        [Theory]
+        [InlineData("1.0.0.1", "1.0.0.2", true)]
+        [InlineData("1.2.0.0", "2.0.0.0", true)]
+        [InlineData("1.2.0.0", "1.1.9.9", false)]
+        [InlineData("1.2.3.4", "1.2.3.4", false)]
+        [InlineData("1.2.3.4", "", false)]
+        [InlineData("1.2.3.4", "2.0", false)]
+        public void UpgradeNeeded_WhenTheProvisionedVersionIsNewer(string current, string provisioned, bool expected)
+        {
+            Assert.Equal(expected, NewHelper().IsUpgradeNeeded(current, provisioned));
+        }
+    }
+}

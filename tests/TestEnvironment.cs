@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using BogheCore.Services.Impl;
+using Xunit;
+
+// The program's services are process-wide singletons, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace W10v2.Tests
+{
+    /// <summary>Points the program's data folder at a fresh temporary folder before any service is made.</summary>
+    public static class TestEnvironment
+    {
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "w10v2-tests-" + Guid.NewGuid().ToString("N"));
+
+        static TestEnvironment()
+        {
+            Directory.CreateDirectory(DataFolder);
+            ServiceManager.DefaultApplicationDataPath = DataFolder;
+        }
+
+        /// <summary>Call first in every test class's constructor.</summary>
+        public static void Init() { }
+    }
+}
