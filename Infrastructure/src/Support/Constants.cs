@@ -30,7 +30,7 @@ namespace Infrastructure.Support
         public static bool CellularSelectionPossible = true;
         public static bool CellularEnabled = true;
         public static bool SipAccountsSelection = true;
-        public static bool SyncWithMicrosoftExchange = false;
+        public static bool SyncWithMicrosoftExchange = true;
 
         // Help links
         public static string InfoSupportLink = string.Empty;
