@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using BogheCore;
 using BogheCore.Model;
@@ -29,9 +30,10 @@ namespace W10v2.Tests
             MyAVSessionManager.hangupCall();
             manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.UserName, "100");
             manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.RegistrarHost, "pbx.test");
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.PublicIdentity, "sip:100@pbx.test");
             var sip = new SipService(manager, true, 0);
-            sip.Start("ACCOUNT1");
             manager.SipServiceCollection = new List<ISipService> { sip };
+            sip.Register("ACCOUNT1");
             Global.SipAccountNumber = 0;
             Constants.RegistrarHost = "pbx.test";
             manager.HistoryService.Clear();
@@ -64,6 +66,24 @@ namespace W10v2.Tests
             var recorded = Assert.IsType<HistoryAVCallEvent>(History.Events[0]);
             Assert.Equal("1234", recorded.Number);
             Assert.Equal(HistoryEvent.StatusType.Outgoing, recorded.Status);
+        }
+
+        [Fact]
+        public void CallToTheOwnNumber_RingsIn_AndIsMissedWhenNeverAnswered()
+        {
+            var pad = new KeypadViewModel(_events);
+            pad.KeypadNumber = "100";
+            pad.MakeVoiceCallCommand.Execute("false");
+
+            MyAVSession incoming = MyAVSessionManager.getActiveSessions().Single(s => s.State == InviteState.Incoming);
+            MyAVSession outgoing = MyAVSessionManager.getActiveSessions().Single(s => s != incoming);
+            Assert.Equal("sip:100@pbx.test", incoming.RemotePartyUri);
+            Assert.False(outgoing.IsConnected);
+
+            outgoing.HangUpCall();
+            Assert.Empty(MyAVSessionManager.getActiveSessions());
+            var missed = History.Events.OfType<HistoryAVCallEvent>().Single(e => e.Status == HistoryEvent.StatusType.Missed);
+            Assert.Equal("100", missed.Number);
         }
 
         [Fact]

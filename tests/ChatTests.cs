@@ -42,9 +42,10 @@ namespace W10v2.Tests
             manager.UiContext = null;
             manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.UserName, "100");
             manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.RegistrarHost, "pbx.test");
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.PublicIdentity, "sip:100@pbx.test");
             _sip = new SipService(manager, true, 0);
-            _sip.Start("ACCOUNT1");
             manager.SipServiceCollection = new List<ISipService> { _sip };
+            _sip.Register("ACCOUNT1");
             Global.SipAccountNumber = 0;
             Global.currentMessagingUri = string.Empty;
             Constants.RegistrarHost = "pbx.test";
@@ -175,6 +176,21 @@ namespace W10v2.Tests
             HistoryMessageThread filed = ThreadOf(History.EventsIm, Bob);
             Assert.Equal(thread, filed.ThreadId);
             Assert.Same(sent, filed.AllEvents.Single());
+        }
+
+        [Fact]
+        public void MessageToTheOwnAddress_ArrivesAsIncomingInItsThread()
+        {
+            const string Self = "sip:100@pbx.test";
+            Global.currentMessagingUri = Self;
+            var received = new ManualResetEventSlim();
+            _sip.onMessagingEvent += (s, e) => { if (e.Type == MessagingEventTypes.Incoming) received.Set(); };
+
+            Assert.True(new MyMessagingSession(_sip.SipStack, Self).SendTextMessage("note to self"));
+
+            Assert.True(received.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Contains(ThreadOf(History.EventsIm, Self).AllEvents.OfType<HistoryShortMessageEvent>(),
+                m => m.Content == "note to self" && m.Status == HistoryEvent.StatusType.Incoming);
         }
 
         [Theory]

@@ -8,6 +8,7 @@ using BogheCore.Utils;
 using Infrastructure.Events;
 using Infrastructure.Events.Model;
 using Infrastructure.Global;
+using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using Prism.Events;
@@ -72,17 +73,28 @@ namespace W10v2.Tests
             Assert.Equal(" 3001", shown.ToolTip);
         }
 
-        // Jobs 3 and 4: the presence and mood the header stores for the current account are what is published.
+        // The presence and mood the header stores for the current account are published and notified to its
+        // subscribers, which the presence storage shows; subscriptions outlast a stopped stack.
         [Fact]
-        public void StoredPresenceAndMood_ArePublishedOnTheAccount()
+        public void StoredPresenceAndMood_AreNotifiedToSubscribers_AndShownByThePresenceStorage()
         {
+            _manager.PresenceStorageService.Clear();
+            _sip.ManageNumbersSubscription(new List<string> { "sip:2000@pbx.test", "sip:2999@pbx.test" }, true);
+            Assert.Equal(PresenceStatus.Offline, _manager.PresenceStorageService.GetPresenceTuple("2000").Status);
+
             _config.Set(Section, ConfEntry.presenceState, PresenceStatus.Busy.ToString());
             _config.Set(Section, ConfEntry.pref_freetext, "In a meeting");
-
             Assert.True(_sip.PresencePublish(false));
 
-            Assert.Equal(PresenceStatus.Busy, _sip.PublishedStatus);
-            Assert.Equal("In a meeting", _sip.PublishedFreeText);
+            PresenceTuple shown = _manager.PresenceStorageService.GetPresenceTuple("2000");
+            Assert.Equal(PresenceStatus.Busy, shown.Status);
+            Assert.Equal("In a meeting", shown.Note);
+            Assert.Null(_manager.PresenceStorageService.GetPresenceTuple("2999"));
+
+            _sip.StopStack();
+            Assert.True(_sip.Start("ACCOUNT2") && _sip.Register("ACCOUNT2"));
+            Assert.True(_sip.PresencePublish(PresenceStatus.Away, string.Empty));
+            Assert.Equal(PresenceStatus.Away, _manager.PresenceStorageService.GetPresenceTuple("2000").Status);
         }
 
         // Job 3: Do-not-disturb toggles on the server and makes the header redraw; unregistered it fails (error box).

@@ -11,7 +11,10 @@ using BogheCore.Utils;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using IdmsServer;
+using BogheCore.Sip;
 using Infrastructure.embedded;
+using Infrastructure.Events;
+using Infrastructure.Global;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using LoginModule.Model;
@@ -131,6 +134,26 @@ namespace W10v2.Tests
             ISipService sip = Assert.Single(Win32ServiceManager.SharedManager.SipServiceCollection);
             Assert.True(sip.Start("ACCOUNT1") && sip.Register("ACCOUNT1"));
             Assert.Equal("sip:user@127.0.0.1", sip.DefaultIdentity);
+        }
+
+        [Theory]
+        [InlineData("<registrar>pbx.test</registrar>")]
+        [InlineData("<username>alice-sip</username>")]
+        public void Registration_WithoutUserNameOrRegistrar_IsRefused_AndPlacesNoCall(string account)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<dmsresponse><configuration><sip_accounts><account>" + account + "</account></sip_accounts></configuration></dmsresponse>");
+            var codecHelper = new CodecHelper();
+            Provision(doc, new Parse(codecHelper), codecHelper);
+            string shown = null;
+            _events.GetEvent<LoginErrorMessageEvent>().Subscribe(e => shown = e, ThreadOption.PublisherThread, true);
+            new SipEvents(_events, null);
+            ISipService sip = Assert.Single(Win32ServiceManager.SharedManager.SipServiceCollection);
+
+            Assert.True(sip.Start("ACCOUNT1"));
+            Assert.False(sip.Register("ACCOUNT1"));
+            Assert.Equal(Strings.ErrorServiceCannotBePerformed, shown);
+            Assert.Null(MyAVSession.MakeAudioCall(sip.SipStack, "sip:1234@pbx.test"));
         }
 
         [Theory]

@@ -1,14 +1,14 @@
-// Stand-in for Camera_NET.Camera (device queries; no device here, so nothing to report).
+// Stand-in for Camera_NET.Camera (device queries; the stand-in camera offers one HD frame size).
 using System.Runtime.InteropServices.ComTypes;
 
 namespace Camera_NET
 {
     public class Camera
     {
-        /// <summary>The frame sizes of the device; always empty in this stand-in.</summary>
+        /// <summary>The frame sizes of the device.</summary>
         public static ResolutionList GetResolutionList(IMoniker moniker)
         {
-            return new ResolutionList();
+            return new ResolutionList { new Resolution(1280, 720) };
         }
     }
 }

@@ -1,9 +1,8 @@
-// Stand-in for Camera_NET.CameraChoice (enumerates video input devices; none exist here).
+// Stand-in for Camera_NET.CameraChoice (enumerates video input devices; a device can't be had here, so it lists one stand-in camera).
 using System.Collections.Generic;
 
 namespace Camera_NET
 {
-    /// <summary>This stand-in has no device access, so the list stays empty.</summary>
     public class CameraChoice
     {
         public List<DsDevice> Devices { get; } = new List<DsDevice>();
@@ -11,6 +10,7 @@ namespace Camera_NET
         public void UpdateDeviceList()
         {
             Devices.Clear();
+            Devices.Add(new DsDevice("Stand-in camera", new StandInMoniker()));
         }
     }
 }

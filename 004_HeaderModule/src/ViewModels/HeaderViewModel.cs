@@ -451,6 +451,7 @@ namespace HeaderModule.ViewModels
                             HockeyApp.SendEvent(HockeyApp.EVENT_PRESENCE_CHANGED, data);
                         }
                     }
+                    ViewPresenceGraphics();
                 }
                 else
                 {
@@ -907,6 +908,7 @@ namespace HeaderModule.ViewModels
                     Log.Info("DeclareActivity: Restart SIP Stack for account: ACCOUNT" + (x + 1));
                     _sipServiceCollection[x].StopStack();
                     _sipServiceCollection[x].Start("ACCOUNT" + (_sipServiceCollection[x].AccNum + 1));
+                    _sipServiceCollection[x].Register("ACCOUNT" + (_sipServiceCollection[x].AccNum + 1));
                 }
             }
 

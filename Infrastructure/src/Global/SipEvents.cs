@@ -19,8 +19,9 @@ namespace Infrastructure.Global
 {
     /// <summary>
     /// The bridge from the SIP accounts' events to the application: registration progress and errors for
-    /// the login screen, received messages for the message threads, and the phone system's forwarding and
-    /// do-not-disturb notifications for the accounts, the header and the services page. Also the current
+    /// the login screen, received messages for the message threads, notified presence for the presence storage,
+    /// and the phone system's forwarding and do-not-disturb notifications for the accounts, the header and the
+    /// services page. Also the current
     /// account number (the same as Global.SipAccountNumber).
     /// </summary>
     public class SipEvents
@@ -60,6 +61,7 @@ namespace Infrastructure.Global
                 service.onMessagingEvent += OnMessaging;
                 service.onForwardingEvent += OnForwarding;
                 service.onDoNotDisturbEvent += OnDoNotDisturb;
+                service.onPresenceEvent += (s, e) => Win32ServiceManager.SharedManager.PresenceStorageService.SetPresence(e.Uri, e.Status, e.Note, null);
             }
         }
 

@@ -58,6 +58,7 @@ namespace BogheCore.Model
         [XmlElement("MediaType")] public int MediaTypeValue { get => (int)MediaType; set => MediaType = (MediaType)value; }
 
         public DateTime Date { get; set; } = DateTime.Now;
+        /// <summary>Name of the other party, URL-encoded.</summary>
         public string DisplayName { get; set; } = string.Empty;
         /// <summary>URI of the other party.</summary>
         public string RemoteParty { get; set; } = string.Empty;
@@ -100,7 +101,7 @@ namespace BogheCore.Model
         [XmlIgnore] public Contact CorporateContact { get; set; }
         [XmlIgnore] public bool IsResolved { get; set; }
 
-        /// <summary>Looks the other party up among the contacts and fills name and avatar from them when empty.</summary>
+        /// <summary>Looks the other party up among the contacts and fills name (encoded) and avatar from them when empty.</summary>
         public void Resolve(IContactService contacts)
         {
             if (contacts == null || string.IsNullOrEmpty(Number)) return;
@@ -109,7 +110,7 @@ namespace BogheCore.Model
             var found = CorporateContact ?? Contact;
             IsResolved = found != null;
             if (found == null) return;
-            if (string.IsNullOrEmpty(DisplayName)) DisplayName = found.DisplayName;
+            if (string.IsNullOrEmpty(DisplayName)) DisplayName = Uri.EscapeDataString(found.DisplayName ?? string.Empty);
             if (string.IsNullOrEmpty(Avatar) && CorporateContact != null) Avatar = CorporateContact.Avatar ?? string.Empty;
         }
     }

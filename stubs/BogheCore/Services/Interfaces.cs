@@ -146,6 +146,8 @@ namespace BogheCore.Services
         event EventHandler<MessagingEventArgs> onMessagingEvent;
         event EventHandler<DoNotDisturbEvent> onDoNotDisturbEvent;
         event EventHandler<ForwardingEvent> onForwardingEvent;
+        /// <summary>A presence notified to a subscription of this account.</summary>
+        event EventHandler<PresenceEventArgs> onPresenceEvent;
     }
 
     public interface ISoundService

@@ -58,18 +58,22 @@ namespace BogheCore.Sip
         }
     }
 
-    /// <summary>An audio or audio/video call. The far end answers at once (no network).</summary>
+    /// <summary>
+    /// An audio or audio/video call. A call to an account registered in this process rings that account as an
+    /// incoming session (the two ends answer and hang up together); any other far end answers at once (no network).
+    /// </summary>
     public class MyAVSession : MyInviteSession
     {
         private readonly StringBuilder _dtmf = new StringBuilder(), _dtmfInfo = new StringBuilder();
         private readonly List<string> _uiccCodes = new List<string>();
+        private MyAVSession _peer;
 
         private MyAVSession(MySipStack stack, string remoteUri, MediaType mediaType, HistoryEvent.StatusType direction)
             : base(stack, remoteUri, mediaType)
         {
             AvHistoryEvent = new HistoryAVCallEvent((mediaType & MediaType.Video) != 0, remoteUri) { Status = direction, SipSessionId = Id };
             AvHistoryEvent.Resolve(stack.Service.ContactService);
-            if (string.IsNullOrEmpty(AvHistoryEvent.DisplayName)) AvHistoryEvent.DisplayName = RemotePartyDisplayName;
+            if (string.IsNullOrEmpty(AvHistoryEvent.DisplayName)) AvHistoryEvent.DisplayName = Uri.EscapeDataString(RemotePartyDisplayName);
         }
 
         public MediaSessionMgr MediaSessionMgr { get; } = new MediaSessionMgr();
@@ -85,38 +89,46 @@ namespace BogheCore.Sip
 
         public static MyAVSession MakeVideoCall(MySipStack stack, string remoteUri) => MakeCall(stack, remoteUri, MediaType.AudioVideo);
 
-        /// <summary>Places a call; null when the stack is not started or the URI is empty. The call is connected on return.</summary>
+        /// <summary>
+        /// Places a call; null when the stack is not registered or the URI is empty. A call to an account of this
+        /// process rings there until it is answered; any other call is connected on return.
+        /// </summary>
         public static MyAVSession MakeCall(MySipStack stack, string remoteUri, MediaType mediaType)
         {
-            if (stack == null || stack.State != MySipStack.STACK_STATE.STARTED || string.IsNullOrEmpty(remoteUri)) return null;
+            if (stack == null || stack.State != MySipStack.STACK_STATE.STARTED || !stack.Service.IsRegistered || string.IsNullOrEmpty(remoteUri)) return null;
             var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Outgoing) { State = InviteState.InProgress };
             MyAVSessionManager.Add(session);
             session.RaiseInvite(InviteEventTypes.InProgress);
-            session.Connect();
+            var callee = stack.Service.AccountAt(remoteUri);
+            if (callee == null)
+            {
+                session.Connect();
+                return session;
+            }
+            session.RaiseInvite(InviteEventTypes.Ringing);
+            CreateIncomingSession(callee.SipStack, stack.PublicIdentity, mediaType, session);
             return session;
         }
 
-        /// <summary>A call coming in from remoteUri (for code that simulates the network); ringing until accepted or hung up.</summary>
-        public static MyAVSession CreateIncomingSession(MySipStack stack, string remoteUri, MediaType mediaType)
+        /// <summary>A call coming in from remoteUri, placed by caller; ringing until accepted or hung up.</summary>
+        private static void CreateIncomingSession(MySipStack stack, string remoteUri, MediaType mediaType, MyAVSession caller)
         {
-            var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Incoming) { State = InviteState.Incoming };
+            var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Incoming) { State = InviteState.Incoming, _peer = caller };
+            caller._peer = session;
             MyAVSessionManager.Add(session);
             session.RaiseInvite(InviteEventTypes.Incoming);
-            return session;
         }
 
         public bool AcceptCall()
         {
             if (State != InviteState.Incoming) return false;
             Connect();
+            if (_peer?.State == InviteState.InProgress) _peer.Connect();
             return true;
         }
 
-        /// <summary>Ends the call and adds it to the history (an incoming call never accepted is recorded as rejected).</summary>
+        /// <summary>Ends the call at both ends and adds it to the history (an incoming call never accepted is recorded as rejected, at the far end as missed).</summary>
         public bool HangUpCall() => End(HistoryEvent.StatusType.Rejected);
-
-        /// <summary>The far end ended the call (an incoming call never accepted is recorded as missed).</summary>
-        public bool RemoteHangUp() => End(HistoryEvent.StatusType.Missed);
 
         public bool HoldCall() => SetHold(true);
 
@@ -153,6 +165,7 @@ namespace BogheCore.Sip
             MyAVSessionManager.Remove(this);
             RaiseInvite(InviteEventTypes.Terminated);
             Stack.Service.HistoryService?.AddEvent(AvHistoryEvent);
+            _peer?.End(HistoryEvent.StatusType.Missed);
             return true;
         }
 
@@ -244,16 +257,17 @@ namespace BogheCore.Sip
         public static MyMsrpSession CreateOutgoingSession(MySipStack stack, MediaType mediaType, string remoteUri) =>
             new MyMsrpSession(stack, mediaType, remoteUri) { State = InviteState.InCall };
 
+        /// <summary>False when the session has ended or its account is not registered.</summary>
         public bool SendMessage(string text)
         {
-            if (State == InviteState.Terminated || text == null) return false;
+            if (State == InviteState.Terminated || !Stack.Service.IsRegistered || text == null) return false;
             lock (_sentMessages) _sentMessages.Add(text);
             return true;
         }
 
         public bool SendFile(string filePath)
         {
-            if (State == InviteState.Terminated) return false;
+            if (State == InviteState.Terminated || !Stack.Service.IsRegistered) return false;
             FilePath = filePath;
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
             {
@@ -305,19 +319,31 @@ namespace BogheCore.Sip
         public bool SendTextMessage(string text) => SendTextMessage(text, "text/plain");
 
         /// <summary>
-        /// Sends; fails (Failure event) when the stack is not started or there is no recipient. The outcome is
-        /// reported after the call returns, from another thread, as a network's answer is.
+        /// Sends; fails (Failure event) when the stack is not registered or there is no recipient. The outcome is
+        /// reported after the call returns, from another thread, as a network's answer is; a message to an account
+        /// of this process then arrives there as Incoming.
         /// </summary>
         public bool SendTextMessage(string text, string contentType)
         {
             LastContent = text ?? string.Empty;
             LastContentType = contentType;
-            var ok = Stack.State == MySipStack.STACK_STATE.STARTED && RemoteUri.Length > 0;
-            var args = new MessagingEventArgs(Id, ok ? MessagingEventTypes.Success : MessagingEventTypes.Failure);
-            args.AddExtra("from", Stack.PublicIdentity).AddExtra("to", RemoteUri).AddExtra("content-type", contentType)
-                .AddExtra("data", Encoding.UTF8.GetBytes(LastContent));
-            ThreadPool.QueueUserWorkItem(_ => Stack.Service.RaiseMessaging(args));
+            var ok = Stack.State == MySipStack.STACK_STATE.STARTED && Stack.Service.IsRegistered && RemoteUri.Length > 0;
+            var args = Message(ok ? MessagingEventTypes.Success : MessagingEventTypes.Failure);
+            var recipient = ok ? Stack.Service.AccountAt(RemoteUri) : null;
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                Stack.Service.RaiseMessaging(args);
+                recipient?.RaiseMessaging(Message(MessagingEventTypes.Incoming));
+            });
             return ok;
+        }
+
+        private MessagingEventArgs Message(MessagingEventTypes type)
+        {
+            var args = new MessagingEventArgs(Id, type);
+            args.AddExtra("from", Stack.PublicIdentity).AddExtra("to", RemoteUri).AddExtra("content-type", LastContentType)
+                .AddExtra("data", Encoding.UTF8.GetBytes(LastContent));
+            return args;
         }
 
         public void Dispose() { }

@@ -99,4 +99,20 @@ namespace BogheCore.Sip.Events
         public long SessionId { get; }
         public MessagingEventTypes Type { get; }
     }
+
+    /// <summary>A presence notification (NOTIFY) for a subscribed address.</summary>
+    public class PresenceEventArgs : EventArgs
+    {
+        public PresenceEventArgs(string uri, PresenceStatus status, string note)
+        {
+            Uri = uri;
+            Status = status;
+            Note = note;
+        }
+
+        /// <summary>The address as it was subscribed.</summary>
+        public string Uri { get; }
+        public PresenceStatus Status { get; }
+        public string Note { get; }
+    }
 }

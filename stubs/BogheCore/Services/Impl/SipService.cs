@@ -6,6 +6,7 @@ using BogheCore.Generated.parsedPBx;
 using BogheCore.Model;
 using BogheCore.Sip;
 using BogheCore.Sip.Events;
+using BogheCore.Utils;
 using org.doubango.tinyWRAP;
 using static BogheCore.Model.Configuration;
 
@@ -13,9 +14,10 @@ namespace BogheCore.Services.Impl
 {
     /// <summary>
     /// One account's SIP service. Start reads the account section ("ACCOUNT"+n) of the configuration;
-    /// Register succeeds when an identity can be formed (PublicIdentity, or UserName and RegistrarHost).
-    /// Presence, subscriptions, do-not-disturb and forwarding need registration; their outcome is kept here,
-    /// written to the account and reported by onDoNotDisturbEvent / onForwardingEvent.
+    /// Register needs the account's UserName and RegistrarHost. Calls, messages, presence, subscriptions,
+    /// do-not-disturb and forwarding need registration; their outcome is kept here, written to the account and
+    /// reported by onDoNotDisturbEvent / onForwardingEvent. Like a registrar and presence server, it routes a
+    /// request addressed to an account registered in this process to that account (AccountAt).
     /// </summary>
     public class SipService : ISipService
     {
@@ -54,6 +56,7 @@ namespace BogheCore.Services.Impl
         public event EventHandler<MessagingEventArgs> onMessagingEvent;
         public event EventHandler<DoNotDisturbEvent> onDoNotDisturbEvent;
         public event EventHandler<ForwardingEvent> onForwardingEvent;
+        public event EventHandler<PresenceEventArgs> onPresenceEvent;
 
         private ServiceManager Manager => _manager ?? ServiceManager.SharedManager;
         private IConfigurationService Config => Manager?.ConfigurationService;
@@ -85,7 +88,7 @@ namespace BogheCore.Services.Impl
         {
             if (SipStack.State != MySipStack.STACK_STATE.STARTED && !Start(accountSection)) return false;
             RaiseRegistration(RegistrationEventTypes.Registering, 100, "Trying");
-            if (string.IsNullOrEmpty(DefaultIdentity) || !DefaultIdentity.Contains("@"))
+            if (Read(ConfEntry.UserName).Length == 0 || Read(ConfEntry.RegistrarHost).Length == 0 || string.IsNullOrEmpty(DefaultIdentity) || !DefaultIdentity.Contains("@"))
             {
                 IsRegistered = false;
                 RaiseRegistration(RegistrationEventTypes.RegistrationFailed, 404, "Not Found");
@@ -93,6 +96,7 @@ namespace BogheCore.Services.Impl
             }
             IsRegistered = true;
             RaiseRegistration(RegistrationEventTypes.Registered, 200, "OK");
+            ResubscribeAllUnsubscribed();
             return true;
         }
 
@@ -105,13 +109,13 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Hangs up this account's calls, unregisters and stops the stack.</summary>
+        /// <summary>Hangs up this account's calls, unregisters and stops the stack; its subscriptions are sent again on the next registration.</summary>
         public bool StopStack()
         {
             foreach (var session in MyAVSessionManager.getActiveSessions().Where(s => s.Stack == SipStack)) session.HangUpCall();
             if (SipStack.State == MySipStack.STACK_STATE.STARTED) SipStack.State = MySipStack.STACK_STATE.STOPPING;
             UnRegister();
-            lock (_subscribed) { _subscribed.Clear(); _unsubscribed.Clear(); }
+            UnsubscribeAll();
             SipStack.State = MySipStack.STACK_STATE.STOPPED;
             return true;
         }
@@ -137,20 +141,28 @@ namespace BogheCore.Services.Impl
             if (!IsRegistered) return false;
             PublishedStatus = status;
             PublishedFreeText = freeText ?? string.Empty;
+            foreach (var watcher in Manager?.SipServiceCollection?.OfType<SipService>().Where(s => s.IsRegistered).ToList() ?? new List<SipService>())
+            {
+                List<string> watched;
+                lock (watcher._subscribed) watched = watcher._subscribed.Where(uri => AccountAt(uri) == this).ToList();
+                foreach (var uri in watched) watcher.Notify(uri, this);
+            }
             return true;
         }
 
         public void ManageNumbersSubscription(List<string> uris, bool subscribe)
         {
             if (uris == null) return;
+            var added = new List<string>();
             lock (_subscribed)
             {
                 foreach (var uri in uris.Where(u => !string.IsNullOrEmpty(u)))
                 {
-                    if (subscribe && IsRegistered) _subscribed.Add(uri);
+                    if (subscribe && IsRegistered && _subscribed.Add(uri)) added.Add(uri);
                     else if (!subscribe) _subscribed.Remove(uri);
                 }
             }
+            NotifyCurrent(added);
         }
 
         public void SubscribeToCorporate(bool subscribe) => CorporateSubscribed = subscribe && IsRegistered;
@@ -167,12 +179,49 @@ namespace BogheCore.Services.Impl
         public void ResubscribeAllUnsubscribed()
         {
             if (!IsRegistered) return;
+            List<string> added;
             lock (_subscribed)
             {
-                _subscribed.UnionWith(_unsubscribed);
+                added = _unsubscribed.Where(_subscribed.Add).ToList();
                 _unsubscribed.Clear();
             }
+            NotifyCurrent(added);
         }
+
+        /// <summary>
+        /// The account registered in this process that a request to uri reaches: same user part as its identity and,
+        /// when uri names a host, the same host; null for any other address.
+        /// </summary>
+        internal SipService AccountAt(string uri)
+        {
+            var user = UriUtils.GetNumberFromUri(uri);
+            var host = HostOf(uri);
+            return Manager?.SipServiceCollection?.OfType<SipService>().FirstOrDefault(s => s.IsRegistered && user.Length > 0
+                && string.Equals(UriUtils.GetNumberFromUri(s.DefaultIdentity), user, StringComparison.OrdinalIgnoreCase)
+                && (host.Length == 0 || string.Equals(HostOf(s.DefaultIdentity), host, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        private static string HostOf(string uri)
+        {
+            var text = uri ?? string.Empty;
+            var at = text.IndexOf('@');
+            if (at < 0) return string.Empty;
+            var end = text.IndexOfAny(new[] { ';', '>', '?', ':' }, at);
+            return (end >= 0 ? text.Substring(at + 1, end - at - 1) : text.Substring(at + 1)).Trim();
+        }
+
+        /// <summary>The first notification of new subscriptions to accounts of this process: their current presence.</summary>
+        private void NotifyCurrent(IEnumerable<string> uris)
+        {
+            foreach (var uri in uris)
+            {
+                var presentity = AccountAt(uri);
+                if (presentity != null) Notify(uri, presentity);
+            }
+        }
+
+        private void Notify(string uri, SipService presentity) =>
+            Raise(onPresenceEvent, new PresenceEventArgs(uri, presentity.PublishedStatus, presentity.PublishedFreeText));
 
         public bool SubscibeToDnd(bool enable, int accountIndex)
         {
