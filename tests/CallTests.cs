@@ -7,11 +7,15 @@ using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using BogheCore.Sip;
+using CallModule;
+using CallModule.Model;
 using CallModule.ViewModels;
 using Infrastructure.Global;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
+using MainModule.ViewModels;
 using Prism.Events;
+using Prism.Interactivity.InteractionRequest;
 using Xunit;
 using static BogheCore.Model.Configuration;
 
@@ -22,6 +26,8 @@ namespace W10v2.Tests
     {
         private readonly EventAggregator _events = new EventAggregator();
         private readonly string _registrarHost = Constants.RegistrarHost;
+        /// <summary>The call module as the program makes it once: from then on it follows the accounts' calls.</summary>
+        private static CallModuleModule _module;
 
         public CallTests()
         {
@@ -37,6 +43,7 @@ namespace W10v2.Tests
             Global.SipAccountNumber = 0;
             Constants.RegistrarHost = "pbx.test";
             manager.HistoryService.Clear();
+            _module = _module ?? new CallModuleModule(null, _events);
         }
 
         public void Dispose()
@@ -84,6 +91,43 @@ namespace W10v2.Tests
             Assert.Empty(MyAVSessionManager.getActiveSessions());
             var missed = History.Events.OfType<HistoryAVCallEvent>().Single(e => e.Status == HistoryEvent.StatusType.Missed);
             Assert.Equal("100", missed.Number);
+        }
+
+        [Theory]
+        [InlineData(true, HistoryEvent.StatusType.Incoming)]
+        [InlineData(false, HistoryEvent.StatusType.Rejected)]
+        public void IncomingCall_IsPutToTheUser_AndRecordedAsAnsweredOrDeclined(bool answer, HistoryEvent.StatusType recorded)
+        {
+            IncomingCallConfirmation asked = null;
+            EventHandler<InteractionRequestedEventArgs> view = (s, e) =>
+            {
+                asked = (IncomingCallConfirmation)e.Context;
+                asked.Confirmed = answer;
+                e.Callback();
+            };
+            CallModuleModule.IncomingCallRequest.Raised += view;
+            try { Global.MakeAudioCall("100", false); }
+            finally { CallModuleModule.IncomingCallRequest.Raised -= view; }
+
+            var incoming = (MyAVSession)asked.Session;
+            Assert.Equal("100", asked.Content);
+            Assert.Equal(answer, incoming.IsConnected);
+            Assert.Equal(answer ? 2 : 0, MyAVSessionManager.getActiveSessions().Count(s => s.IsConnected));
+            MyAVSessionManager.hangupCall();
+            Assert.Equal(recorded, History.Events.OfType<HistoryAVCallEvent>().Single(e => e.SipSessionId == incoming.Id).Status);
+        }
+
+        [Fact]
+        public void MissedCall_MarksTheMenusHistoryEntry()
+        {
+            var menu = new MainViewModel(null, _events);
+            Global.MakeAudioCall("100", false);
+
+            MyAVSessionManager.hangupCall();
+
+            Assert.True(menu.HasMissedCalls);
+            Assert.True(Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.ARE_MISSED_EVENTS, false));
+            Assert.Equal("AudioVideo", Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, string.Empty));
         }
 
         [Fact]

@@ -2,20 +2,29 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using BogheCore;
 using BogheCore.Services;
+using BogheCore.Sip;
+using BogheCore.Sip.Events;
 using CallModule.Events;
+using CallModule.Model;
+using Infrastructure.Events;
+using Infrastructure.Global;
 using Infrastructure.Services.Impl;
 using Prism;
 using Prism.Events;
 using Prism.Regions;
 using Prism.Modularity;
+using Prism.Interactivity.InteractionRequest;
 using CallModule.Views;
+using static BogheCore.Model.Configuration;
 
 namespace CallModule
 {
     /// <summary>
     /// Prism loads this module under this name, and Initialize registers CallMain so the view is
-    /// created when ContentRegion is shown.
+    /// created when ContentRegion is shown. From its creation it follows the SIP accounts' calls:
+    /// every change refreshes the ongoing-calls list, and an incoming call is put to the user.
     /// </summary>
     [Module(ModuleName = "CallModule")]
     public class CallModuleModule : IModule
@@ -33,7 +42,13 @@ namespace CallModule
         {
             this._regionManager = regionManager;
             this._eventAggregator = eventAggregator;
+            Win32ServiceManager.SharedManager.SipServicesChanged += (sender, e) => HookSipServices();
+            HookSipServices();
         }
+
+        /// <summary>Asks whether to answer an incoming call; CallMain shows the question and hands the answer back.</summary>
+        public static InteractionRequest<IncomingCallConfirmation> IncomingCallRequest { get; } = new InteractionRequest<IncomingCallConfirmation>();
+
         /// <summary>
         /// Initializes the Call module
         /// </summary>
@@ -41,9 +56,6 @@ namespace CallModule
         {
             //register the CallMain as default view for contentRegion
             this._regionManager.RegisterViewWithRegion("ContentRegion", typeof(CallMain));
-            // Every call change (placed, answered, held, ended) refreshes the ongoing-calls list.
-            Win32ServiceManager.SharedManager.SipServicesChanged += (sender, e) => HookSipServices();
-            HookSipServices();
         }
 
         private void HookSipServices()
@@ -52,9 +64,57 @@ namespace CallModule
             {
                 if (service != null && _hookedSipServices.Add(service))
                 {
-                    service.onInviteEvent += (sender, e) => _eventAggregator.GetEvent<UpdateOngoingCalls>().Publish();
+                    service.onInviteEvent += OnInviteEvent;
                 }
             }
+        }
+
+        private void OnInviteEvent(object sender, InviteEventArgs e)
+        {
+            _eventAggregator.GetEvent<UpdateOngoingCalls>().Publish();
+            if (e.Type == InviteEventTypes.Incoming && e.GetExtra("session") is MyAVSession session)
+            {
+                AskToAnswer(session);
+            }
+            else if (e.Type == InviteEventTypes.Terminated && !MyAVSessionManager.getActiveSessions().Any(s => s.State == InviteState.Incoming))
+            {
+                Win32ServiceManager.SharedManager.SoundService.StopRingTone();
+            }
+        }
+
+        /// <summary>
+        /// Rings, unless the presence is Busy and the settings mute calls then, and asks the user. Declining
+        /// hangs up; a call never answered is recorded as missed. A video call is answered with video as
+        /// VideoAlwaysAccept says: 0 always, 1 after asking, otherwise never.
+        /// </summary>
+        private void AskToAnswer(MyAVSession session)
+        {
+            IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
+            ISoundService sound = Win32ServiceManager.SharedManager.SoundService;
+            bool busy = config.Get("ACCOUNT" + (Global.SipAccountNumber + 1), ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()) == PresenceStatus.Busy.ToString();
+            if (!busy || !config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenBusy, DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_BUSY))
+            {
+                sound.PlayRingTone(true);
+            }
+            var question = new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.Incoming, Content = session.RemotePartyDisplayName };
+            IncomingCallRequest.Raise(question, answer =>
+            {
+                sound.StopRingTone();
+                int video = config.Get(ConfFolder.GUI, ConfEntry.VideoAlwaysAccept, 0);
+                if (!answer.Confirmed)
+                    session.HangUpCall();
+                else if ((session.MediaType & MediaType.Video) != 0 && video == 1)
+                    IncomingCallRequest.Raise(new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.MakeVideoCall, Content = session.RemotePartyDisplayName },
+                        withVideo => Answer(session, withVideo.Confirmed));
+                else
+                    Answer(session, video == 0);
+            });
+        }
+
+        /// <summary>Answers the call and shows it in the call window.</summary>
+        private static void Answer(MyAVSession session, bool withVideo)
+        {
+            if (session.AcceptCall(withVideo)) Global.ShowCall(session);
         }
     }
 }

@@ -2,11 +2,16 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using BogheCore.Model;
+using BogheCore.Utils;
 using CallModule.ViewModels;
 using Infrastructure.Animations;
 using Infrastructure.Events;
+using Infrastructure.Events.Model;
 using Infrastructure.Global;
+using Infrastructure.Popups;
 using Prism.Events;
+using Prism.Interactivity.InteractionRequest;
 
 namespace CallModule.Views
 {
@@ -39,6 +44,31 @@ namespace CallModule.Views
 
             _eventAggregator?.GetEvent<MasterOpenCloseEvent>().Subscribe(
                 OpenCloseMaster, ThreadOption.UIThread, false);
+
+            CallModuleModule.IncomingCallRequest.Raised += AskIncomingCall;
+        }
+
+        /// <summary>Puts an incoming call to the user (after the event that raised it has returned) and hands the answer back.</summary>
+        private void AskIncomingCall(object sender, InteractionRequestedEventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                Confirmation question = e.Context;
+                question.Confirmed = MyMessageBox.Show(question.Title, question.Content as string, MessageBoxButton.YesNo,
+                    MyMessageBox.MessageBoxImage.Question) == MessageBoxResult.Yes;
+                e.Callback();
+            }));
+        }
+
+        /// <summary>Opens an SMS thread of the history in the chat screen.</summary>
+        private void SmsThread_Click(object sender, MouseButtonEventArgs e)
+        {
+            if (!((sender as FrameworkElement)?.DataContext is HistoryMessageThread thread)) return;
+            Global._regionManager?.RequestNavigate("ContentRegion", "ChatMain");
+            Global._regionManager?.RequestNavigate("ChatContent", "Chat");
+            _eventAggregator.GetEvent<OpenMessagesEvent>().Publish(new MessagesData(thread.ThreadId, thread.ThreadName, StringUtils.GetListFromString(thread.ThreadUris), thread.MediaType));
+            _eventAggregator.GetEvent<ChatDetailsOpenCloseEvent>().Publish(1);
+            _eventAggregator.GetEvent<SelectedMenu>().Publish(4);
         }
 
         /// <summary>

@@ -90,6 +90,12 @@ namespace Infrastructure.Global
             if (session == null) return;
             // A remote call is placed from the desk phone by remote call control; the session records it as such.
             if (remote && session.AvHistoryEvent != null) session.AvHistoryEvent.isRemote = true;
+            ShowCall(session);
+        }
+
+        /// <summary>Selects the call and shows it in the call window.</summary>
+        public static void ShowCall(MyAVSession session)
+        {
             MyAVSessionManager.selectSession(session);
             _regionManager?.RequestNavigate("ContentRegion", "CallMain");
             _regionManager?.RequestNavigate("CallContent", "CallWindow");

@@ -1,5 +1,9 @@
+using BogheCore.Events;
+using BogheCore.Model;
 using Infrastructure.BaseClasses;
 using Infrastructure.Events;
+using Infrastructure.Global;
+using Infrastructure.Services.Impl;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
@@ -9,7 +13,7 @@ namespace MainModule.ViewModels
     /// <summary>
     /// The main view's menu: opens the module screens in ContentRegion, marks the entry each
     /// screen reports through SelectedMenu, and opens or closes the side list (MasterOpenCloseEvent:
-    /// 1 opens, 2 closes).
+    /// 1 opens, 2 closes). The History entry is marked while there are missed calls not yet looked at.
     /// </summary>
     public class MainViewModel : BaseViewModel
     {
@@ -17,6 +21,7 @@ namespace MainModule.ViewModels
         private readonly IEventAggregator _eventAggregator;
         private int _selectedMenu;
         private bool _masterOpen = true;
+        private bool _hasMissedCalls;
 
         public MainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
         {
@@ -25,6 +30,11 @@ namespace MainModule.ViewModels
             MenuCommand = new DelegateCommand<string>(path => Navigate(path));
             MasterOpenCloseCommand = new DelegateCommand(ToggleMaster);
             _eventAggregator.GetEvent<SelectedMenu>().Subscribe(menu => SelectedMenu = menu, ThreadOption.UIThread, true);
+            Global.MissedCallsChanged += missed => HasMissedCalls = missed;
+            Win32ServiceManager.SharedManager.HistoryService.onHistoryEvent += (s, e) =>
+            {
+                if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed) Global.RefreshMissedCalls();
+            };
         }
 
         public DelegateCommand<string> MenuCommand { get; }
@@ -35,6 +45,12 @@ namespace MainModule.ViewModels
         {
             get { return _selectedMenu; }
             set { SetProperty(ref _selectedMenu, value); }
+        }
+
+        public bool HasMissedCalls
+        {
+            get { return _hasMissedCalls; }
+            set { SetProperty(ref _hasMissedCalls, value); }
         }
 
         protected override void Navigate(string path)

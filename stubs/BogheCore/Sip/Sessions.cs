@@ -80,6 +80,7 @@ namespace BogheCore.Sip
         /// <summary>The history record, added to the history when the call ends.</summary>
         public HistoryAVCallEvent AvHistoryEvent { get; }
         public bool IsLocalHold { get; private set; }
+        public bool IsMuted { get; private set; }
         /// <summary>DTMF digits sent in the media ("*" and "#" for 10 and 11), and those sent by SIP INFO.</summary>
         public string DtmfSent => _dtmf.ToString();
         public string DtmfInfoSent => _dtmfInfo.ToString();
@@ -119,9 +120,11 @@ namespace BogheCore.Sip
             session.RaiseInvite(InviteEventTypes.Incoming);
         }
 
-        public bool AcceptCall()
+        /// <summary>Answers a ringing call, without its video when withVideo is false.</summary>
+        public bool AcceptCall(bool withVideo)
         {
             if (State != InviteState.Incoming) return false;
+            if (!withVideo) MediaType &= ~MediaType.Video;
             Connect();
             if (_peer?.State == InviteState.InProgress) _peer.Connect();
             return true;
@@ -131,6 +134,21 @@ namespace BogheCore.Sip
         public bool HangUpCall() => End(HistoryEvent.StatusType.Rejected);
 
         public bool HoldCall() => SetHold(true);
+
+        /// <summary>Stops or resumes sending the microphone's sound in the call.</summary>
+        public bool SetMute(bool mute)
+        {
+            if (!IsConnected) return false;
+            IsMuted = mute;
+            return true;
+        }
+
+        /// <summary>Hands the call over to remoteUri (blind transfer): the far end is referred there and this call ends.</summary>
+        public bool TransferCall(string remoteUri)
+        {
+            if (!IsConnected || string.IsNullOrEmpty(remoteUri)) return false;
+            return End(HistoryEvent.StatusType.Rejected);
+        }
 
         public bool ResumeCall() => SetHold(false);
 

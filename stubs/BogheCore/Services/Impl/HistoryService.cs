@@ -6,6 +6,8 @@ using System.Linq;
 using System.Xml.Serialization;
 using BogheCore.Events;
 using BogheCore.Model;
+using BogheCore.Utils;
+using static BogheCore.Model.Configuration;
 
 namespace BogheCore.Services.Impl
 {
@@ -17,7 +19,8 @@ namespace BogheCore.Services.Impl
 
     /// <summary>
     /// Calls and message threads, newest first. Messages are filed into the thread of their ThreadId
-    /// (SMS, chat, or pager-message/file-transfer threads). Every change is written to the file.
+    /// (SMS, chat, or pager-message/file-transfer threads). Every change is written to the file; a missed call
+    /// also sets the missed state (AreMissedEvents, MissedEventTypes) and stores it in the GUI settings.
     /// </summary>
     public class HistoryService : LocalService, IHistoryService
     {
@@ -92,6 +95,8 @@ namespace BogheCore.Services.Impl
                     {
                         AreMissedEvents = true;
                         if (!_missedEventTypes.Contains(MediaType.AudioVideo)) _missedEventTypes.Add(MediaType.AudioVideo);
+                        Manager?.ConfigurationService.Set(ConfFolder.GUI, ConfEntry.ARE_MISSED_EVENTS, true);
+                        Manager?.ConfigurationService.Set(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, StringUtils.GetStringFromMediaTypeList(_missedEventTypes));
                     }
                 }
             }
