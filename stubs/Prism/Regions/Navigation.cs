@@ -57,7 +57,8 @@ namespace Prism.Regions
             => Navigate(target, navigationParameters, true);
 
         /// <summary>
-        /// Finds or builds the target view, tells the active views they are left and the target it
+        /// Finds the target view (one registered for navigation under that name, or a view of that type name
+        /// already in the region) or builds the registered one, tells the active views they are left and the target it
         /// is shown, activates it and (when <paramref name="record"/>) records it in the journal.
         /// Failures are written to Trace and give false, as Prism reports them only to a callback.
         /// </summary>
@@ -65,16 +66,16 @@ namespace Prism.Regions
         {
             try
             {
-                var type = RegionManager.ResolveTargetType(target);
-                if (type == null)
+                RegionManager.NavigationTargets.TryGetValue(target ?? string.Empty, out var type);
+                var context = new NavigationContext(this, parameters);
+                var view = Region.Views.FirstOrDefault(v => (type != null ? v.GetType() == type : v.GetType().Name == target) && IsTarget(v, context));
+                if (view == null && type == null)
                 {
                     Trace.WriteLine($"Prism stand-in: no view '{target}' to navigate region '{Region.Name}' to.");
                     return false;
                 }
-                var context = new NavigationContext(this, parameters);
                 foreach (var active in ((Region)Region).ActiveViews)
                     Notify(active, aware => aware.OnNavigatedFrom(context));
-                var view = Region.Views.FirstOrDefault(v => v.GetType() == type && IsTarget(v, context));
                 if (view == null)
                 {
                     view = RegionManager.ViewFactory(type);

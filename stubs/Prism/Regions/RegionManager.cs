@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -22,7 +21,6 @@ namespace Prism.Regions
         public static readonly DependencyProperty RegionNameProperty = DependencyProperty.RegisterAttached(
             "RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
 
-        private static readonly Dictionary<string, Type> FoundTargets = new Dictionary<string, Type>();
         private static RegionManager _default;
 
         private readonly RegionCollection _regions = new RegionCollection();
@@ -77,34 +75,6 @@ namespace Prism.Regions
             {
                 _pendingNavigation.Remove(region.Name);
                 foreach (var request in queue) region.NavigationService.RequestNavigate(request.Key, request.Value);
-            }
-        }
-
-        /// <summary>The type registered for navigation under the name, else a loaded class of that name (views first).</summary>
-        internal static Type ResolveTargetType(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            if (NavigationTargets.TryGetValue(name, out var registered)) return registered;
-            if (FoundTargets.TryGetValue(name, out var found)) return found;
-            found = AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic)
-                .SelectMany(LoadableTypes)
-                .Where(t => t.IsClass && !t.IsAbstract && (t.Name == name || t.FullName == name))
-                .OrderBy(t => typeof(FrameworkElement).IsAssignableFrom(t) ? 0 : 1)
-                .FirstOrDefault();
-            if (found != null) FoundTargets[name] = found;
-            return found;
-        }
-
-        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
-        {
-            try
-            {
-                return assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException ex)
-            {
-                return ex.Types.Where(t => t != null);
             }
         }
 
