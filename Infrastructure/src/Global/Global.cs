@@ -131,15 +131,14 @@ namespace Infrastructure.Global
             }.FirstOrDefault(n => !string.IsNullOrWhiteSpace(n));
         }
 
-        /// <summary>The URI with its host replaced by the provisioned registrar (Constants.RegistrarHost).</summary>
-        public static string ChangeRemoteUriHost(string uri) => ChangeRemoteUriHost(uri, Constants.RegistrarHost);
-
         /// <summary>
-        /// "sip:1234@old:5060;user=phone" with host "reg" gives "sip:1234@reg;user=phone"; "sip:1234" gives
-        /// "sip:1234@reg". Empty text, an empty host, or text that is not a SIP URI is returned unchanged.
+        /// The URI with its host replaced by the provisioned registrar (Constants.RegistrarHost): with registrar "reg",
+        /// "sip:1234@old:5060;user=phone" gives "sip:1234@reg;user=phone" and "sip:1234" gives "sip:1234@reg".
+        /// Empty text, no registrar, or text that is not a SIP URI is returned unchanged.
         /// </summary>
-        public static string ChangeRemoteUriHost(string uri, string host)
+        public static string ChangeRemoteUriHost(string uri)
         {
+            string host = Constants.RegistrarHost;
             if (string.IsNullOrEmpty(uri) || string.IsNullOrEmpty(host)) return uri;
             int colon = uri.IndexOf(':');
             if (colon < 0) return uri;
@@ -156,17 +155,14 @@ namespace Infrastructure.Global
 
         /// <summary>A date and/or time as shown in lists: "Today", "Yesterday", the weekday within a week, else the short date; the short time.</summary>
         public static string GetFriendlyDateString(DateTime date, bool datePart, bool timePart)
-            => GetFriendlyDateString(date, datePart, timePart, DateTime.Now, CultureInfo.CurrentCulture,
-                embedded.Strings.Today, embedded.Strings.Yesterday);
-
-        public static string GetFriendlyDateString(DateTime date, bool datePart, bool timePart, DateTime now, CultureInfo culture, string today, string yesterday)
         {
+            CultureInfo culture = CultureInfo.CurrentCulture;
             var parts = new List<string>();
             if (datePart)
             {
-                int daysAgo = (now.Date - date.Date).Days;
-                if (daysAgo == 0) parts.Add(today);
-                else if (daysAgo == 1) parts.Add(yesterday);
+                int daysAgo = (DateTime.Now.Date - date.Date).Days;
+                if (daysAgo == 0) parts.Add(embedded.Strings.Today);
+                else if (daysAgo == 1) parts.Add(embedded.Strings.Yesterday);
                 else if (daysAgo > 1 && daysAgo < 7) parts.Add(culture.DateTimeFormat.GetDayName(date.DayOfWeek));
                 else parts.Add(date.ToString("d", culture));
             }

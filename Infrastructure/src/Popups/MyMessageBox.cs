@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Windows;
 using Infrastructure.Support;
 
@@ -62,29 +61,15 @@ namespace Infrastructure.Popups
         }
     }
 
-    /// <summary>Which MyMessageBox titles are open now, so a second box with the same title is not stacked; and closing one.</summary>
+    /// <summary>Which MyMessageBox titles are open now, so a second box with the same title is not stacked.</summary>
     public static class MessageBoxCloser
     {
         private static readonly Dictionary<string, int> OpenTitles = new Dictionary<string, int>();
-
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr FindWindow(string className, string windowName);
-        [DllImport("user32.dll")]
-        private static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
-        private const int WM_CLOSE = 0x0010;
 
         public static bool IsOpened(string title)
         {
             string caption = string.IsNullOrEmpty(title) ? Constants.AppName : title;
             lock (OpenTitles) return OpenTitles.ContainsKey(caption);
-        }
-
-        /// <summary>Closes an open message box with this title (a standard dialog window, class "#32770").</summary>
-        public static void Close(string title)
-        {
-            if (!IsOpened(title)) return;
-            IntPtr window = FindWindow("#32770", string.IsNullOrEmpty(title) ? Constants.AppName : title);
-            if (window != IntPtr.Zero) SendMessage(window, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
         }
 
         internal static void Opened(string title)

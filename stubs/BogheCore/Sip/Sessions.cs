@@ -65,7 +65,6 @@ namespace BogheCore.Sip
     public class MyAVSession : MyInviteSession
     {
         private readonly StringBuilder _dtmf = new StringBuilder(), _dtmfInfo = new StringBuilder();
-        private readonly List<string> _uiccCodes = new List<string>();
         private MyAVSession _peer;
 
         private MyAVSession(MySipStack stack, string remoteUri, MediaType mediaType, HistoryEvent.StatusType direction)
@@ -84,7 +83,6 @@ namespace BogheCore.Sip
         /// <summary>DTMF digits sent in the media ("*" and "#" for 10 and 11), and those sent by SIP INFO.</summary>
         public string DtmfSent => _dtmf.ToString();
         public string DtmfInfoSent => _dtmfInfo.ToString();
-        public IList<string> UiccCodesSent => _uiccCodes.ToList();
 
         public static MyAVSession MakeAudioCall(MySipStack stack, string remoteUri) => MakeCall(stack, remoteUri, MediaType.Audio);
 
@@ -159,12 +157,7 @@ namespace BogheCore.Sip
         public bool SendDtmfInfo(int digit) => AddDigit(_dtmfInfo, digit);
 
         /// <summary>Sends a phone-system code (call pick-up or transfer) in the call.</summary>
-        public bool SendUICC(string code)
-        {
-            if (!IsConnected || string.IsNullOrEmpty(code)) return false;
-            lock (_uiccCodes) _uiccCodes.Add(code);
-            return true;
-        }
+        public bool SendUICC(string code) => IsConnected && !string.IsNullOrEmpty(code);
 
         private void Connect()
         {
@@ -260,8 +253,6 @@ namespace BogheCore.Sip
     /// </summary>
     public class MyMsrpSession : MyInviteSession
     {
-        private readonly List<string> _sentMessages = new List<string>();
-
         private MyMsrpSession(MySipStack stack, MediaType mediaType, string remoteUri) : base(stack, remoteUri, mediaType) { }
 
         public event EventHandler<MsrpEventArgs> mOnMsrpEvent;
@@ -269,24 +260,16 @@ namespace BogheCore.Sip
         public bool SuccessReport { get; set; }
         public bool FailureReport { get; set; }
         public bool OmaFinalDeliveryReport { get; set; }
-        public string FilePath { get; private set; }
-        public IList<string> SentMessages { get { lock (_sentMessages) return _sentMessages.ToList(); } }
 
         public static MyMsrpSession CreateOutgoingSession(MySipStack stack, MediaType mediaType, string remoteUri) =>
             new MyMsrpSession(stack, mediaType, remoteUri) { State = InviteState.InCall };
 
         /// <summary>False when the session has ended or its account is not registered.</summary>
-        public bool SendMessage(string text)
-        {
-            if (State == InviteState.Terminated || !Stack.Service.IsRegistered || text == null) return false;
-            lock (_sentMessages) _sentMessages.Add(text);
-            return true;
-        }
+        public bool SendMessage(string text) => State != InviteState.Terminated && Stack.Service.IsRegistered && text != null;
 
         public bool SendFile(string filePath)
         {
             if (State == InviteState.Terminated || !Stack.Service.IsRegistered) return false;
-            FilePath = filePath;
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
             {
                 RaiseMsrp(MsrpEventTypes.ErrorResponse, e => e.AddExtra("response-code", (short)404));
