@@ -76,38 +76,19 @@ namespace org.doubango.tinyWRAP
         twrap_media_msrp = 4,
     }
 
-    /// <summary>Media settings of one session, plus the process-wide defaults and codec priorities.</summary>
+    /// <summary>Media settings of one session, plus the process-wide default video size.</summary>
     public class MediaSessionMgr
     {
-        private static readonly object Sync = new object();
-        private static readonly Dictionary<tmedia_codec_id_t, int> Priorities = new Dictionary<tmedia_codec_id_t, int>();
+        private static tmedia_pref_video_size_t _defaultPrefVideoSize = tmedia_pref_video_size_t.tmedia_pref_video_size_vga;
         private readonly Dictionary<string, long> _consumer = new Dictionary<string, long>();
         private readonly Dictionary<string, long> _producer = new Dictionary<string, long>();
 
-        /// <summary>Preferred video size last set as the default (VGA until set).</summary>
-        public static tmedia_pref_video_size_t DefaultPrefVideoSize { get; private set; } = tmedia_pref_video_size_t.tmedia_pref_video_size_vga;
-
-        public static bool setCodecPriority(tmedia_codec_id_t codec, int priority)
-        {
-            if (codec == tmedia_codec_id_t.tmedia_codec_id_none || priority < 0) return false;
-            lock (Sync) Priorities[codec] = priority;
-            return true;
-        }
-
-        /// <summary>Priority set for the codec, or -1 when none was set.</summary>
-        public static int getCodecPriority(tmedia_codec_id_t codec)
-        {
-            lock (Sync) return Priorities.TryGetValue(codec, out var p) ? p : -1;
-        }
-
-        public static IDictionary<tmedia_codec_id_t, int> CodecPriorities
-        {
-            get { lock (Sync) return new Dictionary<tmedia_codec_id_t, int>(Priorities); }
-        }
+        /// <summary>Ranks a media codec (0 = first choice); the media engine stood in for here takes no other order, so only the arguments are checked.</summary>
+        public static bool setCodecPriority(tmedia_codec_id_t codec, int priority) => codec != tmedia_codec_id_t.tmedia_codec_id_none && priority >= 0;
 
         public static bool defaultsSetPrefVideoSize(tmedia_pref_video_size_t size)
         {
-            DefaultPrefVideoSize = size;
+            _defaultPrefVideoSize = size;
             return true;
         }
 
@@ -115,21 +96,11 @@ namespace org.doubango.tinyWRAP
 
         public bool producerSetInt64(twrap_media_type_t media, string key, long value) => Put(_producer, media, key, value);
 
-        /// <summary>Value last set on the consumer (remote side) for media and key, or null.</summary>
-        public long? consumerGetInt64(twrap_media_type_t media, string key) => Get(_consumer, media, key);
-
-        public long? producerGetInt64(twrap_media_type_t media, string key) => Get(_producer, media, key);
-
         private static bool Put(Dictionary<string, long> map, twrap_media_type_t media, string key, long value)
         {
             if (string.IsNullOrEmpty(key)) return false;
             lock (map) map[media + "/" + key] = value;
             return true;
-        }
-
-        private static long? Get(Dictionary<string, long> map, twrap_media_type_t media, string key)
-        {
-            lock (map) return map.TryGetValue(media + "/" + key, out var v) ? v : (long?)null;
         }
     }
 
@@ -139,8 +110,8 @@ namespace org.doubango.tinyWRAP
         private static readonly object Sync = new object();
         private static readonly Dictionary<tdav_codec_id_t, int> Priorities = new Dictionary<tdav_codec_id_t, int>();
 
-        /// <summary>Codecs this stack offers; every known codec unless narrowed.</summary>
-        public static tdav_codec_id_t SupportedCodecs { get; set; } = (tdav_codec_id_t)((1 << 26) - 1);
+        /// <summary>Codecs this stack offers: every known codec.</summary>
+        private const tdav_codec_id_t SupportedCodecs = (tdav_codec_id_t)((1 << 26) - 1);
 
         public static bool isCodecSupported(tdav_codec_id_t codec) =>
             codec != tdav_codec_id_t.tdav_codec_id_none && (SupportedCodecs & codec) == codec;
@@ -157,11 +128,6 @@ namespace org.doubango.tinyWRAP
         public static int getCodecPriority(tdav_codec_id_t codec)
         {
             lock (Sync) return Priorities.TryGetValue(codec, out var p) ? p : -1;
-        }
-
-        public static IDictionary<tdav_codec_id_t, int> CodecPriorities
-        {
-            get { lock (Sync) return new Dictionary<tdav_codec_id_t, int>(Priorities); }
         }
     }
 }

@@ -24,7 +24,6 @@ namespace BogheCore.Services.Impl
         private readonly ServiceManager _manager;
         private readonly HashSet<string> _subscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> _unsubscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<tdav_codec_id_t, int> _codecPriorities = new Dictionary<tdav_codec_id_t, int>();
 
         public SipService(ServiceManager manager, bool active, int accountIndex)
         {
@@ -42,14 +41,10 @@ namespace BogheCore.Services.Impl
         public int AccNum { get; }
         public MySipStack SipStack { get; }
         /// <summary>Configuration section of the account, as given to Start.</summary>
-        public string AccountSection { get; private set; }
+        private string AccountSection { get; set; }
 
-        public PresenceStatus PublishedStatus { get; private set; } = PresenceStatus.Offline;
-        public string PublishedFreeText { get; private set; }
-        public bool CorporateSubscribed { get; private set; }
-        public bool RccSubscribed { get; private set; }
-        public IList<string> SubscribedUris { get { lock (_subscribed) return _subscribed.ToList(); } }
-        public IDictionary<tdav_codec_id_t, int> CodecPriorities { get { lock (_codecPriorities) return new Dictionary<tdav_codec_id_t, int>(_codecPriorities); } }
+        private PresenceStatus PublishedStatus { get; set; } = PresenceStatus.Offline;
+        private string PublishedFreeText { get; set; }
 
         public event EventHandler<RegistrationEventArgs> onRegistrationEvent;
         public event EventHandler<InviteEventArgs> onInviteEvent;
@@ -120,12 +115,8 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Ranks a codec for this account and hands the rank to the stack (see tinyWRAP SipStack.CodecPriorities).</summary>
-        public bool SetCodecPriority(tdav_codec_id_t codec, int priority)
-        {
-            lock (_codecPriorities) _codecPriorities[codec] = priority;
-            return org.doubango.tinyWRAP.SipStack.setCodecPriority(codec, priority);
-        }
+        /// <summary>Ranks a codec: hands the rank to the stack (tinyWRAP SipStack).</summary>
+        public bool SetCodecPriority(tdav_codec_id_t codec, int priority) => org.doubango.tinyWRAP.SipStack.setCodecPriority(codec, priority);
 
         /// <summary>Publishes the stored presence of the account (presenceState, pref_freetext), or Offline when removing.</summary>
         public bool PresencePublish(bool removing)
@@ -165,7 +156,8 @@ namespace BogheCore.Services.Impl
             NotifyCurrent(added);
         }
 
-        public void SubscribeToCorporate(bool subscribe) => CorporateSubscribed = subscribe && IsRegistered;
+        /// <summary>The corporate directory's presence list: no directory server stands behind this stack, so nothing is notified from it.</summary>
+        public void SubscribeToCorporate(bool subscribe) { }
 
         public void UnsubscribeAll()
         {
@@ -242,12 +234,8 @@ namespace BogheCore.Services.Impl
         public bool SubscibeToPbxNoReply(bool enable, string target, string delay) =>
             Forward("forwardNoAns", enable, target, delay, a => a.IsPbxNoReplyEnabled = enable);
 
-        public bool SubscibeToRcc(bool enable, int accountIndex)
-        {
-            if (!IsRegistered) return false;
-            RccSubscribed = enable;
-            return true;
-        }
+        /// <summary>Remote call control needs registration; no desk phone answers it here.</summary>
+        public bool SubscibeToRcc(bool enable, int accountIndex) => IsRegistered;
 
         /// <summary>Forwarding is refused when not registered, or when switching on with no target; the state is reported, not stored here.</summary>
         private bool Forward(string type, bool enable, string target, string delay, Action<IAccount> setFlag)
