@@ -3,16 +3,14 @@ namespace Camera_NET
 {
     public class Resolution
     {
-        public Resolution() { }
-
         public Resolution(int width, int height)
         {
             Width = width;
             Height = height;
         }
 
-        public int Width { get; set; }
-        public int Height { get; set; }
+        public int Width { get; }
+        public int Height { get; }
 
         public override string ToString() => Width + " x " + Height;
     }

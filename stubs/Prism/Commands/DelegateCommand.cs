@@ -24,8 +24,6 @@ namespace Prism.Commands
 
         public void Execute() => _execute();
 
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-
         bool ICommand.CanExecute(object parameter) => CanExecute();
 
         void ICommand.Execute(object parameter) => Execute();
@@ -50,8 +48,6 @@ namespace Prism.Commands
         public bool CanExecute(T parameter) => _canExecute == null || _canExecute(parameter);
 
         public void Execute(T parameter) => _execute(parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         bool ICommand.CanExecute(object parameter) => CanExecute(Cast(parameter));
 

@@ -65,12 +65,6 @@ namespace Prism.Events
                 _subscriptions.RemoveAll(s => s.Token == token);
         }
 
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-                return _subscriptions.Exists(s => s.Token == token);
-        }
-
         private sealed class Subscription
         {
             private readonly Delegate _strong;

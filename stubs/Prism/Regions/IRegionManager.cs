@@ -21,8 +21,6 @@ namespace Prism.Regions
     {
         /// <summary>The region of that name; KeyNotFoundException when there is none, ArgumentException for an empty name.</summary>
         IRegion this[string regionName] { get; }
-
-        bool ContainsRegionWithName(string regionName);
     }
 
     public interface IRegion
@@ -49,8 +47,6 @@ namespace Prism.Regions
 
     public interface IRegionNavigationService
     {
-        IRegion Region { get; }
-
         IRegionNavigationJournal Journal { get; }
 
         void RequestNavigate(string target, NavigationParameters navigationParameters);

@@ -13,13 +13,9 @@ namespace Prism.Regions
     {
         private readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();
 
-        public int Count => _entries.Count;
-
         public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
 
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
-
-        public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
 
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _entries.GetEnumerator();
 
@@ -28,13 +24,10 @@ namespace Prism.Regions
 
     public class NavigationContext
     {
-        public NavigationContext(IRegionNavigationService navigationService, NavigationParameters parameters)
+        public NavigationContext(NavigationParameters parameters)
         {
-            NavigationService = navigationService;
             Parameters = parameters ?? new NavigationParameters();
         }
-
-        public IRegionNavigationService NavigationService { get; }
 
         public NavigationParameters Parameters { get; }
     }
@@ -49,7 +42,7 @@ namespace Prism.Regions
             _journal = new RegionNavigationJournal(this);
         }
 
-        public IRegion Region { get; }
+        private IRegion Region { get; }
 
         public IRegionNavigationJournal Journal => _journal;
 
@@ -67,7 +60,7 @@ namespace Prism.Regions
             try
             {
                 RegionManager.NavigationTargets.TryGetValue(target ?? string.Empty, out var type);
-                var context = new NavigationContext(this, parameters);
+                var context = new NavigationContext(parameters);
                 var view = Region.Views.FirstOrDefault(v => (type != null ? v.GetType() == type : v.GetType().Name == target) && IsTarget(v, context));
                 if (view == null && type == null)
                 {

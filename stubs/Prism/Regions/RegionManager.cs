@@ -102,8 +102,6 @@ namespace Prism.Regions
                 }
             }
 
-            public bool ContainsRegionWithName(string regionName) => regionName != null && _regions.ContainsKey(regionName);
-
             public bool TryGet(string regionName, out IRegion region) => _regions.TryGetValue(regionName ?? "", out region);
 
             public void Set(IRegion region) => _regions[region.Name] = region;
