@@ -11,6 +11,7 @@ using BogheCore.Services.Impl;
 using BogheCore.Sip;
 using BogheCore.Sip.Events;
 using BogheCore.Utils;
+using ChatModule.ViewModels;
 using Infrastructure.Events;
 using Infrastructure.Events.Model;
 using Infrastructure.Global;
@@ -18,6 +19,7 @@ using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using Prism.Events;
+using Prism.Regions;
 using Xunit;
 using static BogheCore.Model.Configuration;
 
@@ -63,8 +65,8 @@ namespace W10v2.Tests
 
         private static IHistoryService History => Win32ServiceManager.SharedManager.HistoryService;
 
-        private static HistoryMessageThread ThreadOf(List<HistoryEvent> list, string uris) =>
-            list.OfType<HistoryMessageThread>().Single(t => MessageThreadHelper.SameParticipants(t.ThreadUris, uris));
+        private static HistoryMessageThread ThreadOf(List<HistoryEvent> list, string uris, MediaType kind = MediaType.Message) =>
+            list.OfType<HistoryMessageThread>().Single(t => t.MediaType == kind && MessageThreadHelper.SameParticipants(t.ThreadUris, uris));
 
         private List<HistoryEvent> Refreshed()
         {
@@ -90,7 +92,7 @@ namespace W10v2.Tests
 
             Assert.NotEqual(group, im.ThreadId);
             Assert.NotEqual(sms.ThreadId, im.ThreadId);
-            Assert.Same(sms, ThreadOf(History.EventsSms, Bob).AllEvents.Single());
+            Assert.Same(sms, ThreadOf(History.EventsSms, Bob, MediaType.Sms).AllEvents.Single());
             Assert.Same(im, ThreadOf(History.EventsIm, Bob).AllEvents.Single());
             // The thread with the newest message comes first in the list ChatMainViewModel shows.
             Assert.Equal(im.ThreadId, History.EventsIm[0].ThreadId);
@@ -225,7 +227,8 @@ namespace W10v2.Tests
         {
             _helper.OnIncomingMessage(Eve, contentType, Encoding.UTF8.GetBytes("hi"));
 
-            List<HistoryEvent> threads = History.EventsIm.Concat(History.EventsSms).ToList();
+            // The Chats screen lists every kind of thread; the unread count takes each thread once.
+            List<HistoryEvent> threads = History.EventsIm;
             if (content == null)
             {
                 Assert.Empty(threads);
@@ -234,6 +237,56 @@ namespace W10v2.Tests
             var thread = (HistoryMessageThread)Assert.Single(threads);
             Assert.Equal(kind, thread.MediaType);
             Assert.Equal(content, ((HistoryShortMessageEvent)thread.AllEvents.Single()).Content);
+            Assert.Equal(1, _helper.UnreadCount);
+        }
+
+        [Fact]
+        public void MessageSentInAnSmsThread_StaysAnSmsInThatThread_ListedOnTheChatsScreen()
+        {
+            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new AccountService() };
+            _helper.OnIncomingMessage(Bob, "application/vnd.3gpp.sms", Encoding.UTF8.GetBytes("hi"));
+            HistoryMessageThread row = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
+
+            // Opening the row (ItemHistoryMessageThread) opens the conversation as an SMS one: it shows the
+            // thread's message and counts SMS characters under the input.
+            var chat = new ChatViewModel(new RegionManager(), _events, _helper);
+            _events.GetEvent<OpenMessagesEvent>().Publish(
+                new MessagesData(row.ThreadId, row.ThreadName, StringUtils.GetListFromString(row.ThreadUris), row.MediaType));
+            chat.TextBoxInput = "Hello";
+            chat.TextBoxInputTextChangedCommand.Execute();
+            Assert.Equal("5/160", chat.TextBlockNumberOfCharacters);
+
+            // The SMS ChatViewModel.SendText files for the recipient goes into the open thread and on screen.
+            var sent = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), Bob, MediaType.Sms)
+            { Status = HistoryEvent.StatusType.Outgoing, Content = "Hello", Seen = true };
+            _helper.AddMessagingEvent(sent, Bob);
+
+            HistoryMessageThread listed = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
+            Assert.Equal(row.ThreadId, listed.ThreadId);
+            Assert.Equal(new[] { "Hello", "hi" }, listed.AllEvents.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
+            Assert.Equal(new[] { "hi", "Hello" }, chat.HistoryDataSource.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
+            Assert.Equal(MediaType.Sms, Assert.Single(History.EventsIm).MediaType);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ThreadContact_IsTheStoredCorporateOrPersonalContactOfItsNumber(bool corporate)
+        {
+            IContactService contacts = Win32ServiceManager.SharedManager.ContactService;
+            var contact = new Contact { DisplayName = "Thread contact", Work1Phone = "4702", IsCorporate = corporate, IsFavourite = true };
+            Assert.True(contacts.ContactAdd(contact));
+            try
+            {
+                // The thread is made when the first message from that number arrives.
+                _helper.OnIncomingMessage("sip:4702@pbx.test", "text/plain", Encoding.UTF8.GetBytes("hi"));
+
+                Assert.Equal(contact.UniqueId, ThreadOf(History.EventsIm, "sip:4702@pbx.test").CorporateContact?.UniqueId);
+            }
+            finally
+            {
+                contacts.ContactDelete(contact);
+            }
         }
 
         [Theory]

@@ -913,9 +913,6 @@ namespace ChatModule.ViewModels
 
 		public void SendText()
 		{
-			// Set before any check, so the send below always uses this type regardless of how the
-			// thread was opened.
-			this.MessagingType = MediaType.Message;
 			if (string.IsNullOrEmpty(this.TextBoxInput))
 			{
 				return;

@@ -12,8 +12,8 @@ namespace Infrastructure.Services
 {
     /// <summary>
     /// Message threads in the history: a thread is one conversation (its participants' URIs and a message
-    /// kind) with a number that identifies it. SMS threads are in EventsSms, chats in EventsChat, instant
-    /// messages and file transfers in EventsIm.
+    /// kind) with a number that identifies it. SMS threads are in EventsSms, chats in EventsChat; EventsIm holds
+    /// every thread, its Message threads are those of instant messages and file transfers.
     /// </summary>
     public static class MessageThreadHelper
     {
@@ -28,7 +28,7 @@ namespace Infrastructure.Services
             {
                 case MediaType.Sms: return history.EventsSms;
                 case MediaType.Chat: return history.EventsChat;
-                default: return history.EventsIm;
+                default: return history.EventsIm.FindAll(e => e.MediaType == MediaType.Message);
             }
         }
 

@@ -20,16 +20,20 @@ namespace Infrastructure.Services
     /// <summary>
     /// Puts sent and received messages into their threads in the history, refreshes the conversation on
     /// screen (RefreshMessage), counts unread messages, and announces a message that arrives for a
-    /// conversation not on screen (a sound and a small popup that opens it).
+    /// conversation not on screen (a sound and a small popup that opens it); one for the conversation on screen
+    /// gets the sound.
     /// </summary>
     public class MessagesHelper
     {
         private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(MessagesHelper));
         private readonly IEventAggregator _eventAggregator;
+        // Whether the application is the active one (App publishes ChangeApplicationStatusEvent).
+        private bool _applicationActive;
 
         public MessagesHelper(IEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
+            _eventAggregator?.GetEvent<ChangeApplicationStatusEvent>().Subscribe(active => _applicationActive = active);
         }
 
         /// <summary>Messages sent and not yet confirmed delivered.</summary>
@@ -66,6 +70,7 @@ namespace Infrastructure.Services
             if ((evt.Status & HistoryEvent.StatusType.Incoming) != 0)
             {
                 if (!onScreen) Announce(thread, evt);
+                else PlayNotification(_applicationActive);
                 RefreshMessageCountBubble();
             }
         }
@@ -99,12 +104,8 @@ namespace Infrastructure.Services
         public void RefreshMessageCountBubble()
         {
             IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-            int count = 0;
-            if (history != null)
-            {
-                foreach (var list in new[] { history.EventsIm, history.EventsSms, history.EventsChat })
-                    count += CountUnread(list);
-            }
+            // EventsIm holds every message thread (instant message, SMS and chat).
+            int count = CountUnread(history?.EventsIm);
             if (count == UnreadCount) return;
             UnreadCount = count;
             UnreadCountChanged?.Invoke(this, EventArgs.Empty);
@@ -127,7 +128,7 @@ namespace Infrastructure.Services
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Announce(HistoryMessageThread thread, HistoryEvent evt)
         {
-            PlayNotification();
+            PlayNotification(false);
             var messages = new MessagesData(thread.ThreadId, thread.ThreadName, StringUtils.GetListFromString(thread.ThreadUris), thread.MediaType);
             string sender = !string.IsNullOrEmpty(thread.DisplayName) ? thread.DisplayName : UriUtils.GetNumberFromUri(evt.RemoteParty);
             string text = (evt as HistoryShortMessageEvent)?.Content ?? embedded.Strings.FileTransfer;
@@ -149,7 +150,8 @@ namespace Infrastructure.Services
             }
         }
 
-        private static void PlayNotification()
+        /// <summary>The new-message sound, unless muted on the phone, when busy, or while viewing the conversation (<paramref name="viewing"/>).</summary>
+        private static void PlayNotification(bool viewing)
         {
             try
             {
@@ -158,6 +160,9 @@ namespace Infrastructure.Services
                 if (config == null || manager.SoundService == null) return;
                 if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenOnThePhone, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_ON_THE_PHONE)
                     && MyAVSessionManager.getNumberOfActiveSessions() > 0) return;
+                if (viewing && config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenViewing, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_VIEWING)) return;
+                if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY)
+                    && config.Get("ACCOUNT" + (Global.Global.SipAccountNumber + 1), ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()) == PresenceStatus.Busy.ToString()) return;
                 string tone = config.Get(ConfFolder.C2DSounds, ConfEntry.NotificationTone, DEFAULT_NOTIFICATION_TONE);
                 Stream sound = Properties.Resources.ResourceManager.GetStream("notification_" + (tone ?? string.Empty).Replace(" ", "_"))
                                ?? Properties.Resources.ResourceManager.GetStream("notification_" + DEFAULT_NOTIFICATION_TONE.Replace(" ", "_"));

@@ -38,7 +38,8 @@ namespace BogheCore.Services.Impl
         public event EventHandler<HistoryEventArgs> onHistoryEvent;
 
         public List<HistoryEvent> Events { get { Load(); lock (Sync) return _events.ToList(); } }
-        public List<HistoryEvent> EventsIm => Threads(MediaType.Message);
+        /// <summary>Every message thread (pager messages and files, SMS, chat): the list the Chats screen shows.</summary>
+        public List<HistoryEvent> EventsIm => Threads(MediaType.Messaging);
         public List<HistoryEvent> EventsSms => Threads(MediaType.Sms);
         public List<HistoryEvent> EventsChat => Threads(MediaType.Chat);
 
@@ -62,6 +63,7 @@ namespace BogheCore.Services.Impl
                 if (historyEvent is HistoryMessageThread thread)
                 {
                     if (FindThread(thread.ThreadId, thread.MediaType, false) != null) return;
+                    Resolve(thread);
                     _events.Insert(0, thread);
                 }
                 else if ((historyEvent.MediaType & MediaType.Messaging) != 0)
@@ -72,6 +74,7 @@ namespace BogheCore.Services.Impl
                         owner = new HistoryMessageThread(historyEvent.ThreadId, historyEvent.RemoteParty,
                             historyEvent.MediaType == MediaType.FileTransfer ? MediaType.Message : historyEvent.MediaType)
                         { IsGroup = historyEvent.IsGroup, ThreadName = historyEvent.ThreadName ?? string.Empty };
+                        Resolve(owner);
                     }
                     else
                     {
@@ -149,6 +152,7 @@ namespace BogheCore.Services.Impl
             _events.Clear();
             _events.AddRange((store ?? new HistoryStore()).Events.Where(e => e != null));
             foreach (var call in _events.OfType<HistoryAVCallEvent>()) call.Resolve(ContactService);
+            foreach (var thread in _events.OfType<HistoryMessageThread>()) Resolve(thread);
         }
 
         protected override void Write(string path)
@@ -160,10 +164,17 @@ namespace BogheCore.Services.Impl
         private static MediaType ListOf(MediaType media) =>
             media == MediaType.Sms ? MediaType.Sms : media == MediaType.Chat ? MediaType.Chat : MediaType.Message;
 
+        /// <summary>The threads of one list (Sms, Chat or Message), or of all three for Messaging.</summary>
         private List<HistoryEvent> Threads(MediaType list)
         {
             Load();
-            lock (Sync) return _events.Where(e => e is HistoryMessageThread && ListOf(e.MediaType) == list).ToList();
+            lock (Sync) return _events.Where(e => e is HistoryMessageThread && (ListOf(e.MediaType) & list) != 0).ToList();
+        }
+
+        /// <summary>The contact of a one-to-one thread: a kept corporate contact, else a personal one.</summary>
+        private void Resolve(HistoryMessageThread thread)
+        {
+            if (!thread.IsGroup) thread.CorporateContact = ContactService?.CorporateContactFind(thread.Number) ?? ContactService?.ContactFind(thread.Number);
         }
 
         private HistoryMessageThread FindThread(int threadId, MediaType media, bool anyList)
