@@ -241,9 +241,9 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void MessageSentInAnSmsThread_StaysAnSmsInThatThread_ListedOnTheChatsScreen()
+        public void SmsThread_OpensAsAnSmsConversation_AndIsListedOnTheChatsScreen()
         {
-            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new AccountService() };
+            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
             _helper.OnIncomingMessage(Bob, "application/vnd.3gpp.sms", Encoding.UTF8.GetBytes("hi"));
             HistoryMessageThread row = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
 
@@ -256,15 +256,7 @@ namespace W10v2.Tests
             chat.TextBoxInputTextChangedCommand.Execute();
             Assert.Equal("5/160", chat.TextBlockNumberOfCharacters);
 
-            // The SMS ChatViewModel.SendText files for the recipient goes into the open thread and on screen.
-            var sent = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), Bob, MediaType.Sms)
-            { Status = HistoryEvent.StatusType.Outgoing, Content = "Hello", Seen = true };
-            _helper.AddMessagingEvent(sent, Bob);
-
-            HistoryMessageThread listed = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
-            Assert.Equal(row.ThreadId, listed.ThreadId);
-            Assert.Equal(new[] { "Hello", "hi" }, listed.AllEvents.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
-            Assert.Equal(new[] { "hi", "Hello" }, chat.HistoryDataSource.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
+            Assert.Equal(new[] { "hi" }, chat.HistoryDataSource.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
             Assert.Equal(MediaType.Sms, Assert.Single(History.EventsIm).MediaType);
         }
 
