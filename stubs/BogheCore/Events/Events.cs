@@ -66,11 +66,9 @@ namespace BogheCore.Events
         public ContactEventTypes Type { get; }
     }
 
+    /// <summary>An item of a MyObservableCollection changed in place.</summary>
     public class StringEventArgs : EventArgs
     {
-        public StringEventArgs(string value) => Value = value;
-
-        public string Value { get; }
     }
 
     /// <summary>A configuration value was written: folder (or "ACCOUNT"+n section), entry, and the value as set.</summary>

@@ -10,12 +10,12 @@ namespace BogheCore.Model
         public static class ConfFolder
         {
             public const string
-                GENERAL = "GENERAL", GUI = "GUI", APPLICATION = "APPLICATION", ACCOUNT = "ACCOUNT", USER = "USER",
-                License = "License", NETWORK = "NETWORK", GENERAL_SETTINGS = "GENERAL_SETTINGS",
+                GENERAL = "GENERAL", GUI = "GUI", ACCOUNT = "ACCOUNT", USER = "USER",
+                NETWORK = "NETWORK", GENERAL_SETTINGS = "GENERAL_SETTINGS",
                 SIP_MEDIA_SERVICE = "SIP_MEDIA_SERVICE", TSM_SERVICE = "TSM_SERVICE", VPN = "VPN",
                 VPN_MEDIA_SERVICE = "VPN_MEDIA_SERVICE", Sounds = "Sounds", C2DSounds = "C2DSounds";
-            /// <summary>Spelling variants of GUI and GENERAL: the same folders.</summary>
-            public const string Gui = GUI, General = GENERAL;
+            /// <summary>Spelling variant of GENERAL: the same folder.</summary>
+            public const string General = GENERAL;
         }
 
         /// <summary>Entry names; each is stored under its own name.</summary>
@@ -25,24 +25,21 @@ namespace BogheCore.Model
                 ACCOUNT_PASSWORD = "ACCOUNT_PASSWORD", DISPLAY_NAME = "DISPLAY_NAME",
                 CELLULAR_DATA = "CELLULAR_DATA", IDMS_DISPLAY_NAME = "IDMS_DISPLAY_NAME",
                 IDMS_SERVER_SIP_PREFIX = "IDMS_SERVER_SIP_PREFIX", APPLICATION_USER_AGENT = "APPLICATION_USER_AGENT",
-                LANGUAGE = "LANGUAGE", AUTO_LOGIN = "AUTO_LOGIN", DISPLAY_LANGUAGE = "DISPLAY_LANGUAGE",
-                away_timeout = "away_timeout", EXCHANGE_SYNC_HASH = "EXCHANGE_SYNC_HASH",
-                SYNC_WITH_EXCHANGE = "SYNC_WITH_EXCHANGE", EXCHANGE_USERNAME = "EXCHANGE_USERNAME",
-                EXCHANGE_PASSWORD = "EXCHANGE_PASSWORD", ARE_MISSED_EVENTS = "ARE_MISSED_EVENTS",
+                DISPLAY_LANGUAGE = "DISPLAY_LANGUAGE",
+                EXCHANGE_SYNC_HASH = "EXCHANGE_SYNC_HASH",
+                ARE_MISSED_EVENTS = "ARE_MISSED_EVENTS",
                 MISSED_EVENT_TYPES = "MISSED_EVENT_TYPES", masterColumnWidth = "masterColumnWidth",
-                detailColumnWidth = "detailColumnWidth", GUI_CONTACTS_SHOW_AVATARS = "GUI_CONTACTS_SHOW_AVATARS",
-                DEFAULT_ADDRESS_BOOK_SHOW_AVATARS = "DEFAULT_ADDRESS_BOOK_SHOW_AVATARS",
+                detailColumnWidth = "detailColumnWidth", DEFAULT_ADDRESS_BOOK_SHOW_AVATARS = "DEFAULT_ADDRESS_BOOK_SHOW_AVATARS",
                 SavedUserNameExchange = "SavedUserNameExchange", ApplicationVolume = "ApplicationVolume",
                 AddressBookShowAvatars = "AddressBookShowAvatars",
                 AddressBookCallOnDoubleClick = "AddressBookCallOnDoubleClick",
                 ContactsShowAvatars = "ContactsShowAvatars", MinimizeToNotification = "MinimizeToNotification",
                 ExitWithX = "ExitWithX", AutoStart = "AutoStart", AutoLogin = "AutoLogin",
                 StartForeground = "StartForeground", SyncWithExchangeIsChecked = "SyncWithExchangeIsChecked",
-                EnableC2D = "EnableC2D", VideoAlwaysAccept = "VideoAlwaysAccept", Language = "Language",
-                AwayTimeoutDelay = "AwayTimeoutDelay", C2DSelectionIndex = "C2DSelectionIndex",
+                EnableC2D = "EnableC2D", VideoAlwaysAccept = "VideoAlwaysAccept", AwayTimeoutDelay = "AwayTimeoutDelay", C2DSelectionIndex = "C2DSelectionIndex",
                 C2DKeybindingsIndex = "C2DKeybindingsIndex", C2DKeybindingsString = "C2DKeybindingsString",
-                selectedAccount = "selectedAccount", ACCOUNT_CURRENT = "ACCOUNT_CURRENT", wpUsername = "wpUsername",
-                wpPassword = "wpPassword", exchangeEmail = "exchangeEmail", exchangePass = "exchangePass",
+                selectedAccount = "selectedAccount", wpUsername = "wpUsername",
+                wpPassword = "wpPassword", exchangePass = "exchangePass",
                 license = "license", pref_video_size = "pref_video_size", LICENSE_KEY = "LICENSE_KEY",
                 PRESENCE_ENABLED = "PRESENCE_ENABLED", IM_ENABLED = "IM_ENABLED", FT_ENABLED = "FT_ENABLED",
                 FT_MAX_SIZE = "FT_MAX_SIZE", SCREEN_SHARE_ENABLED = "SCREEN_SHARE_ENABLED",
@@ -60,11 +57,7 @@ namespace BogheCore.Model
                 MuteSoundForVoiceWhenBusy = "MuteSoundForVoiceWhenBusy",
                 NewMessagePopupTimeout = "NewMessagePopupTimeout", EnableC2DSounds = "EnableC2DSounds",
                 Ringtone = "Ringtone", NotificationTone = "NotificationTone", presenceState = "presenceState",
-                pref_freetext = "pref_freetext", pbx_noReply = "pbx_noReply",
-                pbx_noReplyTimeout = "pbx_noReplyTimeout", pbx_busy = "pbx_busy",
-                pbx_unconditional = "pbx_unconditional", ACCOUNT_USERNAME = "ACCOUNT_USERNAME",
-                codec_priority = "codec_priority", video_codec_priority = "video_codec_priority",
-                CallControlTerminal = "CallControlTerminal",
+                pref_freetext = "pref_freetext", CallControlTerminal = "CallControlTerminal",
                 ForwardUnconditionalNumber = "ForwardUnconditionalNumber", ForwardBusyNumber = "ForwardBusyNumber",
                 ForwardNoReplyNumber = "ForwardNoReplyNumber", ForwardNoReplyDelay = "ForwardNoReplyDelay",
                 UserName = "UserName", Password = "Password", RegistrarHost = "RegistrarHost",

@@ -25,7 +25,6 @@ namespace BogheCore.Model
         public string Title { get; set; } = string.Empty;
         public string Department { get; set; } = string.Empty;
         public string Company { get; set; } = string.Empty;
-        public string Email { get; set; } = string.Empty;
         /// <summary>Picture as base64 text.</summary>
         public string Avatar { get; set; } = string.Empty;
 
@@ -151,10 +150,6 @@ namespace BogheCore.Model
     /// <summary>An observable collection that can swap its whole content with one reset notification.</summary>
     public class MyObservableCollection<T> : ObservableCollection<T>
     {
-        public MyObservableCollection() { }
-
-        public MyObservableCollection(IEnumerable<T> items) : base(items) { }
-
         /// <summary>Raised when an item's data changed in place (see RaiseItemPropChanged).</summary>
         public event EventHandler<StringEventArgs> onItemPropChanged;
 
@@ -169,7 +164,7 @@ namespace BogheCore.Model
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
-        public void RaiseItemPropChanged(string propertyName) =>
-            onItemPropChanged?.Invoke(this, new StringEventArgs(propertyName));
+        public void RaiseItemPropChanged() =>
+            onItemPropChanged?.Invoke(this, new StringEventArgs());
     }
 }

@@ -47,9 +47,6 @@ namespace BogheCore.Model
             RemoteParty = remoteParty ?? string.Empty;
         }
 
-        /// <summary>Unique id of the record inside the history.</summary>
-        public string Id { get; set; } = Guid.NewGuid().ToString("N");
-
         [XmlIgnore] public StatusType Status { get; set; }
         [XmlIgnore] public MediaType MediaType { get; set; }
 

@@ -50,9 +50,9 @@ namespace BogheCore.Sip
         public InviteState State { get; protected set; }
         public bool IsConnected => State == InviteState.InCall;
 
-        protected void RaiseInvite(InviteEventTypes type, string phrase = null)
+        protected void RaiseInvite(InviteEventTypes type)
         {
-            var args = new InviteEventArgs(Id, type, phrase);
+            var args = new InviteEventArgs(Id, type);
             args.AddExtra("session", this);
             Stack.Service.RaiseInvite(args);
         }
@@ -341,7 +341,7 @@ namespace BogheCore.Sip
 
         private MessagingEventArgs Message(MessagingEventTypes type)
         {
-            var args = new MessagingEventArgs(Id, type);
+            var args = new MessagingEventArgs(type);
             args.AddExtra("from", Stack.PublicIdentity).AddExtra("to", RemoteUri).AddExtra("content-type", LastContentType)
                 .AddExtra("data", Encoding.UTF8.GetBytes(LastContent));
             return args;

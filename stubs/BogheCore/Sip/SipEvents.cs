@@ -44,16 +44,14 @@ namespace BogheCore.Sip.Events
     /// <summary>Call (INVITE) session event. Extras: "session" (MyInviteSession).</summary>
     public class InviteEventArgs : ExtrasEventArgs
     {
-        public InviteEventArgs(long sessionId, InviteEventTypes type, string phrase = null)
+        public InviteEventArgs(long sessionId, InviteEventTypes type)
         {
             SessionId = sessionId;
             Type = type;
-            Phrase = phrase;
         }
 
         public long SessionId { get; }
         public InviteEventTypes Type { get; }
-        public string Phrase { get; }
     }
 
     public enum RegistrationEventTypes
@@ -90,13 +88,8 @@ namespace BogheCore.Sip.Events
     /// <summary>Pager message event. Extras: "from", "to", "content-type" (string), "data" (byte[]).</summary>
     public class MessagingEventArgs : ExtrasEventArgs
     {
-        public MessagingEventArgs(long sessionId, MessagingEventTypes type)
-        {
-            SessionId = sessionId;
-            Type = type;
-        }
+        public MessagingEventArgs(MessagingEventTypes type) => Type = type;
 
-        public long SessionId { get; }
         public MessagingEventTypes Type { get; }
     }
 

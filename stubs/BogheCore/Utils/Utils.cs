@@ -163,37 +163,16 @@ namespace BogheCore.Utils
             if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
             return new CryptoStream(new FileStream(filePath, FileMode.Create, FileAccess.Write), des.CreateEncryptor(), CryptoStreamMode.Write);
         }
-
-        public static string EncryptText(string text, string key)
-        {
-            using (var des = MakeDes(key))
-            {
-                var bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
-                return Convert.ToBase64String(des.CreateEncryptor().TransformFinalBlock(bytes, 0, bytes.Length));
-            }
-        }
-
-        public static string DecryptText(string base64, string key)
-        {
-            using (var des = MakeDes(key))
-            {
-                var bytes = Convert.FromBase64String(base64 ?? string.Empty);
-                return Encoding.UTF8.GetString(des.CreateDecryptor().TransformFinalBlock(bytes, 0, bytes.Length));
-            }
-        }
     }
 
     /// <summary>Short English texts for how long ago something happened.</summary>
     public static class PrettyTime
     {
-        /// <summary>Clock used for "now" (settable for tests).</summary>
-        public static Func<DateTime> Now { get; set; } = () => DateTime.Now;
-
         /// <summary>"just now", "5 minutes ago", "2 hours ago", "yesterday", "3 days ago", or the date; "" for an unset time.</summary>
         public static string GetStringTimeAgo(DateTime time)
         {
             if (time == default(DateTime)) return string.Empty;
-            var span = Now() - time;
+            var span = DateTime.Now - time;
             if (span < TimeSpan.FromMinutes(1)) return "just now";
             if (span < TimeSpan.FromHours(1)) return Plural((int)span.TotalMinutes, "minute") + " ago";
             if (span < TimeSpan.FromDays(1)) return Plural((int)span.TotalHours, "hour") + " ago";
@@ -206,7 +185,7 @@ namespace BogheCore.Utils
         public static string GetStringTimeAgoForMessage(DateTime time)
         {
             var culture = CultureInfo.CurrentCulture;
-            var today = Now().Date;
+            var today = DateTime.Today;
             if (time.Date == today) return time.ToString("t", culture);
             if (time.Date == today.AddDays(-1)) return "Yesterday " + time.ToString("t", culture);
             return time.ToString("g", culture);

@@ -34,8 +34,6 @@ namespace BogheCore.Services.Impl
 
         public ContactService(ServiceManager manager) : base(manager) { }
 
-        public ContactService(string dataFolder) : base(dataFolder) { }
-
         protected override string FileName => ContactsFileName;
 
         public event EventHandler<ContactEventArgs> onContactEvent;
@@ -87,7 +85,7 @@ namespace BogheCore.Services.Impl
             else if ((i = IndexIn(Contacts, contact)) >= 0)
             {
                 if (!ReferenceEquals(_contacts[i], contact)) _contacts[i] = contact;
-                _contacts.RaiseItemPropChanged(nameof(Contact));
+                _contacts.RaiseItemPropChanged();
                 Changed(contact, ContactEventTypes.Modified);
             }
             else return false;

@@ -28,13 +28,9 @@ namespace BogheCore.Services.Impl
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(HistoryStore));
 
         private readonly List<HistoryEvent> _events = new List<HistoryEvent>();
-        private readonly IContactService _contacts;
         private List<MediaType> _missedEventTypes = new List<MediaType>();
 
         public HistoryService(ServiceManager manager) : base(manager) { }
-
-        /// <summary>A service keeping its file in the given folder; callers are resolved against contacts when given.</summary>
-        public HistoryService(string dataFolder, IContactService contacts = null) : base(dataFolder) => _contacts = contacts;
 
         protected override string FileName => HistoryFileName;
 
@@ -54,7 +50,7 @@ namespace BogheCore.Services.Impl
             set => _missedEventTypes = value ?? new List<MediaType>();
         }
 
-        private IContactService ContactService => _contacts ?? Manager?.ContactService;
+        private IContactService ContactService => Manager?.ContactService;
 
         public void AddEvent(HistoryEvent historyEvent)
         {
