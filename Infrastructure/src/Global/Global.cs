@@ -121,15 +121,7 @@ namespace Infrastructure.Global
         private static string ToSipUri(string numberOrUri) => UriUtils.GetValidSipUri(numberOrUri);
 
         /// <summary>The number to call a contact on: the first of work, short work, mobile, short mobile, home, additional 1–5; null for none.</summary>
-        public static string GetNumber(Contact contact)
-        {
-            if (contact == null) return null;
-            return new[]
-            {
-                contact.Work1Phone, contact.Work1PhoneShort, contact.MobilePhone, contact.MobilePhoneShort, contact.HomePhone,
-                contact.Additional1Phone, contact.Additional2Phone, contact.Additional3Phone, contact.Additional4Phone, contact.Additional5Phone
-            }.FirstOrDefault(n => !string.IsNullOrWhiteSpace(n));
-        }
+        public static string GetNumber(Contact contact) => contact?.Numbers().FirstOrDefault(n => !string.IsNullOrWhiteSpace(n));
 
         /// <summary>
         /// The URI with its host replaced by the provisioned registrar (Constants.RegistrarHost): with registrar "reg",

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BogheCore;
 using BogheCore.Model;
+using BogheCore.Utils;
 using Infrastructure.Events;
 
 namespace Infrastructure.Services
@@ -48,17 +50,9 @@ namespace Infrastructure.Services
         /// The storage key of a party: the user part of a SIP/tel URI without parameters, or the number itself;
         /// "sip:1234@host;user=phone" and "tel:1234" both give "1234". Null for an empty text.
         /// </summary>
-        public static string Key(string uriOrNumber)
+        private static string Key(string uriOrNumber)
         {
-            if (string.IsNullOrWhiteSpace(uriOrNumber)) return null;
-            string key = uriOrNumber.Trim();
-            int colon = key.IndexOf(':');
-            if (colon >= 0 && key.Substring(0, colon).Trim().ToLowerInvariant() is string scheme
-                && (scheme == "sip" || scheme == "sips" || scheme == "tel"))
-                key = key.Substring(colon + 1);
-            int cut = key.IndexOfAny(new[] { '@', ';', '?', '>' });
-            if (cut >= 0) key = key.Substring(0, cut);
-            key = key.Trim();
+            string key = UriUtils.GetNumberFromUri(uriOrNumber);
             return key.Length == 0 ? null : key;
         }
 
@@ -72,11 +66,7 @@ namespace Infrastructure.Services
         public PresenceTuple GetPresenceTuple(Contact contact)
         {
             if (contact == null) return null;
-            foreach (string id in new[]
-            {
-                contact.PresenceId, contact.UriStringWork, contact.UriStringWorkShort, contact.UriStringMobile, contact.UriStringMobileShort,
-                contact.Work1Phone, contact.Work1PhoneShort, contact.MobilePhone, contact.MobilePhoneShort
-            })
+            foreach (string id in new[] { contact.PresenceId }.Concat(contact.Uris()).Concat(contact.Numbers()))
             {
                 PresenceTuple tuple = GetPresenceTuple(id);
                 if (tuple != null) return tuple;
