@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BogheCore.Events;
@@ -203,6 +204,40 @@ namespace W10v2.Tests
             Assert.Equal(before + 2, _service.Contacts.Count);
             Assert.Single(_service.Contacts, c => c.DisplayName == first.DisplayName);
             Assert.Equal(new[] { "1/2/False", "2/2/True", "1/2/False", "2/2/True", "1/1/True" }, progress);
+        }
+
+        [Fact]
+        public void ExchangeMailboxesFromTheDataFolderFileSyncIncrementallyEachOnItsOwn()
+        {
+            string mail = Guid.NewGuid().ToString("N") + "@mail.example", other = Guid.NewGuid().ToString("N") + "@mail.example";
+            string bob = "Bob " + Guid.NewGuid(), eve = "Eve " + Guid.NewGuid(), zoe = "Zoe " + Guid.NewGuid();
+            // Written by hand, as README.md describes: no change numbers and no ids yet.
+            File.WriteAllText(Path.Combine(TestEnvironment.DataFolder, ExchangeServer.FileName),
+                "<Mailboxes><Mailbox Mail=\"" + mail + "\" Password=\"secret\">" +
+                "<Item><Contact><DisplayName>" + bob + "</DisplayName><MobilePhone>0911</MobilePhone></Contact></Item>" +
+                "<Item><Contact><DisplayName>" + eve + "</DisplayName></Contact></Item></Mailbox>" +
+                "<Mailbox Mail=\"" + other + "\" Password=\"pw\"><Item><Contact><DisplayName>" + zoe + "</DisplayName></Contact></Item></Mailbox></Mailboxes>");
+            var synced = new List<string>();
+            _service.onExchangeSyncEvent += (s, e) => synced.Add($"{e.ProcessedContacts}/{e.AllContacts}");
+
+            // PersonalContactsViewModel.SyncExchangeContacts: the full fetch first; the state it leaves is what the screen
+            // stores on unload and hands back for the next, incremental sync.
+            _service.GetExchangeContacts(mail, mail, "secret");
+            Assert.Equal("0911", _service.Contacts.Single(c => c.DisplayName == bob).MobilePhone);
+            string stored = ExchangeWebService.Instance.SyncState;
+            _service.SyncExchangeContacts(mail, mail, "secret");
+            var renamed = new Contact { UniqueId = _service.Contacts.Single(c => c.DisplayName == eve).UniqueId, DisplayName = "Renamed " + Guid.NewGuid() };
+            ExchangeServer.PutContact(mail, "secret", renamed);
+            ExchangeWebService.Instance.SyncState = stored;
+            _service.SyncExchangeContacts(mail, mail, "secret");
+            // Another mailbox's state is no state for this one.
+            ExchangeWebService.Instance.SyncState = stored;
+            _service.SyncExchangeContacts(other, other, "pw");
+
+            Assert.Equal(new[] { "1/2", "2/2", "1/1", "1/1" }, synced);
+            Assert.Single(_service.Contacts, c => c.DisplayName == renamed.DisplayName);
+            Assert.DoesNotContain(_service.Contacts, c => c.DisplayName == eve);
+            Assert.Single(_service.Contacts, c => c.DisplayName == zoe);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ using static BogheCore.Model.Configuration;
 
 namespace W10v2.Tests
 {
-    /// <summary>The login module's provisioning (IDMS) sign-in and its cache, the bundled default document, codec ranking and the upgrade check.</summary>
+    /// <summary>The login module's provisioning (IDMS) sign-in and its cache, the bundled default document (the offline sign-in) and its outcome reaching the main view, codec ranking and the upgrade check.</summary>
     public class LoginTests : IDisposable
     {
         private const string Document =
@@ -125,8 +125,10 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void BundledDefault_ProvisionsAWorkingAccount()
+        public void OfflineAutoLogin_BundledDefaultRegisters_AndTheOutcomeReachesTheMainView()
         {
+            // The offline auto-login runs in the login view model's constructor, while the modules start: the bundled
+            // document provisions an account that registers ...
             var doc = new XmlDocument();
             doc.LoadXml(Infrastructure.Properties.Resources.IDMS);
             var codecHelper = new CodecHelper();
@@ -134,6 +136,12 @@ namespace W10v2.Tests
             ISipService sip = Assert.Single(Win32ServiceManager.SharedManager.SipServiceCollection);
             Assert.True(sip.Start("ACCOUNT1") && sip.Register("ACCOUNT1"));
             Assert.Equal("sip:user@127.0.0.1", sip.DefaultIdentity);
+
+            // ... before MainModule subscribes (HideLoadingEvent without error) and App makes the SIP event bridge.
+            var outcomes = new List<string>();
+            _events.GetEvent<HideLoadingEvent>().Subscribe(outcomes.Add, ThreadOption.PublisherThread, true, string.IsNullOrEmpty);
+            new SipEvents(_events, null);
+            Assert.Equal(new[] { string.Empty }, outcomes);
         }
 
         [Theory]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BogheCore;
 using BogheCore.Generated.parsedPBx;
@@ -113,6 +114,23 @@ namespace W10v2.Tests
             Assert.Equal("0603", _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyNumber, string.Empty));
             Assert.Equal(4, _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyDelay, DEFAULT_CALL_FORWARD_NO_REPLY_DELAY));
             _manager.SipServiceCollection = new List<ISipService>();
+        }
+
+        [Fact]
+        public void Ringtone_IsTheSavedChoice()
+        {
+            // The speaker test (SettingsViewModel.AudioPlay) and a ringing call play the sound service's ringtone.
+            var sound = (SoundService)_manager.SoundService;
+            foreach (string choice in new[] { "Digital Phone", "Classic Ring" })
+            {
+                // SettingsViewModel.Save stores the ringtone's display name.
+                _config.Set(ConfFolder.C2DSounds, ConfEntry.Ringtone, choice);
+                var expected = new MemoryStream();
+                var played = new MemoryStream();
+                Infrastructure.Properties.Resources.ResourceManager.GetStream("ringtone_" + choice.Replace(" ", "_")).CopyTo(expected);
+                sound.RingToneSource().CopyTo(played);
+                Assert.Equal(expected.ToArray(), played.ToArray());
+            }
         }
 
         [Theory]

@@ -283,6 +283,9 @@ namespace W10_v2
                 StartWatchdog();
             }
 
+            // Windows restarts the client with /restart after an update or a crash; the login screen then recovers.
+            RestartManager.Register();
+
             // set language
             try
             {

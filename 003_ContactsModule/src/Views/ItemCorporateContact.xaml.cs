@@ -340,6 +340,15 @@ namespace ContactsModule.Views
                 return;
             }
 
+            // With call on double click set, the second press of a double click calls the contact as the call button
+            // does (which also skips the release that follows).
+            if (e.ClickCount == 2 && e.ButtonState == MouseButtonState.Pressed && _configurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.AddressBookCallOnDoubleClick,
+                Configuration.DEFAULT_ADDRESS_BOOK_CALL_ON_DOUBLE_CLICK))
+            {
+                StartCallButton_OnClick(sender, e);
+                return;
+            }
+
             Global._regionManager?.RequestNavigate("ContactsDetailsRegion", "ContactDetails");
             Global._eventAggregator.GetEvent<ChangeContactDetailsEvent>().Publish(_contactValue);
             // Navigate first so the details view exists before the contact is sent and the panel

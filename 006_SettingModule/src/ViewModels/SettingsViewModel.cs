@@ -1337,6 +1337,7 @@ namespace SettingModule.ViewModels
                     // Cancel.
                     AudioDevicesManager.SetDefaultDevice(ComboBoxAudioPlaybackSelectedItem.Value.ToString());
                     currentAudioPlaybackDevice = AudioDevicesManager.GetDefaultMMDevice(EDataFlow.eRender);
+                    AudioDeviceChanged(currentAudioPlaybackDevice.ID);
                 }
             }
             catch
@@ -1377,6 +1378,7 @@ namespace SettingModule.ViewModels
                 {
                     AudioDevicesManager.SetDefaultDevice(ComboBoxAudioRecordingSelectedItem.Value.ToString());
                     currentAudioRecordingDevice = AudioDevicesManager.GetDefaultMMDevice(EDataFlow.eCapture);
+                    AudioDeviceChanged(currentAudioRecordingDevice.ID);
                 }
             }
             catch

@@ -62,6 +62,9 @@ namespace Infrastructure.Global
                 service.onForwardingEvent += OnForwarding;
                 service.onDoNotDisturbEvent += OnDoNotDisturb;
                 service.onPresenceEvent += (s, e) => Win32ServiceManager.SharedManager.PresenceStorageService.SetPresence(e.Uri, e.Status, e.Note, null);
+                // A registration that finished before this bridge existed (the offline auto-login runs while the modules
+                // start, and App makes the bridge after them) is reported now, so it reaches the login screen and MainModule.
+                if (service.IsRegistered) OnRegistration(service, new RegistrationEventArgs(RegistrationEventTypes.Registered, 200, "OK"));
             }
         }
 

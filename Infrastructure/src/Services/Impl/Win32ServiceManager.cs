@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
+using static BogheCore.Model.Configuration;
 
 namespace Infrastructure.Services.Impl
 {
@@ -29,6 +30,10 @@ namespace Infrastructure.Services.Impl
 
         protected Win32ServiceManager()
         {
+            // The ringtone (the speaker test's and a ringing call's) is the one saved on the settings page, read at each ring.
+            ((SoundService)SoundService).RingToneSource = () =>
+                Properties.Resources.ResourceManager.GetStream("ringtone_" + ConfigurationService.Get(ConfFolder.C2DSounds, ConfEntry.Ringtone, DEFAULT_RINGTONE).Replace(" ", "_"))
+                ?? Properties.Resources.ResourceManager.GetStream("ringtone_" + DEFAULT_RINGTONE.Replace(" ", "_"));
         }
 
         public IPresenceStorageService PresenceStorageService { get; } = new PresenceStorageService();

@@ -160,11 +160,12 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Stores every contact of the mailbox.</summary>
+        /// <summary>Stores every contact of the mailbox and moves ExchangeServer.SyncState on to them.</summary>
         public void GetExchangeContacts(string user, string mail, string password)
         {
-            string none = null;
-            ImportExchange(mail, password, ref none);
+            string state = null;
+            ImportExchange(mail, password, ref state);
+            ExchangeServer.SyncState = state ?? ExchangeServer.SyncState;
         }
 
         /// <summary>Stores the mailbox's changes since ExchangeServer.SyncState and moves that state on.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Exchange server behind the contact service, written for this project: no server can be had, so it serves the mailboxes it is given.
+// Stand-in for the Exchange server behind the contact service, written for this project: no server can be had, so it serves the mailboxes kept in exchange.xml in the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,51 +9,107 @@ using BogheCore.Model;
 namespace BogheCore.Services.Impl
 {
     /// <summary>
-    /// The contacts folders of Exchange mailboxes. Each contact put in gets the next change number; a sync state is
-    /// the last change number a client has taken ("" or null: none yet, so every contact is new to it).
+    /// The contacts folders of Exchange mailboxes, kept in FileName in the data folder (its shape: README.md) and read
+    /// again for every request. Each contact put in gets its mailbox's next change number; a sync state names a mailbox
+    /// and the last change number a client has taken from it ("", null or another mailbox's state: none yet, so every
+    /// contact is new to it).
     /// </summary>
     public static class ExchangeServer
     {
+        public const string FileName = "exchange.xml";
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(Contact));
-        private static readonly Dictionary<string, Mailbox> Mailboxes = new Dictionary<string, Mailbox>(StringComparer.OrdinalIgnoreCase);
-        private static int _lastChange;
+        private static readonly XmlSerializer FileSerializer = new XmlSerializer(typeof(List<Mailbox>), new XmlRootAttribute("Mailboxes"));
+        private static readonly object Lock = new object();
 
         /// <summary>The client's incremental-sync state (Infrastructure.Exchange.ExchangeWebService.SyncState).</summary>
         public static string SyncState { get; set; }
+
+        private static string FilePath => Path.Combine(ServiceManager.SharedManager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath, FileName);
 
         /// <summary>Puts a copy of the contact into the mailbox (made with this password when new), replacing the one with its UniqueId.</summary>
         public static void PutContact(string mail, string password, Contact contact)
         {
             if (string.IsNullOrEmpty(contact.UniqueId)) contact.UniqueId = Guid.NewGuid().ToString("N");
-            var text = new StringWriter();
-            Serializer.Serialize(text, contact);
-            lock (Mailboxes)
+            lock (Lock)
             {
-                if (!Mailboxes.TryGetValue(mail, out var box)) Mailboxes[mail] = box = new Mailbox { Password = password };
-                box.Items[contact.UniqueId] = new KeyValuePair<int, string>(++_lastChange, text.ToString());
+                var mailboxes = Read();
+                var box = mailboxes.FirstOrDefault(b => string.Equals(b.Mail, mail, StringComparison.OrdinalIgnoreCase));
+                if (box == null) mailboxes.Add(box = new Mailbox { Mail = mail, Password = password });
+                box.Items.RemoveAll(i => i.Contact.UniqueId == contact.UniqueId);
+                box.Items.Add(new Item { Change = ++box.LastChange, Contact = Copy(contact) });
+                Write(mailboxes);
             }
         }
 
         /// <summary>
-        /// Copies of the contacts changed after syncState, oldest change first, with syncState moved on to the last of
-        /// them; null when the mailbox does not exist or the password is wrong.
+        /// Copies of the contacts changed after syncState, oldest change first, with syncState moved on to the mailbox's
+        /// last change; null when the mailbox does not exist or the password is wrong.
         /// </summary>
         public static List<Contact> GetContacts(string mail, string password, ref string syncState)
         {
-            lock (Mailboxes)
+            lock (Lock)
             {
-                if (mail == null || !Mailboxes.TryGetValue(mail, out var box) || box.Password != password) return null;
-                int.TryParse(syncState, out var taken);
-                var changed = box.Items.Values.Where(i => i.Key > taken).OrderBy(i => i.Key).ToList();
-                if (changed.Count > 0) syncState = changed.Last().Key.ToString();
-                return changed.Select(i => (Contact)Serializer.Deserialize(new StringReader(i.Value))).ToList();
+                var box = mail == null ? null : Read().FirstOrDefault(b => string.Equals(b.Mail, mail, StringComparison.OrdinalIgnoreCase));
+                if (box == null || box.Password != password) return null;
+                var taken = 0;
+                if (syncState != null && syncState.StartsWith(mail + "/", StringComparison.OrdinalIgnoreCase)) int.TryParse(syncState.Substring(mail.Length + 1), out taken);
+                syncState = mail + "/" + box.LastChange;
+                return box.Items.Where(i => i.Change > taken).OrderBy(i => i.Change).Select(i => Copy(i.Contact)).ToList();
             }
         }
 
-        private class Mailbox
+        /// <summary>The file's mailboxes (none when it is missing or unreadable); entries written without a change number or UniqueId get them, and the file is written back.</summary>
+        private static List<Mailbox> Read()
         {
-            public string Password;
-            public readonly Dictionary<string, KeyValuePair<int, string>> Items = new Dictionary<string, KeyValuePair<int, string>>();
+            List<Mailbox> mailboxes;
+            try { using (var stream = File.OpenRead(FilePath)) mailboxes = (List<Mailbox>)FileSerializer.Deserialize(stream); }
+            catch (Exception) { return new List<Mailbox>(); }
+            var given = false;
+            foreach (var box in mailboxes)
+            {
+                box.LastChange = box.Items.Select(i => i.Change).Concat(new[] { box.LastChange }).Max();
+                foreach (var item in box.Items.Where(i => i.Change <= 0 || string.IsNullOrEmpty(i.Contact.UniqueId)))
+                {
+                    if (string.IsNullOrEmpty(item.Contact.UniqueId)) item.Contact.UniqueId = Guid.NewGuid().ToString("N");
+                    item.Change = ++box.LastChange;
+                    given = true;
+                }
+            }
+            if (given) Write(mailboxes);
+            return mailboxes;
+        }
+
+        private static void Write(List<Mailbox> mailboxes)
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                using (var stream = File.Create(FilePath)) FileSerializer.Serialize(stream, mailboxes);
+            }
+            catch (Exception) { } // not written: the mailboxes are served as read
+        }
+
+        private static Contact Copy(Contact contact)
+        {
+            var text = new StringWriter();
+            Serializer.Serialize(text, contact);
+            return (Contact)Serializer.Deserialize(new StringReader(text.ToString()));
+        }
+
+        /// <summary>A mailbox of the file.</summary>
+        public class Mailbox
+        {
+            [XmlAttribute] public string Mail;
+            [XmlAttribute] public string Password;
+            [XmlAttribute] public int LastChange;
+            [XmlElement("Item")] public List<Item> Items = new List<Item>();
+        }
+
+        /// <summary>A contact of a mailbox with the change number it was last put in with.</summary>
+        public class Item
+        {
+            [XmlAttribute] public int Change;
+            public Contact Contact;
         }
     }
 }
