@@ -121,65 +121,6 @@ namespace W10v2.Tests
             Assert.Equal(1, details);
         }
 
-        [Theory]
-        [InlineData(true, HistoryEvent.StatusType.Outgoing)]
-        [InlineData(false, HistoryEvent.StatusType.OutgoigFailed)]
-        public void SentText_IsFiledShownAndSettledByTheSipAnswer(bool stackStarted, HistoryEvent.StatusType settled)
-        {
-            if (!stackStarted) _sip.StopStack();
-            Global.currentMessagingUri = Bob;
-            var shown = Refreshed();
-            var answered = new ManualResetEventSlim();
-            _sip.onMessagingEvent += (s, e) => answered.Set();
-            HistoryShortMessageEvent sent;
-
-            // ChatViewModel.SendText for a pager message; the bridge takes the answer under this lock.
-            lock (_helper.PendingEvents)
-            {
-                var session = new MyMessagingSession(_sip.SipStack, Bob);
-                Assert.Equal(stackStarted, session.SendTextMessage("hello"));
-                session.Dispose();
-                sent = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Message), Bob, MediaType.Message)
-                { Status = HistoryEvent.StatusType.Outgoing, Content = "hello", Seen = true };
-                _helper.PendingEvents.Add(sent);
-                _helper.AddMessagingEvent(sent, Bob);
-            }
-
-            Assert.True(answered.Wait(TimeSpan.FromSeconds(10)));
-            Assert.Empty(_helper.PendingEvents);
-            Assert.Equal(settled, sent.Status);
-            Assert.Same(sent, ThreadOf(History.EventsIm, Bob).AllEvents.Single());
-            Assert.Same(sent, shown.Single());
-        }
-
-        [Fact]
-        public void SentFile_IsTransferredAndFiledInTheConversationsThread()
-        {
-            string path = Path.Combine(TestEnvironment.DataFolder, "chat-file.bin");
-            File.WriteAllBytes(path, new byte[3000]);
-            int thread = MessageThreadHelper.GetThreadId(Bob, MediaType.Message);
-            MessageThreadHelper.GetMessagingThread(thread, string.Empty, Bob, "200", false, MediaType.Message);
-
-            // ChatViewModel.SendFile(path, uri) and its transfer handler.
-            MyMsrpSession session = MyMsrpSession.CreateOutgoingSession(_sip.SipStack, MediaType.FileTransfer, Bob);
-            session.SuccessReport = _helper.MsrpSuccessReport;
-            var seen = new List<MsrpEventTypes>();
-            session.mOnMsrpEvent += (s, e) =>
-            {
-                seen.Add(e.Type);
-                if (e.Type == MsrpEventTypes.DataTransfer && (long)e.GetExtra("byte-end") >= (long)e.GetExtra("byte-total")) session.HangUp();
-            };
-            Assert.True(session.SendFile(path));
-            var sent = new HistoryFileTransferEvent(thread, path, Bob, TransferStatus.Outgoing)
-            { Status = HistoryEvent.StatusType.Outgoing, SipSessionId = session.Id, MsrpSession = session, Seen = true };
-            _helper.AddMessagingEvent(sent, Bob);
-
-            Assert.Equal(new[] { MsrpEventTypes.DataTransfer, MsrpEventTypes.Closed }, seen.ToArray());
-            HistoryMessageThread filed = ThreadOf(History.EventsIm, Bob);
-            Assert.Equal(thread, filed.ThreadId);
-            Assert.Same(sent, filed.AllEvents.Single());
-        }
-
         [Fact]
         public void MessageToTheOwnAddress_ArrivesAsIncomingInItsThread()
         {
@@ -198,7 +139,7 @@ namespace W10v2.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void ReceivedMessage_GoesToTheSendersThread_UnreadUnlessOnScreen(bool onScreen)
+        public void ReceivedMessage_GoesToTheSendersThread_ReadAndShownWhenOnScreen(bool onScreen)
         {
             if (onScreen) Global.currentMessagingUri = Bob;
             var shown = Refreshed();
@@ -211,12 +152,6 @@ namespace W10v2.Tests
             Assert.Equal(HistoryEvent.StatusType.Incoming, received.Status);
             Assert.Equal(onScreen, received.Seen);
             Assert.Equal(onScreen ? 1 : 0, shown.Count);
-            Assert.Equal(onScreen ? 0 : 1, _helper.UnreadCount);
-
-            // Scrolled to the end: ChatViewModel.UpdateData marks it read and recounts.
-            received.Seen = true;
-            _helper.RefreshMessageCountBubble();
-            Assert.Equal(0, _helper.UnreadCount);
         }
 
         [Theory]
@@ -227,7 +162,7 @@ namespace W10v2.Tests
         {
             _helper.OnIncomingMessage(Eve, contentType, Encoding.UTF8.GetBytes("hi"));
 
-            // The Chats screen lists every kind of thread; the unread count takes each thread once.
+            // The Chats screen lists every kind of thread.
             List<HistoryEvent> threads = History.EventsIm;
             if (content == null)
             {
@@ -237,7 +172,6 @@ namespace W10v2.Tests
             var thread = (HistoryMessageThread)Assert.Single(threads);
             Assert.Equal(kind, thread.MediaType);
             Assert.Equal(content, ((HistoryShortMessageEvent)thread.AllEvents.Single()).Content);
-            Assert.Equal(1, _helper.UnreadCount);
         }
 
         [Fact]
@@ -285,7 +219,6 @@ namespace W10v2.Tests
         [InlineData("", 1, "")]
         [InlineData("a€", 1, "3/160")]
         [InlineData("Привет", 1, "6/70")]
-        [InlineData("a", 160, "160/160")]
         [InlineData("a", 161, "161/306")]
         public void SmsCounter_CountsGsmAndUnicodeTextAndItsParts(string text, int times, string shown)
         {

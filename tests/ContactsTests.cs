@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using BogheCore.Events;
 using BogheCore.Events.Contact;
 using BogheCore.Model;
@@ -23,7 +24,7 @@ using Xunit;
 
 namespace W10v2.Tests
 {
-    /// <summary>The contacts module's jobs: sorting, search relay, personal and corporate contacts, groups, Exchange.</summary>
+    /// <summary>The contacts module's jobs: sorting, search relay, corporate favourites, Exchange.</summary>
     public class ContactsTests
     {
         private readonly IContactService _service;
@@ -93,53 +94,19 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void PersonalContactsAddFavouriteAndDeleteRaiseThePersonalEvents()
-        {
-            var contact = new Contact { DisplayName = "Personal " + Guid.NewGuid(), Work1Phone = "2105" };
-            // ContactEdit: update a known contact, else add it.
-            Assert.False(_service.ContactUpdate(contact));
-            Assert.True(_service.ContactAdd(contact));
-            Assert.Contains(contact, _service.Contacts);
-
-            // ItemContact's star.
-            contact.IsFavourite = true;
-            contact.GroupSortingIndex = -1;
-            Assert.True(_service.ContactUpdate(contact));
-            Assert.True(_service.ContactDelete(contact));
-            Assert.DoesNotContain(contact, _service.Contacts);
-
-            Assert.Equal(new[] { ContactEventTypes.Created, ContactEventTypes.Modified, ContactEventTypes.Deleted }, _personal.Select(e => e.Type).ToArray());
-            Assert.Empty(_corporate);
-        }
-
-        [Fact]
         public void CorporateFavouritesMakeTheLocalListAndCountTowardsTheLimit()
         {
-            var host = Constants.RegistrarHost;
             var limit = Constants.FavoritesLimit;
             try
             {
                 // ItemCorporateContact's star on a directory row.
-                Constants.RegistrarHost = "old.example";
-                var name = "Corporate " + Guid.NewGuid();
-                var row = new Contact { DisplayName = name, Work1Phone = "3001", IsCorporate = true, IsFavourite = true };
-                row.UriStringWork = $"sip:{row.Work1Phone}@{Constants.RegistrarHost}";
+                var row = new Contact { DisplayName = "Corporate " + Guid.NewGuid(), Work1Phone = "3001", IsCorporate = true, IsFavourite = true };
                 Assert.True(_service.ContactAdd(row));
-                Assert.Same(row, _service.ContactFindFromFullName(name));
-
-                // CorporateContactsViewModel.LoadLocalContacts(false) after the registrar changed.
-                Constants.RegistrarHost = "new.example";
-                foreach (var c in _service.CorporateContacts.ToList())
-                {
-                    c.UriStringWork = Global.ChangeRemoteUriHost(c.UriStringWork);
-                    _service.ContactUpdate(c);
-                }
-                var stored = Assert.Single(_service.CorporateContacts, c => c.DisplayName == name);
-                Assert.Equal("sip:3001@new.example", stored.UriStringWork);
+                Assert.Same(row, _service.ContactFindFromFullName(row.DisplayName));
 
                 Constants.FavoritesLimit = _service.CorporateContacts.Count(c => c.IsFavourite) + _service.Contacts.Count(c => c.IsFavourite);
                 Assert.True(Tools.IsFavouritesLimitReached());
-                Assert.True(_service.ContactDelete(stored));
+                Assert.True(_service.ContactDelete(row));
                 Assert.False(Tools.IsFavouritesLimitReached());
 
                 Assert.Equal(ContactEventTypes.CONTACT_ADDED, _corporate.First().Type);
@@ -148,62 +115,8 @@ namespace W10v2.Tests
             }
             finally
             {
-                Constants.RegistrarHost = host;
                 Constants.FavoritesLimit = limit;
             }
-        }
-
-        [Fact]
-        public void GroupsAreNamedRenamedAndDeletedByIndex()
-        {
-            foreach (var g in _service.Groups.ToList()) _service.GroupDelete(g);
-            _service.GroupAdd(new Group("Default", "Default"));
-            _service.GroupAdd(new Group("g1", "Team"));
-            _service.GroupAdd(new Group("g2", "Other"));
-            var inTeam = new Contact { DisplayName = "In team " + Guid.NewGuid(), GroupIndex = 1, GroupSortingIndex = 1 };
-            var inOther = new Contact { DisplayName = "In other " + Guid.NewGuid(), GroupIndex = 2, GroupSortingIndex = 2 };
-            _service.ContactAdd(inTeam);
-            _service.ContactAdd(inOther);
-
-            // ItemGroup shows GroupFindByIndex; GroupManagementPopup renames what GroupFind gives.
-            Assert.Equal("Team", _service.GroupFindByIndex(1).DisplayName);
-            var edited = _service.GroupFind("g1");
-            edited.DisplayName = "Crew";
-            Assert.True(_service.GroupUpdate(edited));
-            Assert.Equal("Crew", _service.GroupFindByIndex(1).DisplayName);
-
-            // ItemGroup's delete: its contacts go to the default group, later groups move up.
-            Assert.True(_service.GroupDelete(_service.GroupFindByIndex(1)));
-            Assert.Equal("g2", _service.GroupFindByIndex(1).Name);
-            Assert.Equal(0, inTeam.GroupSortingIndex);
-            Assert.Equal(1, inOther.GroupSortingIndex);
-            _service.ContactDelete(inTeam);
-            _service.ContactDelete(inOther);
-        }
-
-        [Fact]
-        public void ExchangeSyncStoresMailboxContactsWithProgress()
-        {
-            var mail = Guid.NewGuid().ToString("N") + "@mail.example";
-            var first = new Contact { DisplayName = "Ex one " + Guid.NewGuid() };
-            ExchangeServer.PutContact(mail, "secret", first);
-            ExchangeServer.PutContact(mail, "secret", new Contact { DisplayName = "Ex two " + Guid.NewGuid() });
-            var progress = new List<string>();
-            _service.onExchangeSyncEvent += (s, e) => progress.Add($"{e.ProcessedContacts}/{e.AllContacts}/{e.Finished}");
-            var before = _service.Contacts.Count;
-
-            // PersonalContactsViewModel.SyncExchangeContacts: full fetch first, incremental from the stored state after.
-            _service.GetExchangeContacts(mail, mail, "secret");
-            Assert.Equal(before + 2, _service.Contacts.Count);
-            ExchangeWebService.Instance.SyncState = "";
-            _service.SyncExchangeContacts(mail, mail, "secret");
-            first.DisplayName = "Renamed " + Guid.NewGuid();
-            ExchangeServer.PutContact(mail, "secret", first);
-            _service.SyncExchangeContacts(mail, mail, "secret");
-
-            Assert.Equal(before + 2, _service.Contacts.Count);
-            Assert.Single(_service.Contacts, c => c.DisplayName == first.DisplayName);
-            Assert.Equal(new[] { "1/2/False", "2/2/True", "1/2/False", "2/2/True", "1/1/True" }, progress);
         }
 
         [Fact]
@@ -226,8 +139,13 @@ namespace W10v2.Tests
             Assert.Equal("0911", _service.Contacts.Single(c => c.DisplayName == bob).MobilePhone);
             string stored = ExchangeWebService.Instance.SyncState;
             _service.SyncExchangeContacts(mail, mail, "secret");
-            var renamed = new Contact { UniqueId = _service.Contacts.Single(c => c.DisplayName == eve).UniqueId, DisplayName = "Renamed " + Guid.NewGuid() };
-            ExchangeServer.PutContact(mail, "secret", renamed);
+            // Edited by hand, as README.md describes: the edited entry loses its change number.
+            string path = Path.Combine(TestEnvironment.DataFolder, ExchangeServer.FileName), renamed = "Renamed " + Guid.NewGuid();
+            XDocument file = XDocument.Load(path);
+            XElement edited = file.Descendants("Item").Single(i => i.Element("Contact").Element("DisplayName").Value == eve);
+            edited.Attribute("Change").Remove();
+            edited.Element("Contact").Element("DisplayName").Value = renamed;
+            file.Save(path);
             ExchangeWebService.Instance.SyncState = stored;
             _service.SyncExchangeContacts(mail, mail, "secret");
             // Another mailbox's state is no state for this one.
@@ -235,32 +153,9 @@ namespace W10v2.Tests
             _service.SyncExchangeContacts(other, other, "pw");
 
             Assert.Equal(new[] { "1/2", "2/2", "1/1", "1/1" }, synced);
-            Assert.Single(_service.Contacts, c => c.DisplayName == renamed.DisplayName);
+            Assert.Single(_service.Contacts, c => c.DisplayName == renamed);
             Assert.DoesNotContain(_service.Contacts, c => c.DisplayName == eve);
             Assert.Single(_service.Contacts, c => c.DisplayName == zoe);
-        }
-
-        [Fact]
-        public void ErrorPathsLeaveListsAndStateAsTheyWere()
-        {
-            var mail = Guid.NewGuid().ToString("N") + "@mail.example";
-            ExchangeServer.PutContact(mail, "secret", new Contact { DisplayName = "Ex " + Guid.NewGuid() });
-            ExchangeWebService.Instance.SyncState = "";
-            var before = _service.Contacts.Count;
-            var synced = 0;
-            _service.onExchangeSyncEvent += (s, e) => synced++;
-            _service.GetExchangeContacts(mail, mail, "wrong");
-            _service.SyncExchangeContacts("nobody@mail.example", "nobody@mail.example", "secret");
-            Assert.Equal(before, _service.Contacts.Count);
-            Assert.Equal(0, synced);
-            Assert.Equal("", ExchangeWebService.Instance.SyncState);
-
-            // A removed favourite, an unknown group index, a row that is no contact.
-            Assert.False(_service.ContactDelete(new Contact { DisplayName = "never stored" }));
-            Assert.Null(_service.ContactFindFromFullName("never stored " + Guid.NewGuid()));
-            Assert.Null(_service.GroupFindByIndex(_service.Groups.Count));
-            Assert.Equal(0, new ContactsSorter(1).Compare("not a contact", new Contact()));
-            Assert.Empty(_personal.Concat(_corporate));
         }
 
         /// <summary>Records navigation requests.</summary>

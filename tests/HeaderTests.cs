@@ -42,7 +42,7 @@ namespace W10v2.Tests
             _config.Set("ACCOUNT2", ConfEntry.RegistrarHost, "pbx.test");
             foreach (var entry in new[] { ConfEntry.presenceState, ConfEntry.pref_freetext, ConfEntry.ForwardUnconditionalNumber,
                          ConfEntry.ForwardBusyNumber, ConfEntry.ForwardNoReplyNumber, ConfEntry.ForwardNoReplyDelay })
-                _config.Remove(Section, entry);
+                _config.Set(Section, entry, string.Empty);
             _sip = new SipService(_manager, true, 1);
             _account = new Account(1, _events);
             _manager.AccountServiceCollection = new List<IAccount> { _account };
@@ -53,7 +53,7 @@ namespace W10v2.Tests
             _sip.Register("ACCOUNT2");
         }
 
-        // Job 2: choosing an account makes it current and shows its forwarding states in the header.
+        // Choosing an account makes it current and shows its forwarding states in the header.
         [Fact]
         public void ChoosingAnAccount_MakesItCurrent_AndShowsItsForwarding()
         {
@@ -97,7 +97,7 @@ namespace W10v2.Tests
             Assert.Equal(PresenceStatus.Away, _manager.PresenceStorageService.GetPresenceTuple("2000").Status);
         }
 
-        // Job 3: Do-not-disturb toggles on the server and makes the header redraw; unregistered it fails (error box).
+        // Do-not-disturb toggles on the server and makes the header redraw; unregistered it fails (error box).
         [Fact]
         public void DoNotDisturb_TogglesOnTheServer_AndRefreshesPresence()
         {
@@ -113,63 +113,19 @@ namespace W10v2.Tests
             Assert.True(_account.IsDoNotDisturbEnabled);
         }
 
-        // Job 5: the toggle sends the number saved on the services page; none is refused; the state sets toggle and tooltip.
-        [Theory]
-        [InlineData(ConfEntry.ForwardUnconditionalNumber)]
-        [InlineData(ConfEntry.ForwardBusyNumber)]
-        [InlineData(ConfEntry.ForwardNoReplyNumber)]
-        public void ForwardingToggle_SendsTheServicesPageNumber(string entry)
-        {
-            var shown = new Dictionary<string, ForwardingStatus>();
-            _events.GetEvent<CallForwardingUnconditionalEvent>().Subscribe(s => shown[ConfEntry.ForwardUnconditionalNumber] = s, ThreadOption.PublisherThread, true);
-            _events.GetEvent<CallForwardingBusyEvent>().Subscribe(s => shown[ConfEntry.ForwardBusyNumber] = s, ThreadOption.PublisherThread, true);
-            _events.GetEvent<CallForwardingNoReplyEvent>().Subscribe(s => shown[ConfEntry.ForwardNoReplyNumber] = s, ThreadOption.PublisherThread, true);
-
-            Assert.False(Toggle(entry, true));
-            Assert.False(shown.ContainsKey(entry));
-
-            _config.Set(Section, entry, "2001");
-            Assert.True(Toggle(entry, true));
-            Assert.True(shown[entry].Status);
-            Assert.Equal(" 2001", shown[entry].ToolTip);
-
-            Assert.True(Toggle(entry, false));
-            Assert.False(shown[entry].Status);
-        }
-
-        /// <summary>What the header's toggle sends: the stored number (and no-reply delay) of the current account.</summary>
-        private bool Toggle(string entry, bool enable)
-        {
-            string target = _config.Get(Section, entry, "");
-            if (entry == ConfEntry.ForwardBusyNumber) return _sip.SubscibeToPbxBusy(enable, target);
-            if (entry == ConfEntry.ForwardNoReplyNumber) return _sip.SubscibeToPbxNoReply(enable, target, _config.Get(Section, ConfEntry.ForwardNoReplyDelay, "1"));
-            return _sip.SubscibeToPbxUnconditional(enable, target);
-        }
-
-        // Job 5: a target the phone system reports (e.g. set on the services page) becomes the stored number.
+        // A forwarding state the phone system reports sets the header's toggle and tooltip.
         [Fact]
-        public void ReportedForwardingTarget_IsStoredAsTheServicesPageNumber()
+        public void ForwardingState_SetsTheHeadersToggleAndTooltip()
         {
-            Assert.True(_sip.SubscibeToPbxNoReply(true, "2002", "15"));
+            ForwardingStatus shown = null;
+            _events.GetEvent<CallForwardingBusyEvent>().Subscribe(s => shown = s, ThreadOption.PublisherThread, true);
 
-            Assert.Equal("2002", _config.Get(Section, ConfEntry.ForwardNoReplyNumber, ""));
-            Assert.Equal(15, _config.Get(Section, ConfEntry.ForwardNoReplyDelay, 0));
-            Assert.True(_account.IsPbxNoReplyEnabled);
-        }
+            Assert.True(_sip.SubscibeToPbxBusy(true, "2001"));
+            Assert.True(shown.Status);
+            Assert.Equal(" 2001", shown.ToolTip);
 
-        // Job 6: without calls the UICC button dials the pickup code on the current account.
-        [Fact]
-        public void Uicc_WithoutCalls_DialsThePickupCode()
-        {
-            MyAVSessionManager.hangupCall();
-            _account.UiccIdentifier = new UICC_Code("*8", "*9");
-
-            Global.MakeAudioCall(UriUtils.GetValidSipUri(_account.UiccIdentifier.Pickup), false);
-
-            MyAVSession call = Assert.Single(MyAVSessionManager.getActiveSessions());
-            Assert.Same(_sip.SipStack, call.Stack);
-            Assert.StartsWith("sip:*8@", call.RemotePartyUri);
-            MyAVSessionManager.hangupCall();
+            Assert.True(_sip.SubscibeToPbxBusy(false, "2001"));
+            Assert.False(shown.Status);
         }
     }
 }

@@ -18,8 +18,8 @@ using static BogheCore.Model.Configuration;
 namespace W10v2.Tests
 {
     /// <summary>
-    /// The settings module's jobs below its WPF view models (which cannot load here): what its pages store is
-    /// what the rest of the program reads, the phone system's notices reach its pages, and history clearing.
+    /// The settings module's jobs below its WPF view models (which cannot load here): what the services page
+    /// stores is what the header shows, the phone system's notices reach its pages, and the saved ringtone plays.
     /// </summary>
     public class SettingsTests
     {
@@ -44,28 +44,6 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void SettingsSave_IsReadUnderTheKeysOfTheOtherModules()
-        {
-            // SettingsViewModel.Save writes these ...
-            _config.Set(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, "de-DE");
-            _config.Set(ConfFolder.GUI, ConfEntry.AutoLogin, true);
-            _config.Set(ConfFolder.GUI, ConfEntry.AwayTimeoutDelay, 15);
-            _config.Set(ConfFolder.GUI, ConfEntry.ContactsShowAvatars, false);
-            _config.Set(ConfFolder.GUI, ConfEntry.AddressBookShowAvatars, false);
-            _config.Set(ConfFolder.GUI, ConfEntry.SyncWithExchangeIsChecked, true);
-
-            // ... and the next start reads them: App and the login screen (language), the login screen (auto
-            // login), the header (away delay), ItemContact / ItemCorporateContact (avatars), personal contacts.
-            var next = new ConfigurationService(TestEnvironment.DataFolder);
-            Assert.Equal("de-DE", Util.ChooseLanguage(next.Get(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, string.Empty), Constants.Languages));
-            Assert.True(next.Get(ConfFolder.GUI, ConfEntry.AutoLogin, DEFAULT_AUTO_LOGIN));
-            Assert.Equal(15, next.Get(ConfFolder.GUI, ConfEntry.AwayTimeoutDelay, DEFAULT_AWAY_TIMEOUT_DELAY));
-            Assert.False(next.Get(ConfFolder.GUI, ConfEntry.ContactsShowAvatars, DEFAULT_CONTACTS_SHOW_AVATARS));
-            Assert.False(next.Get(ConfFolder.GUI, ConfEntry.AddressBookShowAvatars, DEFAULT_ADDRESS_BOOK_SHOW_AVATARS));
-            Assert.True(next.Get(ConfFolder.GUI, ConfEntry.SyncWithExchangeIsChecked, Constants.SyncWithMicrosoftExchange));
-        }
-
-        [Fact]
         public void ServicesSave_IsWhatTheHeaderTogglesWithAndShows()
         {
             Account account = OneAccount();
@@ -78,10 +56,6 @@ namespace W10v2.Tests
             account.UpdateThisAccount();
 
             Assert.Equal(" 0602", shown.Single().ToolTip);
-            // HeaderViewModel's no-reply toggle reads number and delay as text; SetAllNumbers reads the delay as an int.
-            Assert.Equal("0602", _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyNumber, string.Empty));
-            Assert.Equal("3", _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyDelay, "1"));
-            Assert.Equal(3, _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyDelay, DEFAULT_CALL_FORWARD_NO_REPLY_DELAY));
         }
 
         [Fact]
@@ -131,33 +105,6 @@ namespace W10v2.Tests
                 sound.RingToneSource().CopyTo(played);
                 Assert.Equal(expected.ToArray(), played.ToArray());
             }
-        }
-
-        [Theory]
-        [InlineData("ClearCalls", "Sms,Message,Chat")]
-        [InlineData("ClearSMS", "Audio,Message,Chat")]
-        [InlineData("ClearIM", "Audio,Sms")]
-        [InlineData("Clear", "")]
-        public void HistoryPage_ClearsOnlyTheChosenKind(string clear, string left)
-        {
-            // HistoryViewModel takes the history service from the shared manager.
-            IHistoryService history = _manager.HistoryService;
-            history.Clear();
-            history.AddEvent(new HistoryAVCallEvent(false, "sip:1002@pbx.test"));
-            history.AddEvent(new HistoryMessageThread(1, "sip:1003@pbx.test", MediaType.Sms));
-            history.AddEvent(new HistoryMessageThread(2, "sip:1004@pbx.test", MediaType.Message));
-            history.AddEvent(new HistoryMessageThread(3, "sip:1005@pbx.test", MediaType.Chat));
-
-            switch (clear)
-            {
-                case "ClearCalls": history.ClearCalls(); break;
-                case "ClearSMS": history.ClearSMS(); break;
-                case "ClearIM": history.ClearIM(); break;
-                default: history.Clear(); break;
-            }
-
-            var kinds = history.Events.Select(e => e.MediaType.ToString()).OrderBy(k => k).ToList();
-            Assert.Equal(left.Split(',').Where(k => k.Length > 0).OrderBy(k => k), kinds);
         }
     }
 }

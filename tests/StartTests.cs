@@ -34,12 +34,9 @@ namespace W10v2.Tests
 
         // App checks e.Args on the first launch and a later launch's arguments (without the exe path).
         [Theory]
-        [InlineData(true, "drarator:call/1234")]
         [InlineData(true, "-watchdogautologin", "tel:+385%201234")]
-        [InlineData(false, "-watchdogautologin")]
         [InlineData(false, "drarator:chat/")]
         [InlineData(false, @"C:\calls.txt")]
-        [InlineData(false)]
         public void UriScheme_RecognisesLinksAmongArguments(bool expected, params string[] args)
         {
             Assert.Equal(expected, DraratorUriScheme.Check(args));

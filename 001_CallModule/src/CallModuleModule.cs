@@ -85,7 +85,7 @@ namespace CallModule
         /// <summary>
         /// Rings, unless the presence is Busy and the settings mute calls then, and asks the user. Declining
         /// hangs up; a call never answered is recorded as missed. A video call is answered with video as
-        /// VideoAlwaysAccept says: 0 always, 1 after asking, otherwise never.
+        /// VideoAlwaysAccept says: 0 after asking, 1 always, otherwise never.
         /// </summary>
         private void AskToAnswer(MyAVSession session)
         {
@@ -103,11 +103,11 @@ namespace CallModule
                 int video = config.Get(ConfFolder.GUI, ConfEntry.VideoAlwaysAccept, 0);
                 if (!answer.Confirmed)
                     session.HangUpCall();
-                else if ((session.MediaType & MediaType.Video) != 0 && video == 1)
+                else if ((session.MediaType & MediaType.Video) != 0 && video == 0)
                     IncomingCallRequest.Raise(new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.MakeVideoCall, Content = session.RemotePartyDisplayName },
                         withVideo => Answer(session, withVideo.Confirmed));
                 else
-                    Answer(session, video == 0);
+                    Answer(session, video == 1);
             });
         }
 

@@ -9,7 +9,8 @@ namespace Infrastructure.Services
     /// <summary>The small window in the screen's corner that announces a new message; a click opens the conversation.</summary>
     internal static class MessagePopup
     {
-        // Kept as object so the class loads where WPF is missing (tests under Mono); only the methods touch WPF.
+        // The open window and its closing timer, typed as object so that loading the class needs no WPF type;
+        // only the methods touch WPF.
         private static object _window;
         private static object _timer;
 

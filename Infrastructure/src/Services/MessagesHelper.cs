@@ -19,7 +19,7 @@ namespace Infrastructure.Services
 {
     /// <summary>
     /// Puts sent and received messages into their threads in the history, refreshes the conversation on
-    /// screen (RefreshMessage), counts unread messages, and announces a message that arrives for a
+    /// screen (RefreshMessage), and announces a message that arrives for a
     /// conversation not on screen (a sound and a small popup that opens it); one for the conversation on screen
     /// gets the sound.
     /// </summary>
@@ -44,10 +44,6 @@ namespace Infrastructure.Services
         public bool MsrpFailureReport { get; set; } = true;
         public bool MsrpOmaFinalDeliveryReport { get; set; }
 
-        /// <summary>Unread incoming messages in all threads (see RefreshMessageCountBubble).</summary>
-        public int UnreadCount { get; private set; }
-        public event EventHandler UnreadCountChanged;
-
         /// <summary>
         /// Files a message (short message or file transfer) into its thread (evt.ThreadId and kind), creating
         /// the thread for <paramref name="remoteUri"/> if needed, and saves it. If that conversation is on screen
@@ -71,7 +67,6 @@ namespace Infrastructure.Services
             {
                 if (!onScreen) Announce(thread, evt);
                 else PlayNotification(_applicationActive);
-                RefreshMessageCountBubble();
             }
         }
 
@@ -100,22 +95,9 @@ namespace Infrastructure.Services
             AddMessagingEvent(evt, from);
         }
 
-        /// <summary>Recounts unread incoming messages in all threads and raises UnreadCountChanged when the count changed. Any thread may call it.</summary>
+        /// <summary>The unread-messages bubble: no view of this client shows an unread count, so there is nothing to refresh.</summary>
         public void RefreshMessageCountBubble()
         {
-            IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-            // EventsIm holds every message thread (instant message, SMS and chat).
-            int count = CountUnread(history?.EventsIm);
-            if (count == UnreadCount) return;
-            UnreadCount = count;
-            UnreadCountChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        public static int CountUnread(IEnumerable<HistoryEvent> threads)
-        {
-            if (threads == null) return 0;
-            return threads.ToList().OfType<HistoryMessageThread>()
-                .Sum(t => t.AllEvents.ToList().Count(e => e != null && !e.Seen && (e.Status & HistoryEvent.StatusType.Incoming) != 0));
         }
 
         /// <summary>Closes the new-message popup if it is open.</summary>

@@ -41,8 +41,6 @@ namespace BogheCore.Services
     {
         T Get<T>(string folder, string entry, T defaultValue);
         bool Set<T>(string folder, string entry, T value);
-        /// <summary>Removes an entry; true when it existed.</summary>
-        bool Remove(string folder, string entry);
         /// <summary>Path of a file in the data folder; "" gives the folder itself (ending in a separator).</summary>
         string GetFullPath(string fileName);
         event EventHandler<ConfigurationEventArgs> onConfigurationEvent;

@@ -65,19 +65,6 @@ namespace BogheCore.Services.Impl
             return saved;
         }
 
-        public bool Remove(string folder, string entry)
-        {
-            Load();
-            bool removed;
-            lock (Sync) removed = folder != null && entry != null && _folders.TryGetValue(folder, out var e) && e.Remove(entry);
-            if (removed)
-            {
-                Save();
-                Raise(onConfigurationEvent, new ConfigurationEventArgs(folder, entry, null));
-            }
-            return removed;
-        }
-
         public string GetFullPath(string fileName)
         {
             Directory.CreateDirectory(DataFolder);

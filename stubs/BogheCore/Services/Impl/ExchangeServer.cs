@@ -10,7 +10,7 @@ namespace BogheCore.Services.Impl
 {
     /// <summary>
     /// The contacts folders of Exchange mailboxes, kept in FileName in the data folder (its shape: README.md) and read
-    /// again for every request. Each contact put in gets its mailbox's next change number; a sync state names a mailbox
+    /// again for every request. Each contact written in without a change number gets its mailbox's next one; a sync state names a mailbox
     /// and the last change number a client has taken from it ("", null or another mailbox's state: none yet, so every
     /// contact is new to it).
     /// </summary>
@@ -25,21 +25,6 @@ namespace BogheCore.Services.Impl
         public static string SyncState { get; set; }
 
         private static string FilePath => Path.Combine(ServiceManager.SharedManager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath, FileName);
-
-        /// <summary>Puts a copy of the contact into the mailbox (made with this password when new), replacing the one with its UniqueId.</summary>
-        public static void PutContact(string mail, string password, Contact contact)
-        {
-            if (string.IsNullOrEmpty(contact.UniqueId)) contact.UniqueId = Guid.NewGuid().ToString("N");
-            lock (Lock)
-            {
-                var mailboxes = Read();
-                var box = mailboxes.FirstOrDefault(b => string.Equals(b.Mail, mail, StringComparison.OrdinalIgnoreCase));
-                if (box == null) mailboxes.Add(box = new Mailbox { Mail = mail, Password = password });
-                box.Items.RemoveAll(i => i.Contact.UniqueId == contact.UniqueId);
-                box.Items.Add(new Item { Change = ++box.LastChange, Contact = Copy(contact) });
-                Write(mailboxes);
-            }
-        }
 
         /// <summary>
         /// Copies of the contacts changed after syncState, oldest change first, with syncState moved on to the mailbox's
