@@ -22,9 +22,6 @@ namespace BogheCore.Services.Impl
 
         public ConfigurationService(ServiceManager manager) : base(manager) { }
 
-        /// <summary>A service keeping its file in the given folder.</summary>
-        public ConfigurationService(string dataFolder) : base(dataFolder) { }
-
         protected override string FileName => ConfigurationFileName;
 
         public event EventHandler<ConfigurationEventArgs> onConfigurationEvent;

@@ -117,18 +117,15 @@ namespace BogheCore.Services.Impl
     public abstract class LocalService
     {
         private readonly ServiceManager _manager;
-        private readonly string _folder;
         protected readonly object Sync = new object();
         private bool _loaded;
 
         protected LocalService(ServiceManager manager) => _manager = manager;
 
-        protected LocalService(string folder) => _folder = folder;
-
         protected ServiceManager Manager => _manager;
 
         /// <summary>The data folder.</summary>
-        public string DataFolder => _folder ?? _manager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath;
+        public string DataFolder => _manager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath;
 
         protected abstract string FileName { get; }
 

@@ -12,33 +12,27 @@ namespace BogheCore.Services.Impl
 
         /// <summary>Gives the ringtone as a wave stream.</summary>
         public Func<Stream> RingToneSource { get; set; }
-        public bool IsRingTonePlaying { get; private set; }
-        public bool IsSamplePlaying { get; private set; }
 
         public virtual void PlayRingTone(bool loop)
         {
             StopRingTone();
             _ringTone = Play(RingToneSource?.Invoke(), loop);
-            IsRingTonePlaying = _ringTone != null;
         }
 
         public virtual void StopRingTone()
         {
             Stop(ref _ringTone);
-            IsRingTonePlaying = false;
         }
 
         public virtual void PlaySample(Stream sound)
         {
             StopSample();
             _sample = Play(sound, false);
-            IsSamplePlaying = _sample != null;
         }
 
         public virtual void StopSample()
         {
             Stop(ref _sample);
-            IsSamplePlaying = false;
         }
 
         private static SoundPlayer Play(Stream sound, bool loop)
