@@ -1,7 +1,6 @@
 // Hand-written designer class for Properties/Resources.resx (public: LoginModule, SettingModule and the application read it).
 using System.ComponentModel;
 using System.Globalization;
-using System.IO;
 using System.Resources;
 
 namespace Infrastructure.Properties
@@ -43,10 +42,5 @@ namespace Infrastructure.Properties
 
         /// <summary>"Built yyyy-MM-dd HH:mm UTC", written at build time.</summary>
         public static string BuildDate => ResourceManager.GetString("BuildDate", resourceCulture)?.Trim();
-
-        public static UnmanagedMemoryStream ringtone_Classic_Ring => ResourceManager.GetStream("ringtone_Classic_Ring", resourceCulture);
-        public static UnmanagedMemoryStream ringtone_Digital_Phone => ResourceManager.GetStream("ringtone_Digital_Phone", resourceCulture);
-        public static UnmanagedMemoryStream notification_Classic_Notification => ResourceManager.GetStream("notification_Classic_Notification", resourceCulture);
-        public static UnmanagedMemoryStream notification_Soft_Bell => ResourceManager.GetStream("notification_Soft_Bell", resourceCulture);
     }
 }

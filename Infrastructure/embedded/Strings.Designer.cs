@@ -275,39 +275,6 @@ namespace Infrastructure.embedded
         /// <summary>"Ask every time"</summary>
         public static string Ask => ResourceManager.GetString("Ask", resourceCulture);
 
-        /// <summary>"Audio call"</summary>
-        public static string AudioSettings => ResourceManager.GetString("AudioSettings", resourceCulture);
-
-        /// <summary>"Video call"</summary>
-        public static string VideoSettings => ResourceManager.GetString("VideoSettings", resourceCulture);
-
-        /// <summary>"Call from desk phone"</summary>
-        public static string Remote => ResourceManager.GetString("Remote", resourceCulture);
-
-        /// <summary>"Press Shift twice"</summary>
-        public static string C2D2Shift => ResourceManager.GetString("C2D2Shift", resourceCulture);
-
-        /// <summary>"Press Tab twice"</summary>
-        public static string C2D2Tab => ResourceManager.GetString("C2D2Tab", resourceCulture);
-
-        /// <summary>"Press Ctrl twice"</summary>
-        public static string C2D2Control => ResourceManager.GetString("C2D2Control", resourceCulture);
-
-        /// <summary>"Custom"</summary>
-        public static string Custom => ResourceManager.GetString("Custom", resourceCulture);
-
-        /// <summary>"English"</summary>
-        public static string ScreenHome_MenuOptionsLanguage_en_US => ResourceManager.GetString("ScreenHome_MenuOptionsLanguage_en_US", resourceCulture);
-
-        /// <summary>"Deutsch"</summary>
-        public static string ScreenHome_MenuOptionsLanguage_de_DE => ResourceManager.GetString("ScreenHome_MenuOptionsLanguage_de_DE", resourceCulture);
-
-        /// <summary>"Français"</summary>
-        public static string ScreenHome_MenuOptionsLanguage_fr_FR => ResourceManager.GetString("ScreenHome_MenuOptionsLanguage_fr_FR", resourceCulture);
-
-        /// <summary>"Hrvatski"</summary>
-        public static string ScreenHome_MenuOptionsLanguage_hr_HR => ResourceManager.GetString("ScreenHome_MenuOptionsLanguage_hr_HR", resourceCulture);
-
         /// <summary>"Today"</summary>
         public static string Today => ResourceManager.GetString("Today", resourceCulture);
 
