@@ -44,6 +44,10 @@ namespace W10v2.Tests
             Constants.RegistrarHost = "pbx.test";
             manager.HistoryService.Clear();
             _module = _module ?? new CallModuleModule(null, _events);
+            // Busy with calls muted then (a settings-page option): incoming calls ring silently, since the wave player
+            // of Mono has no sound device here and keeps a thread busy for each sound it is given.
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.presenceState, PresenceStatus.Busy.ToString());
+            manager.ConfigurationService.Set(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenBusy, true);
         }
 
         public void Dispose()

@@ -54,6 +54,10 @@ namespace W10v2.Tests
             manager.HistoryService.Clear();
             _helper = new MessagesHelper(_events);
             new SipEvents(_events, _helper);
+            // Busy with messages muted then (a settings-page option): no new-message sound, since the wave player of
+            // Mono has no sound device here and keeps a thread busy for each sound it is given.
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.presenceState, PresenceStatus.Busy.ToString());
+            manager.ConfigurationService.Set(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, true);
         }
 
         public void Dispose()
