@@ -17,7 +17,6 @@ namespace BogheCore.Services.Impl
     public static class ExchangeServer
     {
         public const string FileName = "exchange.xml";
-        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(Contact));
         private static readonly XmlSerializer FileSerializer = new XmlSerializer(typeof(List<Mailbox>), new XmlRootAttribute("Mailboxes"));
         private static readonly object Lock = new object();
 
@@ -27,7 +26,7 @@ namespace BogheCore.Services.Impl
         private static string FilePath => Path.Combine(ServiceManager.SharedManager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath, FileName);
 
         /// <summary>
-        /// Copies of the contacts changed after syncState, oldest change first, with syncState moved on to the mailbox's
+        /// The contacts changed after syncState (read afresh from the file), oldest change first, with syncState moved on to the mailbox's
         /// last change; null when the mailbox does not exist or the password is wrong.
         /// </summary>
         public static List<Contact> GetContacts(string mail, string password, ref string syncState)
@@ -39,7 +38,7 @@ namespace BogheCore.Services.Impl
                 var taken = 0;
                 if (syncState != null && syncState.StartsWith(mail + "/", StringComparison.OrdinalIgnoreCase)) int.TryParse(syncState.Substring(mail.Length + 1), out taken);
                 syncState = mail + "/" + box.LastChange;
-                return box.Items.Where(i => i.Change > taken).OrderBy(i => i.Change).Select(i => Copy(i.Contact)).ToList();
+                return box.Items.Where(i => i.Change > taken).OrderBy(i => i.Change).Select(i => i.Contact).ToList();
             }
         }
 
@@ -72,13 +71,6 @@ namespace BogheCore.Services.Impl
                 using (var stream = File.Create(FilePath)) FileSerializer.Serialize(stream, mailboxes);
             }
             catch (Exception) { } // not written: the mailboxes are served as read
-        }
-
-        private static Contact Copy(Contact contact)
-        {
-            var text = new StringWriter();
-            Serializer.Serialize(text, contact);
-            return (Contact)Serializer.Deserialize(new StringReader(text.ToString()));
         }
 
         /// <summary>A mailbox of the file.</summary>
