@@ -91,8 +91,7 @@ namespace CallModule
         {
             IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
             ISoundService sound = Win32ServiceManager.SharedManager.SoundService;
-            bool busy = config.Get("ACCOUNT" + (Global.SipAccountNumber + 1), ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()) == PresenceStatus.Busy.ToString();
-            if (!busy || !config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenBusy, DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_BUSY))
+            if (!Global.IsBusy || !config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenBusy, DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_BUSY))
             {
                 sound.PlayRingTone(true);
             }

@@ -42,5 +42,9 @@ namespace Infrastructure.Properties
 
         /// <summary>"Built yyyy-MM-dd HH:mm UTC", written at build time.</summary>
         public static string BuildDate => ResourceManager.GetString("BuildDate", resourceCulture)?.Trim();
+
+        /// <summary>The sound prefix + name, "_" standing for each space of the name; else the one of defaultName.</summary>
+        internal static System.IO.Stream GetSound(string prefix, string name, string defaultName) =>
+            ResourceManager.GetStream(prefix + (name ?? string.Empty).Replace(" ", "_")) ?? ResourceManager.GetStream(prefix + defaultName.Replace(" ", "_"));
     }
 }

@@ -63,12 +63,8 @@ namespace CallModule.Views
         /// <summary>Opens an SMS thread of the history in the chat screen.</summary>
         private void SmsThread_Click(object sender, MouseButtonEventArgs e)
         {
-            if (!((sender as FrameworkElement)?.DataContext is HistoryMessageThread thread)) return;
-            Global._regionManager?.RequestNavigate("ContentRegion", "ChatMain");
-            Global._regionManager?.RequestNavigate("ChatContent", "Chat");
-            _eventAggregator.GetEvent<OpenMessagesEvent>().Publish(new MessagesData(thread.ThreadId, thread.ThreadName, StringUtils.GetListFromString(thread.ThreadUris), thread.MediaType));
-            _eventAggregator.GetEvent<ChatDetailsOpenCloseEvent>().Publish(1);
-            _eventAggregator.GetEvent<SelectedMenu>().Publish(4);
+            if ((sender as FrameworkElement)?.DataContext is HistoryMessageThread thread)
+                Global.OpenMessages(new MessagesData(thread.ThreadId, thread.ThreadName, StringUtils.GetListFromString(thread.ThreadUris), thread.MediaType));
         }
 
         /// <summary>

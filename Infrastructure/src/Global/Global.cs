@@ -111,12 +111,23 @@ namespace Infrastructure.Global
                 .Select(ToSipUri).Where(u => !string.IsNullOrEmpty(u)).Distinct().ToList();
             if (uris.Count == 0 || _eventAggregator == null) return;
             int threadId = MessageThreadHelper.GetThreadId(StringUtils.GetStringFromList(uris), MediaType.Message);
+            OpenMessages(new MessagesData(threadId, string.Empty, uris, MediaType.Message));
+        }
+
+        /// <summary>Opens a conversation in the chat screen.</summary>
+        public static void OpenMessages(MessagesData messages)
+        {
             _regionManager?.RequestNavigate("ContentRegion", "ChatMain");
             _regionManager?.RequestNavigate("ChatContent", "Chat");
-            _eventAggregator.GetEvent<OpenMessagesEvent>().Publish(new MessagesData(threadId, string.Empty, uris, MediaType.Message));
-            _eventAggregator.GetEvent<ChatDetailsOpenCloseEvent>().Publish(1);
-            _eventAggregator.GetEvent<SelectedMenu>().Publish(4);
+            _eventAggregator?.GetEvent<OpenMessagesEvent>().Publish(messages);
+            _eventAggregator?.GetEvent<ChatDetailsOpenCloseEvent>().Publish(1);
+            _eventAggregator?.GetEvent<SelectedMenu>().Publish(4);
         }
+
+        /// <summary>Whether the presence stored for the current account is Busy.</summary>
+        public static bool IsBusy =>
+            Manager.ConfigurationService.Get("ACCOUNT" + (SipAccountNumber + 1), Configuration.ConfEntry.presenceState, Configuration.DEFAULT_RCS_STATUS.ToString())
+            == PresenceStatus.Busy.ToString();
 
         private static string ToSipUri(string numberOrUri) => UriUtils.GetValidSipUri(numberOrUri);
 

@@ -118,13 +118,7 @@ namespace Infrastructure.Services
                 .Get(ConfFolder.Sounds, ConfEntry.NewMessagePopupTimeout, DEFAULT_NEW_MESSAGE_POPUP_TIMEOUT) ?? DEFAULT_NEW_MESSAGE_POPUP_TIMEOUT;
             try
             {
-                MessagePopup.Show(string.Format(embedded.Strings.NewMessageFrom, sender), text, seconds, () =>
-                {
-                    Global.Global._regionManager?.RequestNavigate("ContentRegion", "ChatMain");
-                    Global.Global._regionManager?.RequestNavigate("ChatContent", "Chat");
-                    _eventAggregator?.GetEvent<OpenMessagesEvent>().Publish(messages);
-                    _eventAggregator?.GetEvent<ChatDetailsOpenCloseEvent>().Publish(1);
-                });
+                MessagePopup.Show(string.Format(embedded.Strings.NewMessageFrom, sender), text, seconds, () => Global.Global.OpenMessages(messages));
             }
             catch (Exception ex)
             {
@@ -143,11 +137,8 @@ namespace Infrastructure.Services
                 if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenOnThePhone, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_ON_THE_PHONE)
                     && MyAVSessionManager.getNumberOfActiveSessions() > 0) return;
                 if (viewing && config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenViewing, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_VIEWING)) return;
-                if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY)
-                    && config.Get("ACCOUNT" + (Global.Global.SipAccountNumber + 1), ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()) == PresenceStatus.Busy.ToString()) return;
-                string tone = config.Get(ConfFolder.C2DSounds, ConfEntry.NotificationTone, DEFAULT_NOTIFICATION_TONE);
-                Stream sound = Properties.Resources.ResourceManager.GetStream("notification_" + (tone ?? string.Empty).Replace(" ", "_"))
-                               ?? Properties.Resources.ResourceManager.GetStream("notification_" + DEFAULT_NOTIFICATION_TONE.Replace(" ", "_"));
+                if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY) && Global.Global.IsBusy) return;
+                Stream sound = Properties.Resources.GetSound("notification_", config.Get(ConfFolder.C2DSounds, ConfEntry.NotificationTone, DEFAULT_NOTIFICATION_TONE), DEFAULT_NOTIFICATION_TONE);
                 if (sound != null) manager.SoundService.PlaySample(sound);
             }
             catch (Exception ex)

@@ -32,8 +32,7 @@ namespace Infrastructure.Services.Impl
         {
             // The ringtone (the speaker test's and a ringing call's) is the one saved on the settings page, read at each ring.
             ((SoundService)SoundService).RingToneSource = () =>
-                Properties.Resources.ResourceManager.GetStream("ringtone_" + ConfigurationService.Get(ConfFolder.C2DSounds, ConfEntry.Ringtone, DEFAULT_RINGTONE).Replace(" ", "_"))
-                ?? Properties.Resources.ResourceManager.GetStream("ringtone_" + DEFAULT_RINGTONE.Replace(" ", "_"));
+                Properties.Resources.GetSound("ringtone_", ConfigurationService.Get(ConfFolder.C2DSounds, ConfEntry.Ringtone, DEFAULT_RINGTONE), DEFAULT_RINGTONE);
         }
 
         public IPresenceStorageService PresenceStorageService { get; } = new PresenceStorageService();
