@@ -7,6 +7,7 @@ using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using BogheCore.Sip;
+using BogheCore.Utils;
 using CallModule;
 using CallModule.Model;
 using CallModule.ViewModels;
@@ -131,7 +132,48 @@ namespace W10v2.Tests
 
             Assert.True(menu.HasMissedCalls);
             Assert.True(Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.ARE_MISSED_EVENTS, false));
-            Assert.Equal("AudioVideo", Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, string.Empty));
+            Assert.Equal("Audio", Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, string.Empty));
+        }
+
+        [Fact]
+        public void CallBetweenOwnAccounts_TransferredToAThird_ReachesTheThird()
+        {
+            Win32ServiceManager manager = Win32ServiceManager.SharedManager;
+            var accounts = new List<ISipService>(manager.SipServiceCollection);
+            foreach (string user in new[] { "200", "300" })
+            {
+                string section = "ACCOUNT" + (accounts.Count + 1);
+                manager.ConfigurationService.Set(section, ConfEntry.UserName, user);
+                manager.ConfigurationService.Set(section, ConfEntry.RegistrarHost, "pbx.test");
+                var sip = new SipService(manager, true, accounts.Count);
+                sip.Register(section);
+                accounts.Add(sip);
+            }
+            manager.SipServiceCollection = accounts;
+            var asked = new List<MyAVSession>();
+            EventHandler<InteractionRequestedEventArgs> view = (s, e) =>
+            {
+                var question = (IncomingCallConfirmation)e.Context;
+                asked.Add((MyAVSession)question.Session);
+                question.Confirmed = true;
+                e.Callback();
+            };
+            CallModuleModule.IncomingCallRequest.Raised += view;
+            try
+            {
+                Global.MakeAudioCall("200", false);
+                // As the call window's transfer button does, on the call the second account answered.
+                Assert.True(asked.Single().TransferCall(UriUtils.GetValidSipUri("300")));
+            }
+            finally
+            {
+                CallModuleModule.IncomingCallRequest.Raised -= view;
+            }
+
+            MyAVSession third = asked.Last();
+            Assert.Same(accounts[2].SipStack, third.Stack);
+            Assert.Equal("sip:100@pbx.test", third.RemotePartyUri);
+            Assert.Equal(2, MyAVSessionManager.getActiveSessions().Count(s => s.IsConnected));
         }
 
         [Fact]

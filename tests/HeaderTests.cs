@@ -97,6 +97,25 @@ namespace W10v2.Tests
             Assert.Equal(PresenceStatus.Away, _manager.PresenceStorageService.GetPresenceTuple("2000").Status);
         }
 
+        // A presence picked while the account was logged out reaches a watcher (another account) once it registers.
+        [Fact]
+        public void PresenceStoredBeforeLogin_IsSeenByAWatcher_OnceTheAccountRegisters()
+        {
+            _config.Set("ACCOUNT3", ConfEntry.UserName, "2001");
+            _config.Set("ACCOUNT3", ConfEntry.RegistrarHost, "pbx.test");
+            var watcher = new SipService(_manager, true, 2);
+            _manager.SipServiceCollection = new List<ISipService> { _sip, watcher };
+            Assert.True(watcher.Register("ACCOUNT3"));
+            _account.PresenceEnabled = true;
+            _sip.StopStack();
+            _config.Set(Section, ConfEntry.presenceState, PresenceStatus.Away.ToString());
+            watcher.ManageNumbersSubscription(new List<string> { "sip:2000@pbx.test" }, true);
+            _manager.PresenceStorageService.Clear();
+
+            Assert.True(_sip.Start("ACCOUNT2") && _sip.Register("ACCOUNT2"));
+            Assert.Equal(PresenceStatus.Away, _manager.PresenceStorageService.GetPresenceTuple("2000")?.Status);
+        }
+
         // Do-not-disturb toggles on the server and makes the header redraw; unregistered it fails (error box).
         [Fact]
         public void DoNotDisturb_TogglesOnTheServer_AndRefreshesPresence()

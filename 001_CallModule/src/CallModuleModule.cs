@@ -84,8 +84,7 @@ namespace CallModule
 
         /// <summary>
         /// Rings, unless the presence is Busy and the settings mute calls then, and asks the user. Declining
-        /// hangs up; a call never answered is recorded as missed. A video call is answered with video as
-        /// VideoAlwaysAccept says: 0 after asking, 1 always, otherwise never.
+        /// hangs up; a call never answered is recorded as missed.
         /// </summary>
         private void AskToAnswer(MyAVSession session)
         {
@@ -98,16 +97,35 @@ namespace CallModule
             var question = new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.Incoming, Content = session.RemotePartyDisplayName };
             IncomingCallRequest.Raise(question, answer =>
             {
-                sound.StopRingTone();
-                int video = config.Get(ConfFolder.GUI, ConfEntry.VideoAlwaysAccept, 0);
                 if (!answer.Confirmed)
+                {
+                    sound.StopRingTone();
                     session.HangUpCall();
-                else if ((session.MediaType & MediaType.Video) != 0 && video == 0)
-                    IncomingCallRequest.Raise(new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.MakeVideoCall, Content = session.RemotePartyDisplayName },
-                        withVideo => Answer(session, withVideo.Confirmed));
+                }
                 else
-                    Answer(session, video == 1);
+                {
+                    AnswerCall(session);
+                }
             });
+        }
+
+        /// <summary>
+        /// Answers a ringing call (the incoming-call question and the call window's answer button). A video call
+        /// is answered with video as VideoAlwaysAccept says: 0 after asking, 1 always, otherwise never.
+        /// </summary>
+        internal static void AnswerCall(MyAVSession session)
+        {
+            Win32ServiceManager.SharedManager.SoundService.StopRingTone();
+            int video = Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.VideoAlwaysAccept, 0);
+            if ((session.MediaType & MediaType.Video) != 0 && video == 0)
+            {
+                IncomingCallRequest.Raise(new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.MakeVideoCall, Content = session.RemotePartyDisplayName },
+                    withVideo => Answer(session, withVideo.Confirmed));
+            }
+            else
+            {
+                Answer(session, video == 1);
+            }
         }
 
         /// <summary>Answers the call and shows it in the call window.</summary>

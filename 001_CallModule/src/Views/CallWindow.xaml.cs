@@ -87,10 +87,13 @@ namespace CallModule.Views
             ShowStatus();
         }
 
-        /// <summary>Answers the ringing call, with its video.</summary>
+        /// <summary>Answers the ringing call as the incoming-call question does.</summary>
         private void ButtonCallOrAnswer_Click(object sender, RoutedEventArgs e)
         {
-            _session?.AcceptCall(true);
+            if (_session != null)
+            {
+                CallModuleModule.AnswerCall(_session);
+            }
         }
 
         /// <summary>Transfers the call to a number picked from the contacts.</summary>

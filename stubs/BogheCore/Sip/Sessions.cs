@@ -118,11 +118,15 @@ namespace BogheCore.Sip
             session.RaiseInvite(InviteEventTypes.Incoming);
         }
 
-        /// <summary>Answers a ringing call, without its video when withVideo is false.</summary>
+        /// <summary>Answers a ringing call; when withVideo is false the call is audio only at both ends.</summary>
         public bool AcceptCall(bool withVideo)
         {
             if (State != InviteState.Incoming) return false;
-            if (!withVideo) MediaType &= ~MediaType.Video;
+            if (!withVideo)
+            {
+                DropVideo();
+                _peer?.DropVideo();
+            }
             Connect();
             if (_peer?.State == InviteState.InProgress) _peer.Connect();
             return true;
@@ -141,11 +145,20 @@ namespace BogheCore.Sip
             return true;
         }
 
-        /// <summary>Hands the call over to remoteUri (blind transfer): the far end is referred there and this call ends.</summary>
+        /// <summary>
+        /// Hands the call over to remoteUri (blind transfer): the far end is referred there and this call ends; a far
+        /// end that is an account of this process then calls remoteUri.
+        /// </summary>
         public bool TransferCall(string remoteUri)
         {
             if (!IsConnected || string.IsNullOrEmpty(remoteUri)) return false;
-            return End(HistoryEvent.StatusType.Rejected);
+            MyAVSession transferred = _peer;
+            End(HistoryEvent.StatusType.Rejected);
+            if (transferred != null)
+            {
+                MakeCall(transferred.Stack, remoteUri, transferred.MediaType);
+            }
+            return true;
         }
 
         public bool ResumeCall() => SetHold(false);
@@ -164,6 +177,13 @@ namespace BogheCore.Sip
             State = InviteState.InCall;
             AvHistoryEvent.StartTime = AvHistoryEvent.EndTime = DateTime.Now;
             RaiseInvite(InviteEventTypes.Connected);
+        }
+
+        /// <summary>Makes this end of the call, and its history row, audio only.</summary>
+        private void DropVideo()
+        {
+            MediaType &= ~MediaType.Video;
+            AvHistoryEvent.MediaType = MediaType;
         }
 
         private bool End(HistoryEvent.StatusType ifNeverAnswered)

@@ -93,7 +93,10 @@ namespace BogheCore.Services.Impl
                     if (historyEvent.Status == HistoryEvent.StatusType.Missed)
                     {
                         AreMissedEvents = true;
-                        if (!_missedEventTypes.Contains(MediaType.AudioVideo)) _missedEventTypes.Add(MediaType.AudioVideo);
+                        if (!_missedEventTypes.Contains(historyEvent.MediaType))
+                        {
+                            _missedEventTypes.Add(historyEvent.MediaType);
+                        }
                         Manager?.ConfigurationService.Set(ConfFolder.GUI, ConfEntry.ARE_MISSED_EVENTS, true);
                         Manager?.ConfigurationService.Set(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, StringUtils.GetStringFromMediaTypeList(_missedEventTypes));
                     }

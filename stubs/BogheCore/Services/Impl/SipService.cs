@@ -24,6 +24,8 @@ namespace BogheCore.Services.Impl
         private readonly ServiceManager _manager;
         private readonly HashSet<string> _subscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> _unsubscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The URIs subscribed to as the corporate list.</summary>
+        private List<string> _corporate = new List<string>();
 
         public SipService(ServiceManager manager, bool active, int accountIndex)
         {
@@ -58,6 +60,16 @@ namespace BogheCore.Services.Impl
         internal IHistoryService HistoryService => Manager?.HistoryService;
         internal IContactService ContactService => Manager?.ContactService;
         private string Section => AccountSection ?? "ACCOUNT" + (AccNum + 1);
+        /// <summary>The account of this service (the manager's lists are index-parallel); null when it has none.</summary>
+        private IAccount Account
+        {
+            get
+            {
+                var index = Manager?.SipServiceCollection?.IndexOf(this) ?? -1;
+                var accounts = Manager?.AccountServiceCollection;
+                return accounts != null && index >= 0 && index < accounts.Count ? accounts[index] : null;
+            }
+        }
         /// <summary>Section the client keeps the account's presence and mood in: "ACCOUNT" + (position in the manager's list + 1).</summary>
         private string PresenceSection { get { var i = Manager?.SipServiceCollection?.IndexOf(this) ?? -1; return i >= 0 ? "ACCOUNT" + (i + 1) : Section; } }
 
@@ -91,6 +103,10 @@ namespace BogheCore.Services.Impl
             }
             IsRegistered = true;
             RaiseRegistration(RegistrationEventTypes.Registered, 200, "OK");
+            if (Account?.PresenceEnabled == true)
+            {
+                PresencePublish(false);
+            }
             ResubscribeAllUnsubscribed();
             return true;
         }
@@ -156,8 +172,15 @@ namespace BogheCore.Services.Impl
             NotifyCurrent(added);
         }
 
-        /// <summary>The corporate directory's presence list: no directory server stands behind this stack, so nothing is notified from it.</summary>
-        public void SubscribeToCorporate(bool subscribe) { }
+        /// <summary>The corporate presence list, which is the accounts registered in this process: subscribes to each of them, or ends those subscriptions.</summary>
+        public void SubscribeToCorporate(bool subscribe)
+        {
+            if (subscribe)
+            {
+                _corporate = Manager?.SipServiceCollection?.OfType<SipService>().Where(s => s.IsRegistered).Select(s => s.DefaultIdentity).ToList() ?? new List<string>();
+            }
+            ManageNumbersSubscription(_corporate, subscribe);
+        }
 
         public void UnsubscribeAll()
         {
