@@ -264,9 +264,10 @@ namespace BogheCore.Services.Impl
         private bool Forward(string type, bool enable, string target, string delay, Action<IAccount> setFlag)
         {
             if (!IsRegistered || (enable && string.IsNullOrEmpty(target))) return false;
-            var index = Manager?.SipServiceCollection?.IndexOf(this) ?? -1;
-            var accounts = Manager?.AccountServiceCollection;
-            if (accounts != null && index >= 0 && index < accounts.Count && accounts[index] != null) setFlag(accounts[index]);
+            if (Account != null)
+            {
+                setFlag(Account);
+            }
             Raise(onForwardingEvent, new ForwardingEvent
             {
                 forwardingType = type,
