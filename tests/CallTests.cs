@@ -80,8 +80,9 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void CallToTheOwnNumber_RingsIn_AndIsMissedWhenNeverAnswered()
+        public void CallToTheOwnNumber_RingsIn_AndIsMissedWhenNeverAnswered_MarkingTheMenusHistoryEntry()
         {
+            var menu = new MainViewModel(null, _events);
             var pad = new KeypadViewModel(_events);
             pad.KeypadNumber = "100";
             pad.MakeVoiceCallCommand.Execute("false");
@@ -95,6 +96,9 @@ namespace W10v2.Tests
             Assert.Empty(MyAVSessionManager.getActiveSessions());
             var missed = History.Events.OfType<HistoryAVCallEvent>().Single(e => e.Status == HistoryEvent.StatusType.Missed);
             Assert.Equal("100", missed.Number);
+            Assert.True(menu.HasMissedCalls);
+            Assert.True(Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.ARE_MISSED_EVENTS, false));
+            Assert.Equal("AudioVideo", Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, string.Empty));
         }
 
         [Theory]
@@ -119,19 +123,6 @@ namespace W10v2.Tests
             Assert.Equal(answer ? 2 : 0, MyAVSessionManager.getActiveSessions().Count(s => s.IsConnected));
             MyAVSessionManager.hangupCall();
             Assert.Equal(recorded, History.Events.OfType<HistoryAVCallEvent>().Single(e => e.SipSessionId == incoming.Id).Status);
-        }
-
-        [Fact]
-        public void MissedCall_MarksTheMenusHistoryEntry()
-        {
-            var menu = new MainViewModel(null, _events);
-            Global.MakeAudioCall("100", false);
-
-            MyAVSessionManager.hangupCall();
-
-            Assert.True(menu.HasMissedCalls);
-            Assert.True(Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.ARE_MISSED_EVENTS, false));
-            Assert.Equal("AudioVideo", Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, string.Empty));
         }
 
         [Fact]

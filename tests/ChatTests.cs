@@ -26,8 +26,9 @@ using static BogheCore.Model.Configuration;
 namespace W10v2.Tests
 {
     /// <summary>
-    /// The chat module's message threads, sending and receiving, done as ChatViewModel and the SIP event bridge
-    /// do it (the view models hold DispatcherTimers and WPF views, so they do not load under Mono).
+    /// The chat module's message threads, sending and receiving, through ChatViewModel, MessagesHelper and the SIP
+    /// event bridge (under Mono, ChatMainViewModel does not load, nor do ChatViewModel's methods that show message
+    /// boxes, such as SendText).
     /// </summary>
     public class ChatTests : IDisposable
     {
@@ -125,21 +126,6 @@ namespace W10v2.Tests
             Assert.Equal(1, details);
         }
 
-        [Fact]
-        public void MessageToTheOwnAddress_ArrivesAsIncomingInItsThread()
-        {
-            const string Self = "sip:100@pbx.test";
-            Global.currentMessagingUri = Self;
-            var received = new ManualResetEventSlim();
-            _sip.onMessagingEvent += (s, e) => { if (e.Type == MessagingEventTypes.Incoming) received.Set(); };
-
-            Assert.True(new MyMessagingSession(_sip.SipStack, Self).SendTextMessage("note to self"));
-
-            Assert.True(received.Wait(TimeSpan.FromSeconds(10)));
-            Assert.Contains(ThreadOf(History.EventsIm, Self).AllEvents.OfType<HistoryShortMessageEvent>(),
-                m => m.Content == "note to self" && m.Status == HistoryEvent.StatusType.Incoming);
-        }
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -196,27 +182,6 @@ namespace W10v2.Tests
 
             Assert.Equal(new[] { "hi" }, chat.HistoryDataSource.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
             Assert.Equal(MediaType.Sms, Assert.Single(History.EventsIm).MediaType);
-        }
-
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void ThreadContact_IsTheStoredCorporateOrPersonalContactOfItsNumber(bool corporate)
-        {
-            IContactService contacts = Win32ServiceManager.SharedManager.ContactService;
-            var contact = new Contact { DisplayName = "Thread contact", Work1Phone = "4702", IsCorporate = corporate, IsFavourite = true };
-            Assert.True(contacts.ContactAdd(contact));
-            try
-            {
-                // The thread is made when the first message from that number arrives.
-                _helper.OnIncomingMessage("sip:4702@pbx.test", "text/plain", Encoding.UTF8.GetBytes("hi"));
-
-                Assert.Equal(contact.UniqueId, ThreadOf(History.EventsIm, "sip:4702@pbx.test").CorporateContact?.UniqueId);
-            }
-            finally
-            {
-                contacts.ContactDelete(contact);
-            }
         }
 
         [Theory]

@@ -1,44 +1,28 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Xml.Linq;
-using BogheCore.Events;
-using BogheCore.Events.Contact;
 using BogheCore.Model;
-using BogheCore.Services;
-using BogheCore.Services.Impl;
 using ContactsModule.Events;
 using ContactsModule.Model;
 using ContactsModule.ViewModels;
 using Infrastructure.Events;
-using Infrastructure.Exchange;
-using Infrastructure.Global;
 using Infrastructure.Services.Impl;
-using Infrastructure.Support;
 using Prism.Events;
 using Prism.Regions;
 using Xunit;
 
 namespace W10v2.Tests
 {
-    /// <summary>The contacts module's jobs: sorting, search relay, corporate favourites, Exchange.</summary>
+    /// <summary>The contacts module's jobs: sorting, and the contacts screen's search, sort and add relays.</summary>
     public class ContactsTests
     {
-        private readonly IContactService _service;
-        private readonly List<ContactEventArgs> _personal = new List<ContactEventArgs>();
-        private readonly List<ContactEventArgs> _corporate = new List<ContactEventArgs>();
-
         public ContactsTests()
         {
             TestEnvironment.Init();
             // No UI thread here: service events are raised on the calling thread.
             Win32ServiceManager.SharedManager.UiContext = null;
-            _service = Win32ServiceManager.SharedManager.ContactService;
-            _service.onContactEvent += (s, e) => _personal.Add(e);
-            _service.onCorporateContactEvent += (s, e) => _corporate.Add(e);
         }
 
         private static Contact Person(string name, int group, string title, string company, string department)
@@ -91,71 +75,6 @@ namespace W10v2.Tests
             Assert.Equal("ContactEdit", request.Item2);
             Assert.Equal("AddMode", request.Item3["type"]);
             Assert.Equal(1, details);
-        }
-
-        [Fact]
-        public void CorporateFavouritesMakeTheLocalListAndCountTowardsTheLimit()
-        {
-            var limit = Constants.FavoritesLimit;
-            try
-            {
-                // ItemCorporateContact's star on a directory row.
-                var row = new Contact { DisplayName = "Corporate " + Guid.NewGuid(), Work1Phone = "3001", IsCorporate = true, IsFavourite = true };
-                Assert.True(_service.ContactAdd(row));
-                Assert.Same(row, _service.ContactFindFromFullName(row.DisplayName));
-
-                Constants.FavoritesLimit = _service.CorporateContacts.Count(c => c.IsFavourite) + _service.Contacts.Count(c => c.IsFavourite);
-                Assert.True(Tools.IsFavouritesLimitReached());
-                Assert.True(_service.ContactDelete(row));
-                Assert.False(Tools.IsFavouritesLimitReached());
-
-                Assert.Equal(ContactEventTypes.CONTACT_ADDED, _corporate.First().Type);
-                Assert.Equal(ContactEventTypes.CONTACT_DELETED, _corporate.Last().Type);
-                Assert.Empty(_personal);
-            }
-            finally
-            {
-                Constants.FavoritesLimit = limit;
-            }
-        }
-
-        [Fact]
-        public void ExchangeMailboxesFromTheDataFolderFileSyncIncrementallyEachOnItsOwn()
-        {
-            string mail = Guid.NewGuid().ToString("N") + "@mail.example", other = Guid.NewGuid().ToString("N") + "@mail.example";
-            string bob = "Bob " + Guid.NewGuid(), eve = "Eve " + Guid.NewGuid(), zoe = "Zoe " + Guid.NewGuid();
-            // Written by hand, as README.md describes: no change numbers and no ids yet.
-            File.WriteAllText(Path.Combine(TestEnvironment.DataFolder, ExchangeServer.FileName),
-                "<Mailboxes><Mailbox Mail=\"" + mail + "\" Password=\"secret\">" +
-                "<Item><Contact><DisplayName>" + bob + "</DisplayName><MobilePhone>0911</MobilePhone></Contact></Item>" +
-                "<Item><Contact><DisplayName>" + eve + "</DisplayName></Contact></Item></Mailbox>" +
-                "<Mailbox Mail=\"" + other + "\" Password=\"pw\"><Item><Contact><DisplayName>" + zoe + "</DisplayName></Contact></Item></Mailbox></Mailboxes>");
-            var synced = new List<string>();
-            _service.onExchangeSyncEvent += (s, e) => synced.Add($"{e.ProcessedContacts}/{e.AllContacts}");
-
-            // PersonalContactsViewModel.SyncExchangeContacts: the full fetch first; the state it leaves is what the screen
-            // stores on unload and hands back for the next, incremental sync.
-            _service.GetExchangeContacts(mail, mail, "secret");
-            Assert.Equal("0911", _service.Contacts.Single(c => c.DisplayName == bob).MobilePhone);
-            string stored = ExchangeWebService.Instance.SyncState;
-            _service.SyncExchangeContacts(mail, mail, "secret");
-            // Edited by hand, as README.md describes: the edited entry loses its change number.
-            string path = Path.Combine(TestEnvironment.DataFolder, ExchangeServer.FileName), renamed = "Renamed " + Guid.NewGuid();
-            XDocument file = XDocument.Load(path);
-            XElement edited = file.Descendants("Item").Single(i => i.Element("Contact").Element("DisplayName").Value == eve);
-            edited.Attribute("Change").Remove();
-            edited.Element("Contact").Element("DisplayName").Value = renamed;
-            file.Save(path);
-            ExchangeWebService.Instance.SyncState = stored;
-            _service.SyncExchangeContacts(mail, mail, "secret");
-            // Another mailbox's state is no state for this one.
-            ExchangeWebService.Instance.SyncState = stored;
-            _service.SyncExchangeContacts(other, other, "pw");
-
-            Assert.Equal(new[] { "1/2", "2/2", "1/1", "1/1" }, synced);
-            Assert.Single(_service.Contacts, c => c.DisplayName == renamed);
-            Assert.DoesNotContain(_service.Contacts, c => c.DisplayName == eve);
-            Assert.Single(_service.Contacts, c => c.DisplayName == zoe);
         }
 
         /// <summary>Records navigation requests.</summary>

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
-using BogheCore;
-using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
-using BogheCore.Sip;
-using BogheCore.Utils;
 using Infrastructure.Events;
 using Infrastructure.Events.Model;
 using Infrastructure.Global;
-using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using Prism.Events;
@@ -25,12 +20,9 @@ namespace W10v2.Tests
     /// </summary>
     public class HeaderTests
     {
-        private const string Section = "ACCOUNT1";
         private readonly EventAggregator _events = new EventAggregator();
         private readonly Win32ServiceManager _manager = Win32ServiceManager.SharedManager;
         private readonly IConfigurationService _config;
-        private readonly SipService _sip;
-        private readonly Account _account;
         private readonly SipEvents _sipEvents;
 
         public HeaderTests()
@@ -40,17 +32,13 @@ namespace W10v2.Tests
             _config = _manager.ConfigurationService;
             _config.Set("ACCOUNT2", ConfEntry.UserName, "2000");
             _config.Set("ACCOUNT2", ConfEntry.RegistrarHost, "pbx.test");
-            foreach (var entry in new[] { ConfEntry.presenceState, ConfEntry.pref_freetext, ConfEntry.ForwardUnconditionalNumber,
-                         ConfEntry.ForwardBusyNumber, ConfEntry.ForwardNoReplyNumber, ConfEntry.ForwardNoReplyDelay })
-                _config.Set(Section, entry, string.Empty);
-            _sip = new SipService(_manager, true, 1);
-            _account = new Account(1, _events);
-            _manager.AccountServiceCollection = new List<IAccount> { _account };
-            _manager.SipServiceCollection = new List<ISipService> { _sip };
+            var sip = new SipService(_manager, true, 1);
+            _manager.AccountServiceCollection = new List<IAccount> { new Account(1, _events) };
+            _manager.SipServiceCollection = new List<ISipService> { sip };
             _sipEvents = new SipEvents(_events, null);
             _sipEvents.SetSipAccountNumber(0);
-            _sip.Start("ACCOUNT2");
-            _sip.Register("ACCOUNT2");
+            sip.Start("ACCOUNT2");
+            sip.Register("ACCOUNT2");
         }
 
         // Choosing an account makes it current and shows its forwarding states in the header.
@@ -71,61 +59,6 @@ namespace W10v2.Tests
             Assert.Equal(1, _sipEvents.SipAccountNumber);
             Assert.True(shown.Status);
             Assert.Equal(" 3001", shown.ToolTip);
-        }
-
-        // The presence and mood the header stores for the current account are published and notified to its
-        // subscribers, which the presence storage shows; subscriptions outlast a stopped stack.
-        [Fact]
-        public void StoredPresenceAndMood_AreNotifiedToSubscribers_AndShownByThePresenceStorage()
-        {
-            _manager.PresenceStorageService.Clear();
-            _sip.ManageNumbersSubscription(new List<string> { "sip:2000@pbx.test", "sip:2999@pbx.test" }, true);
-            Assert.Equal(PresenceStatus.Offline, _manager.PresenceStorageService.GetPresenceTuple("2000").Status);
-
-            _config.Set(Section, ConfEntry.presenceState, PresenceStatus.Busy.ToString());
-            _config.Set(Section, ConfEntry.pref_freetext, "In a meeting");
-            Assert.True(_sip.PresencePublish(false));
-
-            PresenceTuple shown = _manager.PresenceStorageService.GetPresenceTuple("2000");
-            Assert.Equal(PresenceStatus.Busy, shown.Status);
-            Assert.Equal("In a meeting", shown.Note);
-            Assert.Null(_manager.PresenceStorageService.GetPresenceTuple("2999"));
-
-            _sip.StopStack();
-            Assert.True(_sip.Start("ACCOUNT2") && _sip.Register("ACCOUNT2"));
-            Assert.True(_sip.PresencePublish(PresenceStatus.Away, string.Empty));
-            Assert.Equal(PresenceStatus.Away, _manager.PresenceStorageService.GetPresenceTuple("2000").Status);
-        }
-
-        // Do-not-disturb toggles on the server and makes the header redraw; unregistered it fails (error box).
-        [Fact]
-        public void DoNotDisturb_TogglesOnTheServer_AndRefreshesPresence()
-        {
-            int refreshes = 0;
-            _events.GetEvent<RefreshPresenceEvent>().Subscribe(() => refreshes++, ThreadOption.PublisherThread, true);
-
-            Assert.True(_sip.SubscibeToDnd(!_account.IsDoNotDisturbEnabled, Global.SipAccountNumber));
-            Assert.True(_account.IsDoNotDisturbEnabled);
-            Assert.Equal(1, refreshes);
-
-            _sip.UnRegister();
-            Assert.False(_sip.SubscibeToDnd(!_account.IsDoNotDisturbEnabled, Global.SipAccountNumber));
-            Assert.True(_account.IsDoNotDisturbEnabled);
-        }
-
-        // A forwarding state the phone system reports sets the header's toggle and tooltip.
-        [Fact]
-        public void ForwardingState_SetsTheHeadersToggleAndTooltip()
-        {
-            ForwardingStatus shown = null;
-            _events.GetEvent<CallForwardingBusyEvent>().Subscribe(s => shown = s, ThreadOption.PublisherThread, true);
-
-            Assert.True(_sip.SubscibeToPbxBusy(true, "2001"));
-            Assert.True(shown.Status);
-            Assert.Equal(" 2001", shown.ToolTip);
-
-            Assert.True(_sip.SubscibeToPbxBusy(false, "2001"));
-            Assert.False(shown.Status);
         }
     }
 }

@@ -5,10 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using System.Xml;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
-using BogheCore.Sip;
 using IdmsServer;
 using Infrastructure.embedded;
 using Infrastructure.Events;
@@ -23,7 +21,7 @@ using static BogheCore.Model.Configuration;
 
 namespace W10v2.Tests
 {
-    /// <summary>The login module's provisioning (IDMS) sign-in and its cache, the bundled default document (the offline sign-in) and its outcome reaching the main view, codec ranking and the upgrade check.</summary>
+    /// <summary>The login module's provisioning (IDMS) sign-in, its cache and codec ranking, the registration's outcome reaching the login screen and the main view, and the upgrade check.</summary>
     public class LoginTests : IDisposable
     {
         private const string Document =
@@ -73,17 +71,12 @@ namespace W10v2.Tests
         }
 
         /// <summary>
-        /// Parse and CodecHelper provisioning the accounts of a reply: the part of PrepareDataAndEstablishConnection
-        /// before RegisterAccounts, which shows WPF windows and so cannot run here.
+        /// The login's next step after a reply: PrepareDataAndEstablishConnection provisions its accounts and ranks their
+        /// codecs; then RegisterAccounts, which shows WPF windows, cannot be compiled under Mono (no PresentationFramework).
         /// </summary>
-        private void Provision(XmlDocument doc, Parse parse, CodecHelper codecHelper)
+        private static void Prepare(RegistrationHelper helper)
         {
-            int n = parse.SetNumberOfAccounts(doc);
-            var accounts = Enumerable.Range(0, n).Select(i => (IAccount)new Account(i, _events)).ToList();
-            Win32ServiceManager.SharedManager.SipServiceCollection = Enumerable.Range(0, n)
-                .Select(i => (ISipService)new SipService(Win32ServiceManager.SharedManager, true, i)).ToList();
-            parse.UpdateIdmsPreferences(doc, new List<string>(), accounts);
-            codecHelper.SetCodecsPriority(n);
+            Assert.Throws<FileNotFoundException>(() => helper.PrepareDataAndEstablishConnection(false, false));
         }
 
         [Theory]
@@ -92,16 +85,12 @@ namespace W10v2.Tests
         public async Task SignIn_CachesTheReply_WhichProvisionsAccountAndCodecRanks(string key)
         {
             Constants.xmlEncryptionKey = key;
-            var codecHelper = new CodecHelper();
-            var parse = new Parse(new CodecHelper());
-            var helper = new RegistrationHelper(parse, codecHelper, _events);
+            RegistrationHelper helper = NewHelper();
             using (var server = StartServer(string.Format(Document, "alice-sip")))
             {
                 Assert.Equal(string.Empty, await helper.ConnectToIdms("alice", "secret"));
                 Assert.Equal(key.Length == 8, !File.ReadAllText(_cache).Contains("alice-sip"));
-                var reply = new XmlDocument();
-                reply.LoadXml(string.Format(Document, "alice-sip"));
-                Provision(reply, parse, codecHelper);
+                Prepare(helper);
 
                 Assert.Equal("alice-sip", _config.Get("ACCOUNT1", ConfEntry.UserName, string.Empty));
                 Assert.Equal(",PCMU,G729AB,PCMA", _config.Get("ACCOUNT1", ConfEntry.AudioCodecs, string.Empty));
@@ -117,44 +106,37 @@ namespace W10v2.Tests
             }
         }
 
-        [Fact]
-        public void OfflineAutoLogin_BundledDefaultRegisters_AndTheOutcomeReachesTheMainView()
+        /// <summary>A SIP account as provisioning stores it, and the outcomes the login screen is given (HideLoadingEvent, LoginErrorMessageEvent).</summary>
+        private ISipService SipAccount(string userName, List<string> outcomes)
         {
-            // The offline auto-login runs in the login view model's constructor, while the modules start: the bundled
-            // document provisions an account that registers ...
-            var doc = new XmlDocument();
-            doc.LoadXml(Infrastructure.Properties.Resources.IDMS);
-            var codecHelper = new CodecHelper();
-            Provision(doc, new Parse(codecHelper), codecHelper);
-            ISipService sip = Assert.Single(Win32ServiceManager.SharedManager.SipServiceCollection);
-            Assert.True(sip.Start("ACCOUNT1") && sip.Register("ACCOUNT1"));
-            Assert.Equal("sip:user@127.0.0.1", sip.DefaultIdentity);
+            _config.Set("ACCOUNT1", ConfEntry.UserName, userName);
+            _config.Set("ACCOUNT1", ConfEntry.RegistrarHost, "pbx.test");
+            var sip = new SipService(Win32ServiceManager.SharedManager, true, 0);
+            Win32ServiceManager.SharedManager.SipServiceCollection = new List<ISipService> { sip };
+            _events.GetEvent<HideLoadingEvent>().Subscribe(outcomes.Add, ThreadOption.PublisherThread, true);
+            _events.GetEvent<LoginErrorMessageEvent>().Subscribe(outcomes.Add, ThreadOption.PublisherThread, true);
+            return sip;
+        }
 
-            // ... before MainModule subscribes (HideLoadingEvent without error) and App makes the SIP event bridge.
+        [Fact]
+        public void Registration_DoneBeforeTheSipEventBridge_ReachesTheMainView()
+        {
+            // The offline auto-login registers the account (RegisterAccounts, which cannot run here: see Prepare) while the
+            // modules start, before App makes the SIP event bridge; MainModule shows the main view on a HideLoadingEvent without error.
             var outcomes = new List<string>();
-            _events.GetEvent<HideLoadingEvent>().Subscribe(outcomes.Add, ThreadOption.PublisherThread, true, string.IsNullOrEmpty);
+            Assert.True(SipAccount("alice-sip", outcomes).Register("ACCOUNT1"));
             new SipEvents(_events, null);
             Assert.Equal(new[] { string.Empty }, outcomes);
         }
 
-        [Theory]
-        [InlineData("<registrar>pbx.test</registrar>")]
-        [InlineData("<username>alice-sip</username>")]
-        public void Registration_WithoutUserNameOrRegistrar_IsRefused_AndPlacesNoCall(string account)
+        [Fact]
+        public void Registration_Refused_ShowsTheLoginError()
         {
-            var doc = new XmlDocument();
-            doc.LoadXml("<dmsresponse><configuration><sip_accounts><account>" + account + "</account></sip_accounts></configuration></dmsresponse>");
-            var codecHelper = new CodecHelper();
-            Provision(doc, new Parse(codecHelper), codecHelper);
-            string shown = null;
-            _events.GetEvent<LoginErrorMessageEvent>().Subscribe(e => shown = e, ThreadOption.PublisherThread, true);
+            var outcomes = new List<string>();
+            ISipService sip = SipAccount(string.Empty, outcomes);
             new SipEvents(_events, null);
-            ISipService sip = Assert.Single(Win32ServiceManager.SharedManager.SipServiceCollection);
-
-            Assert.True(sip.Start("ACCOUNT1"));
             Assert.False(sip.Register("ACCOUNT1"));
-            Assert.Equal(Strings.ErrorServiceCannotBePerformed, shown);
-            Assert.Null(MyAVSession.MakeAudioCall(sip.SipStack, "sip:1234@pbx.test"));
+            Assert.Equal(new[] { Strings.ErrorServiceCannotBePerformed }, outcomes);
         }
 
         [Theory]

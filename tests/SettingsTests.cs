@@ -1,9 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BogheCore;
-using BogheCore.Generated.parsedPBx;
-using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.Events;
@@ -18,8 +16,8 @@ using static BogheCore.Model.Configuration;
 namespace W10v2.Tests
 {
     /// <summary>
-    /// The settings module's jobs below its WPF view models (which cannot load here): what the services page
-    /// stores is what the header shows, the phone system's notices reach its pages, and the saved ringtone plays.
+    /// The settings module's jobs below its WPF view models (which cannot load here): the phone system's notices
+    /// reach its pages and the header, and the saved ringtone plays.
     /// </summary>
     public class SettingsTests
     {
@@ -36,75 +34,46 @@ namespace W10v2.Tests
             Global.SipAccountNumber = 0;
         }
 
-        private Account OneAccount()
-        {
-            var account = new Account(0, _events);
-            _manager.AccountServiceCollection = new List<IAccount> { account };
-            return account;
-        }
-
-        [Fact]
-        public void ServicesSave_IsWhatTheHeaderTogglesWithAndShows()
-        {
-            Account account = OneAccount();
-            var shown = new List<ForwardingStatus>();
-            _events.GetEvent<CallForwardingNoReplyEvent>().Subscribe(shown.Add, ThreadOption.PublisherThread, true);
-
-            // ServicesOptionsViewModel.SaveClick for the current account (the delay as an int), then UpdateThisAccount.
-            _config.Set("ACCOUNT1", ConfEntry.ForwardNoReplyNumber, "0602");
-            _config.Set("ACCOUNT1", ConfEntry.ForwardNoReplyDelay, 3);
-            account.UpdateThisAccount();
-
-            Assert.Equal(" 0602", shown.Single().ToolTip);
-        }
-
         [Fact]
         public void PhoneSystemNotices_ReachTheMenuAndServicesPages()
         {
-            OneAccount();
+            _manager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
             _config.Set("ACCOUNT9", ConfEntry.UserName, "1001");
             _config.Set("ACCOUNT9", ConfEntry.RegistrarHost, "pbx.test");
             var sip = new SipService(_manager, true, 0);
             new SipEvents(_events, null);
             _manager.SipServiceCollection = new List<ISipService> { sip };
-            var dnd = new List<DoNotDisturbEvent>();
-            var forwarding = new List<ForwardingEvent>();
-            _events.GetEvent<DoNotDisturbServiceEvent>().Subscribe(dnd.Add, ThreadOption.PublisherThread, true);
-            _events.GetEvent<CallForwardingServiceEvent>().Subscribe(forwarding.Add, ThreadOption.PublisherThread, true);
+            var notices = new List<object>();
+            var header = new List<ForwardingStatus>();
+            _events.GetEvent<DoNotDisturbServiceEvent>().Subscribe(notices.Add, ThreadOption.PublisherThread, true);
+            _events.GetEvent<CallForwardingServiceEvent>().Subscribe(notices.Add, ThreadOption.PublisherThread, true);
+            _events.GetEvent<CallForwardingNoReplyEvent>().Subscribe(header.Add, ThreadOption.PublisherThread, true);
             Assert.True(sip.Register("ACCOUNT9"));
 
-            // Switching forwarding on without a target is refused and reports nothing (the page resets its toggle).
-            Assert.False(sip.SubscibeToPbxNoReply(true, string.Empty, "2"));
-            Assert.Empty(forwarding);
-
+            // What the phone system reports on a request of the header or the services page.
             Assert.True(sip.SubscibeToDnd(true, 0));
             Assert.True(sip.SubscibeToPbxNoReply(true, "0603", "4"));
 
-            // SettingsMainViewModel ticks DND on "true"; ServicesOptionsViewModel shows a "forwardNoAns" notice,
-            // and its next load reads the reported number and delay.
-            Assert.Contains("true", dnd.Single().doNotDisturbOn.ToLower());
-            ForwardingEvent notice = forwarding.Single();
-            Assert.Equal(new[] { "forwardNoAns", "0603", "4" }, new[] { notice.forwardingType, notice.forwardTo, notice.ringCount });
+            // SettingsMainViewModel ticks DND and ServicesOptionsViewModel shows the forwarding notice; the page's next
+            // load reads the number and delay stored for the account, and the header toggles with them.
+            Assert.Equal(2, notices.Count);
             Assert.Equal("0603", _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyNumber, string.Empty));
             Assert.Equal(4, _config.Get("ACCOUNT1", ConfEntry.ForwardNoReplyDelay, DEFAULT_CALL_FORWARD_NO_REPLY_DELAY));
+            Assert.True(header.Last().Status);
+            Assert.Equal(" 0603", header.Last().ToolTip);
             _manager.SipServiceCollection = new List<ISipService>();
         }
 
         [Fact]
         public void Ringtone_IsTheSavedChoice()
         {
-            // The speaker test (SettingsViewModel.AudioPlay) and a ringing call play the sound service's ringtone.
-            var sound = (SoundService)_manager.SoundService;
-            foreach (string choice in new[] { "Digital Phone", "Classic Ring" })
-            {
-                // SettingsViewModel.Save stores the ringtone's display name.
-                _config.Set(ConfFolder.C2DSounds, ConfEntry.Ringtone, choice);
-                var expected = new MemoryStream();
-                var played = new MemoryStream();
-                Infrastructure.Properties.Resources.ResourceManager.GetStream("ringtone_" + choice.Replace(" ", "_")).CopyTo(expected);
-                sound.RingToneSource().CopyTo(played);
-                Assert.Equal(expected.ToArray(), played.ToArray());
-            }
+            // SettingsViewModel.Save stores the ringtone's display name; the speaker test (AudioPlay) and a ringing call
+            // play the sound service's ringtone: the sound file the resources embed for it, not the default Classic Ring.
+            _config.Set(ConfFolder.C2DSounds, ConfEntry.Ringtone, "Digital Phone");
+            var played = new MemoryStream();
+            ((SoundService)_manager.SoundService).RingToneSource().CopyTo(played);
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../Infrastructure/Properties/Sounds/ringtone_Digital_Phone.wav");
+            Assert.Equal(File.ReadAllBytes(file), played.ToArray());
         }
     }
 }

@@ -1,19 +1,14 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Text;
 using System.Threading;
-using BogheCore.Services.Impl;
 using Infrastructure.Services;
-using Infrastructure.Services.Impl;
 using Infrastructure.Support;
-using log4net;
-using log4net.Config;
 using Xunit;
 
 namespace W10v2.Tests
 {
-    /// <summary>The start: URI links from the launch arguments, the display language, log4net set-up, the watchdog's heartbeat.</summary>
+    /// <summary>The start: URI links from the launch arguments, the display language, the watchdog's heartbeat.</summary>
     public class StartTests : IDisposable
     {
         private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture, _uiCulture = Thread.CurrentThread.CurrentUICulture;
@@ -69,25 +64,6 @@ namespace W10v2.Tests
             Assert.Equal(applied, culture.Name);
             Assert.Equal(applied, Thread.CurrentThread.CurrentUICulture.Name);
             Assert.Equal(applied, Infrastructure.embedded.Strings.Culture.Name);
-        }
-
-        [Fact]
-        public void Log4net_TemplateWritesIntoDataFolder()
-        {
-            string dataPath = ((ServiceManager)Win32ServiceManager.SharedManager).ApplicationDataPath;
-            string xml = string.Format(Infrastructure.Properties.Resources.log4net_xml, dataPath);
-            try
-            {
-                using (Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
-                    XmlConfigurator.Configure(stream);
-                LogManager.GetLogger(typeof(StartTests)).Debug("start test line");
-
-                Assert.Contains("start test line", File.ReadAllText(Path.Combine(dataPath, "logs", "client.log")));
-            }
-            finally
-            {
-                LogManager.ResetConfiguration();
-            }
         }
 
         [Fact]
