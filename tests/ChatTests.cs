@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Threading;
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
@@ -18,6 +20,7 @@ using Infrastructure.Global;
 using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
+using MainModule.ViewModels;
 using Prism.Events;
 using Prism.Regions;
 using Xunit;
@@ -36,6 +39,7 @@ namespace W10v2.Tests
         private readonly MessagesHelper _helper;
         private readonly SipService _sip;
         private readonly string _registrarHost = Constants.RegistrarHost;
+        private readonly Dispatcher _dispatcher = Win32ServiceManager.SharedManager.Dispatcher;
 
         public ChatTests()
         {
@@ -65,6 +69,7 @@ namespace W10v2.Tests
             Global.currentMessagingUri = string.Empty;
             Win32ServiceManager.SharedManager.SipServiceCollection = new List<ISipService>();
             Constants.RegistrarHost = _registrarHost;
+            Win32ServiceManager.SharedManager.Dispatcher = _dispatcher;
         }
 
         private static IHistoryService History => Win32ServiceManager.SharedManager.HistoryService;
@@ -145,7 +150,12 @@ namespace W10v2.Tests
         [InlineData(false)]
         public void ReceivedMessage_GoesToTheSendersThread_ReadAndShownWhenOnScreen(bool onScreen)
         {
-            if (onScreen) Global.currentMessagingUri = Bob;
+            if (onScreen)
+            {
+                // What ChatViewModel.OpenMessages leaves: Bob's IM conversation opened and on screen.
+                _events.GetEvent<OpenMessagesEvent>().Publish(new MessagesData(0, string.Empty, new List<string> { Bob }, MediaType.Message));
+                Global.currentMessagingUri = Bob;
+            }
             var shown = Refreshed();
 
             // What SipEvents does with an incoming pager message.
@@ -198,6 +208,57 @@ namespace W10v2.Tests
             Assert.Equal(MediaType.Sms, Assert.Single(History.EventsIm).MediaType);
         }
 
+        [Fact]
+        public void SendingAFile_InAConversation_TransfersIt_AndFilesItInThatConversationsThread()
+        {
+            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
+            // The UI thread's dispatcher, which the manager takes when it starts (the transfer's events are handled on it).
+            Win32ServiceManager.SharedManager.Dispatcher = Dispatcher.CurrentDispatcher;
+            new Global(_events, null);
+            _helper.OnIncomingMessage(Bob, "text/plain", Encoding.UTF8.GetBytes("im"));
+            _helper.OnIncomingMessage(Bob, "application/vnd.3gpp.sms", Encoding.UTF8.GetBytes("sms"));
+            // The conversation is Bob's SMS one; he also has an IM conversation.
+            HistoryMessageThread sms = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
+            var chat = new ChatViewModel(new RegionManager(), _events, _helper);
+            _events.GetEvent<OpenMessagesEvent>().Publish(
+                new MessagesData(sms.ThreadId, sms.ThreadName, StringUtils.GetListFromString(sms.ThreadUris), sms.MediaType));
+            string file = Path.Combine(TestEnvironment.DataFolder, "report.txt");
+            File.WriteAllText(file, "report");
+
+            // SendFileCommand asks for the file in a WPF dialog, then sends it to each participant like this.
+            typeof(ChatViewModel).GetMethod("SendFile", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(string) }, null)
+                .Invoke(chat, new object[] { file, Bob });
+
+            var sent = Assert.IsType<HistoryFileTransferEvent>(ThreadOf(History.EventsIm, Bob, MediaType.Sms).AllEvents[0]);
+            Assert.Equal(file, sent.FilePath);
+            // The whole file went out, so the transfer's session is closed; the conversation on screen shows the file.
+            Assert.Equal(InviteState.Terminated, sent.MsrpSession.State);
+            Assert.Contains(sent, chat.HistoryDataSource);
+            Assert.Equal(2, History.EventsIm.Count);
+            // The Chats link to Bob opens his IM conversation as it was.
+            Global.SendInstantMessage(Bob);
+            Assert.Equal(new[] { "im" }, chat.HistoryDataSource.Cast<HistoryShortMessageEvent>().Select(m => m.Content));
+        }
+
+        [Fact]
+        public void UnseenCount_RisesWithAMessageForAConversationNotOnScreen_AndFallsOnceItIsOpened()
+        {
+            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
+            new Global(_events, null);
+            var menu = new MainViewModel(null, _events);
+            var chat = new ChatViewModel(new RegionManager(), _events, _helper);
+            _events.GetEvent<OpenMessagesEvent>().Publish(
+                new MessagesData(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), string.Empty, new List<string> { Bob }, MediaType.Sms));
+
+            // With Bob's SMS conversation on screen, his instant message is for another conversation.
+            _helper.OnIncomingMessage(Bob, "text/plain", Encoding.UTF8.GetBytes("hi"));
+            Assert.Equal(1, menu.UnseenMessages);
+            Assert.Empty(chat.HistoryDataSource);
+
+            Global.SendInstantMessage(Bob);
+            Assert.True(SpinWait.SpinUntil(() => menu.UnseenMessages == 0, TimeSpan.FromSeconds(10)));
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -212,6 +273,7 @@ namespace W10v2.Tests
                 _helper.OnIncomingMessage("sip:4702@pbx.test", "text/plain", Encoding.UTF8.GetBytes("hi"));
 
                 Assert.Equal(contact.UniqueId, ThreadOf(History.EventsIm, "sip:4702@pbx.test").CorporateContact?.UniqueId);
+                Assert.Equal("Thread contact", ThreadOf(History.EventsIm, "sip:4702@pbx.test").DisplayName);
             }
             finally
             {

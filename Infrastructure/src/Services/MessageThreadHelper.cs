@@ -71,7 +71,7 @@ namespace Infrastructure.Services
         {
             IHistoryService history = History;
             HistoryMessageThread thread;
-            lock (Lock) thread = FindThread(history, type, threadId);
+            lock (Lock) thread = FindThread(history, threadId);
             if (thread == null) return;
             bool changed = false;
             if (!thread.IsGroup && !string.IsNullOrEmpty(displayName) && thread.DisplayName != displayName)
@@ -87,13 +87,13 @@ namespace Infrastructure.Services
             if (changed) history.UpdateEvent(thread);
         }
 
-        /// <summary>The thread with this id and kind; it is created (and added to the history) when it does not exist.</summary>
+        /// <summary>The thread with this id, whatever its kind; it is created with this kind (and added to the history) when it does not exist.</summary>
         public static HistoryMessageThread GetMessagingThread(int threadId, string threadName, string uris, string numbers, bool isGroup, MediaType type)
         {
             IHistoryService history = History;
             lock (Lock)
             {
-                HistoryMessageThread thread = FindThread(history, type, threadId);
+                HistoryMessageThread thread = FindThread(history, threadId);
                 if (thread != null) return thread;
                 thread = new HistoryMessageThread(threadId, uris ?? string.Empty, ThreadKind(type))
                 {
@@ -110,7 +110,8 @@ namespace Infrastructure.Services
         /// <summary>File transfers are kept in the instant-message threads.</summary>
         public static MediaType ThreadKind(MediaType type) => type == MediaType.FileTransfer ? MediaType.Message : type;
 
-        private static HistoryMessageThread FindThread(IHistoryService history, MediaType type, int threadId)
-            => ThreadList(history, type).OfType<HistoryMessageThread>().FirstOrDefault(t => t.ThreadId == threadId);
+        /// <summary>A thread id names one thread, of any kind (a file sent from an SMS conversation carries the SMS thread's id).</summary>
+        private static HistoryMessageThread FindThread(IHistoryService history, int threadId)
+            => (history?.EventsIm ?? new List<HistoryEvent>()).OfType<HistoryMessageThread>().FirstOrDefault(t => t.ThreadId == threadId);
     }
 }

@@ -29,12 +29,18 @@ namespace Infrastructure.Services
         private readonly IEventAggregator _eventAggregator;
         // Whether the application is the active one (App publishes ChangeApplicationStatusEvent).
         private bool _applicationActive;
+        // The kind of thread of the last conversation opened (OpenMessagesEvent); Global.currentMessagingUri tells whether it is on screen.
+        private MediaType _openKind;
 
         public MessagesHelper(IEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
             _eventAggregator?.GetEvent<ChangeApplicationStatusEvent>().Subscribe(active => _applicationActive = active);
+            _eventAggregator?.GetEvent<OpenMessagesEvent>().Subscribe(data => _openKind = MessageThreadHelper.ThreadKind(data.Type));
         }
+
+        /// <summary>Raised with the number of incoming messages not yet seen (the main menu's Chats entry shows it).</summary>
+        public static event Action<int> MessageCountChanged;
 
         /// <summary>Messages sent and not yet confirmed delivered.</summary>
         public List<HistoryEvent> PendingEvents { get; } = new List<HistoryEvent>();
@@ -61,18 +67,20 @@ namespace Infrastructure.Services
             thread.Seen = evt.Seen;
             history?.AddEvent(evt);
 
-            bool onScreen = IsOnScreen(remoteUri) || IsOnScreen(thread.ThreadUris);
+            bool onScreen = IsOnScreen(remoteUri, thread.MediaType) || IsOnScreen(thread.ThreadUris, thread.MediaType);
             if (onScreen) _eventAggregator?.GetEvent<RefreshMessage>().Publish(evt);
             if ((evt.Status & HistoryEvent.StatusType.Incoming) != 0)
             {
                 if (!onScreen) Announce(thread, evt);
                 else PlayNotification(_applicationActive);
+                RefreshMessageCountBubble();
             }
         }
 
-        /// <summary>True when the joined URIs are those of the conversation on screen.</summary>
-        public static bool IsOnScreen(string uris)
-            => !string.IsNullOrEmpty(Global.Global.currentMessagingUri) && MessageThreadHelper.SameParticipants(Global.Global.currentMessagingUri, uris);
+        /// <summary>True when the joined URIs and the kind of thread are those of the conversation on screen.</summary>
+        public bool IsOnScreen(string uris, MediaType kind)
+            => !string.IsNullOrEmpty(Global.Global.currentMessagingUri) && MessageThreadHelper.SameParticipants(Global.Global.currentMessagingUri, uris)
+               && MessageThreadHelper.ThreadKind(kind) == _openKind;
 
         /// <summary>
         /// A pager message received on a SIP account: stored as an incoming SMS (content type
@@ -90,14 +98,18 @@ namespace Infrastructure.Services
                 Content = type.Length == 0 || type.StartsWith("text/", StringComparison.OrdinalIgnoreCase) || kind == MediaType.Sms
                     ? Encoding.UTF8.GetString(data)
                     : string.Format("{0} not supported as content type", type),
-                Seen = IsOnScreen(from)
+                Seen = IsOnScreen(from, kind)
             };
             AddMessagingEvent(evt, from);
         }
 
-        /// <summary>The unread-messages bubble: no view of this client shows an unread count, so there is nothing to refresh.</summary>
+        /// <summary>Counts the incoming messages not yet seen, in every thread, and raises MessageCountChanged.</summary>
         public void RefreshMessageCountBubble()
         {
+            IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
+            int count = (history?.EventsIm ?? new List<HistoryEvent>()).OfType<HistoryMessageThread>()
+                .Sum(t => t.AllEvents.Count(e => e != null && !e.Seen && (e.Status & HistoryEvent.StatusType.Incoming) != 0));
+            MessageCountChanged?.Invoke(count);
         }
 
         /// <summary>Closes the new-message popup if it is open.</summary>

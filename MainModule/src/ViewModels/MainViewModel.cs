@@ -3,6 +3,7 @@ using BogheCore.Model;
 using Infrastructure.BaseClasses;
 using Infrastructure.Events;
 using Infrastructure.Global;
+using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Prism.Commands;
 using Prism.Events;
@@ -13,7 +14,8 @@ namespace MainModule.ViewModels
     /// <summary>
     /// The main view's menu: opens the module screens in ContentRegion, marks the entry each
     /// screen reports through SelectedMenu, and opens or closes the side list (MasterOpenCloseEvent:
-    /// 1 opens, 2 closes). The History entry is marked while there are missed calls not yet looked at.
+    /// 1 opens, 2 closes). The History entry is marked while there are missed calls not yet looked at; the Chats
+    /// entry shows how many incoming messages are unseen.
     /// </summary>
     public class MainViewModel : BaseViewModel
     {
@@ -22,6 +24,7 @@ namespace MainModule.ViewModels
         private int _selectedMenu;
         private bool _masterOpen = true;
         private bool _hasMissedCalls;
+        private int _unseenMessages;
 
         public MainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
         {
@@ -31,6 +34,7 @@ namespace MainModule.ViewModels
             MasterOpenCloseCommand = new DelegateCommand(ToggleMaster);
             _eventAggregator.GetEvent<SelectedMenu>().Subscribe(menu => SelectedMenu = menu, ThreadOption.UIThread, true);
             Global.MissedCallsChanged += missed => HasMissedCalls = missed;
+            MessagesHelper.MessageCountChanged += count => UnseenMessages = count;
             Win32ServiceManager.SharedManager.HistoryService.onHistoryEvent += (s, e) =>
             {
                 if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed) Global.RefreshMissedCalls();
@@ -51,6 +55,12 @@ namespace MainModule.ViewModels
         {
             get { return _hasMissedCalls; }
             set { SetProperty(ref _hasMissedCalls, value); }
+        }
+
+        public int UnseenMessages
+        {
+            get { return _unseenMessages; }
+            set { SetProperty(ref _unseenMessages, value); }
         }
 
         protected override void Navigate(string path)

@@ -172,10 +172,14 @@ namespace BogheCore.Services.Impl
             lock (Sync) return _events.Where(e => e is HistoryMessageThread && (ListOf(e.MediaType) & list) != 0).ToList();
         }
 
-        /// <summary>The contact of a one-to-one thread: a kept corporate contact, else a personal one.</summary>
+        /// <summary>The contact of a one-to-one thread: a kept corporate contact, else a personal one; a thread with no name takes the contact's.</summary>
         private void Resolve(HistoryMessageThread thread)
         {
             if (!thread.IsGroup) thread.CorporateContact = ContactService?.CorporateContactFind(thread.Number) ?? ContactService?.ContactFind(thread.Number);
+            if (thread.CorporateContact != null && string.IsNullOrEmpty(thread.DisplayName))
+            {
+                thread.DisplayName = thread.CorporateContact.DisplayName ?? string.Empty;
+            }
         }
 
         private HistoryMessageThread FindThread(int threadId, MediaType media, bool anyList)
