@@ -161,7 +161,7 @@ namespace W10v2.Tests
         [Theory]
         [InlineData("application/vnd.3gpp.sms", MediaType.Sms, "hi")]
         [InlineData("image/png", MediaType.Message, "image/png not supported as content type")]
-        [InlineData("application/im-iscomposing+xml", MediaType.None, null)]
+        [InlineData("application/im-iscomposing+xml", (MediaType)0, null)]
         public void ReceivedContentTypes_AreFiledByKind_AndTypingNoticesDropped(string contentType, MediaType kind, string content)
         {
             _helper.OnIncomingMessage(Eve, contentType, Encoding.UTF8.GetBytes("hi"));

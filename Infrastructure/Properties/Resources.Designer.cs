@@ -1,6 +1,5 @@
 // Hand-written designer class for Properties/Resources.resx (public: LoginModule, SettingModule and the application read it).
 using System.ComponentModel;
-using System.Globalization;
 using System.Resources;
 
 namespace Infrastructure.Properties
@@ -12,7 +11,6 @@ namespace Infrastructure.Properties
     public class Resources
     {
         private static ResourceManager resourceMan;
-        private static CultureInfo resourceCulture;
 
         internal Resources() { }
 
@@ -27,21 +25,14 @@ namespace Infrastructure.Properties
             }
         }
 
-        [EditorBrowsable(EditorBrowsableState.Advanced)]
-        public static CultureInfo Culture
-        {
-            get { return resourceCulture; }
-            set { resourceCulture = value; }
-        }
-
         /// <summary>log4net XML configuration; format it with {0} = the data folder.</summary>
-        public static string log4net_xml => ResourceManager.GetString("log4net_xml", resourceCulture);
+        public static string log4net_xml => ResourceManager.GetString("log4net_xml");
 
         /// <summary>The default provisioning document (&lt;dmsresponse&gt;) used when none is cached.</summary>
-        public static string IDMS => ResourceManager.GetString("IDMS", resourceCulture);
+        public static string IDMS => ResourceManager.GetString("IDMS");
 
         /// <summary>"Built yyyy-MM-dd HH:mm UTC", written at build time.</summary>
-        public static string BuildDate => ResourceManager.GetString("BuildDate", resourceCulture)?.Trim();
+        public static string BuildDate => ResourceManager.GetString("BuildDate")?.Trim();
 
         /// <summary>The sound prefix + name, "_" standing for each space of the name; else the one of defaultName.</summary>
         internal static System.IO.Stream GetSound(string prefix, string name, string defaultName) =>

@@ -35,7 +35,6 @@ namespace BogheCore
     [Flags]
     public enum MediaType
     {
-        None = 0,
         Audio = 1,
         Video = 2,
         AudioVideo = Audio | Video,

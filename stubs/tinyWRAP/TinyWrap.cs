@@ -10,8 +10,6 @@ namespace org.doubango.tinyWRAP
         tdav_codec_id_none = 0,
         tdav_codec_id_amr_nb_oa = 1 << 0,
         tdav_codec_id_amr_nb_be = 1 << 1,
-        tdav_codec_id_amr_wb_oa = 1 << 2,
-        tdav_codec_id_amr_wb_be = 1 << 3,
         tdav_codec_id_gsm = 1 << 4,
         tdav_codec_id_pcma = 1 << 5,
         tdav_codec_id_pcmu = 1 << 6,
@@ -22,13 +20,11 @@ namespace org.doubango.tinyWRAP
         tdav_codec_id_g729ab = 1 << 11,
         tdav_codec_id_g722 = 1 << 12,
         tdav_codec_id_opus = 1 << 13,
-        tdav_codec_id_h261 = 1 << 14,
         tdav_codec_id_h263 = 1 << 15,
         tdav_codec_id_h263p = 1 << 16,
         tdav_codec_id_h263pp = 1 << 17,
         tdav_codec_id_h264_bp = 1 << 18,
         tdav_codec_id_h264_mp = 1 << 19,
-        tdav_codec_id_h264_hp = 1 << 20,
         tdav_codec_id_theora = 1 << 21,
         tdav_codec_id_mp4ves_es = 1 << 22,
         tdav_codec_id_vp8 = 1 << 23,
@@ -40,68 +36,34 @@ namespace org.doubango.tinyWRAP
     public enum tmedia_codec_id_t
     {
         tmedia_codec_id_none = 0,
-        tmedia_codec_id_pcma,
-        tmedia_codec_id_pcmu,
-        tmedia_codec_id_g722,
-        tmedia_codec_id_opus,
-        tmedia_codec_id_h263,
-        tmedia_codec_id_h264_bp,
-        tmedia_codec_id_h264_mp,
-        tmedia_codec_id_theora,
         tmedia_codec_id_mp4ves_es,
         tmedia_codec_id_vp8,
     }
 
     public enum tmedia_pref_video_size_t
     {
-        tmedia_pref_video_size_sqcif,
-        tmedia_pref_video_size_qcif,
         tmedia_pref_video_size_qvga,
-        tmedia_pref_video_size_cif,
         tmedia_pref_video_size_vga,
-        tmedia_pref_video_size_4cif,
-        tmedia_pref_video_size_svga,
-        tmedia_pref_video_size_xga,
         tmedia_pref_video_size_720p,
-        tmedia_pref_video_size_16cif,
         tmedia_pref_video_size_1080p,
     }
 
     public enum twrap_media_type_t
     {
-        twrap_media_none = 0,
-        twrap_media_audio = 1,
         twrap_media_video = 2,
-        twrap_media_audiovideo = 3,
-        twrap_media_msrp = 4,
     }
 
-    /// <summary>Media settings of one session, plus the process-wide default video size.</summary>
+    /// <summary>Media settings of one session and the process-wide default video size: the media engine stood in for here keeps none, so only the arguments are checked.</summary>
     public class MediaSessionMgr
     {
-        private static tmedia_pref_video_size_t _defaultPrefVideoSize = tmedia_pref_video_size_t.tmedia_pref_video_size_vga;
-        private readonly Dictionary<string, long> _consumer = new Dictionary<string, long>();
-        private readonly Dictionary<string, long> _producer = new Dictionary<string, long>();
-
-        /// <summary>Ranks a media codec (0 = first choice); the media engine stood in for here takes no other order, so only the arguments are checked.</summary>
+        /// <summary>Ranks a media codec (0 = first choice).</summary>
         public static bool setCodecPriority(tmedia_codec_id_t codec, int priority) => codec != tmedia_codec_id_t.tmedia_codec_id_none && priority >= 0;
 
-        public static bool defaultsSetPrefVideoSize(tmedia_pref_video_size_t size)
-        {
-            _defaultPrefVideoSize = size;
-            return true;
-        }
+        public static bool defaultsSetPrefVideoSize(tmedia_pref_video_size_t size) => true;
 
-        public bool consumerSetInt64(twrap_media_type_t media, string key, long value) => Put(_consumer, media, key, value);
+        public bool consumerSetInt64(twrap_media_type_t media, string key, long value) => !string.IsNullOrEmpty(key);
 
-        public bool producerSetInt64(twrap_media_type_t media, string key, long value) => Put(_producer, media, key, value);
-
-        private static bool Put(Dictionary<string, long> map, twrap_media_type_t media, string key, long value)
-        {
-            if (string.IsNullOrEmpty(key)) return false;
-            lock (map) map[media + "/" + key] = value;
-            return true;
-        }
+        public bool producerSetInt64(twrap_media_type_t media, string key, long value) => !string.IsNullOrEmpty(key);
     }
 
     /// <summary>Process-wide stack facts: which codecs exist and their priorities.</summary>

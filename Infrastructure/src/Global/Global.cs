@@ -45,8 +45,6 @@ namespace Infrastructure.Global
         public static string currentMessagingUri { get; set; } = string.Empty;
         /// <summary>Subscriptions kept for the application's lifetime.</summary>
         public static List<SubscriptionToken> tokens { get; } = new List<SubscriptionToken>();
-        /// <summary>Whether there are missed calls not yet looked at (see RefreshMissedCalls).</summary>
-        public static bool HasMissedCalls { get; private set; }
         public static event Action<bool> MissedCallsChanged;
 
         public Global(IEventAggregator eventAggregator, IRegionManager regionManager)
@@ -201,7 +199,6 @@ namespace Infrastructure.Global
             IHistoryService history = Manager.HistoryService;
             bool missed = history != null && history.AreMissedEvents
                           && (history.MissedEventTypes?.Any(t => (t & MediaType.AudioVideo) != 0) ?? false);
-            HasMissedCalls = missed;
             MissedCallsChanged?.Invoke(missed);
         }
 

@@ -26,7 +26,6 @@ namespace Infrastructure.Global
     /// </summary>
     public class SipEvents
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(SipEvents));
         private readonly IEventAggregator _eventAggregator;
         private readonly MessagesHelper _messagesHelper;
         private readonly HashSet<ISipService> _hooked = new HashSet<ISipService>();

@@ -32,7 +32,6 @@ namespace BogheCore.Events
     /// <summary>Personal contacts raise Created/Modified/Deleted; corporate ones CONTACT_ADDED/_UPDATED/_DELETED.</summary>
     public enum ContactEventTypes
     {
-        RESET = 0,
         Created,
         Modified,
         Deleted,

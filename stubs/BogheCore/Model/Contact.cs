@@ -144,7 +144,6 @@ namespace BogheCore.Model
     public enum TransferStatus
     {
         Outgoing,
-        Incoming,
     }
 
     /// <summary>An observable collection that can swap its whole content with one reset notification.</summary>

@@ -20,7 +20,6 @@ namespace BogheCore.Model
         [Flags]
         public enum StatusType
         {
-            None = 0,
             EVENT_INCOMING = 1,
             EVENT_OUTGOING = 2,
             EVENT_MISSED = 4,
@@ -156,11 +155,9 @@ namespace BogheCore.Model
         {
             ThreadId = threadId;
             FilePath = filePath;
-            TransferStatus = transferStatus;
         }
 
         public string FilePath { get; set; }
-        public TransferStatus TransferStatus { get; set; }
         [XmlIgnore] public MyMsrpSession MsrpSession { get; set; }
     }
 }

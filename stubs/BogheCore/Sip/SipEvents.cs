@@ -6,11 +6,9 @@ namespace BogheCore.Sip.Events
 {
     public enum MsrpEventTypes
     {
-        Connected,
         Data,
         DataTransfer,
         ErrorResponse,
-        SuccessReport,
         Closed,
     }
 

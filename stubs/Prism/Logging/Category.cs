@@ -1,11 +1,7 @@
 // Stand-in for Prism written for this project: the Prism.Logging namespace exists so its using compiles.
 namespace Prism.Logging
 {
-    internal enum Category
+    internal static class Category
     {
-        Debug,
-        Exception,
-        Info,
-        Warn
     }
 }

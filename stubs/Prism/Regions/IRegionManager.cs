@@ -42,7 +42,6 @@ namespace Prism.Regions
 
     public interface IViewsCollection : IEnumerable<object>
     {
-        bool Contains(object value);
     }
 
     public interface IRegionNavigationService

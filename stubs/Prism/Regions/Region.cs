@@ -110,8 +110,6 @@ namespace Prism.Regions
                 _items = items;
             }
 
-            public bool Contains(object value) => _items.Contains(value);
-
             /// <summary>Enumerates a copy, so views can be removed while enumerating.</summary>
             public IEnumerator<object> GetEnumerator() => _items.ToList().GetEnumerator();
 

@@ -14,8 +14,8 @@ namespace BogheCore.Services.Impl
     /// </summary>
     public class ServiceManager
     {
-        /// <summary>Data folder of managers that were given none: %APPDATA%\Drarator unless set.</summary>
-        public static string DefaultApplicationDataPath { get; set; } =
+        /// <summary>Data folder of managers that were given none: Drarator in the user's application-data folder (%APPDATA%).</summary>
+        public static string DefaultApplicationDataPath =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Drarator");
 
         /// <summary>The manager made last.</summary>
