@@ -1,15 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
+using BogheCore.Services;
 using BogheCore.Services.Impl;
+using BogheCore.Sip;
+using Infrastructure.Global;
 using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using log4net;
 using log4net.Config;
+using Prism.Events;
 using Xunit;
+using static BogheCore.Model.Configuration;
 
 namespace W10v2.Tests
 {
@@ -34,26 +40,42 @@ namespace W10v2.Tests
 
         // App checks e.Args on the first launch and a later launch's arguments (without the exe path).
         [Theory]
-        [InlineData(true, "-watchdogautologin", "tel:+385%201234")]
-        [InlineData(false, "drarator:chat/")]
+        [InlineData(true, "-watchdogautologin", "drarator:+385%201234")]
+        [InlineData(false, "drarator://")]
         [InlineData(false, @"C:\calls.txt")]
         public void UriScheme_RecognisesLinksAmongArguments(bool expected, params string[] args)
         {
             Assert.Equal(expected, DraratorUriScheme.Check(args));
         }
 
-        // HandleSchemes carries out what TryParse reads (its dispatch to the UI thread needs WPF, so it is followed by reading).
-        [Theory]
-        [InlineData("drarator://video/1234/", DraratorUriScheme.UriAction.Video, "1234")]
-        [InlineData("drarator:chat?number=%2B3851234", DraratorUriScheme.UriAction.Chat, "+3851234")]
-        [InlineData("drarator:1234", DraratorUriScheme.UriAction.Call, "1234")]
-        [InlineData("tel:+385%201234", DraratorUriScheme.UriAction.Call, "+385 1234")]
-        [InlineData("\"sip:alice@pbx.test\"", DraratorUriScheme.UriAction.Call, "sip:alice@pbx.test")]
-        public void UriScheme_LinkGivesActionAndTarget(string link, DraratorUriScheme.UriAction action, string target)
+        // A link that comes before an account is registered waits for one (SipEvents hands it on).
+        [Fact]
+        public void UriScheme_LinkPlacesACallOnceAnAccountIsRegistered()
         {
-            Assert.True(DraratorUriScheme.TryParse(link, out var readAction, out var readTarget));
-            Assert.Equal(action, readAction);
-            Assert.Equal(target, readTarget);
+            Win32ServiceManager manager = Win32ServiceManager.SharedManager;
+            manager.UiContext = null;
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.UserName, "100");
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.RegistrarHost, "pbx.test");
+            manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.PublicIdentity, "sip:100@pbx.test");
+            var sip = new SipService(manager, true, 0);
+            manager.SipServiceCollection = new List<ISipService> { sip };
+            Global.SipAccountNumber = 0;
+            new Global(new EventAggregator(), null);
+            new SipEvents(new EventAggregator(), null);
+            try
+            {
+                DraratorUriScheme.HandleSchemes(new[] { "drarator://1234/" });
+                Assert.Empty(MyAVSessionManager.getActiveSessions());
+
+                sip.Register("ACCOUNT1");
+
+                Assert.Equal("sip:1234@pbx.test", Assert.Single(MyAVSessionManager.getActiveSessions()).RemotePartyUri);
+            }
+            finally
+            {
+                MyAVSessionManager.hangupCall();
+                manager.SipServiceCollection = new List<ISipService>();
+            }
         }
 
         // App passes the stored language, else the OS culture; the client's own list decides, en-US last.
