@@ -18,7 +18,9 @@ namespace Prism.Commands
             _canExecute = canExecuteMethod;
         }
 
+#pragma warning disable CS0067 // ICommand requires the event; nothing here changes whether a command can run
         public event EventHandler CanExecuteChanged;
+#pragma warning restore CS0067
 
         public bool CanExecute() => _canExecute == null || _canExecute();
 
@@ -43,7 +45,9 @@ namespace Prism.Commands
             _canExecute = canExecuteMethod;
         }
 
+#pragma warning disable CS0067 // ICommand requires the event; nothing here changes whether a command can run
         public event EventHandler CanExecuteChanged;
+#pragma warning restore CS0067
 
         public bool CanExecute(T parameter) => _canExecute == null || _canExecute(parameter);
 
