@@ -16,6 +16,7 @@ using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using Infrastructure.Support.Openvpn;
+using log4net;
 using Prism.Events;
 using Prism.Regions;
 
@@ -28,7 +29,7 @@ namespace Infrastructure.Global
     /// </summary>
     public class Global
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(Global));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(Global));
 
         public static IEventAggregator _eventAggregator { get; private set; }
         public static IRegionManager _regionManager { get; private set; }

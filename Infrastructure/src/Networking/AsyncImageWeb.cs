@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using log4net;
 
 namespace Infrastructure.Networking
 {
@@ -11,7 +12,7 @@ namespace Infrastructure.Networking
     public class AsyncImageWeb
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(AsyncImageWeb));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(AsyncImageWeb));
 
         /// <summary>The image at the URL, frozen so any thread may use it; null when it cannot be fetched or read.</summary>
         public async Task<ImageSource> MakeAsyncRequest(string url)

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using BogheCore.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support.GlobalHooks;
+using log4net;
 using static BogheCore.Model.Configuration;
 
 namespace Infrastructure.Support
@@ -15,7 +16,7 @@ namespace Infrastructure.Support
     /// </summary>
     public static class ClickToDial
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(ClickToDial));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(ClickToDial));
         private static readonly Keys[] TwiceKeys = { Keys.ShiftKey, Keys.Tab, Keys.ControlKey };
         private static Keys _lastKey;
         private static DateTime _lastKeyUp;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Infrastructure.Services.Impl;
+using log4net;
 
 namespace Infrastructure.Support
 {
@@ -18,7 +19,7 @@ namespace Infrastructure.Support
         public const string EVENT_SET_FORWARDING = "set_forwarding";
         public const string EVENT_REGISTRATION = "registration";
 
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger("HockeyApp");
+        private static readonly ILog Log = LogManager.GetLogger(typeof(HockeyApp));
 
         /// <summary>True while the registration in progress is the first of this sign-in; sent with each event.</summary>
         public static bool IsInitial { private get; set; }

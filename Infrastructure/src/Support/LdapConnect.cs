@@ -3,6 +3,7 @@ using System.DirectoryServices.Protocols;
 using System.Linq;
 using System.Net;
 using BogheCore.Model;
+using log4net;
 
 namespace Infrastructure.Support
 {
@@ -13,7 +14,7 @@ namespace Infrastructure.Support
     /// </summary>
     public class LdapConnect
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(LdapConnect));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(LdapConnect));
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
         private LdapConnection _connection;
         private bool _connected;

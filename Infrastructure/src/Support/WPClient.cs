@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using log4net;
 
 namespace Infrastructure.Support
 {
@@ -13,7 +14,7 @@ namespace Infrastructure.Support
     /// </summary>
     public static class WPClient
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(WPClient));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(WPClient));
 
         /// <summary>POSTs with Basic authentication; the answer is the token as plain text or as JSON {"token": "..."}. Null on any failure.</summary>
         public static string ObtainWPToken(string user, string password)
