@@ -21,13 +21,17 @@ namespace DraratorWatchdog
         public static int Main(string[] args)
         {
             if (args.Length < 3)
+            {
                 return 2;
+            }
             string appName = args[0], heartbeat = HeartbeatPath(args[2]);
             bool first;
             using (new Mutex(true, args[1], out first))
             {
                 if (!first)
+                {
                     return 0;
+                }
                 var app = Process.GetProcessesByName(appName).FirstOrDefault();
                 // Opened now, the handle keeps the exit code readable once the application has ended.
                 IntPtr handle = app?.Handle ?? IntPtr.Zero;
@@ -37,7 +41,9 @@ namespace DraratorWatchdog
                     bool crashed = app.HasExited && app.ExitCode == CrashExitCode;
                     bool hung = !app.HasExited && IsStale(heartbeat, DateTime.Now);
                     if (app.HasExited && !crashed)
+                    {
                         return 0;
+                    }
                     if (crashed || hung)
                     {
                         if (hung)

@@ -101,19 +101,28 @@ namespace CallModule
                 sound.StopRingTone();
                 int video = config.Get(ConfFolder.GUI, ConfEntry.VideoAlwaysAccept, 0);
                 if (!answer.Confirmed)
+                {
                     session.HangUpCall();
+                }
                 else if ((session.MediaType & MediaType.Video) != 0 && video == 0)
+                {
                     IncomingCallRequest.Raise(new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.MakeVideoCall, Content = session.RemotePartyDisplayName },
                         withVideo => Answer(session, withVideo.Confirmed));
+                }
                 else
+                {
                     Answer(session, video == 1);
+                }
             });
         }
 
         /// <summary>Answers the call and shows it in the call window.</summary>
         private static void Answer(MyAVSession session, bool withVideo)
         {
-            if (session.AcceptCall(withVideo)) Global.ShowCall(session);
+            if (session.AcceptCall(withVideo))
+            {
+                Global.ShowCall(session);
+            }
         }
     }
 }

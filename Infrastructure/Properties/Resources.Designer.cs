@@ -20,7 +20,9 @@ namespace Infrastructure.Properties
             get
             {
                 if (resourceMan == null)
+                {
                     resourceMan = new ResourceManager("Infrastructure.Properties.Resources", typeof(Resources).Assembly);
+                }
                 return resourceMan;
             }
         }

@@ -19,7 +19,9 @@ namespace Infrastructure.embedded
             get
             {
                 if (resourceMan == null)
+                {
                     resourceMan = new ResourceManager("Infrastructure.embedded.Strings", typeof(Strings).Assembly);
+                }
                 return resourceMan;
             }
         }

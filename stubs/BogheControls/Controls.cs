@@ -23,9 +23,14 @@ namespace BogheControls
         {
             DataContextChanged += (sender, e) =>
             {
-                if (e.NewValue is T value) Value = value;
+                if (e.NewValue is T value)
+                {
+                    Value = value;
+                }
                 else if (typeof(T) == typeof(string) && e.NewValue != null)
+                {
                     Value = (T)(object)((e.NewValue as CollectionViewGroup)?.Name ?? e.NewValue).ToString();
+                }
             };
         }
 
@@ -39,7 +44,10 @@ namespace BogheControls
 
         protected virtual void OnValueChanged()
         {
-            if (Value != null) ValueLoaded?.Invoke(this, EventArgs.Empty);
+            if (Value != null)
+            {
+                ValueLoaded?.Invoke(this, EventArgs.Empty);
+            }
         }
     }
 
@@ -66,7 +74,10 @@ namespace BogheControls.Utils
         /// <summary>Shows a base64-encoded picture (as directories store it) in target; callable from any thread. Bad data leaves target as it is.</summary>
         public static void FromLdapBase64(string base64, Image target)
         {
-            if (target == null || string.IsNullOrWhiteSpace(base64)) return;
+            if (target == null || string.IsNullOrWhiteSpace(base64))
+            {
+                return;
+            }
             BitmapImage image;
             try
             {
@@ -81,8 +92,14 @@ namespace BogheControls.Utils
             {
                 return;
             }
-            if (target.Dispatcher.CheckAccess()) target.Source = image;
-            else target.Dispatcher.BeginInvoke(new Action(() => target.Source = image));
+            if (target.Dispatcher.CheckAccess())
+            {
+                target.Source = image;
+            }
+            else
+            {
+                target.Dispatcher.BeginInvoke(new Action(() => target.Source = image));
+            }
         }
     }
 }

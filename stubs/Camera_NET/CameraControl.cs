@@ -10,7 +10,10 @@ namespace Camera_NET
     {
         public void SetCamera(IMoniker moniker, Resolution resolution)
         {
-            if (moniker == null) throw new ArgumentNullException(nameof(moniker));
+            if (moniker == null)
+            {
+                throw new ArgumentNullException(nameof(moniker));
+            }
         }
 
         public void CloseCamera()

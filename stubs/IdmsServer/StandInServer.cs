@@ -60,13 +60,19 @@ namespace IdmsServer
         private (int, string) Answer(string method, string authorization)
         {
             if (method != "POST")
+            {
                 return (404, "Not Found");
+            }
             var expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(_user + ":" + _password));
             if (authorization != expected)
+            {
                 return (401, "Unauthorized");
+            }
             if (Error != null)
+            {
                 return (403, "<?xml version=\"1.0\" encoding=\"utf-8\"?><dmsresponse><error description=\"" +
                     System.Security.SecurityElement.Escape(Error) + "\"/></dmsresponse>");
+            }
             return (200, _document);
         }
 

@@ -26,7 +26,10 @@ namespace Microsoft.Practices.Unity
 
         public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager)
         {
-            if (to == null) throw new ArgumentNullException(nameof(to));
+            if (to == null)
+            {
+                throw new ArgumentNullException(nameof(to));
+            }
             from = from ?? to;
             if (from == to)
             {
@@ -35,14 +38,19 @@ namespace Microsoft.Practices.Unity
             }
             // Unity 4: the lifetime belongs to the built type, and the mapped type is resolved through it.
             if (lifetimeManager != null && lifetimeManager.IsSingleton)
+            {
                 _inner.RegisterType(to, to, name, lifetimeManager.CreateInner());
+            }
             _inner.RegisterFactory(from, name, (c, t, n) => c.Resolve(to, n), new TransientLifetimeManager());
             return this;
         }
 
         public IUnityContainer RegisterInstance(Type type, string name, object instance)
         {
-            if (type == null) throw new ArgumentNullException(nameof(type));
+            if (type == null)
+            {
+                throw new ArgumentNullException(nameof(type));
+            }
             _inner.RegisterInstance(type, name, instance, new global::Unity.Lifetime.ContainerControlledLifetimeManager());
             return this;
         }
@@ -51,7 +59,10 @@ namespace Microsoft.Practices.Unity
 
         public void Dispose()
         {
-            if (_disposed) return;
+            if (_disposed)
+            {
+                return;
+            }
             _disposed = true;
             _inner.Dispose();
         }

@@ -46,12 +46,17 @@ namespace Microsoft.Shell
         private static void Deliver(IList<string> args)
         {
             Application app = Application.Current;
-            if (app == null) return;
+            if (app == null)
+            {
+                return;
+            }
 
             app.Dispatcher.BeginInvoke((Action)(() =>
             {
                 if (app is TApplication target)
+                {
                     target.SignalExternalCommandLineArgs(args);
+                }
             }));
         }
     }

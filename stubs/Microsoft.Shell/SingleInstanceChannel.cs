@@ -38,9 +38,14 @@ namespace Microsoft.Shell
         internal static IList<string> ArgsWithoutExe(string[] commandLineArgs)
         {
             var list = new List<string>();
-            if (commandLineArgs == null) return list;
+            if (commandLineArgs == null)
+            {
+                return list;
+            }
             for (int i = 1; i < commandLineArgs.Length; i++)
+            {
                 list.Add(commandLineArgs[i]);
+            }
             return list;
         }
 
@@ -62,8 +67,14 @@ namespace Microsoft.Shell
         /// </summary>
         internal void StartListening(Action<IList<string>> onArgs)
         {
-            if (onArgs == null) throw new ArgumentNullException(nameof(onArgs));
-            if (listener != null) return;
+            if (onArgs == null)
+            {
+                throw new ArgumentNullException(nameof(onArgs));
+            }
+            if (listener != null)
+            {
+                return;
+            }
 
             listener = new Thread(() => Listen(onArgs))
             {
@@ -88,13 +99,19 @@ namespace Microsoft.Shell
                 }
                 catch (Exception)
                 {
-                    if (closed) return;
+                    if (closed)
+                    {
+                        return;
+                    }
                     // A broken connection loses that launch's arguments; wait briefly and serve again.
                     Thread.Sleep(100);
                     continue;
                 }
 
-                if (closed) return;
+                if (closed)
+                {
+                    return;
+                }
 
                 try { onArgs(args); }
                 catch (Exception) { /* the receiver's failure must not stop the listener */ }
@@ -108,7 +125,9 @@ namespace Microsoft.Shell
             {
                 string line;
                 while ((line = reader.ReadLine()) != null)
+                {
                     args.Add(line);
+                }
             }
             return args;
         }
@@ -119,8 +138,12 @@ namespace Microsoft.Shell
             {
                 writer.NewLine = "\n";
                 if (args != null)
+                {
                     foreach (string a in args)
+                    {
                         writer.WriteLine(a ?? "");
+                    }
+                }
                 writer.Flush();
             }
         }
@@ -145,7 +168,10 @@ namespace Microsoft.Shell
 
         public void Dispose()
         {
-            if (closed) return;
+            if (closed)
+            {
+                return;
+            }
             closed = true;
 
             // Wakes a listener blocked in WaitForConnection; it sees the flag and ends.

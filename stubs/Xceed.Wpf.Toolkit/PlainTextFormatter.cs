@@ -16,7 +16,9 @@ namespace Xceed.Wpf.Toolkit
         {
             string text = new TextRange(document.ContentStart, document.ContentEnd).Text;
             if (text.EndsWith(ParagraphBreak))
+            {
                 text = text.Substring(0, text.Length - ParagraphBreak.Length);
+            }
             return text;
         }
 

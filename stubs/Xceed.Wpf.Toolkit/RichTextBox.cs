@@ -40,12 +40,17 @@ namespace Xceed.Wpf.Toolkit
             get => textFormatter;
             set
             {
-                if (ReferenceEquals(textFormatter, value)) return;
+                if (ReferenceEquals(textFormatter, value))
+                {
+                    return;
+                }
                 textFormatter = value ?? new PlainTextFormatter();
 
                 // The same Text is shown again through the new formatter.
                 if (!string.IsNullOrEmpty(Text))
+                {
                     WriteDocument(Text);
+                }
             }
         }
 
@@ -56,7 +61,10 @@ namespace Xceed.Wpf.Toolkit
 
         private void WriteDocument(string text)
         {
-            if (syncing || Document == null) return;
+            if (syncing || Document == null)
+            {
+                return;
+            }
             syncing = true;
             try
             {
@@ -72,7 +80,10 @@ namespace Xceed.Wpf.Toolkit
         {
             base.OnTextChanged(e);
 
-            if (syncing || Document == null) return;
+            if (syncing || Document == null)
+            {
+                return;
+            }
             syncing = true;
             try
             {

@@ -81,7 +81,10 @@ namespace org.doubango.tinyWRAP
         /// <summary>Sets the rank of one codec (0 = first choice); refused for none, unsupported or several at once.</summary>
         public static bool setCodecPriority(tdav_codec_id_t codec, int priority)
         {
-            if (!isCodecSupported(codec) || ((int)codec & ((int)codec - 1)) != 0 || priority < 0) return false;
+            if (!isCodecSupported(codec) || ((int)codec & ((int)codec - 1)) != 0 || priority < 0)
+            {
+                return false;
+            }
             lock (Sync) Priorities[codec] = priority;
             return true;
         }

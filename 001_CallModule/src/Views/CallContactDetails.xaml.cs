@@ -40,7 +40,10 @@ namespace CallModule.Views
                 }).ContinueWith(t =>
                 {
                     // A later choice of another row wins over a late answer.
-                    if (t.Result != null && number == _number) ShowContact(t.Result);
+                    if (t.Result != null && number == _number)
+                    {
+                        ShowContact(t.Result);
+                    }
                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }

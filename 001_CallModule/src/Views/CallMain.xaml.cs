@@ -64,7 +64,9 @@ namespace CallModule.Views
         private void SmsThread_Click(object sender, MouseButtonEventArgs e)
         {
             if ((sender as FrameworkElement)?.DataContext is HistoryMessageThread thread)
+            {
                 Global.OpenMessages(new MessagesData(thread.ThreadId, thread.ThreadName, StringUtils.GetListFromString(thread.ThreadUris), thread.MediaType));
+            }
         }
 
         /// <summary>

@@ -127,6 +127,7 @@ namespace ChatModule.ViewModels
             BindList();
 
             if (_chatsView != null)
+            {
                 _chatsView.Filter = (@event) =>
                 {
                     var tmp = @event as HistoryEvent;
@@ -162,6 +163,7 @@ namespace ChatModule.ViewModels
                     }
                     return false;
                 };
+            }
         }
 
         private bool _noChatsTextVisibility;

@@ -45,7 +45,9 @@ namespace ContactsModule.Views
         private void OK_Click(object sender, RoutedEventArgs e)
         {
             if (!_contactService.ContactUpdate(_contact))
+            {
                 _contactService.ContactAdd(_contact);
+            }
             // 2 closes the details column.
             _eventAggregator.GetEvent<ContactsDetailsOpenCloseEvent>().Publish(2);
         }

@@ -24,7 +24,10 @@ namespace HeaderModule.Views
         // A new account list clears the selection first (index -1); the account is applied once one is selected.
         private void ComboBoxChooseAccount_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (((ComboBox)sender).SelectedIndex >= 0) ViewModel?.ComboBoxChooseAccountSelectionChangedCommand.Execute();
+            if (((ComboBox)sender).SelectedIndex >= 0)
+            {
+                ViewModel?.ComboBoxChooseAccountSelectionChangedCommand.Execute();
+            }
         }
 
         private void MoveCarretToEnd(object sender, RoutedEventArgs e)

@@ -119,7 +119,10 @@ namespace LoginModule.Model
             // The services are made at login, after this helper: take the current list. The
             // container gives Parse its own helper, so this one may not have loaded the codecs yet.
             _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
-            if (_codecs.Count == 0) LoadAllCodecList();
+            if (_codecs.Count == 0)
+            {
+                LoadAllCodecList();
+            }
 
             
             for (int i = 0; i < NumOfSipServices; i++)

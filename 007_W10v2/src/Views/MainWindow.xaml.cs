@@ -63,7 +63,9 @@ namespace W10_v2.Views
         {
             base.OnStateChanged(e);
             if (WindowState == WindowState.Minimized && _config.Get(ConfFolder.GUI, ConfEntry.MinimizeToNotification, DEFAULT_MINIMIZE_TO_NOTIFICATION))
+            {
                 Hide();
+            }
         }
 
         // Without ExitWithX the close button hides the window to the tray; the tray's Exit closes it.
@@ -80,7 +82,9 @@ namespace W10_v2.Views
         private void ShowPresence(PresenceStatus status)
         {
             if (App._myNotifyIcon != null)
+            {
                 App._myNotifyIcon.Text = Title + " - " + status;
+            }
         }
     }
 }

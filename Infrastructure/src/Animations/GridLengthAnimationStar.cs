@@ -45,7 +45,10 @@ namespace Infrastructure.Animations
 
         private static GridLength AsLength(object value)
         {
-            if (!(value is GridLength)) return new GridLength(0);
+            if (!(value is GridLength))
+            {
+                return new GridLength(0);
+            }
             var length = (GridLength)value;
             return length.IsAuto ? new GridLength(0) : length;
         }
@@ -68,9 +71,18 @@ namespace Infrastructure.Animations
             progress = Math.Max(0.0, Math.Min(1.0, progress));
             if (fromStar != toStar)
             {
-                if (fromValue == 0) fromStar = toStar;
-                else if (toValue == 0) toStar = fromStar;
-                else return progress < 1.0 ? (fromValue, fromStar) : (toValue, toStar);
+                if (fromValue == 0)
+                {
+                    fromStar = toStar;
+                }
+                else if (toValue == 0)
+                {
+                    toStar = fromStar;
+                }
+                else
+                {
+                    return progress < 1.0 ? (fromValue, fromStar) : (toValue, toStar);
+                }
             }
             return (fromValue + (toValue - fromValue) * progress, toStar);
         }

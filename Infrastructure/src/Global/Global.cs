@@ -66,7 +66,10 @@ namespace Infrastructure.Global
         private static ISipService CurrentSipService()
         {
             List<ISipService> services = Manager.SipServiceCollection;
-            if (services == null || services.Count == 0) return null;
+            if (services == null || services.Count == 0)
+            {
+                return null;
+            }
             return services[SipAccountNumber >= 0 && SipAccountNumber < services.Count ? SipAccountNumber : 0];
         }
 
@@ -86,9 +89,15 @@ namespace Infrastructure.Global
                 return;
             }
             MyAVSession session = video ? MyAVSession.MakeVideoCall(service.SipStack, target) : MyAVSession.MakeAudioCall(service.SipStack, target);
-            if (session == null) return;
+            if (session == null)
+            {
+                return;
+            }
             // A remote call is placed from the desk phone by remote call control; the session records it as such.
-            if (remote && session.AvHistoryEvent != null) session.AvHistoryEvent.isRemote = true;
+            if (remote && session.AvHistoryEvent != null)
+            {
+                session.AvHistoryEvent.isRemote = true;
+            }
             ShowCall(session);
         }
 
@@ -108,7 +117,10 @@ namespace Infrastructure.Global
         {
             List<string> uris = StringUtils.GetListFromString(numberOrThreadUris ?? string.Empty)
                 .Select(ToSipUri).Where(u => !string.IsNullOrEmpty(u)).Distinct().ToList();
-            if (uris.Count == 0 || _eventAggregator == null) return;
+            if (uris.Count == 0 || _eventAggregator == null)
+            {
+                return;
+            }
             int threadId = MessageThreadHelper.GetThreadId(StringUtils.GetStringFromList(uris), MediaType.Message);
             OpenMessages(new MessagesData(threadId, string.Empty, uris, MediaType.Message));
         }
@@ -141,17 +153,29 @@ namespace Infrastructure.Global
         public static string ChangeRemoteUriHost(string uri)
         {
             string host = Constants.RegistrarHost;
-            if (string.IsNullOrEmpty(uri) || string.IsNullOrEmpty(host)) return uri;
+            if (string.IsNullOrEmpty(uri) || string.IsNullOrEmpty(host))
+            {
+                return uri;
+            }
             int colon = uri.IndexOf(':');
-            if (colon < 0) return uri;
+            if (colon < 0)
+            {
+                return uri;
+            }
             string scheme = uri.Substring(0, colon).ToLowerInvariant();
-            if (scheme != "sip" && scheme != "sips") return uri;
+            if (scheme != "sip" && scheme != "sips")
+            {
+                return uri;
+            }
             string rest = uri.Substring(colon + 1);
             int at = rest.IndexOf('@');
             int paramStart = rest.IndexOfAny(new[] { ';', '?' }, at < 0 ? 0 : at);
             string user = at < 0 ? (paramStart < 0 ? rest : rest.Substring(0, paramStart)) : rest.Substring(0, at);
             string tail = paramStart < 0 ? string.Empty : rest.Substring(paramStart);
-            if (user.Length == 0) return uri;
+            if (user.Length == 0)
+            {
+                return uri;
+            }
             return uri.Substring(0, colon + 1) + user + "@" + host + tail;
         }
 
@@ -163,12 +187,27 @@ namespace Infrastructure.Global
             if (datePart)
             {
                 int daysAgo = (DateTime.Now.Date - date.Date).Days;
-                if (daysAgo == 0) parts.Add(embedded.Strings.Today);
-                else if (daysAgo == 1) parts.Add(embedded.Strings.Yesterday);
-                else if (daysAgo > 1 && daysAgo < 7) parts.Add(culture.DateTimeFormat.GetDayName(date.DayOfWeek));
-                else parts.Add(date.ToString("d", culture));
+                if (daysAgo == 0)
+                {
+                    parts.Add(embedded.Strings.Today);
+                }
+                else if (daysAgo == 1)
+                {
+                    parts.Add(embedded.Strings.Yesterday);
+                }
+                else if (daysAgo > 1 && daysAgo < 7)
+                {
+                    parts.Add(culture.DateTimeFormat.GetDayName(date.DayOfWeek));
+                }
+                else
+                {
+                    parts.Add(date.ToString("d", culture));
+                }
             }
-            if (timePart) parts.Add(date.ToString("t", culture));
+            if (timePart)
+            {
+                parts.Add(date.ToString("t", culture));
+            }
             return string.Join(" ", parts);
         }
 
@@ -230,8 +269,14 @@ namespace Infrastructure.Global
                 {
                     try
                     {
-                        if (service == null) continue;
-                        if (service.IsRegistered) service.UnRegister();
+                        if (service == null)
+                        {
+                            continue;
+                        }
+                        if (service.IsRegistered)
+                        {
+                            service.UnRegister();
+                        }
                         service.StopStack();
                     }
                     catch (Exception ex)

@@ -46,16 +46,25 @@ namespace Infrastructure.Global
         {
             Global.SipAccountNumber = number;
             List<IAccount> accounts = Win32ServiceManager.SharedManager.AccountServiceCollection;
-            if (accounts != null && number >= 0 && number < accounts.Count) (accounts[number] as Account)?.UpdateThisAccount();
+            if (accounts != null && number >= 0 && number < accounts.Count)
+            {
+                (accounts[number] as Account)?.UpdateThisAccount();
+            }
         }
 
         private void HookServices()
         {
             List<ISipService> services = Win32ServiceManager.SharedManager.SipServiceCollection;
-            if (services == null) return;
+            if (services == null)
+            {
+                return;
+            }
             foreach (ISipService service in services.ToList())
             {
-                if (service == null || !_hooked.Add(service)) continue;
+                if (service == null || !_hooked.Add(service))
+                {
+                    continue;
+                }
                 service.onRegistrationEvent += OnRegistration;
                 service.onMessagingEvent += OnMessaging;
                 service.onForwardingEvent += OnForwarding;
@@ -63,7 +72,10 @@ namespace Infrastructure.Global
                 service.onPresenceEvent += (s, e) => Win32ServiceManager.SharedManager.PresenceStorageService.SetPresence(e.Uri, e.Status, e.Note, null);
                 // A registration that finished before this bridge existed (the offline auto-login runs while the modules
                 // start, and App makes the bridge after them) is reported now, so it reaches the login screen and MainModule.
-                if (service.IsRegistered) OnRegistration(service, new RegistrationEventArgs(RegistrationEventTypes.Registered, 200, "OK"));
+                if (service.IsRegistered)
+                {
+                    OnRegistration(service, new RegistrationEventArgs(RegistrationEventTypes.Registered, 200, "OK"));
+                }
             }
         }
 
@@ -114,12 +126,18 @@ namespace Infrastructure.Global
                     break;
                 case MessagingEventTypes.Success:
                 case MessagingEventTypes.Failure:
-                    if (_messagesHelper == null) break;
+                    if (_messagesHelper == null)
+                    {
+                        break;
+                    }
                     HistoryEvent sent;
                     lock (_messagesHelper.PendingEvents)
                     {
                         sent = _messagesHelper.PendingEvents.FirstOrDefault(p => MessageThreadHelper.SameParticipants(p.RemoteParty, to));
-                        if (sent != null) _messagesHelper.PendingEvents.Remove(sent);
+                        if (sent != null)
+                        {
+                            _messagesHelper.PendingEvents.Remove(sent);
+                        }
                     }
                     if (sent != null && e.Type == MessagingEventTypes.Failure)
                     {
@@ -132,7 +150,10 @@ namespace Infrastructure.Global
 
         private void OnForwarding(object sender, ForwardingEvent e)
         {
-            if (e == null) return;
+            if (e == null)
+            {
+                return;
+            }
             IAccount account = AccountOf(sender);
             if (account != null)
             {
@@ -149,7 +170,10 @@ namespace Infrastructure.Global
                 {
                     IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
                     config.Set(own.Section, entry, e.forwardTo);
-                    if (entry == ConfEntry.ForwardNoReplyNumber && !string.IsNullOrEmpty(e.ringCount)) config.Set(own.Section, ConfEntry.ForwardNoReplyDelay, e.ringCount);
+                    if (entry == ConfEntry.ForwardNoReplyNumber && !string.IsNullOrEmpty(e.ringCount))
+                    {
+                        config.Set(own.Section, ConfEntry.ForwardNoReplyDelay, e.ringCount);
+                    }
                 }
                 switch (e.forwardingType)
                 {
@@ -164,9 +188,15 @@ namespace Infrastructure.Global
 
         private void OnDoNotDisturb(object sender, DoNotDisturbEvent e)
         {
-            if (e == null) return;
+            if (e == null)
+            {
+                return;
+            }
             IAccount account = AccountOf(sender);
-            if (account != null) account.IsDoNotDisturbEnabled = (e.doNotDisturbOn ?? string.Empty).ToLower().Contains("true");
+            if (account != null)
+            {
+                account.IsDoNotDisturbEnabled = (e.doNotDisturbOn ?? string.Empty).ToLower().Contains("true");
+            }
             _eventAggregator.GetEvent<DoNotDisturbServiceEvent>().Publish(e);
         }
     }

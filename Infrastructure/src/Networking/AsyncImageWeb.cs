@@ -17,7 +17,10 @@ namespace Infrastructure.Networking
         /// <summary>The image at the URL, frozen so any thread may use it; null when it cannot be fetched or read.</summary>
         public async Task<ImageSource> MakeAsyncRequest(string url)
         {
-            if (string.IsNullOrEmpty(url)) return null;
+            if (string.IsNullOrEmpty(url))
+            {
+                return null;
+            }
             try
             {
                 byte[] data = await Client.GetByteArrayAsync(url).ConfigureAwait(false);

@@ -81,9 +81,18 @@ namespace Infrastructure.Popups
         {
             lock (OpenTitles)
             {
-                if (!OpenTitles.TryGetValue(title, out int n)) return;
-                if (n <= 1) OpenTitles.Remove(title);
-                else OpenTitles[title] = n - 1;
+                if (!OpenTitles.TryGetValue(title, out int n))
+                {
+                    return;
+                }
+                if (n <= 1)
+                {
+                    OpenTitles.Remove(title);
+                }
+                else
+                {
+                    OpenTitles[title] = n - 1;
+                }
             }
         }
     }

@@ -71,9 +71,18 @@ namespace Infrastructure.Services
         private static void RunOnUi(Action action)
         {
             Application app = Application.Current;
-            if (app == null) return;
-            if (app.Dispatcher.CheckAccess()) action();
-            else app.Dispatcher.BeginInvoke(action);
+            if (app == null)
+            {
+                return;
+            }
+            if (app.Dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                app.Dispatcher.BeginInvoke(action);
+            }
         }
     }
 }

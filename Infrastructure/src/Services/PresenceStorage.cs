@@ -59,17 +59,26 @@ namespace Infrastructure.Services
         public PresenceTuple GetPresenceTuple(string number)
         {
             string key = Key(number);
-            if (key == null) return null;
+            if (key == null)
+            {
+                return null;
+            }
             lock (_presence) return _presence.TryGetValue(key, out PresenceTuple tuple) ? tuple : null;
         }
 
         public PresenceTuple GetPresenceTuple(Contact contact)
         {
-            if (contact == null) return null;
+            if (contact == null)
+            {
+                return null;
+            }
             foreach (string id in new[] { contact.PresenceId }.Concat(contact.Uris()).Concat(contact.Numbers()))
             {
                 PresenceTuple tuple = GetPresenceTuple(id);
-                if (tuple != null) return tuple;
+                if (tuple != null)
+                {
+                    return tuple;
+                }
             }
             return null;
         }
@@ -77,7 +86,10 @@ namespace Infrastructure.Services
         public void SetPresence(string uriOrNumber, PresenceStatus status, string note, DateTime? timestamp)
         {
             string key = Key(uriOrNumber);
-            if (key == null) return;
+            if (key == null)
+            {
+                return;
+            }
             lock (_presence) _presence[key] = new PresenceTuple(status, note, timestamp ?? DateTime.Now, timestamp.HasValue);
             Global.Global._eventAggregator?.GetEvent<RefreshContactsViewEvent>().Publish(uriOrNumber);
         }

@@ -61,19 +61,37 @@ namespace Infrastructure.Support
         public bool IsPbxUnconditionalEnabled
         {
             get { return _pbxUnconditional; }
-            set { if (Change(ref _pbxUnconditional, value)) PublishForwarding(ForwardingKind.Unconditional); }
+            set
+            {
+                if (Change(ref _pbxUnconditional, value))
+                {
+                    PublishForwarding(ForwardingKind.Unconditional);
+                }
+            }
         }
 
         public bool IsPbxBusyEnabled
         {
             get { return _pbxBusy; }
-            set { if (Change(ref _pbxBusy, value)) PublishForwarding(ForwardingKind.Busy); }
+            set
+            {
+                if (Change(ref _pbxBusy, value))
+                {
+                    PublishForwarding(ForwardingKind.Busy);
+                }
+            }
         }
 
         public bool IsPbxNoReplyEnabled
         {
             get { return _pbxNoReply; }
-            set { if (Change(ref _pbxNoReply, value)) PublishForwarding(ForwardingKind.NoReply); }
+            set
+            {
+                if (Change(ref _pbxNoReply, value))
+                {
+                    PublishForwarding(ForwardingKind.NoReply);
+                }
+            }
         }
 
         public bool IsDoNotDisturbEnabled
@@ -82,7 +100,9 @@ namespace Infrastructure.Support
             set
             {
                 if (Change(ref _doNotDisturb, value) && IsCurrent)
+                {
                     _eventAggregator?.GetEvent<RefreshPresenceEvent>().Publish();
+                }
             }
         }
 
@@ -102,7 +122,10 @@ namespace Infrastructure.Support
         public string ForwardingTarget(ForwardingKind kind)
         {
             IConfigurationService config = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            if (config == null) return string.Empty;
+            if (config == null)
+            {
+                return string.Empty;
+            }
             switch (kind)
             {
                 case ForwardingKind.Busy:
@@ -116,7 +139,10 @@ namespace Infrastructure.Support
 
         private void PublishForwarding(ForwardingKind kind)
         {
-            if (_eventAggregator == null || !IsCurrent) return;
+            if (_eventAggregator == null || !IsCurrent)
+            {
+                return;
+            }
             bool on = kind == ForwardingKind.Busy ? _pbxBusy : kind == ForwardingKind.NoReply ? _pbxNoReply : _pbxUnconditional;
             string target = ForwardingTarget(kind);
             var status = new ForwardingStatus(on, string.IsNullOrEmpty(target) ? string.Empty : " " + target);
@@ -130,7 +156,10 @@ namespace Infrastructure.Support
 
         private static bool Change(ref bool field, bool value)
         {
-            if (field == value) return false;
+            if (field == value)
+            {
+                return false;
+            }
             field = value;
             return true;
         }

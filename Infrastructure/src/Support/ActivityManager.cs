@@ -22,7 +22,10 @@ namespace Infrastructure.Support
             try
             {
                 var info = new LASTINPUTINFO { cbSize = (uint)Marshal.SizeOf(typeof(LASTINPUTINFO)) };
-                if (!GetLastInputInfo(ref info)) return 0;
+                if (!GetLastInputInfo(ref info))
+                {
+                    return 0;
+                }
                 return unchecked((uint)Environment.TickCount - info.dwTime);
             }
             catch (Exception)

@@ -20,7 +20,10 @@ namespace Infrastructure.Support
 
         protected override Size MeasureOverride(Size constraint)
         {
-            if (Child == null) return new Size();
+            if (Child == null)
+            {
+                return new Size();
+            }
             Size size = Fit(constraint);
             Child.Measure(size);
             return size;
@@ -28,7 +31,10 @@ namespace Infrastructure.Support
 
         protected override Size ArrangeOverride(Size arrangeSize)
         {
-            if (Child == null) return arrangeSize;
+            if (Child == null)
+            {
+                return arrangeSize;
+            }
             Size size = Fit(arrangeSize);
             Child.Arrange(new Rect(new Point((arrangeSize.Width - size.Width) / 2, (arrangeSize.Height - size.Height) / 2), size));
             return arrangeSize;
@@ -37,9 +43,18 @@ namespace Infrastructure.Support
         private Size Fit(Size available)
         {
             double width = available.Width, height = available.Height;
-            if (double.IsInfinity(width) && double.IsInfinity(height)) return new Size(0, 0);
-            if (double.IsInfinity(width)) width = height * AspectRatio;
-            if (double.IsInfinity(height)) height = width / AspectRatio;
+            if (double.IsInfinity(width) && double.IsInfinity(height))
+            {
+                return new Size(0, 0);
+            }
+            if (double.IsInfinity(width))
+            {
+                width = height * AspectRatio;
+            }
+            if (double.IsInfinity(height))
+            {
+                height = width / AspectRatio;
+            }
             return width / height > AspectRatio ? new Size(height * AspectRatio, height) : new Size(width, width / AspectRatio);
         }
     }

@@ -31,7 +31,10 @@ namespace Infrastructure.Support
             {
                 lock (_lock)
                 {
-                    if (t.IsCanceled || _pending != cts) return;
+                    if (t.IsCanceled || _pending != cts)
+                    {
+                        return;
+                    }
                     _pending = null;
                 }
                 _onElapsed(null);

@@ -28,10 +28,19 @@ namespace Infrastructure.Support
             Action hook = () =>
             {
                 HookManager.KeyUp -= OnKeyUp;
-                if (config.Get(ConfFolder.GUI, ConfEntry.EnableC2D, DEFAULT_C2D_ENABLE)) HookManager.KeyUp += OnKeyUp;
+                if (config.Get(ConfFolder.GUI, ConfEntry.EnableC2D, DEFAULT_C2D_ENABLE))
+                {
+                    HookManager.KeyUp += OnKeyUp;
+                }
             };
             hook();
-            config.onConfigurationEvent += (s, e) => { if (e.Entry == ConfEntry.EnableC2D) hook(); };
+            config.onConfigurationEvent += (s, e) =>
+            {
+                if (e.Entry == ConfEntry.EnableC2D)
+                {
+                    hook();
+                }
+            };
         }
 
         private static void OnKeyUp(object sender, KeyEventArgs e)
@@ -40,7 +49,10 @@ namespace Infrastructure.Support
             {
                 IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
                 string number = IsBinding(config, e) && Clipboard.ContainsText() ? Clipboard.GetText().Trim() : string.Empty;
-                if (number.Length == 0) return;
+                if (number.Length == 0)
+                {
+                    return;
+                }
                 switch (config.Get(ConfFolder.GUI, ConfEntry.C2DSelectionIndex, 0))
                 {
                     case 1: Global.Global.MakeAudioCall(number, false); break;

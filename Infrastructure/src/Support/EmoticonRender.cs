@@ -41,13 +41,18 @@ namespace Infrastructure.Support
         /// </summary>
         public static string getEmoticonString(string key)
         {
-            if (string.IsNullOrEmpty(key)) return string.Empty;
+            if (string.IsNullOrEmpty(key))
+            {
+                return string.Empty;
+            }
             foreach (var e in Emoticons)
             {
                 if (e.Key == key
                     || string.Equals(e.Value, key, StringComparison.OrdinalIgnoreCase)
                     || string.Equals(Path.GetFileNameWithoutExtension(e.Value), key, StringComparison.OrdinalIgnoreCase))
+                {
                     return e.Key;
+                }
             }
             return string.Empty;
         }
@@ -59,7 +64,10 @@ namespace Infrastructure.Support
         public static List<(bool IsEmoticon, string Text)> Tokenize(string text)
         {
             var pieces = new List<(bool, string)>();
-            if (string.IsNullOrEmpty(text)) return pieces;
+            if (string.IsNullOrEmpty(text))
+            {
+                return pieces;
+            }
             int plainStart = 0, i = 0;
             while (i < text.Length)
             {
@@ -69,12 +77,18 @@ namespace Infrastructure.Support
                     i++;
                     continue;
                 }
-                if (i > plainStart) pieces.Add((false, text.Substring(plainStart, i - plainStart)));
+                if (i > plainStart)
+                {
+                    pieces.Add((false, text.Substring(plainStart, i - plainStart)));
+                }
                 pieces.Add((true, match.Value));
                 i += match.Key.Length;
                 plainStart = i;
             }
-            if (plainStart < text.Length) pieces.Add((false, text.Substring(plainStart)));
+            if (plainStart < text.Length)
+            {
+                pieces.Add((false, text.Substring(plainStart)));
+            }
             return pieces;
         }
 
@@ -99,8 +113,14 @@ namespace Infrastructure.Support
                 string[] lines = piece.Text.Replace("\r\n", "\n").Split('\n');
                 for (int l = 0; l < lines.Length; l++)
                 {
-                    if (l > 0) paragraph.Inlines.Add(new LineBreak());
-                    if (lines[l].Length > 0) paragraph.Inlines.Add(new Run(lines[l]));
+                    if (l > 0)
+                    {
+                        paragraph.Inlines.Add(new LineBreak());
+                    }
+                    if (lines[l].Length > 0)
+                    {
+                        paragraph.Inlines.Add(new Run(lines[l]));
+                    }
                 }
             }
             return paragraph;

@@ -68,7 +68,10 @@ namespace Infrastructure.Support
             try
             {
                 string path = Win32ServiceManager.SharedManager.ApplicationDataPath;
-                if (!string.IsNullOrEmpty(path)) return path;
+                if (!string.IsNullOrEmpty(path))
+                {
+                    return path;
+                }
             }
             catch (Exception) { }
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Constants.AppName);

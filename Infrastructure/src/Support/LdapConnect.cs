@@ -23,14 +23,20 @@ namespace Infrastructure.Support
 
         public LdapConnect(bool connectNow)
         {
-            if (connectNow) ConnectLdap();
+            if (connectNow)
+            {
+                ConnectLdap();
+            }
         }
 
         /// <summary>Connects and binds (anonymously when no user is provisioned); true on success.</summary>
         public bool ConnectLdap()
         {
             CloseConnection();
-            if (string.IsNullOrWhiteSpace(Constants.Server)) return false;
+            if (string.IsNullOrWhiteSpace(Constants.Server))
+            {
+                return false;
+            }
             try
             {
                 var (host, port, ssl) = LdapFilters.ParseServer(Constants.Server, Constants.UseSsl);
@@ -43,10 +49,19 @@ namespace Infrastructure.Support
                 if (ssl)
                 {
                     connection.SessionOptions.SecureSocketLayer = true;
-                    if (!Constants.CheckCertificates) connection.SessionOptions.VerifyServerCertificate = (c, cert) => true;
+                    if (!Constants.CheckCertificates)
+                    {
+                        connection.SessionOptions.VerifyServerCertificate = (c, cert) => true;
+                    }
                 }
-                if (string.IsNullOrEmpty(Constants.UserName)) connection.Bind();
-                else connection.Bind(new NetworkCredential(Constants.UserName, Constants.UserPassword));
+                if (string.IsNullOrEmpty(Constants.UserName))
+                {
+                    connection.Bind();
+                }
+                else
+                {
+                    connection.Bind(new NetworkCredential(Constants.UserName, Constants.UserPassword));
+                }
                 _connection = connection;
                 _connected = true;
             }
@@ -72,7 +87,9 @@ namespace Infrastructure.Support
         {
             var result = new MyObservableCollection<Contact>();
             foreach (Contact c in Search(LdapFilters.SearchFilter(search), Math.Max(1, Constants.MaxHits)))
+            {
                 result.Add(c);
+            }
             return result;
         }
 
@@ -86,7 +103,10 @@ namespace Infrastructure.Support
 
         private Contact[] Search(string filter, int limit)
         {
-            if (!IsConnected()) return new Contact[0];
+            if (!IsConnected())
+            {
+                return new Contact[0];
+            }
             try
             {
                 var request = new SearchRequest(Constants.BaseDn, filter, SearchScope.Subtree, LdapFilters.Attributes()) { SizeLimit = limit };

@@ -18,10 +18,16 @@ namespace Infrastructure.Support
             string s = (server ?? string.Empty).Trim();
             bool ssl = useSsl;
             if (s.StartsWith("ldaps://", StringComparison.OrdinalIgnoreCase)) { ssl = true; s = s.Substring(8); }
-            else if (s.StartsWith("ldap://", StringComparison.OrdinalIgnoreCase)) s = s.Substring(7);
+            else if (s.StartsWith("ldap://", StringComparison.OrdinalIgnoreCase))
+            {
+                s = s.Substring(7);
+            }
             s = s.TrimEnd('/');
             int slash = s.IndexOf('/');
-            if (slash >= 0) s = s.Substring(0, slash);
+            if (slash >= 0)
+            {
+                s = s.Substring(0, slash);
+            }
             int port = ssl ? 636 : 389;
             int colon = s.LastIndexOf(':');
             if (colon > 0 && int.TryParse(s.Substring(colon + 1), out int p) && p > 0)
@@ -56,7 +62,9 @@ namespace Infrastructure.Support
         {
             string s = (numberOrUri ?? string.Empty).Trim();
             foreach (string scheme in new[] { "sips:", "sip:", "tel:" })
+            {
                 if (s.StartsWith(scheme, StringComparison.OrdinalIgnoreCase)) { s = s.Substring(scheme.Length); break; }
+            }
             int cut = s.IndexOfAny(new[] { '@', ';' });
             return (cut >= 0 ? s.Substring(0, cut) : s).Trim();
         }
@@ -77,10 +85,16 @@ namespace Infrastructure.Support
         public static string ExactFilter(string numberOrName)
         {
             string value = NumberOf(numberOrName);
-            if (value.Length == 0) return null;
+            if (value.Length == 0)
+            {
+                return null;
+            }
             string v = Escape(value);
             var terms = NumberAttributes().Select(a => "(" + a + "=" + v + ")").ToList();
-            if (!string.IsNullOrEmpty(Constants.DisplayName)) terms.Add("(" + Constants.DisplayName + "=" + v + ")");
+            if (!string.IsNullOrEmpty(Constants.DisplayName))
+            {
+                terms.Add("(" + Constants.DisplayName + "=" + v + ")");
+            }
             return Or(terms);
         }
 
@@ -89,7 +103,9 @@ namespace Infrastructure.Support
         {
             string t = (text ?? string.Empty).Trim();
             if (t.Length == 0)
+            {
                 return string.IsNullOrEmpty(Constants.DisplayName) ? "(objectClass=*)" : "(" + Constants.DisplayName + "=*)";
+            }
             string v = Escape(t);
             return Or(NameAttributes().Concat(NumberAttributes()).Select(a => "(" + a + "=*" + v + "*)")) ?? "(objectClass=*)";
         }
@@ -123,7 +139,10 @@ namespace Infrastructure.Support
             string display = Get(Constants.DisplayName);
             contact.DisplayName = display.Length > 0 ? display : (contact.DisplayFirstName + " " + contact.DisplayLastName).Trim();
             byte[] avatar = string.IsNullOrEmpty(Constants.Avatar) ? null : binary(Constants.Avatar);
-            if (avatar != null && avatar.Length > 0) contact.Avatar = Convert.ToBase64String(avatar);
+            if (avatar != null && avatar.Length > 0)
+            {
+                contact.Avatar = Convert.ToBase64String(avatar);
+            }
             contact.UniqueId = Get(Constants.UniqueId);
             contact.PresenceId = Get(Constants.PresenceId);
             contact.ContactType = "Corporate";

@@ -28,7 +28,10 @@ namespace Infrastructure.Support
         /// <summary>True for a plain address "name@domain.tld" (no display name).</summary>
         public static bool IsValidEmail(string text)
         {
-            if (string.IsNullOrWhiteSpace(text)) return false;
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return false;
+            }
             try
             {
                 var address = new MailAddress(text.Trim());
@@ -45,8 +48,14 @@ namespace Infrastructure.Support
         {
             IContactService contacts = Win32ServiceManager.SharedManager.ContactService;
             int favourites = 0;
-            if (contacts?.Contacts != null) favourites += contacts.Contacts.Count(c => c != null && c.IsFavourite);
-            if (contacts?.CorporateContacts != null) favourites += contacts.CorporateContacts.Count(c => c != null && c.IsFavourite);
+            if (contacts?.Contacts != null)
+            {
+                favourites += contacts.Contacts.Count(c => c != null && c.IsFavourite);
+            }
+            if (contacts?.CorporateContacts != null)
+            {
+                favourites += contacts.CorporateContacts.Count(c => c != null && c.IsFavourite);
+            }
             return IsFavouritesLimitReached(favourites, Constants.FavoritesLimit);
         }
 
@@ -57,11 +66,18 @@ namespace Infrastructure.Support
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RunKey))
             {
-                if (key == null) return;
+                if (key == null)
+                {
+                    return;
+                }
                 if (enable)
+                {
                     key.SetValue(Constants.AppName, "\"" + Process.GetCurrentProcess().MainModule.FileName + "\"");
+                }
                 else if (key.GetValue(Constants.AppName) != null)
+                {
                     key.DeleteValue(Constants.AppName, false);
+                }
             }
         }
 
@@ -86,7 +102,10 @@ namespace Infrastructure.Support
             Process current = Process.GetCurrentProcess();
             foreach (Process other in Process.GetProcessesByName(current.ProcessName))
             {
-                if (other.Id == current.Id || other.MainWindowHandle == IntPtr.Zero) continue;
+                if (other.Id == current.Id || other.MainWindowHandle == IntPtr.Zero)
+                {
+                    continue;
+                }
                 ShowWindow(other.MainWindowHandle, IsIconic(other.MainWindowHandle) ? SW_RESTORE : SW_SHOW);
                 SetForegroundWindow(other.MainWindowHandle);
                 return;

@@ -33,19 +33,28 @@ namespace Infrastructure.Support
         /// </summary>
         public static string GetNumberOfCharacters(string text)
         {
-            if (string.IsNullOrEmpty(text)) return string.Empty;
+            if (string.IsNullOrEmpty(text))
+            {
+                return string.Empty;
+            }
             bool gsm = text.All(c => GsmBasic.IndexOf(c) >= 0 || GsmExtended.IndexOf(c) >= 0);
             int length = gsm ? text.Sum(c => GsmExtended.IndexOf(c) >= 0 ? 2 : 1) : text.Length;
             int single = gsm ? 160 : 70;
             int perPart = gsm ? 153 : 67;
-            if (length <= single) return length + "/" + single;
+            if (length <= single)
+            {
+                return length + "/" + single;
+            }
             int parts = (length + perPart - 1) / perPart;
             return length + "/" + (parts * perPart);
         }
 
         public static string ConvertToUnsecureString(SecureString secure)
         {
-            if (secure == null) return string.Empty;
+            if (secure == null)
+            {
+                return string.Empty;
+            }
             IntPtr ptr = IntPtr.Zero;
             try
             {
@@ -54,7 +63,10 @@ namespace Infrastructure.Support
             }
             finally
             {
-                if (ptr != IntPtr.Zero) Marshal.ZeroFreeGlobalAllocUnicode(ptr);
+                if (ptr != IntPtr.Zero)
+                {
+                    Marshal.ZeroFreeGlobalAllocUnicode(ptr);
+                }
             }
         }
 
@@ -113,10 +125,16 @@ namespace Infrastructure.Support
                 .Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
             string fallback = offered.FirstOrDefault(l => l.Equals(DefaultLanguage, StringComparison.OrdinalIgnoreCase))
                               ?? offered.FirstOrDefault() ?? DefaultLanguage;
-            if (string.IsNullOrWhiteSpace(requested)) return fallback;
+            if (string.IsNullOrWhiteSpace(requested))
+            {
+                return fallback;
+            }
             requested = requested.Trim().Replace('_', '-');
             string exact = offered.FirstOrDefault(l => l.Equals(requested, StringComparison.OrdinalIgnoreCase));
-            if (exact != null) return exact;
+            if (exact != null)
+            {
+                return exact;
+            }
             string language = requested.Split('-')[0];
             string sameLanguage = offered.FirstOrDefault(l => l.Split('-')[0].Equals(language, StringComparison.OrdinalIgnoreCase));
             return sameLanguage ?? fallback;

@@ -19,7 +19,10 @@ namespace Infrastructure.Support
         /// <summary>POSTs with Basic authentication; the answer is the token as plain text or as JSON {"token": "..."}. Null on any failure.</summary>
         public static string ObtainWPToken(string user, string password)
         {
-            if (string.IsNullOrEmpty(Constants.WPAuthUrl)) return null;
+            if (string.IsNullOrEmpty(Constants.WPAuthUrl))
+            {
+                return null;
+            }
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(new Uri(Constants.WPAuthUrl));
@@ -43,7 +46,10 @@ namespace Infrastructure.Support
 
         public static string ParseToken(string body)
         {
-            if (string.IsNullOrWhiteSpace(body)) return null;
+            if (string.IsNullOrWhiteSpace(body))
+            {
+                return null;
+            }
             body = body.Trim();
             if (body.StartsWith("{"))
             {
@@ -56,12 +62,18 @@ namespace Infrastructure.Support
         public static void openWPLink(string token)
         {
             string link = BuildWPLink(Constants.WPLoginUrl, token);
-            if (link != null) Process.Start(link);
+            if (link != null)
+            {
+                Process.Start(link);
+            }
         }
 
         public static string BuildWPLink(string loginUrl, string token)
         {
-            if (string.IsNullOrEmpty(loginUrl)) return null;
+            if (string.IsNullOrEmpty(loginUrl))
+            {
+                return null;
+            }
             return loginUrl + (loginUrl.Contains("?") ? "&" : "?") + "token=" + Uri.EscapeDataString(token ?? string.Empty);
         }
     }

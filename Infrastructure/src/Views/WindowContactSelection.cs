@@ -56,24 +56,42 @@ namespace Infrastructure.Views
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             ShowInTaskbar = false;
             if (Application.Current?.MainWindow != null && Application.Current.MainWindow.IsVisible)
+            {
                 Owner = Application.Current.MainWindow;
+            }
 
             var search = new TextBox { Margin = new Thickness(6) };
             _list = new ListBox { Margin = new Thickness(6, 0, 6, 6), ItemsSource = _contacts };
             if (TryFindResource(ItemTemplateKey) is DataTemplate template)
+            {
                 _list.ItemTemplate = template;
+            }
             else
+            {
                 _list.DisplayMemberPath = nameof(Contact.DisplayName);
+            }
             search.TextChanged += (s, e) => Filter(search.Text);
             _list.MouseDoubleClick += (s, e) => PickSelected();
-            _list.KeyDown += (s, e) => { if (e.Key == Key.Enter) PickSelected(); };
+            _list.KeyDown += (s, e) =>
+            {
+                if (e.Key == Key.Enter)
+                {
+                    PickSelected();
+                }
+            };
 
             var panel = new DockPanel();
             DockPanel.SetDock(search, Dock.Top);
             panel.Children.Add(search);
             panel.Children.Add(_list);
             Content = panel;
-            Closed += (s, e) => { if (_current == this) _current = null; };
+            Closed += (s, e) =>
+            {
+                if (_current == this)
+                {
+                    _current = null;
+                }
+            };
 
             ShowDialog();
         }
@@ -81,7 +99,10 @@ namespace Infrastructure.Views
         /// <summary>Adds a picked number to the open window's list (once).</summary>
         public static void ContactListAdd(string number)
         {
-            if (_current == null || string.IsNullOrWhiteSpace(number) || _current.ContactList.Contains(number)) return;
+            if (_current == null || string.IsNullOrWhiteSpace(number) || _current.ContactList.Contains(number))
+            {
+                return;
+            }
             _current.ContactList.Add(number);
         }
 
@@ -90,10 +111,19 @@ namespace Infrastructure.Views
         /// <summary>The first number the selection allows: work, short work (when work is allowed), mobile, short mobile (when mobile is); null for none.</summary>
         public static string PickNumber(Contact contact, bool work, bool mobile)
         {
-            if (contact == null) return null;
+            if (contact == null)
+            {
+                return null;
+            }
             var candidates = new List<string>();
-            if (work) candidates.AddRange(new[] { contact.Work1Phone, contact.Work1PhoneShort });
-            if (mobile) candidates.AddRange(new[] { contact.MobilePhone, contact.MobilePhoneShort });
+            if (work)
+            {
+                candidates.AddRange(new[] { contact.Work1Phone, contact.Work1PhoneShort });
+            }
+            if (mobile)
+            {
+                candidates.AddRange(new[] { contact.MobilePhone, contact.MobilePhoneShort });
+            }
             return candidates.FirstOrDefault(n => !string.IsNullOrEmpty(n));
         }
 
@@ -111,9 +141,15 @@ namespace Infrastructure.Views
 
         private void PickSelected()
         {
-            if (!(_list.SelectedItem is Contact contact)) return;
+            if (!(_list.SelectedItem is Contact contact))
+            {
+                return;
+            }
             ContactListAdd(PickNumber(contact, _work, _mobile));
-            if (!_multiple) Close();
+            if (!_multiple)
+            {
+                Close();
+            }
         }
     }
 }

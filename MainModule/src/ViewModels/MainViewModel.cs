@@ -33,7 +33,10 @@ namespace MainModule.ViewModels
             Global.MissedCallsChanged += missed => HasMissedCalls = missed;
             Win32ServiceManager.SharedManager.HistoryService.onHistoryEvent += (s, e) =>
             {
-                if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed) Global.RefreshMissedCalls();
+                if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed)
+                {
+                    Global.RefreshMissedCalls();
+                }
             };
         }
 

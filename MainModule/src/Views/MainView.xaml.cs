@@ -17,7 +17,9 @@ namespace MainModule.Views
             DataContextChanged += (s, e) =>
             {
                 if (e.NewValue is MainViewModel viewModel)
+                {
                     viewModel.PropertyChanged += MarkMenu;
+                }
             };
             InitializeComponent();
         }
@@ -25,11 +27,17 @@ namespace MainModule.Views
         private void MarkMenu(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName != nameof(MainViewModel.SelectedMenu))
+            {
                 return;
+            }
             var selected = ((MainViewModel)sender).SelectedMenu.ToString();
             foreach (var child in Menu.Children)
+            {
                 if (child is ToggleButton entry && entry.Tag != null)
+                {
                     entry.IsChecked = entry.Tag.ToString() == selected;
+                }
+            }
         }
     }
 }

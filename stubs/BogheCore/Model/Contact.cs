@@ -86,7 +86,10 @@ namespace BogheCore.Model
         public bool HasNumber(string numberOrUri)
         {
             var wanted = UriUtils.NormalizeNumber(UriUtils.GetNumberFromUri(numberOrUri));
-            if (wanted.Length == 0) return false;
+            if (wanted.Length == 0)
+            {
+                return false;
+            }
             return Numbers().Concat(Uris().Select(UriUtils.GetNumberFromUri))
                 .Any(n => UriUtils.NormalizeNumber(n) == wanted);
         }
@@ -157,7 +160,10 @@ namespace BogheCore.Model
             var copy = items?.ToList() ?? new List<T>();
             CheckReentrancy();
             Items.Clear();
-            foreach (var item in copy) Items.Add(item);
+            foreach (var item in copy)
+            {
+                Items.Add(item);
+            }
             OnPropertyChanged(new PropertyChangedEventArgs("Count"));
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));

@@ -100,14 +100,26 @@ namespace BogheCore.Model
         /// <summary>Looks the other party up among the contacts and fills name (encoded) and avatar from them when empty.</summary>
         public void Resolve(IContactService contacts)
         {
-            if (contacts == null || string.IsNullOrEmpty(Number)) return;
+            if (contacts == null || string.IsNullOrEmpty(Number))
+            {
+                return;
+            }
             Contact = contacts.ContactFind(Number);
             CorporateContact = contacts.CorporateContactFind(Number);
             var found = CorporateContact ?? Contact;
             IsResolved = found != null;
-            if (found == null) return;
-            if (string.IsNullOrEmpty(DisplayName)) DisplayName = Uri.EscapeDataString(found.DisplayName ?? string.Empty);
-            if (string.IsNullOrEmpty(Avatar) && CorporateContact != null) Avatar = CorporateContact.Avatar ?? string.Empty;
+            if (found == null)
+            {
+                return;
+            }
+            if (string.IsNullOrEmpty(DisplayName))
+            {
+                DisplayName = Uri.EscapeDataString(found.DisplayName ?? string.Empty);
+            }
+            if (string.IsNullOrEmpty(Avatar) && CorporateContact != null)
+            {
+                Avatar = CorporateContact.Avatar ?? string.Empty;
+            }
         }
     }
 

@@ -34,15 +34,24 @@ namespace BogheCore.Utils
         public static string GetValidSipUri(string numberOrUri)
         {
             var text = (numberOrUri ?? string.Empty).Trim().Trim('<', '>');
-            if (text.Length == 0) return string.Empty;
+            if (text.Length == 0)
+            {
+                return string.Empty;
+            }
             if (!Regex.IsMatch(text, "^(sips?|tel):", RegexOptions.IgnoreCase))
             {
-                if (text.Contains("@")) text = "sip:" + text;
+                if (text.Contains("@"))
+                {
+                    text = "sip:" + text;
+                }
                 else
                 {
                     var user = IsPhoneNumber(text) ? NormalizeNumber(text) : text;
                     var realm = DefaultRealm ?? RealmOfFirstService();
-                    if (string.IsNullOrEmpty(realm) || user.Length == 0 || user.Any(char.IsWhiteSpace)) return string.Empty;
+                    if (string.IsNullOrEmpty(realm) || user.Length == 0 || user.Any(char.IsWhiteSpace))
+                    {
+                        return string.Empty;
+                    }
                     text = "sip:" + user + "@" + realm;
                 }
             }
@@ -52,12 +61,21 @@ namespace BogheCore.Utils
         /// <summary>User part of a URI ("\"Bob\" &lt;sip:12@host;x&gt;" → "12", "tel:+12" → "+12"); the text itself when it is no URI; "" for null.</summary>
         public static string GetNumberFromUri(string uri)
         {
-            if (string.IsNullOrEmpty(uri)) return string.Empty;
+            if (string.IsNullOrEmpty(uri))
+            {
+                return string.Empty;
+            }
             var text = uri.Trim();
             var lt = text.IndexOf('<');
-            if (lt >= 0) text = text.Substring(lt + 1).TrimEnd('>');
+            if (lt >= 0)
+            {
+                text = text.Substring(lt + 1).TrimEnd('>');
+            }
             var colon = text.IndexOf(':');
-            if (colon >= 0 && Regex.IsMatch(text, "^(sips?|tel):", RegexOptions.IgnoreCase)) text = text.Substring(colon + 1);
+            if (colon >= 0 && Regex.IsMatch(text, "^(sips?|tel):", RegexOptions.IgnoreCase))
+            {
+                text = text.Substring(colon + 1);
+            }
             var end = text.IndexOfAny(new[] { '@', ';', '>', '?' });
             return (end >= 0 ? text.Substring(0, end) : text).Trim();
         }
@@ -120,7 +138,10 @@ namespace BogheCore.Utils
         {
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly.IsDynamic) continue;
+                if (assembly.IsDynamic)
+                {
+                    continue;
+                }
                 string[] names;
                 try { names = assembly.GetManifestResourceNames(); }
                 catch (Exception) { continue; }
@@ -129,7 +150,10 @@ namespace BogheCore.Utils
                     try
                     {
                         var text = new ResourceManager(name.Substring(0, name.Length - ".resources".Length), assembly).GetString(key, CultureInfo.CurrentUICulture);
-                        if (text != null) return text;
+                        if (text != null)
+                        {
+                            return text;
+                        }
                     }
                     catch (Exception) { /* not a readable table */ }
                 }
@@ -144,7 +168,10 @@ namespace BogheCore.Utils
         private static DES MakeDes(string key)
         {
             var bytes = Encoding.ASCII.GetBytes(key ?? string.Empty);
-            if (bytes.Length != 8) throw new ArgumentException("The key must have 8 characters.", nameof(key));
+            if (bytes.Length != 8)
+            {
+                throw new ArgumentException("The key must have 8 characters.", nameof(key));
+            }
             var des = DES.Create();
             des.Key = bytes;
             des.IV = bytes;
@@ -160,7 +187,10 @@ namespace BogheCore.Utils
         {
             var des = MakeDes(key);
             var folder = Path.GetDirectoryName(Path.GetFullPath(filePath));
-            if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
+            if (!string.IsNullOrEmpty(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
             return new CryptoStream(new FileStream(filePath, FileMode.Create, FileAccess.Write), des.CreateEncryptor(), CryptoStreamMode.Write);
         }
     }
@@ -171,13 +201,31 @@ namespace BogheCore.Utils
         /// <summary>"just now", "5 minutes ago", "2 hours ago", "yesterday", "3 days ago", or the date; "" for an unset time.</summary>
         public static string GetStringTimeAgo(DateTime time)
         {
-            if (time == default(DateTime)) return string.Empty;
+            if (time == default(DateTime))
+            {
+                return string.Empty;
+            }
             var span = DateTime.Now - time;
-            if (span < TimeSpan.FromMinutes(1)) return "just now";
-            if (span < TimeSpan.FromHours(1)) return Plural((int)span.TotalMinutes, "minute") + " ago";
-            if (span < TimeSpan.FromDays(1)) return Plural((int)span.TotalHours, "hour") + " ago";
-            if (span < TimeSpan.FromDays(2)) return "yesterday";
-            if (span < TimeSpan.FromDays(7)) return Plural((int)span.TotalDays, "day") + " ago";
+            if (span < TimeSpan.FromMinutes(1))
+            {
+                return "just now";
+            }
+            if (span < TimeSpan.FromHours(1))
+            {
+                return Plural((int)span.TotalMinutes, "minute") + " ago";
+            }
+            if (span < TimeSpan.FromDays(1))
+            {
+                return Plural((int)span.TotalHours, "hour") + " ago";
+            }
+            if (span < TimeSpan.FromDays(2))
+            {
+                return "yesterday";
+            }
+            if (span < TimeSpan.FromDays(7))
+            {
+                return Plural((int)span.TotalDays, "day") + " ago";
+            }
             return time.ToString("d", CultureInfo.CurrentCulture);
         }
 
@@ -186,8 +234,14 @@ namespace BogheCore.Utils
         {
             var culture = CultureInfo.CurrentCulture;
             var today = DateTime.Today;
-            if (time.Date == today) return time.ToString("t", culture);
-            if (time.Date == today.AddDays(-1)) return "Yesterday " + time.ToString("t", culture);
+            if (time.Date == today)
+            {
+                return time.ToString("t", culture);
+            }
+            if (time.Date == today.AddDays(-1))
+            {
+                return "Yesterday " + time.ToString("t", culture);
+            }
             return time.ToString("g", culture);
         }
 

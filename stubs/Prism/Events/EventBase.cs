@@ -19,7 +19,10 @@ namespace Prism.Events
         protected SubscriptionToken InternalSubscribe(Delegate action, Action<Delegate, object> invoke, ThreadOption threadOption,
             bool keepSubscriberReferenceAlive, Func<object, bool> filter)
         {
-            if (action == null) throw new ArgumentNullException(nameof(action));
+            if (action == null)
+            {
+                throw new ArgumentNullException(nameof(action));
+            }
             var token = new SubscriptionToken(Unsubscribe);
             lock (_subscriptions)
                 _subscriptions.Add(new Subscription(token, action, invoke, threadOption, keepSubscriberReferenceAlive, filter));
@@ -35,15 +38,24 @@ namespace Prism.Events
                 for (var i = 0; i < _subscriptions.Count; i++)
                 {
                     var action = _subscriptions[i].GetAction();
-                    if (action == null) _subscriptions.RemoveAt(i--);
-                    else calls.Add(new KeyValuePair<Subscription, Delegate>(_subscriptions[i], action));
+                    if (action == null)
+                    {
+                        _subscriptions.RemoveAt(i--);
+                    }
+                    else
+                    {
+                        calls.Add(new KeyValuePair<Subscription, Delegate>(_subscriptions[i], action));
+                    }
                 }
             }
             foreach (var call in calls)
             {
                 var subscription = call.Key;
                 var action = call.Value;
-                if (subscription.Filter != null && !subscription.Filter(payload)) continue;
+                if (subscription.Filter != null && !subscription.Filter(payload))
+                {
+                    continue;
+                }
                 switch (subscription.ThreadOption)
                 {
                     case ThreadOption.UIThread when SynchronizationContext != null:
@@ -79,7 +91,10 @@ namespace Prism.Events
                 Invoke = invoke;
                 ThreadOption = threadOption;
                 Filter = filter;
-                if (keepAlive || action.Target == null) _strong = action;
+                if (keepAlive || action.Target == null)
+                {
+                    _strong = action;
+                }
                 else
                 {
                     _target = new WeakReference(action.Target);
@@ -96,7 +111,10 @@ namespace Prism.Events
             /// <summary>The delegate to call, or null once a weakly held target has been collected.</summary>
             public Delegate GetAction()
             {
-                if (_strong != null) return _strong;
+                if (_strong != null)
+                {
+                    return _strong;
+                }
                 var target = _target.Target;
                 return target == null ? null : Delegate.CreateDelegate(_delegateType, target, _method);
             }

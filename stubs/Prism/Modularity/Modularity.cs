@@ -31,10 +31,18 @@ namespace Prism.Modularity
         /// <summary>Adds a type implementing IModule (a type already present is not added again).</summary>
         public ModuleCatalog AddModule(Type moduleType)
         {
-            if (moduleType == null) throw new ArgumentNullException(nameof(moduleType));
+            if (moduleType == null)
+            {
+                throw new ArgumentNullException(nameof(moduleType));
+            }
             if (!typeof(IModule).IsAssignableFrom(moduleType))
+            {
                 throw new ArgumentException(moduleType.FullName + " does not implement IModule.", nameof(moduleType));
-            if (!_modules.Contains(moduleType)) _modules.Add(moduleType);
+            }
+            if (!_modules.Contains(moduleType))
+            {
+                _modules.Add(moduleType);
+            }
             return this;
         }
     }

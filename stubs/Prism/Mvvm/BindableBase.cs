@@ -12,7 +12,10 @@ namespace Prism.Mvvm
         /// <summary>Stores the value and raises PropertyChanged when it differs; returns whether it changed.</summary>
         protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
-            if (EqualityComparer<T>.Default.Equals(storage, value)) return false;
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+            {
+                return false;
+            }
             storage = value;
             RaisePropertyChanged(propertyName);
             return true;

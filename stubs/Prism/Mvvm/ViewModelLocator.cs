@@ -28,16 +28,28 @@ namespace Prism.Mvvm
 
         private static void OnAutoWireViewModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(bool)e.NewValue || !(d is FrameworkElement view) || DesignerProperties.GetIsInDesignMode(d)) return;
+            if (!(bool)e.NewValue || !(d is FrameworkElement view) || DesignerProperties.GetIsInDesignMode(d))
+            {
+                return;
+            }
             var viewModelType = ViewModelTypeOf(view.GetType());
-            if (viewModelType != null) view.DataContext = _factory(viewModelType);
+            if (viewModelType != null)
+            {
+                view.DataContext = _factory(viewModelType);
+            }
         }
 
         private static Type ViewModelTypeOf(Type viewType)
         {
             var ns = viewType.Namespace ?? "";
-            if (ns == "Views") ns = "ViewModels";
-            else if (ns.EndsWith(".Views", StringComparison.Ordinal)) ns = ns.Substring(0, ns.Length - "Views".Length) + "ViewModels";
+            if (ns == "Views")
+            {
+                ns = "ViewModels";
+            }
+            else if (ns.EndsWith(".Views", StringComparison.Ordinal))
+            {
+                ns = ns.Substring(0, ns.Length - "Views".Length) + "ViewModels";
+            }
             var name = viewType.Name + (viewType.Name.EndsWith("View", StringComparison.Ordinal) ? "Model" : "ViewModel");
             return viewType.Assembly.GetType(ns.Length == 0 ? name : ns + "." + name);
         }

@@ -68,14 +68,19 @@ namespace Prism.Regions
                     return false;
                 }
                 foreach (var active in ((Region)Region).ActiveViews)
+                {
                     Notify(active, aware => aware.OnNavigatedFrom(context));
+                }
                 if (view == null)
                 {
                     view = RegionManager.ViewFactory(type);
                     Region.Add(view);
                 }
                 Region.Activate(view);
-                if (record) _journal.Record(target, parameters);
+                if (record)
+                {
+                    _journal.Record(target, parameters);
+                }
                 Notify(view, aware => aware.OnNavigatedTo(context));
                 return true;
             }
@@ -88,15 +93,24 @@ namespace Prism.Regions
 
         private static bool IsTarget(object view, NavigationContext context)
         {
-            if (view is INavigationAware aware && !aware.IsNavigationTarget(context)) return false;
+            if (view is INavigationAware aware && !aware.IsNavigationTarget(context))
+            {
+                return false;
+            }
             return !((view as FrameworkElement)?.DataContext is INavigationAware model) || model.IsNavigationTarget(context);
         }
 
         private static void Notify(object view, Action<INavigationAware> action)
         {
             var aware = view as INavigationAware;
-            if (aware != null) action(aware);
-            if ((view as FrameworkElement)?.DataContext is INavigationAware model && !ReferenceEquals(model, aware)) action(model);
+            if (aware != null)
+            {
+                action(aware);
+            }
+            if ((view as FrameworkElement)?.DataContext is INavigationAware model && !ReferenceEquals(model, aware))
+            {
+                action(model);
+            }
         }
     }
 
@@ -115,16 +129,25 @@ namespace Prism.Regions
 
         public void GoBack()
         {
-            if (!CanGoBack) return;
+            if (!CanGoBack)
+            {
+                return;
+            }
             var entry = _back.Peek();
-            if (!_service.Navigate(entry.Key, entry.Value, false)) return;
+            if (!_service.Navigate(entry.Key, entry.Value, false))
+            {
+                return;
+            }
             _back.Pop();
             _current = entry;
         }
 
         internal void Record(string target, NavigationParameters parameters)
         {
-            if (_current.HasValue) _back.Push(_current.Value);
+            if (_current.HasValue)
+            {
+                _back.Push(_current.Value);
+            }
             _current = new KeyValuePair<string, NavigationParameters>(target, parameters);
         }
     }

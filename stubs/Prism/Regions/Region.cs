@@ -29,8 +29,14 @@ namespace Prism.Regions
             _host = host;
             Views = new ViewsCollection(_views);
             NavigationService = new RegionNavigationService(this);
-            if (host is ItemsControl items) items.ItemsSource = _views;
-            if (host is Selector selector) selector.SelectionChanged += OnSelectionChanged;
+            if (host is ItemsControl items)
+            {
+                items.ItemsSource = _views;
+            }
+            if (host is Selector selector)
+            {
+                selector.SelectionChanged += OnSelectionChanged;
+            }
         }
 
         public string Name { get; }
@@ -46,15 +52,27 @@ namespace Prism.Regions
 
         public void Add(object view)
         {
-            if (view == null) throw new ArgumentNullException(nameof(view));
-            if (_views.Contains(view)) return;
+            if (view == null)
+            {
+                throw new ArgumentNullException(nameof(view));
+            }
+            if (_views.Contains(view))
+            {
+                return;
+            }
             _views.Add(view);
-            if (AllActive || _active.Count == 0) Activate(view);
+            if (AllActive || _active.Count == 0)
+            {
+                Activate(view);
+            }
         }
 
         public void Remove(object view)
         {
-            if (!_views.Contains(view)) throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
+            if (!_views.Contains(view))
+            {
+                throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
+            }
             SetActive(view, false);
             _views.Remove(view);
             Show();
@@ -62,21 +80,44 @@ namespace Prism.Regions
 
         public void Activate(object view)
         {
-            if (!_views.Contains(view)) throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
+            if (!_views.Contains(view))
+            {
+                throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
+            }
             if (!AllActive)
-                foreach (var other in _active.Where(v => !ReferenceEquals(v, view)).ToList()) SetActive(other, false);
+            {
+                foreach (var other in _active.Where(v => !ReferenceEquals(v, view)).ToList())
+                {
+                    SetActive(other, false);
+                }
+            }
             SetActive(view, true);
             Show();
         }
 
         private void SetActive(object view, bool active)
         {
-            if (active == _active.Contains(view)) return;
-            if (active) _active.Add(view);
-            else _active.Remove(view);
+            if (active == _active.Contains(view))
+            {
+                return;
+            }
+            if (active)
+            {
+                _active.Add(view);
+            }
+            else
+            {
+                _active.Remove(view);
+            }
             var aware = view as IActiveAware;
-            if (aware != null) aware.IsActive = active;
-            if ((view as FrameworkElement)?.DataContext is IActiveAware model && !ReferenceEquals(model, aware)) model.IsActive = active;
+            if (aware != null)
+            {
+                aware.IsActive = active;
+            }
+            if ((view as FrameworkElement)?.DataContext is IActiveAware model && !ReferenceEquals(model, aware))
+            {
+                model.IsActive = active;
+            }
         }
 
         private void Show()
@@ -84,8 +125,14 @@ namespace Prism.Regions
             _showing = true;
             try
             {
-                if (_host is ContentControl content) content.Content = _active.FirstOrDefault();
-                else if (_host is Selector selector) selector.SelectedItem = _active.FirstOrDefault();
+                if (_host is ContentControl content)
+                {
+                    content.Content = _active.FirstOrDefault();
+                }
+                else if (_host is Selector selector)
+                {
+                    selector.SelectedItem = _active.FirstOrDefault();
+                }
             }
             finally
             {
@@ -95,10 +142,22 @@ namespace Prism.Regions
 
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_showing || !ReferenceEquals(e.OriginalSource, _host)) return;
+            if (_showing || !ReferenceEquals(e.OriginalSource, _host))
+            {
+                return;
+            }
             var selected = ((Selector)_host).SelectedItem;
-            if (selected != null && _views.Contains(selected)) Activate(selected);
-            else foreach (var view in _active.ToList()) SetActive(view, false);
+            if (selected != null && _views.Contains(selected))
+            {
+                Activate(selected);
+            }
+            else
+            {
+                foreach (var view in _active.ToList())
+                {
+                    SetActive(view, false);
+                }
+            }
         }
 
         private sealed class ViewsCollection : IViewsCollection

@@ -45,10 +45,19 @@ namespace Prism.Regions
 
         public IRegionManager RegisterViewWithRegion(string regionName, Type viewType)
         {
-            if (viewType == null) throw new ArgumentNullException(nameof(viewType));
-            if (!_registeredViews.TryGetValue(regionName, out var types)) _registeredViews[regionName] = types = new List<Type>();
+            if (viewType == null)
+            {
+                throw new ArgumentNullException(nameof(viewType));
+            }
+            if (!_registeredViews.TryGetValue(regionName, out var types))
+            {
+                _registeredViews[regionName] = types = new List<Type>();
+            }
             types.Add(viewType);
-            if (_regions.TryGet(regionName, out var region)) region.Add(ViewFactory(viewType));
+            if (_regions.TryGet(regionName, out var region))
+            {
+                region.Add(ViewFactory(viewType));
+            }
             return this;
         }
 
@@ -62,7 +71,9 @@ namespace Prism.Regions
                 return;
             }
             if (!_pendingNavigation.TryGetValue(regionName, out var queue))
+            {
                 _pendingNavigation[regionName] = queue = new List<KeyValuePair<string, NavigationParameters>>();
+            }
             queue.Add(new KeyValuePair<string, NavigationParameters>(source, navigationParameters));
         }
 
@@ -70,20 +81,33 @@ namespace Prism.Regions
         {
             _regions.Set(region);
             if (_registeredViews.TryGetValue(region.Name, out var types))
-                foreach (var type in types.ToList()) region.Add(ViewFactory(type));
+            {
+                foreach (var type in types.ToList())
+                {
+                    region.Add(ViewFactory(type));
+                }
+            }
             if (_pendingNavigation.TryGetValue(region.Name, out var queue))
             {
                 _pendingNavigation.Remove(region.Name);
-                foreach (var request in queue) region.NavigationService.RequestNavigate(request.Key, request.Value);
+                foreach (var request in queue)
+                {
+                    region.NavigationService.RequestNavigate(request.Key, request.Value);
+                }
             }
         }
 
         private static void OnRegionNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var name = e.NewValue as string;
-            if (string.IsNullOrEmpty(name) || DesignerProperties.GetIsInDesignMode(d)) return;
+            if (string.IsNullOrEmpty(name) || DesignerProperties.GetIsInDesignMode(d))
+            {
+                return;
+            }
             if (!(d is ContentControl) && !(d is ItemsControl))
+            {
                 throw new InvalidOperationException("RegionName can only be set on a ContentControl or an ItemsControl.");
+            }
             Default.AddRegion(new Region(name, (Control)d));
         }
 
@@ -95,9 +119,14 @@ namespace Prism.Regions
             {
                 get
                 {
-                    if (string.IsNullOrEmpty(regionName)) throw new ArgumentException("A region name is required.", nameof(regionName));
+                    if (string.IsNullOrEmpty(regionName))
+                    {
+                        throw new ArgumentException("A region name is required.", nameof(regionName));
+                    }
                     if (!_regions.TryGetValue(regionName, out var region))
+                    {
                         throw new KeyNotFoundException("The region manager does not contain the " + regionName + " region.");
+                    }
                     return region;
                 }
             }

@@ -42,10 +42,15 @@ namespace Prism.Unity
             // Regions in the shell register with RegionManager.Default as the shell is built,
             // so the shell already uses the registered region manager.
             var shell = CreateShell();
-            if (shell != null) InitializeShell();
+            if (shell != null)
+            {
+                InitializeShell();
+            }
 
             foreach (var moduleType in ModuleCatalog.Modules)
+            {
                 ((IModule)Container.Resolve(moduleType)).Initialize();
+            }
         }
 
         protected virtual IModuleCatalog CreateModuleCatalog() => new ModuleCatalog();

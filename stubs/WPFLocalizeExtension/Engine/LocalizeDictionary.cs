@@ -28,7 +28,10 @@ namespace WPFLocalizeExtension.Engine
             get => culture;
             set
             {
-                if (value == null) throw new ArgumentNullException(nameof(value));
+                if (value == null)
+                {
+                    throw new ArgumentNullException(nameof(value));
+                }
 
                 bool changed = !Equals(culture, value);
                 culture = value;
@@ -40,7 +43,9 @@ namespace WPFLocalizeExtension.Engine
                 }
 
                 if (changed)
+                {
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Culture)));
+                }
             }
         }
     }

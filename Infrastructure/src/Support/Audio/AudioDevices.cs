@@ -116,7 +116,10 @@ namespace Infrastructure.Support.Audio
         {
             lock (CaptureLock)
             {
-                if (_capture != null) return;
+                if (_capture != null)
+                {
+                    return;
+                }
                 try
                 {
                     _capture = new WasapiCapture();
@@ -135,7 +138,10 @@ namespace Infrastructure.Support.Audio
         {
             lock (CaptureLock)
             {
-                if (_capture == null) return;
+                if (_capture == null)
+                {
+                    return;
+                }
                 try { _capture.StopRecording(); } catch (Exception) { }
                 _capture.Dispose();
                 _capture = null;

@@ -34,26 +34,36 @@ namespace BogheCore.Services.Impl
             {
                 if (folder == null || entry == null || !_folders.TryGetValue(folder, out var entries) ||
                     !entries.TryGetValue(entry, out text))
+                {
                     return defaultValue;
+                }
             }
             return TryParse(text, out T value) ? value : defaultValue;
         }
 
         public bool Set<T>(string folder, string entry, T value)
         {
-            if (folder == null || entry == null) return false;
+            if (folder == null || entry == null)
+            {
+                return false;
+            }
             Load();
             lock (Sync)
             {
                 var text = ToText(value);
                 if (text == null)
                 {
-                    if (_folders.TryGetValue(folder, out var old)) old.Remove(entry);
+                    if (_folders.TryGetValue(folder, out var old))
+                    {
+                        old.Remove(entry);
+                    }
                 }
                 else
                 {
                     if (!_folders.TryGetValue(folder, out var entries))
+                    {
                         _folders[folder] = entries = new Dictionary<string, string>(StringComparer.Ordinal);
+                    }
                     entries[entry] = text;
                 }
             }
@@ -72,13 +82,19 @@ namespace BogheCore.Services.Impl
         protected override void Read(string path)
         {
             _folders.Clear();
-            if (path == null) return;
+            if (path == null)
+            {
+                return;
+            }
             try
             {
                 foreach (var folder in XDocument.Load(path).Root.Elements("folder"))
                 {
                     var entries = new Dictionary<string, string>(StringComparer.Ordinal);
-                    foreach (var entry in folder.Elements("entry")) entries[(string)entry.Attribute("name")] = entry.Value;
+                    foreach (var entry in folder.Elements("entry"))
+                    {
+                        entries[(string)entry.Attribute("name")] = entry.Value;
+                    }
                     _folders[(string)folder.Attribute("name")] = entries;
                 }
             }
@@ -115,11 +131,26 @@ namespace BogheCore.Services.Impl
             try
             {
                 object parsed;
-                if (type == typeof(string) || type == typeof(object)) parsed = text;
-                else if (type.IsEnum) parsed = Enum.Parse(type, text.Trim(), true);
-                else if (type == typeof(bool)) parsed = text.Trim() == "1" || (text.Trim() != "0" && bool.Parse(text.Trim()));
-                else if (type == typeof(DateTime)) parsed = DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-                else parsed = Convert.ChangeType(text.Trim(), type, CultureInfo.InvariantCulture);
+                if (type == typeof(string) || type == typeof(object))
+                {
+                    parsed = text;
+                }
+                else if (type.IsEnum)
+                {
+                    parsed = Enum.Parse(type, text.Trim(), true);
+                }
+                else if (type == typeof(bool))
+                {
+                    parsed = text.Trim() == "1" || (text.Trim() != "0" && bool.Parse(text.Trim()));
+                }
+                else if (type == typeof(DateTime))
+                {
+                    parsed = DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                }
+                else
+                {
+                    parsed = Convert.ChangeType(text.Trim(), type, CultureInfo.InvariantCulture);
+                }
                 value = (T)parsed;
                 return true;
             }

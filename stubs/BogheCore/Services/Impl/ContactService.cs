@@ -50,7 +50,10 @@ namespace BogheCore.Services.Impl
 
         public Contact CorporateContactFindUris(string uri)
         {
-            if (string.IsNullOrEmpty(uri)) return null;
+            if (string.IsNullOrEmpty(uri))
+            {
+                return null;
+            }
             var all = CorporateContacts.ToList();
             return all.FirstOrDefault(c => c.Uris().Any(u => string.Equals(u, uri, StringComparison.OrdinalIgnoreCase)))
                    ?? all.FirstOrDefault(c => c.HasNumber(uri));
@@ -58,24 +61,45 @@ namespace BogheCore.Services.Impl
 
         public Contact ContactFindFromFullName(string displayName)
         {
-            if (string.IsNullOrEmpty(displayName)) return null;
+            if (string.IsNullOrEmpty(displayName))
+            {
+                return null;
+            }
             return CorporateContacts.ToList().Concat(Contacts.ToList()).FirstOrDefault(c => c.DisplayName == displayName);
         }
 
         public bool ContactAdd(Contact contact)
         {
-            if (contact == null) return false;
-            if (string.IsNullOrEmpty(contact.UniqueId)) contact.UniqueId = Guid.NewGuid().ToString("N");
-            if (IndexIn(CorporateContacts, contact) >= 0 || IndexIn(Contacts, contact) >= 0) return false;
-            if (contact.IsCorporate) lock (Sync) _corporate.Add(contact);
-            else _contacts.Add(contact);
+            if (contact == null)
+            {
+                return false;
+            }
+            if (string.IsNullOrEmpty(contact.UniqueId))
+            {
+                contact.UniqueId = Guid.NewGuid().ToString("N");
+            }
+            if (IndexIn(CorporateContacts, contact) >= 0 || IndexIn(Contacts, contact) >= 0)
+            {
+                return false;
+            }
+            if (contact.IsCorporate)
+            {
+                lock (Sync) _corporate.Add(contact);
+            }
+            else
+            {
+                _contacts.Add(contact);
+            }
             Changed(contact, contact.IsCorporate ? ContactEventTypes.CONTACT_ADDED : ContactEventTypes.Created);
             return true;
         }
 
         public bool ContactUpdate(Contact contact)
         {
-            if (contact == null) return false;
+            if (contact == null)
+            {
+                return false;
+            }
             int i;
             if ((i = IndexIn(CorporateContacts, contact)) >= 0)
             {
@@ -84,11 +108,17 @@ namespace BogheCore.Services.Impl
             }
             else if ((i = IndexIn(Contacts, contact)) >= 0)
             {
-                if (!ReferenceEquals(_contacts[i], contact)) _contacts[i] = contact;
+                if (!ReferenceEquals(_contacts[i], contact))
+                {
+                    _contacts[i] = contact;
+                }
                 _contacts.RaiseItemPropChanged();
                 Changed(contact, ContactEventTypes.Modified);
             }
-            else return false;
+            else
+            {
+                return false;
+            }
             return true;
         }
 
@@ -96,7 +126,10 @@ namespace BogheCore.Services.Impl
         {
             lock (Sync)
             {
-                if (contact == null || index < 0 || index >= CorporateContacts.Count) return false;
+                if (contact == null || index < 0 || index >= CorporateContacts.Count)
+                {
+                    return false;
+                }
                 _corporate[index] = contact;
             }
             Changed(contact, ContactEventTypes.CONTACT_UPDATED);
@@ -105,7 +138,10 @@ namespace BogheCore.Services.Impl
 
         public bool ContactDelete(Contact contact)
         {
-            if (contact == null) return false;
+            if (contact == null)
+            {
+                return false;
+            }
             int i;
             if ((i = IndexIn(CorporateContacts, contact)) >= 0)
             {
@@ -117,7 +153,10 @@ namespace BogheCore.Services.Impl
                 _contacts.RemoveAt(i);
                 Changed(contact, ContactEventTypes.Deleted);
             }
-            else return false;
+            else
+            {
+                return false;
+            }
             return true;
         }
 
@@ -127,7 +166,10 @@ namespace BogheCore.Services.Impl
 
         public bool GroupAdd(Group group)
         {
-            if (group == null || Groups.Contains(group) || GroupFind(group.Name) != null) return false;
+            if (group == null || Groups.Contains(group) || GroupFind(group.Name) != null)
+            {
+                return false;
+            }
             lock (Sync) _groups.Add(group);
             GroupChanged(group, ContactEventTypes.GROUP_ADDED);
             return true;
@@ -135,9 +177,15 @@ namespace BogheCore.Services.Impl
 
         public bool GroupUpdate(Group group)
         {
-            if (group == null) return false;
+            if (group == null)
+            {
+                return false;
+            }
             var i = Groups.IndexOf(group);
-            if (i < 0 && (i = _groups.FindIndex(g => g.Name == group.Name)) < 0) return false;
+            if (i < 0 && (i = _groups.FindIndex(g => g.Name == group.Name)) < 0)
+            {
+                return false;
+            }
             lock (Sync) _groups[i] = group;
             GroupChanged(group, ContactEventTypes.GROUP_UPDATED);
             return true;
@@ -147,12 +195,18 @@ namespace BogheCore.Services.Impl
         public bool GroupDelete(Group group)
         {
             var i = group == null ? -1 : Groups.IndexOf(group);
-            if (i < 0) return false;
+            if (i < 0)
+            {
+                return false;
+            }
             lock (Sync) _groups.RemoveAt(i);
             foreach (var c in _contacts)
             {
                 c.GroupIndex = c.GroupIndex == i ? 0 : c.GroupIndex > i ? c.GroupIndex - 1 : c.GroupIndex;
-                if (c.GroupSortingIndex >= 0) c.GroupSortingIndex = c.GroupSortingIndex == i ? 0 : c.GroupSortingIndex > i ? c.GroupSortingIndex - 1 : c.GroupSortingIndex;
+                if (c.GroupSortingIndex >= 0)
+                {
+                    c.GroupSortingIndex = c.GroupSortingIndex == i ? 0 : c.GroupSortingIndex > i ? c.GroupSortingIndex - 1 : c.GroupSortingIndex;
+                }
             }
             GroupChanged(group, ContactEventTypes.GROUP_DELETED);
             return true;
@@ -207,7 +261,10 @@ namespace BogheCore.Services.Impl
             var fetched = ExchangeServer.GetContacts(mail, password, ref state);
             for (var i = 0; i < (fetched?.Count ?? 0); i++)
             {
-                if (!ContactUpdate(fetched[i])) ContactAdd(fetched[i]);
+                if (!ContactUpdate(fetched[i]))
+                {
+                    ContactAdd(fetched[i]);
+                }
                 Raise(onExchangeSyncEvent, new ContactSyncEventArgs(i + 1, fetched.Count, i + 1 == fetched.Count));
             }
         }

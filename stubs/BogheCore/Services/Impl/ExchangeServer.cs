@@ -34,9 +34,15 @@ namespace BogheCore.Services.Impl
             lock (Lock)
             {
                 var box = mail == null ? null : Read().FirstOrDefault(b => string.Equals(b.Mail, mail, StringComparison.OrdinalIgnoreCase));
-                if (box == null || box.Password != password) return null;
+                if (box == null || box.Password != password)
+                {
+                    return null;
+                }
                 var taken = 0;
-                if (syncState != null && syncState.StartsWith(mail + "/", StringComparison.OrdinalIgnoreCase)) int.TryParse(syncState.Substring(mail.Length + 1), out taken);
+                if (syncState != null && syncState.StartsWith(mail + "/", StringComparison.OrdinalIgnoreCase))
+                {
+                    int.TryParse(syncState.Substring(mail.Length + 1), out taken);
+                }
                 syncState = mail + "/" + box.LastChange;
                 return box.Items.Where(i => i.Change > taken).OrderBy(i => i.Change).Select(i => i.Contact).ToList();
             }
@@ -54,12 +60,18 @@ namespace BogheCore.Services.Impl
                 box.LastChange = box.Items.Select(i => i.Change).Concat(new[] { box.LastChange }).Max();
                 foreach (var item in box.Items.Where(i => i.Change <= 0 || string.IsNullOrEmpty(i.Contact.UniqueId)))
                 {
-                    if (string.IsNullOrEmpty(item.Contact.UniqueId)) item.Contact.UniqueId = Guid.NewGuid().ToString("N");
+                    if (string.IsNullOrEmpty(item.Contact.UniqueId))
+                    {
+                        item.Contact.UniqueId = Guid.NewGuid().ToString("N");
+                    }
                     item.Change = ++box.LastChange;
                     given = true;
                 }
             }
-            if (given) Write(mailboxes);
+            if (given)
+            {
+                Write(mailboxes);
+            }
             return mailboxes;
         }
 

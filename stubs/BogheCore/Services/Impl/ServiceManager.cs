@@ -95,20 +95,32 @@ namespace BogheCore.Services.Impl
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TakeDispatcher()
         {
-            if (Dispatcher == null) Dispatcher = Dispatcher.CurrentDispatcher;
+            if (Dispatcher == null)
+            {
+                Dispatcher = Dispatcher.CurrentDispatcher;
+            }
         }
 
         /// <summary>Runs a handler now, or posts it to UiContext when called off the UI thread.</summary>
         internal void Raise(Action action)
         {
             var context = UiContext;
-            if (context != null && _uiThread != null && Thread.CurrentThread != _uiThread) context.Post(_ => action(), null);
-            else action();
+            if (context != null && _uiThread != null && Thread.CurrentThread != _uiThread)
+            {
+                context.Post(_ => action(), null);
+            }
+            else
+            {
+                action();
+            }
         }
 
         private T Once<T>(ref T field, Func<T> make) where T : class
         {
-            if (field == null) Interlocked.CompareExchange(ref field, make(), null);
+            if (field == null)
+            {
+                Interlocked.CompareExchange(ref field, make(), null);
+            }
             return field;
         }
     }
@@ -136,7 +148,10 @@ namespace BogheCore.Services.Impl
         {
             lock (Sync)
             {
-                if (_loaded) return;
+                if (_loaded)
+                {
+                    return;
+                }
                 _loaded = true;
                 Read(File.Exists(FilePath) ? FilePath : null);
             }
@@ -147,13 +162,19 @@ namespace BogheCore.Services.Impl
         {
             lock (Sync)
             {
-                if (!_loaded) return true;
+                if (!_loaded)
+                {
+                    return true;
+                }
                 try
                 {
                     Directory.CreateDirectory(DataFolder);
                     var temp = FilePath + ".tmp";
                     Write(temp);
-                    if (File.Exists(FilePath)) File.Delete(FilePath);
+                    if (File.Exists(FilePath))
+                    {
+                        File.Delete(FilePath);
+                    }
                     File.Move(temp, FilePath);
                     return true;
                 }
@@ -171,9 +192,18 @@ namespace BogheCore.Services.Impl
 
         protected void Raise<T>(EventHandler<T> handler, T args)
         {
-            if (handler == null) return;
-            if (_manager != null) _manager.Raise(() => handler(this, args));
-            else handler(this, args);
+            if (handler == null)
+            {
+                return;
+            }
+            if (_manager != null)
+            {
+                _manager.Raise(() => handler(this, args));
+            }
+            else
+            {
+                handler(this, args);
+            }
         }
     }
 }

@@ -37,12 +37,21 @@ namespace BogheCore.Services.Impl
 
         private static SoundPlayer Play(Stream sound, bool loop)
         {
-            if (sound == null) return null;
+            if (sound == null)
+            {
+                return null;
+            }
             try
             {
                 var player = new SoundPlayer(sound);
-                if (loop) player.PlayLooping();
-                else player.Play();
+                if (loop)
+                {
+                    player.PlayLooping();
+                }
+                else
+                {
+                    player.Play();
+                }
                 return player;
             }
             catch (Exception)
