@@ -288,5 +288,215 @@ namespace Infrastructure.embedded
 
         /// <summary>"Choose a contact"</summary>
         public static string ChooseContact => ResourceManager.GetString("ChooseContact", resourceCulture);
+
+        /// <summary>"The history is empty."</summary>
+        public static string HistoryEmpty => ResourceManager.GetString("HistoryEmpty", resourceCulture);
+
+        /// <summary>"Delete"</summary>
+        public static string Delete => ResourceManager.GetString("Delete", resourceCulture);
+
+        /// <summary>"Call"</summary>
+        public static string Call => ResourceManager.GetString("Call", resourceCulture);
+
+        /// <summary>"Remote call"</summary>
+        public static string RemoteCall => ResourceManager.GetString("RemoteCall", resourceCulture);
+
+        /// <summary>"Send"</summary>
+        public static string Send => ResourceManager.GetString("Send", resourceCulture);
+
+        /// <summary>"Name"</summary>
+        public static string Name => ResourceManager.GetString("Name", resourceCulture);
+
+        /// <summary>"Work phone"</summary>
+        public static string WorkPhone => ResourceManager.GetString("WorkPhone", resourceCulture);
+
+        /// <summary>"Mobile phone"</summary>
+        public static string MobilePhone => ResourceManager.GetString("MobilePhone", resourceCulture);
+
+        /// <summary>"Home phone"</summary>
+        public static string HomePhone => ResourceManager.GetString("HomePhone", resourceCulture);
+
+        /// <summary>"Cancel"</summary>
+        public static string Cancel => ResourceManager.GetString("Cancel", resourceCulture);
+
+        /// <summary>"OK"</summary>
+        public static string OK => ResourceManager.GetString("OK", resourceCulture);
+
+        /// <summary>"UICC"</summary>
+        public static string UICC => ResourceManager.GetString("UICC", resourceCulture);
+
+        /// <summary>"Set your mood message"</summary>
+        public static string MoodPlaceholder => ResourceManager.GetString("MoodPlaceholder", resourceCulture);
+
+        /// <summary>"Info and support"</summary>
+        public static string InfoAndSupport => ResourceManager.GetString("InfoAndSupport", resourceCulture);
+
+        /// <summary>"FAQ"</summary>
+        public static string FAQ => ResourceManager.GetString("FAQ", resourceCulture);
+
+        /// <summary>"User guide"</summary>
+        public static string UserGuide => ResourceManager.GetString("UserGuide", resourceCulture);
+
+        /// <summary>"EULA"</summary>
+        public static string EULA => ResourceManager.GetString("EULA", resourceCulture);
+
+        /// <summary>"Marketing"</summary>
+        public static string Marketing => ResourceManager.GetString("Marketing", resourceCulture);
+
+        /// <summary>"Call the call centre"</summary>
+        public static string CallCentre => ResourceManager.GetString("CallCentre", resourceCulture);
+
+        /// <summary>"Delete call history"</summary>
+        public static string DeleteCallHistory => ResourceManager.GetString("DeleteCallHistory", resourceCulture);
+
+        /// <summary>"Delete SMS history"</summary>
+        public static string DeleteSmsHistory => ResourceManager.GetString("DeleteSmsHistory", resourceCulture);
+
+        /// <summary>"Delete chat history"</summary>
+        public static string DeleteChatHistory => ResourceManager.GetString("DeleteChatHistory", resourceCulture);
+
+        /// <summary>"Delete entire history"</summary>
+        public static string DeleteEntireHistory => ResourceManager.GetString("DeleteEntireHistory", resourceCulture);
+
+        /// <summary>"On"</summary>
+        public static string On => ResourceManager.GetString("On", resourceCulture);
+
+        /// <summary>"The services are saved."</summary>
+        public static string ServicesSaved => ResourceManager.GetString("ServicesSaved", resourceCulture);
+
+        /// <summary>"Start with Windows"</summary>
+        public static string StartWithWindows => ResourceManager.GetString("StartWithWindows", resourceCulture);
+
+        /// <summary>"Log in automatically"</summary>
+        public static string AutoLogin => ResourceManager.GetString("AutoLogin", resourceCulture);
+
+        /// <summary>"Start in the foreground"</summary>
+        public static string StartForeground => ResourceManager.GetString("StartForeground", resourceCulture);
+
+        /// <summary>"Minimise to the notification area"</summary>
+        public static string MinimizeToNotification => ResourceManager.GetString("MinimizeToNotification", resourceCulture);
+
+        /// <summary>"Exit when the window is closed"</summary>
+        public static string ExitWithX => ResourceManager.GetString("ExitWithX", resourceCulture);
+
+        /// <summary>"Language"</summary>
+        public static string Language => ResourceManager.GetString("Language", resourceCulture);
+
+        /// <summary>"Show pictures in the corporate contacts"</summary>
+        public static string ShowAvatarsInsideAddressBook => ResourceManager.GetString("ShowAvatarsInsideAddressBook", resourceCulture);
+
+        /// <summary>"Call corporate contacts on double click"</summary>
+        public static string CallOnDoubleClick => ResourceManager.GetString("CallOnDoubleClick", resourceCulture);
+
+        /// <summary>"Show pictures in the personal contacts"</summary>
+        public static string ShowAvatarsInsideContacts => ResourceManager.GetString("ShowAvatarsInsideContacts", resourceCulture);
+
+        /// <summary>"Microsoft Exchange"</summary>
+        public static string MicrosoftExchange => ResourceManager.GetString("MicrosoftExchange", resourceCulture);
+
+        /// <summary>"Sync the personal contacts with Exchange"</summary>
+        public static string SyncWithExchange => ResourceManager.GetString("SyncWithExchange", resourceCulture);
+
+        /// <summary>"Exchange account"</summary>
+        public static string ExchangeAccount => ResourceManager.GetString("ExchangeAccount", resourceCulture);
+
+        /// <summary>"Away after (minutes)"</summary>
+        public static string AwayAfter => ResourceManager.GetString("AwayAfter", resourceCulture);
+
+        /// <summary>"No message sound for the conversation on screen"</summary>
+        public static string MuteIMAndSMSWhenViewing => ResourceManager.GetString("MuteIMAndSMSWhenViewing", resourceCulture);
+
+        /// <summary>"No message sound when busy"</summary>
+        public static string MuteIMAndSMSWhenBusy => ResourceManager.GetString("MuteIMAndSMSWhenBusy", resourceCulture);
+
+        /// <summary>"No message sound during a call"</summary>
+        public static string MuteIMAndSMSWhenOnThePhone => ResourceManager.GetString("MuteIMAndSMSWhenOnThePhone", resourceCulture);
+
+        /// <summary>"No ringing when busy"</summary>
+        public static string MuteVoiceWhenBusy => ResourceManager.GetString("MuteVoiceWhenBusy", resourceCulture);
+
+        /// <summary>"New message popup shown for (seconds)"</summary>
+        public static string NewMessagePopupTime => ResourceManager.GetString("NewMessagePopupTime", resourceCulture);
+
+        /// <summary>"Click to dial: call the number in the clipboard with a key"</summary>
+        public static string C2DEnable => ResourceManager.GetString("C2DEnable", resourceCulture);
+
+        /// <summary>"Click-to-dial call"</summary>
+        public static string C2DCall => ResourceManager.GetString("C2DCall", resourceCulture);
+
+        /// <summary>"Click-to-dial key"</summary>
+        public static string C2DKey => ResourceManager.GetString("C2DKey", resourceCulture);
+
+        /// <summary>"Click the box, then press the keys:"</summary>
+        public static string C2DPressKeys => ResourceManager.GetString("C2DPressKeys", resourceCulture);
+
+        /// <summary>"Sound on key press"</summary>
+        public static string SoundOnKeyPress => ResourceManager.GetString("SoundOnKeyPress", resourceCulture);
+
+        /// <summary>"Ringtone"</summary>
+        public static string Ringtone => ResourceManager.GetString("Ringtone", resourceCulture);
+
+        /// <summary>"Notification tone"</summary>
+        public static string NotificationTone => ResourceManager.GetString("NotificationTone", resourceCulture);
+
+        /// <summary>"Application volume"</summary>
+        public static string ApplicationVolume => ResourceManager.GetString("ApplicationVolume", resourceCulture);
+
+        /// <summary>"Speaker"</summary>
+        public static string Speaker => ResourceManager.GetString("Speaker", resourceCulture);
+
+        /// <summary>"Test the speaker"</summary>
+        public static string TestSpeaker => ResourceManager.GetString("TestSpeaker", resourceCulture);
+
+        /// <summary>"Microphone level"</summary>
+        public static string MicrophoneLevel => ResourceManager.GetString("MicrophoneLevel", resourceCulture);
+
+        /// <summary>"Microphone"</summary>
+        public static string Microphone => ResourceManager.GetString("Microphone", resourceCulture);
+
+        /// <summary>"Test call"</summary>
+        public static string TestCall => ResourceManager.GetString("TestCall", resourceCulture);
+
+        /// <summary>"Video preview"</summary>
+        public static string VideoPreview => ResourceManager.GetString("VideoPreview", resourceCulture);
+
+        /// <summary>"Incoming video"</summary>
+        public static string IncomingVideo => ResourceManager.GetString("IncomingVideo", resourceCulture);
+
+        /// <summary>"Always accept"</summary>
+        public static string AlwaysAccept => ResourceManager.GetString("AlwaysAccept", resourceCulture);
+
+        /// <summary>"Never accept"</summary>
+        public static string NeverAccept => ResourceManager.GetString("NeverAccept", resourceCulture);
+
+        /// <summary>"Save"</summary>
+        public static string Save => ResourceManager.GetString("Save", resourceCulture);
+
+        /// <summary>"The settings are saved."</summary>
+        public static string SettingsSaved => ResourceManager.GetString("SettingsSaved", resourceCulture);
+
+        /// <summary>"Keypad"</summary>
+        public static string Keypad => ResourceManager.GetString("Keypad", resourceCulture);
+
+        /// <summary>"Contacts"</summary>
+        public static string Contacts => ResourceManager.GetString("Contacts", resourceCulture);
+
+        /// <summary>"History"</summary>
+        public static string History => ResourceManager.GetString("History", resourceCulture);
+
+        /// <summary>"Chats"</summary>
+        public static string Chats => ResourceManager.GetString("Chats", resourceCulture);
+
+        /// <summary>"Settings"</summary>
+        public static string Settings => ResourceManager.GetString("Settings", resourceCulture);
+
+        /// <summary>"Exit"</summary>
+        public static string Exit => ResourceManager.GetString("Exit", resourceCulture);
+
+        /// <summary>"On hold"</summary>
+        public static string OnHold => ResourceManager.GetString("OnHold", resourceCulture);
+
+        /// <summary>"In call"</summary>
+        public static string InCall => ResourceManager.GetString("InCall", resourceCulture);
     }
 }

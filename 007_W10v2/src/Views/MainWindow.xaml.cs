@@ -36,7 +36,7 @@ namespace W10_v2.Views
                 Visible = true,
                 ContextMenuStrip = new ContextMenuStrip()
             };
-            App._myNotifyIcon.ContextMenuStrip.Items.Add("Exit", null, (s, e) =>
+            App._myNotifyIcon.ContextMenuStrip.Items.Add(Infrastructure.embedded.Strings.Exit, null, (s, e) =>
             {
                 _exit = true;
                 Close();
