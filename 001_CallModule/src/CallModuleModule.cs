@@ -131,7 +131,10 @@ namespace CallModule
         /// <summary>Answers the call and shows it in the call window.</summary>
         private static void Answer(MyAVSession session, bool withVideo)
         {
-            if (session.AcceptCall(withVideo)) Global.ShowCall(session);
+            if (session.AcceptCall(withVideo))
+            {
+                Global.ShowCall(session);
+            }
         }
     }
 }

@@ -36,7 +36,7 @@ namespace W10_v2.Views
                 Visible = true,
                 ContextMenuStrip = new ContextMenuStrip()
             };
-            App._myNotifyIcon.ContextMenuStrip.Items.Add("Exit", null, (s, e) =>
+            App._myNotifyIcon.ContextMenuStrip.Items.Add(Infrastructure.embedded.Strings.Exit, null, (s, e) =>
             {
                 _exit = true;
                 Close();
@@ -63,7 +63,9 @@ namespace W10_v2.Views
         {
             base.OnStateChanged(e);
             if (WindowState == WindowState.Minimized && _config.Get(ConfFolder.GUI, ConfEntry.MinimizeToNotification, DEFAULT_MINIMIZE_TO_NOTIFICATION))
+            {
                 Hide();
+            }
         }
 
         // Without ExitWithX the close button hides the window to the tray; the tray's Exit closes it.
@@ -80,7 +82,9 @@ namespace W10_v2.Views
         private void ShowPresence(PresenceStatus status)
         {
             if (App._myNotifyIcon != null)
+            {
                 App._myNotifyIcon.Text = Title + " - " + status;
+            }
         }
     }
 }

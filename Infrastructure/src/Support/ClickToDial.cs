@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using BogheCore.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support.GlobalHooks;
+using log4net;
 using static BogheCore.Model.Configuration;
 
 namespace Infrastructure.Support
@@ -15,7 +16,7 @@ namespace Infrastructure.Support
     /// </summary>
     public static class ClickToDial
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(ClickToDial));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(ClickToDial));
         private static readonly Keys[] TwiceKeys = { Keys.ShiftKey, Keys.Tab, Keys.ControlKey };
         private static Keys _lastKey;
         private static DateTime _lastKeyUp;
@@ -27,10 +28,19 @@ namespace Infrastructure.Support
             Action hook = () =>
             {
                 HookManager.KeyUp -= OnKeyUp;
-                if (config.Get(ConfFolder.GUI, ConfEntry.EnableC2D, DEFAULT_C2D_ENABLE)) HookManager.KeyUp += OnKeyUp;
+                if (config.Get(ConfFolder.GUI, ConfEntry.EnableC2D, DEFAULT_C2D_ENABLE))
+                {
+                    HookManager.KeyUp += OnKeyUp;
+                }
             };
             hook();
-            config.onConfigurationEvent += (s, e) => { if (e.Entry == ConfEntry.EnableC2D) hook(); };
+            config.onConfigurationEvent += (s, e) =>
+            {
+                if (e.Entry == ConfEntry.EnableC2D)
+                {
+                    hook();
+                }
+            };
         }
 
         private static void OnKeyUp(object sender, KeyEventArgs e)
@@ -39,7 +49,10 @@ namespace Infrastructure.Support
             {
                 IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
                 string number = IsBinding(config, e) && Clipboard.ContainsText() ? Clipboard.GetText().Trim() : string.Empty;
-                if (number.Length == 0) return;
+                if (number.Length == 0)
+                {
+                    return;
+                }
                 switch (config.Get(ConfFolder.GUI, ConfEntry.C2DSelectionIndex, 0))
                 {
                     case 1: Global.Global.MakeAudioCall(number, false); break;

@@ -37,7 +37,10 @@ namespace MainModule.ViewModels
             MessagesHelper.MessageCountChanged += count => UnseenMessages = count;
             Win32ServiceManager.SharedManager.HistoryService.onHistoryEvent += (s, e) =>
             {
-                if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed) Global.RefreshMissedCalls();
+                if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed)
+                {
+                    Global.RefreshMissedCalls();
+                }
             };
         }
 

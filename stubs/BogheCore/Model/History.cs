@@ -20,7 +20,6 @@ namespace BogheCore.Model
         [Flags]
         public enum StatusType
         {
-            None = 0,
             EVENT_INCOMING = 1,
             EVENT_OUTGOING = 2,
             EVENT_MISSED = 4,
@@ -101,14 +100,26 @@ namespace BogheCore.Model
         /// <summary>Looks the other party up among the contacts and fills name (encoded) and avatar from them when empty.</summary>
         public void Resolve(IContactService contacts)
         {
-            if (contacts == null || string.IsNullOrEmpty(Number)) return;
+            if (contacts == null || string.IsNullOrEmpty(Number))
+            {
+                return;
+            }
             Contact = contacts.ContactFind(Number);
             CorporateContact = contacts.CorporateContactFind(Number);
             var found = CorporateContact ?? Contact;
             IsResolved = found != null;
-            if (found == null) return;
-            if (string.IsNullOrEmpty(DisplayName)) DisplayName = Uri.EscapeDataString(found.DisplayName ?? string.Empty);
-            if (string.IsNullOrEmpty(Avatar) && CorporateContact != null) Avatar = CorporateContact.Avatar ?? string.Empty;
+            if (found == null)
+            {
+                return;
+            }
+            if (string.IsNullOrEmpty(DisplayName))
+            {
+                DisplayName = Uri.EscapeDataString(found.DisplayName ?? string.Empty);
+            }
+            if (string.IsNullOrEmpty(Avatar) && CorporateContact != null)
+            {
+                Avatar = CorporateContact.Avatar ?? string.Empty;
+            }
         }
     }
 
@@ -156,11 +167,9 @@ namespace BogheCore.Model
         {
             ThreadId = threadId;
             FilePath = filePath;
-            TransferStatus = transferStatus;
         }
 
         public string FilePath { get; set; }
-        public TransferStatus TransferStatus { get; set; }
         [XmlIgnore] public MyMsrpSession MsrpSession { get; set; }
     }
 }
