@@ -64,7 +64,10 @@ namespace W10v2.Tests
         public void DialledNumber_IsCalled_ListedAsOngoing_AndRecordedWhenTheCallEnds()
         {
             var pad = new KeypadViewModel(_events);
-            foreach (string key in new[] { "1", "2", "3", "4" }) pad.KeypadPressDelegateCommand.Execute(key);
+            foreach (string key in new[] { "1", "2", "3", "4" })
+            {
+                pad.KeypadPressDelegateCommand.Execute(key);
+            }
             pad.MakeVoiceCallCommand.Execute("false");
 
             MyAVSession session = Assert.Single(MyAVSessionManager.getActiveSessions());
@@ -228,7 +231,10 @@ namespace W10v2.Tests
             var keypad = new CallKeypadViewModel();
 
             keypad.KeypadLongPressDelegateCommand.Execute("ButtonDown");
-            foreach (string key in new[] { "1", "*", "#", "0" }) keypad.KeypadPressDelegateCommand.Execute(key);
+            foreach (string key in new[] { "1", "*", "#", "0" })
+            {
+                keypad.KeypadPressDelegateCommand.Execute(key);
+            }
 
             Assert.Equal("1*#0", session.DtmfSent);
             Assert.Equal("1*#0", session.DtmfInfoSent);

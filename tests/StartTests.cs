@@ -8,6 +8,7 @@ using BogheCore.Services.Impl;
 using BogheCore.Sip;
 using Infrastructure.Global;
 using Infrastructure.Services;
+using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using Prism.Events;
 using Xunit;

@@ -47,11 +47,17 @@ namespace CallModule.Views
             {
                 BorderVideoDisplayRemote.Child = BorderVideoDispalyLocal.Child = null;
                 _session = selected;
-                if (Keypad.Content != null) Keypad.Content = new CallKeypad();
+                if (Keypad.Content != null)
+                {
+                    Keypad.Content = new CallKeypad();
+                }
             }
             LabelCallContact.Content = _session == null ? string.Empty : HttpUtility.UrlDecode(_session.AvHistoryEvent.DisplayName);
             MMDevice speaker = AudioDevicesManager.GetDefaultMMDevice(EDataFlow.eRender);
-            if (speaker != null) SliderVolume.Value = speaker.AudioEndpointVolume.MasterVolumeLevelScalar * 100;
+            if (speaker != null)
+            {
+                SliderVolume.Value = speaker.AudioEndpointVolume.MasterVolumeLevelScalar * 100;
+            }
             ShowStatus();
         }
 
@@ -62,7 +68,7 @@ namespace CallModule.Views
             LabelCallStatus.Content = !active ? string.Empty
                 : _session.State == InviteState.Incoming ? Infrastructure.embedded.Strings.Incoming
                 : !_session.IsConnected ? Infrastructure.embedded.Strings.Outgoing
-                : _session.IsLocalHold ? "On hold" : "In call";
+                : _session.IsLocalHold ? Infrastructure.embedded.Strings.OnHold : Infrastructure.embedded.Strings.InCall;
             LabelDuration.Content = active && _session.IsConnected ? (DateTime.Now - _session.AvHistoryEvent.StartTime).ToString(@"hh\:mm\:ss") : string.Empty;
             ButtonHold.IsChecked = active && _session.IsLocalHold;
             ButtonMute.IsChecked = active && _session.IsMuted;
@@ -76,8 +82,14 @@ namespace CallModule.Views
 
         private void ButtonHold_Click(object sender, RoutedEventArgs e)
         {
-            if (ButtonHold.IsChecked == true) _session?.HoldCall();
-            else _session?.ResumeCall();
+            if (ButtonHold.IsChecked == true)
+            {
+                _session?.HoldCall();
+            }
+            else
+            {
+                _session?.ResumeCall();
+            }
             ShowStatus();
         }
 
@@ -99,16 +111,25 @@ namespace CallModule.Views
         /// <summary>Transfers the call to a number picked from the contacts.</summary>
         private void ButtonCallTransfer_Click(object sender, RoutedEventArgs e)
         {
-            if (_session == null || !_session.IsConnected) return;
+            if (_session == null || !_session.IsConnected)
+            {
+                return;
+            }
             string number = new WindowContactSelection(false, true, true).ContactList.FirstOrDefault();
-            if (!string.IsNullOrEmpty(number)) _session.TransferCall(UriUtils.GetValidSipUri(number));
+            if (!string.IsNullOrEmpty(number))
+            {
+                _session.TransferCall(UriUtils.GetValidSipUri(number));
+            }
         }
 
         /// <summary>Shows or hides the video displays of a video call; shown, they are handed to the call's media.</summary>
         private void ButtonShowVideo_Click(object sender, RoutedEventArgs e)
         {
             MyAVSession session = _session;
-            if (session == null || (session.MediaType & MediaType.Video) == 0) return;
+            if (session == null || (session.MediaType & MediaType.Video) == 0)
+            {
+                return;
+            }
             if (BorderVideoDisplayRemote.Child != null)
             {
                 BorderVideoDisplayRemote.Child = BorderVideoDispalyLocal.Child = null;
@@ -126,7 +147,10 @@ namespace CallModule.Views
         private void ButtonSound_Click(object sender, RoutedEventArgs e)
         {
             MMDevice speaker = AudioDevicesManager.GetDefaultMMDevice(EDataFlow.eRender);
-            if (speaker == null) return;
+            if (speaker == null)
+            {
+                return;
+            }
             if (_volumeBeforeSoundOff < 0)
             {
                 _volumeBeforeSoundOff = speaker.AudioEndpointVolume.MasterVolumeLevelScalar;
@@ -143,7 +167,10 @@ namespace CallModule.Views
         private void SliderVolume_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             MMDevice speaker = AudioDevicesManager.GetDefaultMMDevice(EDataFlow.eRender);
-            if (speaker != null) speaker.AudioEndpointVolume.MasterVolumeLevelScalar = (float)(e.NewValue / 100);
+            if (speaker != null)
+            {
+                speaker.AudioEndpointVolume.MasterVolumeLevelScalar = (float)(e.NewValue / 100);
+            }
         }
 
         /// <summary>Shows the in-call keypad (DTMF on the selected call) while the button is down.</summary>

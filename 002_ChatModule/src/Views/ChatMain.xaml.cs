@@ -383,7 +383,9 @@ namespace ChatModule.Views
         {
             // Only the list's own scrolling; the rows' text boxes raise this event too.
             if ((e.OriginalSource as ScrollViewer)?.TemplatedParent == ListBox)
+            {
                 vm?.ListBoxScrollChanged(sender, e);
+            }
         }
 
         private void GridSplitter_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)

@@ -23,7 +23,10 @@ namespace Infrastructure.Services
 
         public static List<HistoryEvent> ThreadList(IHistoryService history, MediaType type)
         {
-            if (history == null) return new List<HistoryEvent>();
+            if (history == null)
+            {
+                return new List<HistoryEvent>();
+            }
             switch (type)
             {
                 case MediaType.Sms: return history.EventsSms;
@@ -61,7 +64,12 @@ namespace Infrastructure.Services
             if (history != null)
             {
                 foreach (List<HistoryEvent> list in new[] { history.EventsIm, history.EventsSms, history.EventsChat })
-                    if (list != null && list.Count > 0) max = Math.Max(max, list.Max(e => e?.ThreadId ?? 0));
+                {
+                    if (list != null && list.Count > 0)
+                    {
+                        max = Math.Max(max, list.Max(e => e?.ThreadId ?? 0));
+                    }
+                }
             }
             return max + 1;
         }
@@ -72,7 +80,10 @@ namespace Infrastructure.Services
             IHistoryService history = History;
             HistoryMessageThread thread;
             lock (Lock) thread = FindThread(history, threadId);
-            if (thread == null) return;
+            if (thread == null)
+            {
+                return;
+            }
             bool changed = false;
             if (!thread.IsGroup && !string.IsNullOrEmpty(displayName) && thread.DisplayName != displayName)
             {
@@ -84,7 +95,10 @@ namespace Infrastructure.Services
                 thread.Avatar = avatar;
                 changed = true;
             }
-            if (changed) history.UpdateEvent(thread);
+            if (changed)
+            {
+                history.UpdateEvent(thread);
+            }
         }
 
         /// <summary>The thread with this id, whatever its kind; it is created with this kind (and added to the history) when it does not exist.</summary>
@@ -94,14 +108,20 @@ namespace Infrastructure.Services
             lock (Lock)
             {
                 HistoryMessageThread thread = FindThread(history, threadId);
-                if (thread != null) return thread;
+                if (thread != null)
+                {
+                    return thread;
+                }
                 thread = new HistoryMessageThread(threadId, uris ?? string.Empty, ThreadKind(type))
                 {
                     ThreadName = threadName ?? string.Empty,
                     IsGroup = isGroup,
                     Seen = true
                 };
-                if (!string.IsNullOrEmpty(numbers)) thread.ThreadNumbers = numbers;
+                if (!string.IsNullOrEmpty(numbers))
+                {
+                    thread.ThreadNumbers = numbers;
+                }
                 history?.AddEvent(thread);
                 return thread;
             }

@@ -12,6 +12,7 @@ using BogheCore.Utils;
 using Infrastructure.Events;
 using Infrastructure.Events.Model;
 using Infrastructure.Services.Impl;
+using log4net;
 using Prism.Events;
 using static BogheCore.Model.Configuration;
 
@@ -25,7 +26,7 @@ namespace Infrastructure.Services
     /// </summary>
     public class MessagesHelper
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(MessagesHelper));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(MessagesHelper));
         private readonly IEventAggregator _eventAggregator;
         // Whether the application is the active one (App publishes ChangeApplicationStatusEvent).
         private bool _applicationActive;
@@ -57,7 +58,10 @@ namespace Infrastructure.Services
         /// </summary>
         public void AddMessagingEvent(HistoryEvent evt, string remoteUri)
         {
-            if (evt == null) return;
+            if (evt == null)
+            {
+                return;
+            }
             IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
             string uris = string.IsNullOrEmpty(evt.RemoteParty) ? remoteUri ?? string.Empty : evt.RemoteParty;
             HistoryMessageThread thread = MessageThreadHelper.GetMessagingThread(evt.ThreadId, evt.ThreadName, uris,
@@ -68,11 +72,20 @@ namespace Infrastructure.Services
             history?.AddEvent(evt);
 
             bool onScreen = IsOnScreen(remoteUri, thread.MediaType) || IsOnScreen(thread.ThreadUris, thread.MediaType);
-            if (onScreen) _eventAggregator?.GetEvent<RefreshMessage>().Publish(evt);
+            if (onScreen)
+            {
+                _eventAggregator?.GetEvent<RefreshMessage>().Publish(evt);
+            }
             if ((evt.Status & HistoryEvent.StatusType.Incoming) != 0)
             {
-                if (!onScreen) Announce(thread, evt);
-                else PlayNotification(_applicationActive);
+                if (!onScreen)
+                {
+                    Announce(thread, evt);
+                }
+                else
+                {
+                    PlayNotification(_applicationActive);
+                }
                 RefreshMessageCountBubble();
             }
         }
@@ -88,9 +101,15 @@ namespace Infrastructure.Services
         /// </summary>
         public void OnIncomingMessage(string from, string contentType, byte[] data)
         {
-            if (string.IsNullOrEmpty(from) || data == null) return;
+            if (string.IsNullOrEmpty(from) || data == null)
+            {
+                return;
+            }
             string type = (contentType ?? string.Empty).Split(';')[0].Trim();
-            if (type.Equals("application/im-iscomposing+xml", StringComparison.OrdinalIgnoreCase)) return;
+            if (type.Equals("application/im-iscomposing+xml", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             MediaType kind = type.Equals("application/vnd.3gpp.sms", StringComparison.OrdinalIgnoreCase) ? MediaType.Sms : MediaType.Message;
             var evt = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(from, kind), from, kind)
             {
@@ -145,13 +164,28 @@ namespace Infrastructure.Services
             {
                 var manager = (ServiceManager)Win32ServiceManager.SharedManager;
                 IConfigurationService config = manager.ConfigurationService;
-                if (config == null || manager.SoundService == null) return;
+                if (config == null || manager.SoundService == null)
+                {
+                    return;
+                }
                 if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenOnThePhone, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_ON_THE_PHONE)
-                    && MyAVSessionManager.getNumberOfActiveSessions() > 0) return;
-                if (viewing && config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenViewing, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_VIEWING)) return;
-                if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY) && Global.Global.IsBusy) return;
+                    && MyAVSessionManager.getNumberOfActiveSessions() > 0)
+                {
+                    return;
+                }
+                if (viewing && config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenViewing, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_VIEWING))
+                {
+                    return;
+                }
+                if (config.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY) && Global.Global.IsBusy)
+                {
+                    return;
+                }
                 Stream sound = Properties.Resources.GetSound("notification_", config.Get(ConfFolder.C2DSounds, ConfEntry.NotificationTone, DEFAULT_NOTIFICATION_TONE), DEFAULT_NOTIFICATION_TONE);
-                if (sound != null) manager.SoundService.PlaySample(sound);
+                if (sound != null)
+                {
+                    manager.SoundService.PlaySample(sound);
+                }
             }
             catch (Exception ex)
             {

@@ -17,7 +17,11 @@ namespace Infrastructure.Support
         {
             string s = (server ?? string.Empty).Trim();
             bool ssl = useSsl;
-            if (s.StartsWith("ldaps://", StringComparison.OrdinalIgnoreCase)) { ssl = true; s = s.Substring(8); }
+            if (s.StartsWith("ldaps://", StringComparison.OrdinalIgnoreCase))
+            {
+                ssl = true;
+                s = s.Substring(8);
+            }
             else if (s.StartsWith("ldap://", StringComparison.OrdinalIgnoreCase))
             {
                 s = s.Substring(7);
@@ -63,7 +67,11 @@ namespace Infrastructure.Support
             string s = (numberOrUri ?? string.Empty).Trim();
             foreach (string scheme in new[] { "sips:", "sip:", "tel:" })
             {
-                if (s.StartsWith(scheme, StringComparison.OrdinalIgnoreCase)) { s = s.Substring(scheme.Length); break; }
+                if (s.StartsWith(scheme, StringComparison.OrdinalIgnoreCase))
+                {
+                    s = s.Substring(scheme.Length);
+                    break;
+                }
             }
             int cut = s.IndexOfAny(new[] { '@', ';' });
             return (cut >= 0 ? s.Substring(0, cut) : s).Trim();

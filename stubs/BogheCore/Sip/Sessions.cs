@@ -22,12 +22,10 @@ namespace BogheCore.Sip
 
         public SipService Service { get; }
         public STACK_STATE State { get; internal set; } = STACK_STATE.NONE;
-        /// <summary>Host of the account's identity (the registrar).</summary>
-        public string Realm { get; internal set; }
         public string PublicIdentity { get; internal set; }
     }
 
-    public enum InviteState { None, Incoming, InProgress, InCall, Terminated }
+    public enum InviteState { Incoming, InProgress, InCall, Terminated }
 
     /// <summary>A session set up by INVITE (calls and MSRP sessions).</summary>
     public abstract class MyInviteSession
@@ -72,7 +70,10 @@ namespace BogheCore.Sip
         {
             AvHistoryEvent = new HistoryAVCallEvent((mediaType & MediaType.Video) != 0, remoteUri) { Status = direction, SipSessionId = Id };
             AvHistoryEvent.Resolve(stack.Service.ContactService);
-            if (string.IsNullOrEmpty(AvHistoryEvent.DisplayName)) AvHistoryEvent.DisplayName = Uri.EscapeDataString(RemotePartyDisplayName);
+            if (string.IsNullOrEmpty(AvHistoryEvent.DisplayName))
+            {
+                AvHistoryEvent.DisplayName = Uri.EscapeDataString(RemotePartyDisplayName);
+            }
         }
 
         public MediaSessionMgr MediaSessionMgr { get; } = new MediaSessionMgr();
@@ -94,7 +95,10 @@ namespace BogheCore.Sip
         /// </summary>
         public static MyAVSession MakeCall(MySipStack stack, string remoteUri, MediaType mediaType)
         {
-            if (stack == null || stack.State != MySipStack.STACK_STATE.STARTED || !stack.Service.IsRegistered || string.IsNullOrEmpty(remoteUri)) return null;
+            if (stack == null || stack.State != MySipStack.STACK_STATE.STARTED || !stack.Service.IsRegistered || string.IsNullOrEmpty(remoteUri))
+            {
+                return null;
+            }
             var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Outgoing) { State = InviteState.InProgress };
             MyAVSessionManager.Add(session);
             session.RaiseInvite(InviteEventTypes.InProgress);
@@ -121,14 +125,20 @@ namespace BogheCore.Sip
         /// <summary>Answers a ringing call; when withVideo is false the call is audio only at both ends.</summary>
         public bool AcceptCall(bool withVideo)
         {
-            if (State != InviteState.Incoming) return false;
+            if (State != InviteState.Incoming)
+            {
+                return false;
+            }
             if (!withVideo)
             {
                 DropVideo();
                 _peer?.DropVideo();
             }
             Connect();
-            if (_peer?.State == InviteState.InProgress) _peer.Connect();
+            if (_peer?.State == InviteState.InProgress)
+            {
+                _peer.Connect();
+            }
             return true;
         }
 
@@ -140,7 +150,10 @@ namespace BogheCore.Sip
         /// <summary>Stops or resumes sending the microphone's sound in the call.</summary>
         public bool SetMute(bool mute)
         {
-            if (!IsConnected) return false;
+            if (!IsConnected)
+            {
+                return false;
+            }
             IsMuted = mute;
             return true;
         }
@@ -151,7 +164,10 @@ namespace BogheCore.Sip
         /// </summary>
         public bool TransferCall(string remoteUri)
         {
-            if (!IsConnected || string.IsNullOrEmpty(remoteUri)) return false;
+            if (!IsConnected || string.IsNullOrEmpty(remoteUri))
+            {
+                return false;
+            }
             MyAVSession transferred = _peer;
             End(HistoryEvent.StatusType.Rejected);
             if (transferred != null)
@@ -188,11 +204,20 @@ namespace BogheCore.Sip
 
         private bool End(HistoryEvent.StatusType ifNeverAnswered)
         {
-            if (State == InviteState.Terminated) return false;
-            if (State == InviteState.Incoming) AvHistoryEvent.Status = ifNeverAnswered;
+            if (State == InviteState.Terminated)
+            {
+                return false;
+            }
+            if (State == InviteState.Incoming)
+            {
+                AvHistoryEvent.Status = ifNeverAnswered;
+            }
             State = InviteState.Terminated;
             AvHistoryEvent.EndTime = DateTime.Now;
-            if (AvHistoryEvent.StartTime == default(DateTime)) AvHistoryEvent.StartTime = AvHistoryEvent.EndTime;
+            if (AvHistoryEvent.StartTime == default(DateTime))
+            {
+                AvHistoryEvent.StartTime = AvHistoryEvent.EndTime;
+            }
             MyAVSessionManager.Remove(this);
             RaiseInvite(InviteEventTypes.Terminated);
             Stack.Service.HistoryService?.AddEvent(AvHistoryEvent);
@@ -202,7 +227,10 @@ namespace BogheCore.Sip
 
         private bool SetHold(bool hold)
         {
-            if (!IsConnected || IsLocalHold == hold) return false;
+            if (!IsConnected || IsLocalHold == hold)
+            {
+                return false;
+            }
             IsLocalHold = hold;
             RaiseInvite(hold ? InviteEventTypes.LocalHold : InviteEventTypes.LocalResume);
             return true;
@@ -210,7 +238,10 @@ namespace BogheCore.Sip
 
         private bool AddDigit(StringBuilder sent, int digit)
         {
-            if (!IsConnected || digit < 0 || digit > 11) return false;
+            if (!IsConnected || digit < 0 || digit > 11)
+            {
+                return false;
+            }
             lock (sent) sent.Append(digit == 10 ? '*' : digit == 11 ? '#' : (char)('0' + digit));
             return true;
         }
@@ -245,7 +276,10 @@ namespace BogheCore.Sip
         /// <summary>Hangs up every call.</summary>
         public static void hangupCall()
         {
-            foreach (var session in getActiveSessions()) session.HangUpCall();
+            foreach (var session in getActiveSessions())
+            {
+                session.HangUpCall();
+            }
         }
 
         internal static void Add(MyAVSession session)
@@ -262,7 +296,10 @@ namespace BogheCore.Sip
             lock (Sessions)
             {
                 Sessions.Remove(session);
-                if (_selected == session) _selected = Sessions.LastOrDefault();
+                if (_selected == session)
+                {
+                    _selected = Sessions.LastOrDefault();
+                }
             }
         }
     }
@@ -289,7 +326,10 @@ namespace BogheCore.Sip
 
         public bool SendFile(string filePath)
         {
-            if (State == InviteState.Terminated || !Stack.Service.IsRegistered) return false;
+            if (State == InviteState.Terminated || !Stack.Service.IsRegistered)
+            {
+                return false;
+            }
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
             {
                 RaiseMsrp(MsrpEventTypes.ErrorResponse, e => e.AddExtra("response-code", (short)404));
@@ -302,7 +342,10 @@ namespace BogheCore.Sip
 
         public bool HangUp()
         {
-            if (State == InviteState.Terminated) return false;
+            if (State == InviteState.Terminated)
+            {
+                return false;
+            }
             State = InviteState.Terminated;
             RaiseMsrp(MsrpEventTypes.Closed);
             RaiseInvite(InviteEventTypes.Terminated);

@@ -54,14 +54,20 @@ namespace BogheCore.Services.Impl
 
         public void AddEvent(HistoryEvent historyEvent)
         {
-            if (historyEvent == null) return;
+            if (historyEvent == null)
+            {
+                return;
+            }
             Load();
             var type = HistoryEventTypes.ADDED;
             lock (Sync)
             {
                 if (historyEvent is HistoryMessageThread thread)
                 {
-                    if (FindThread(thread.ThreadId, thread.MediaType, false) != null) return;
+                    if (FindThread(thread.ThreadId, thread.MediaType, false) != null)
+                    {
+                        return;
+                    }
                     Resolve(thread);
                     _events.Insert(0, thread);
                 }
@@ -111,7 +117,10 @@ namespace BogheCore.Services.Impl
 
         public void DeleteEvent(HistoryEvent historyEvent)
         {
-            if (historyEvent == null) return;
+            if (historyEvent == null)
+            {
+                return;
+            }
             Load();
             bool removed;
             lock (Sync)
@@ -119,7 +128,10 @@ namespace BogheCore.Services.Impl
                 removed = _events.Remove(historyEvent) ||
                           _events.OfType<HistoryMessageThread>().Any(t => t.AllEvents.Remove(historyEvent));
             }
-            if (!removed) return;
+            if (!removed)
+            {
+                return;
+            }
             Save();
             // Raised once the event is gone, so a list that reloads on it no longer shows it.
             Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.REMOVING, historyEvent));
@@ -155,8 +167,14 @@ namespace BogheCore.Services.Impl
             }
             _events.Clear();
             _events.AddRange((store ?? new HistoryStore()).Events.Where(e => e != null));
-            foreach (var call in _events.OfType<HistoryAVCallEvent>()) call.Resolve(ContactService);
-            foreach (var thread in _events.OfType<HistoryMessageThread>()) Resolve(thread);
+            foreach (var call in _events.OfType<HistoryAVCallEvent>())
+            {
+                call.Resolve(ContactService);
+            }
+            foreach (var thread in _events.OfType<HistoryMessageThread>())
+            {
+                Resolve(thread);
+            }
         }
 
         protected override void Write(string path)
@@ -178,7 +196,10 @@ namespace BogheCore.Services.Impl
         /// <summary>The contact of a one-to-one thread: a kept corporate contact, else a personal one; a thread with no name takes the contact's.</summary>
         private void Resolve(HistoryMessageThread thread)
         {
-            if (!thread.IsGroup) thread.CorporateContact = ContactService?.CorporateContactFind(thread.Number) ?? ContactService?.ContactFind(thread.Number);
+            if (!thread.IsGroup)
+            {
+                thread.CorporateContact = ContactService?.CorporateContactFind(thread.Number) ?? ContactService?.ContactFind(thread.Number);
+            }
             if (thread.CorporateContact != null && string.IsNullOrEmpty(thread.DisplayName))
             {
                 thread.DisplayName = thread.CorporateContact.DisplayName ?? string.Empty;

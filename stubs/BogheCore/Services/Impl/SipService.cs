@@ -75,16 +75,21 @@ namespace BogheCore.Services.Impl
 
         public bool Start(string accountSection)
         {
-            if (!IsActive) return false;
+            if (!IsActive)
+            {
+                return false;
+            }
             AccountSection = string.IsNullOrEmpty(accountSection) ? Section : accountSection;
             SipStack.State = MySipStack.STACK_STATE.STARTING;
             var user = Read(ConfEntry.UserName);
             var host = Read(ConfEntry.RegistrarHost);
             var identity = Read(ConfEntry.PublicIdentity);
-            if (string.IsNullOrEmpty(identity) && user.Length > 0 && host.Length > 0) identity = "sip:" + user + "@" + host;
+            if (string.IsNullOrEmpty(identity) && user.Length > 0 && host.Length > 0)
+            {
+                identity = "sip:" + user + "@" + host;
+            }
             DefaultIdentity = identity;
             SipStack.PublicIdentity = identity;
-            SipStack.Realm = host.Length > 0 ? host : identity.Contains("@") ? identity.Substring(identity.IndexOf('@') + 1) : string.Empty;
             var name = Read(ConfEntry.DisplayName);
             DisplayName = name.Length > 0 ? name : user.Length > 0 ? user : identity;
             SipStack.State = MySipStack.STACK_STATE.STARTED;
@@ -93,7 +98,10 @@ namespace BogheCore.Services.Impl
 
         public bool Register(string accountSection)
         {
-            if (SipStack.State != MySipStack.STACK_STATE.STARTED && !Start(accountSection)) return false;
+            if (SipStack.State != MySipStack.STACK_STATE.STARTED && !Start(accountSection))
+            {
+                return false;
+            }
             RaiseRegistration(RegistrationEventTypes.Registering, 100, "Trying");
             if (Read(ConfEntry.UserName).Length == 0 || Read(ConfEntry.RegistrarHost).Length == 0 || string.IsNullOrEmpty(DefaultIdentity) || !DefaultIdentity.Contains("@"))
             {
@@ -113,7 +121,10 @@ namespace BogheCore.Services.Impl
 
         public bool UnRegister()
         {
-            if (!IsRegistered) return false;
+            if (!IsRegistered)
+            {
+                return false;
+            }
             RaiseRegistration(RegistrationEventTypes.Unregistering, 100, "Trying");
             IsRegistered = false;
             RaiseRegistration(RegistrationEventTypes.Unregistered, 200, "OK");
@@ -123,8 +134,14 @@ namespace BogheCore.Services.Impl
         /// <summary>Hangs up this account's calls, unregisters and stops the stack; its subscriptions are sent again on the next registration.</summary>
         public bool StopStack()
         {
-            foreach (var session in MyAVSessionManager.getActiveSessions().Where(s => s.Stack == SipStack)) session.HangUpCall();
-            if (SipStack.State == MySipStack.STACK_STATE.STARTED) SipStack.State = MySipStack.STACK_STATE.STOPPING;
+            foreach (var session in MyAVSessionManager.getActiveSessions().Where(s => s.Stack == SipStack))
+            {
+                session.HangUpCall();
+            }
+            if (SipStack.State == MySipStack.STACK_STATE.STARTED)
+            {
+                SipStack.State = MySipStack.STACK_STATE.STOPPING;
+            }
             UnRegister();
             UnsubscribeAll();
             SipStack.State = MySipStack.STACK_STATE.STOPPED;
@@ -145,28 +162,43 @@ namespace BogheCore.Services.Impl
 
         public bool PresencePublish(PresenceStatus status, string freeText)
         {
-            if (!IsRegistered) return false;
+            if (!IsRegistered)
+            {
+                return false;
+            }
             PublishedStatus = status;
             PublishedFreeText = freeText ?? string.Empty;
             foreach (var watcher in Manager?.SipServiceCollection?.OfType<SipService>().Where(s => s.IsRegistered).ToList() ?? new List<SipService>())
             {
                 List<string> watched;
                 lock (watcher._subscribed) watched = watcher._subscribed.Where(uri => AccountAt(uri) == this).ToList();
-                foreach (var uri in watched) watcher.Notify(uri, this);
+                foreach (var uri in watched)
+                {
+                    watcher.Notify(uri, this);
+                }
             }
             return true;
         }
 
         public void ManageNumbersSubscription(List<string> uris, bool subscribe)
         {
-            if (uris == null) return;
+            if (uris == null)
+            {
+                return;
+            }
             var added = new List<string>();
             lock (_subscribed)
             {
                 foreach (var uri in uris.Where(u => !string.IsNullOrEmpty(u)))
                 {
-                    if (subscribe && IsRegistered && _subscribed.Add(uri)) added.Add(uri);
-                    else if (!subscribe) _subscribed.Remove(uri);
+                    if (subscribe && IsRegistered && _subscribed.Add(uri))
+                    {
+                        added.Add(uri);
+                    }
+                    else if (!subscribe)
+                    {
+                        _subscribed.Remove(uri);
+                    }
                 }
             }
             NotifyCurrent(added);
@@ -193,7 +225,10 @@ namespace BogheCore.Services.Impl
 
         public void ResubscribeAllUnsubscribed()
         {
-            if (!IsRegistered) return;
+            if (!IsRegistered)
+            {
+                return;
+            }
             List<string> added;
             lock (_subscribed)
             {
@@ -220,7 +255,10 @@ namespace BogheCore.Services.Impl
         {
             var text = uri ?? string.Empty;
             var at = text.IndexOf('@');
-            if (at < 0) return string.Empty;
+            if (at < 0)
+            {
+                return string.Empty;
+            }
             var end = text.IndexOfAny(new[] { ';', '>', '?', ':' }, at);
             return (end >= 0 ? text.Substring(at + 1, end - at - 1) : text.Substring(at + 1)).Trim();
         }
@@ -231,7 +269,10 @@ namespace BogheCore.Services.Impl
             foreach (var uri in uris)
             {
                 var presentity = AccountAt(uri);
-                if (presentity != null) Notify(uri, presentity);
+                if (presentity != null)
+                {
+                    Notify(uri, presentity);
+                }
             }
         }
 
@@ -240,10 +281,15 @@ namespace BogheCore.Services.Impl
 
         public bool SubscibeToDnd(bool enable, int accountIndex)
         {
-            if (!IsRegistered) return false;
+            if (!IsRegistered)
+            {
+                return false;
+            }
             var accounts = Manager?.AccountServiceCollection;
             if (accounts != null && accountIndex >= 0 && accountIndex < accounts.Count && accounts[accountIndex] != null)
+            {
                 accounts[accountIndex].IsDoNotDisturbEnabled = enable;
+            }
             Raise(onDoNotDisturbEvent, new DoNotDisturbEvent { doNotDisturbOn = enable ? "true" : "false" });
             return true;
         }
@@ -263,7 +309,10 @@ namespace BogheCore.Services.Impl
         /// <summary>Forwarding is refused when not registered, or when switching on with no target; the state is reported, not stored here.</summary>
         private bool Forward(string type, bool enable, string target, string delay, Action<IAccount> setFlag)
         {
-            if (!IsRegistered || (enable && string.IsNullOrEmpty(target))) return false;
+            if (!IsRegistered || (enable && string.IsNullOrEmpty(target)))
+            {
+                return false;
+            }
             if (Account != null)
             {
                 setFlag(Account);
@@ -289,9 +338,18 @@ namespace BogheCore.Services.Impl
 
         private void Raise<T>(EventHandler<T> handler, T args)
         {
-            if (handler == null) return;
-            if (Manager != null) Manager.Raise(() => handler(this, args));
-            else handler(this, args);
+            if (handler == null)
+            {
+                return;
+            }
+            if (Manager != null)
+            {
+                Manager.Raise(() => handler(this, args));
+            }
+            else
+            {
+                handler(this, args);
+            }
         }
     }
 }
