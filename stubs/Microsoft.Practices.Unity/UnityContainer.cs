@@ -1,6 +1,5 @@
 // Stand-in for Unity 4's API (Microsoft.Practices.Unity) written for this project: Unity 4 behaviour on top of the Unity 5 container.
 using System;
-using global::Unity;
 using global::Unity.Lifetime;
 using Inner = global::Unity.IUnityContainer;
 

@@ -1,13 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using BogheCore.Generated.parsedPBx;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Sip.Events;
-using BogheCore.Utils;
 using Infrastructure.Events;
 using Infrastructure.Services;
 using Infrastructure.Services.Impl;
@@ -103,7 +99,7 @@ namespace Infrastructure.Global
                     break;
                 case RegistrationEventTypes.RegistrationFailed:
                     _eventAggregator.GetEvent<LoginProgressVisibilityEvent>().Publish(false);
-                    _eventAggregator.GetEvent<LoginErrorMessageEvent>().Publish(RegistrationError(e.Code, e.Phrase));
+                    _eventAggregator.GetEvent<LoginErrorMessageEvent>().Publish(RegistrationError(e.Code));
                     break;
                 case RegistrationEventTypes.Unregistered:
                     _eventAggregator.GetEvent<RefreshPresenceEvent>().Publish();
@@ -112,7 +108,7 @@ namespace Infrastructure.Global
         }
 
         /// <summary>The login error shown for a failed registration: wrong credentials for 401/403, else the generic error.</summary>
-        public static string RegistrationError(short code, string phrase)
+        public static string RegistrationError(short code)
             => code == 401 || code == 403 || code == 407 ? embedded.Strings.WrongCredentials : embedded.Strings.ErrorServiceCannotBePerformed;
 
         private void OnMessaging(object sender, MessagingEventArgs e)
