@@ -51,7 +51,6 @@ namespace BogheControls
         }
     }
 
-    /// <summary>Base of the full-screen views.</summary>
     public class BaseScreen : UserControl
     {
     }

@@ -5,7 +5,6 @@ namespace Camera_NET
 {
     public class Camera
     {
-        /// <summary>The frame sizes of the device.</summary>
         public static ResolutionList GetResolutionList(IMoniker moniker)
         {
             return new ResolutionList { new Resolution(1280, 720) };

@@ -21,7 +21,6 @@ namespace IdmsServer
         /// <summary>Error description answered with 403 instead of the document; null for none.</summary>
         public string Error { get; set; }
 
-        /// <summary>The body of the last request received.</summary>
         public string LastRequest { get; private set; }
 
         public StandInServer(string prefix, string user, string password, string document)

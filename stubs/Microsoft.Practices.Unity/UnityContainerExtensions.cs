@@ -3,7 +3,6 @@ using System;
 
 namespace Microsoft.Practices.Unity
 {
-    /// <summary>Unity 4's generic helpers over <see cref="IUnityContainer"/>.</summary>
     public static class UnityContainerExtensions
     {
         public static IUnityContainer RegisterType<T>(this IUnityContainer container)

@@ -1,8 +1,5 @@
 namespace SettingModule.Model
 {
-    /// <summary>
-    /// A combo box entry: the text shown and the value it stands for (e.g. an audio device id).
-    /// </summary>
     public class ComboboxItem
     {
         public ComboboxItem(string text, object value)

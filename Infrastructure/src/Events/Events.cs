@@ -26,13 +26,11 @@ namespace Infrastructure.Events
     /// <summary>True when the application window is activated, false when deactivated.</summary>
     public class ChangeApplicationStatusEvent : PubSubEvent<bool> { }
 
-    /// <summary>A contact whose favourite flag changed.</summary>
     public class ChangeContactIsFavouriteEvent : PubSubEvent<Contact> { }
 
     /// <summary>1 opens the chat details pane, 2 closes it.</summary>
     public class ChatDetailsOpenCloseEvent : PubSubEvent<int> { }
 
-    /// <summary>Asks the application to close its splash screen.</summary>
     public class CloseSplashScreenEvent : PubSubEvent { }
 
     /// <summary>1 opens the contact details pane, 2 closes it.</summary>
@@ -56,13 +54,11 @@ namespace Infrastructure.Events
     /// <summary>1 opens the master (menu) column, 2 collapses it to 62 px.</summary>
     public class MasterOpenCloseEvent : PubSubEvent<int> { }
 
-    /// <summary>Opens a message thread in the chat view.</summary>
     public class OpenMessagesEvent : PubSubEvent<MessagesData> { }
 
     /// <summary>The participants of the open chat changed (name kept as the code spells it).</summary>
     public class ParticipiantChangedEvent : PubSubEvent { }
 
-    /// <summary>The call window should refresh its session view.</summary>
     public class RefreshCallWindow : PubSubEvent { }
 
     /// <summary>The presence of this SIP URI changed; views showing it refresh.</summary>
@@ -86,6 +82,5 @@ namespace Infrastructure.Events
     /// <summary>The SIP accounts were set up (true).</summary>
     public class SipAccountsEvent : PubSubEvent<bool> { }
 
-    /// <summary>The presence the tray icon should show.</summary>
     public class UpdateTrayIconPresenceEvent : PubSubEvent<PresenceStatus> { }
 }

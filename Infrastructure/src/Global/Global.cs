@@ -101,7 +101,6 @@ namespace Infrastructure.Global
             ShowCall(session);
         }
 
-        /// <summary>Selects the call and shows it in the call window.</summary>
         public static void ShowCall(MyAVSession session)
         {
             MyAVSessionManager.selectSession(session);
@@ -125,7 +124,6 @@ namespace Infrastructure.Global
             OpenMessages(new MessagesData(threadId, string.Empty, uris, MediaType.Message));
         }
 
-        /// <summary>Opens a conversation in the chat screen.</summary>
         public static void OpenMessages(MessagesData messages)
         {
             _regionManager?.RequestNavigate("ContentRegion", "ChatMain");
@@ -135,7 +133,6 @@ namespace Infrastructure.Global
             _eventAggregator?.GetEvent<SelectedMenu>().Publish(4);
         }
 
-        /// <summary>Whether the presence stored for the current account is Busy.</summary>
         public static bool IsBusy =>
             Manager.ConfigurationService.Get("ACCOUNT" + (SipAccountNumber + 1), Configuration.ConfEntry.presenceState, Configuration.DEFAULT_RCS_STATUS.ToString())
             == PresenceStatus.Busy.ToString();

@@ -8,7 +8,6 @@ using log4net;
 
 namespace Infrastructure.Networking
 {
-    /// <summary>Downloads an image from the web without blocking the caller.</summary>
     public class AsyncImageWeb
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };

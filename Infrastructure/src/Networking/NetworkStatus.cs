@@ -4,10 +4,8 @@ using System.Net.NetworkInformation;
 
 namespace Infrastructure.Networking
 {
-    /// <summary>Network availability as Windows reports it.</summary>
     public static class NetworkStatus
     {
-        /// <summary>True when any network connection is up.</summary>
         public static bool IsAvailable
         {
             get

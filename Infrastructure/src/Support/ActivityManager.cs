@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace Infrastructure.Support
 {
-    /// <summary>How long the user has not touched keyboard or mouse.</summary>
     public static class ActivityManager
     {
         [StructLayout(LayoutKind.Sequential)]

@@ -32,7 +32,6 @@ namespace Infrastructure.Support
         public static bool SipAccountsSelection = true;
         public static bool SyncWithMicrosoftExchange = true;
 
-        // Help links
         public static string InfoSupportLink = string.Empty;
         public static string FaqLink = string.Empty;
         public static string GuideLink = string.Empty;

@@ -9,7 +9,6 @@ using log4net;
 
 namespace Infrastructure.Support
 {
-    /// <summary>Usage events and crash reports.</summary>
     public static class HockeyApp
     {
         public const string EVENT_SCREEN = "screen";

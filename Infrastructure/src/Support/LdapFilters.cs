@@ -110,7 +110,6 @@ namespace Infrastructure.Support
             return Or(NameAttributes().Concat(NumberAttributes()).Select(a => "(" + a + "=*" + v + "*)")) ?? "(objectClass=*)";
         }
 
-        /// <summary>The attribute names to fetch.</summary>
         public static string[] Attributes()
             => new[]
             {

@@ -2,7 +2,6 @@ using Camera_NET;
 
 namespace Infrastructure.Support
 {
-    /// <summary>Whether media devices the client needs are present.</summary>
     public static class MissingMedia
     {
         /// <summary>True when the camera library lists a video input device.</summary>

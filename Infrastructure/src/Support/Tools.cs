@@ -10,7 +10,6 @@ using Microsoft.Win32;
 
 namespace Infrastructure.Support
 {
-    /// <summary>Text checks, the favourites limit, start with Windows, and raising the running instance.</summary>
     public static class Tools
     {
         private const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";

@@ -8,7 +8,6 @@ using System.Threading;
 
 namespace Infrastructure.Support
 {
-    /// <summary>General helpers: strings, OS checks, SMS counter, MAC address, display language.</summary>
     public static class Util
     {
         public const string DefaultLanguage = "en-US";

@@ -26,9 +26,7 @@ namespace Infrastructure.Views
 
         /// <summary>Whether several numbers may be picked (else the first pick closes the window).</summary>
         public static bool _multiple { get; private set; }
-        /// <summary>Whether work numbers may be picked.</summary>
         public static bool _work { get; private set; }
-        /// <summary>Whether mobile numbers may be picked.</summary>
         public static bool _mobile { get; private set; }
 
         private readonly List<Contact> _contacts;

@@ -43,7 +43,6 @@ namespace BogheCore.Events
         GROUP_DELETED,
     }
 
-    /// <summary>Base of event arguments that carry named extras.</summary>
     public class ExtrasEventArgs : EventArgs
     {
         private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();

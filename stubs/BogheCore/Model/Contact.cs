@@ -70,13 +70,11 @@ namespace BogheCore.Model
         [XmlIgnore] public string FreeText { get; set; } = string.Empty;
         [XmlIgnore] public DateTime Timestamp { get; set; }
 
-        /// <summary>Every phone number of the contact that is set.</summary>
         public IEnumerable<string> Numbers() =>
             new[] { Work1Phone, Work1PhoneShort, MobilePhone, MobilePhoneShort, HomePhone,
                     Additional1Phone, Additional2Phone, Additional3Phone, Additional4Phone, Additional5Phone }
             .Where(n => !string.IsNullOrEmpty(n));
 
-        /// <summary>Every SIP URI of the contact that is set.</summary>
         public IEnumerable<string> Uris() =>
             new[] { UriStringWork, UriStringWorkShort, UriStringMobile, UriStringMobileShort, UriStringHome,
                     UriStringAdditional1, UriStringAdditional2, UriStringAdditional3, UriStringAdditional4, UriStringAdditional5 }

@@ -56,7 +56,6 @@ namespace BogheCore.Model
         public DateTime Date { get; set; } = DateTime.Now;
         /// <summary>Name of the other party, URL-encoded.</summary>
         public string DisplayName { get; set; } = string.Empty;
-        /// <summary>URI of the other party.</summary>
         public string RemoteParty { get; set; } = string.Empty;
 
         /// <summary>Number of the other party: the user part of RemoteParty unless set.</summary>
@@ -75,7 +74,6 @@ namespace BogheCore.Model
         public long SipSessionId { get; set; }
     }
 
-    /// <summary>An audio or video call.</summary>
     public class HistoryAVCallEvent : HistoryEvent
     {
         public HistoryAVCallEvent() { }

@@ -19,7 +19,6 @@ namespace BogheCore.Utils
         /// <summary>Host used to make a SIP URI from a bare number; when unset, the realm of the first started SIP service.</summary>
         public static string DefaultRealm { get; set; }
 
-        /// <summary>The shared service manager.</summary>
         public static ServiceManager ServiceManager => ServiceManager.SharedManager;
 
         /// <summary>Case-insensitive pattern that finds the search text anywhere (an empty text matches everything).</summary>

@@ -22,7 +22,6 @@ namespace Prism.Mvvm
 
         public static void SetAutoWireViewModel(DependencyObject obj, bool value) => obj.SetValue(AutoWireViewModelProperty, value);
 
-        /// <summary>Sets what builds view models from their type.</summary>
         public static void SetDefaultViewModelFactory(Func<Type, object> factory)
             => _factory = factory ?? throw new ArgumentNullException(nameof(factory));
 

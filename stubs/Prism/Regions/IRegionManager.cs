@@ -55,7 +55,6 @@ namespace Prism.Regions
     {
         bool CanGoBack { get; }
 
-        /// <summary>Navigates back to the previous navigation target of the region.</summary>
         void GoBack();
     }
 

@@ -77,7 +77,6 @@ namespace Infrastructure.Support.Audio
             }
         }
 
-        /// <summary>The active endpoints of the direction.</summary>
         public static ICollection<MMDevice> GetDeviceList(EDataFlow flow)
         {
             try

@@ -85,7 +85,6 @@ namespace BogheCore.Services.Impl
             catch (Exception) { } // not written: the mailboxes are served as read
         }
 
-        /// <summary>A mailbox of the file.</summary>
         public class Mailbox
         {
             [XmlAttribute] public string Mail;

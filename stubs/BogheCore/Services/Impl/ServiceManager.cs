@@ -136,7 +136,6 @@ namespace BogheCore.Services.Impl
 
         protected ServiceManager Manager => _manager;
 
-        /// <summary>The data folder.</summary>
         public string DataFolder => _manager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath;
 
         protected abstract string FileName { get; }
