@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using NAudio.CoreAudioApi;
-using NAudio.Wave;
 
 namespace Infrastructure.Support.Audio
 {
@@ -78,7 +77,6 @@ namespace Infrastructure.Support.Audio
             }
         }
 
-        /// <summary>The active endpoints of the direction.</summary>
         public static ICollection<MMDevice> GetDeviceList(EDataFlow flow)
         {
             try
