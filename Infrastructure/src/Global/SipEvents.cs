@@ -70,7 +70,7 @@ namespace Infrastructure.Global
                 // start, and App makes the bridge after them) is reported now, so it reaches the login screen and MainModule.
                 if (service.IsRegistered)
                 {
-                    OnRegistration(service, new RegistrationEventArgs(RegistrationEventTypes.Registered, 200, "OK"));
+                    OnRegistration(service, new RegistrationEventArgs(RegistrationEventTypes.Registered, 200));
                 }
             }
         }

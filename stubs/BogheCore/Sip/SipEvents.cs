@@ -63,17 +63,15 @@ namespace BogheCore.Sip.Events
 
     public class RegistrationEventArgs : EventArgs
     {
-        public RegistrationEventArgs(RegistrationEventTypes type, short code, string phrase)
+        public RegistrationEventArgs(RegistrationEventTypes type, short code)
         {
             Type = type;
             Code = code;
-            Phrase = phrase;
         }
 
         public RegistrationEventTypes Type { get; }
         /// <summary>SIP status code of the outcome (200 when it worked).</summary>
         public short Code { get; }
-        public string Phrase { get; }
     }
 
     public enum MessagingEventTypes

@@ -102,15 +102,15 @@ namespace BogheCore.Services.Impl
             {
                 return false;
             }
-            RaiseRegistration(RegistrationEventTypes.Registering, 100, "Trying");
+            RaiseRegistration(RegistrationEventTypes.Registering, 100);
             if (Read(ConfEntry.UserName).Length == 0 || Read(ConfEntry.RegistrarHost).Length == 0 || string.IsNullOrEmpty(DefaultIdentity) || !DefaultIdentity.Contains("@"))
             {
                 IsRegistered = false;
-                RaiseRegistration(RegistrationEventTypes.RegistrationFailed, 404, "Not Found");
+                RaiseRegistration(RegistrationEventTypes.RegistrationFailed, 404);
                 return false;
             }
             IsRegistered = true;
-            RaiseRegistration(RegistrationEventTypes.Registered, 200, "OK");
+            RaiseRegistration(RegistrationEventTypes.Registered, 200);
             if (Account?.PresenceEnabled == true)
             {
                 PresencePublish(false);
@@ -125,9 +125,9 @@ namespace BogheCore.Services.Impl
             {
                 return false;
             }
-            RaiseRegistration(RegistrationEventTypes.Unregistering, 100, "Trying");
+            RaiseRegistration(RegistrationEventTypes.Unregistering, 100);
             IsRegistered = false;
-            RaiseRegistration(RegistrationEventTypes.Unregistered, 200, "OK");
+            RaiseRegistration(RegistrationEventTypes.Unregistered, 200);
             return true;
         }
 
@@ -329,8 +329,8 @@ namespace BogheCore.Services.Impl
 
         private string Read(string entry) => Config?.Get(Section, entry, string.Empty) ?? string.Empty;
 
-        private void RaiseRegistration(RegistrationEventTypes type, short code, string phrase) =>
-            Raise(onRegistrationEvent, new RegistrationEventArgs(type, code, phrase));
+        private void RaiseRegistration(RegistrationEventTypes type, short code) =>
+            Raise(onRegistrationEvent, new RegistrationEventArgs(type, code));
 
         internal void RaiseInvite(InviteEventArgs args) => Raise(onInviteEvent, args);
 
