@@ -84,7 +84,7 @@ namespace CallModule
 
         /// <summary>
         /// Rings, unless the presence is Busy and the settings mute calls then, and asks the user. Declining
-        /// hangs up; a call never answered is recorded as missed.
+        /// hangs up; a call never answered is recorded as missed. The answer counts only while the call still rings.
         /// </summary>
         private void AskToAnswer(MyAVSession session)
         {
@@ -97,6 +97,10 @@ namespace CallModule
             var question = new IncomingCallConfirmation { Session = session, Title = Infrastructure.embedded.Strings.Incoming, Content = session.RemotePartyDisplayName };
             IncomingCallRequest.Raise(question, answer =>
             {
+                if (session.State != InviteState.Incoming)
+                {
+                    return;
+                }
                 if (!answer.Confirmed)
                 {
                     sound.StopRingTone();

@@ -45,7 +45,9 @@ namespace IdmsServer
                 try { context = _listener.GetContext(); }
                 catch (Exception) { return; }
                 using (var reader = new StreamReader(context.Request.InputStream))
+                {
                     LastRequest = reader.ReadToEnd();
+                }
                 var (status, body) = Answer(context.Request.HttpMethod, context.Request.Headers["Authorization"]);
                 var bytes = Encoding.UTF8.GetBytes(body);
                 context.Response.StatusCode = status;

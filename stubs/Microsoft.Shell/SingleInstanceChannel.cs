@@ -180,7 +180,9 @@ namespace Microsoft.Shell
                 try
                 {
                     using (var client = new NamedPipeClientStream(".", pipeName, PipeDirection.Out))
+                    {
                         client.Connect(200);
+                    }
                 }
                 catch (Exception) { }
             }

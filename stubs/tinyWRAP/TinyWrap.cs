@@ -85,14 +85,20 @@ namespace org.doubango.tinyWRAP
             {
                 return false;
             }
-            lock (Sync) Priorities[codec] = priority;
+            lock (Sync)
+            {
+                Priorities[codec] = priority;
+            }
             return true;
         }
 
         /// <summary>Priority set for the codec, or -1 when none was set.</summary>
         public static int getCodecPriority(tdav_codec_id_t codec)
         {
-            lock (Sync) return Priorities.TryGetValue(codec, out var p) ? p : -1;
+            lock (Sync)
+            {
+                return Priorities.TryGetValue(codec, out var p) ? p : -1;
+            }
         }
     }
 }

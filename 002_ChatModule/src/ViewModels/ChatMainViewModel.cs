@@ -127,7 +127,6 @@ namespace ChatModule.ViewModels
             BindList();
 
             if (_chatsView != null)
-            {
                 _chatsView.Filter = (@event) =>
                 {
                     var tmp = @event as HistoryEvent;
@@ -163,7 +162,6 @@ namespace ChatModule.ViewModels
                     }
                     return false;
                 };
-            }
         }
 
         private bool _noChatsTextVisibility;

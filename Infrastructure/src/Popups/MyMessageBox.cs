@@ -69,12 +69,18 @@ namespace Infrastructure.Popups
         public static bool IsOpened(string title)
         {
             string caption = string.IsNullOrEmpty(title) ? Constants.AppName : title;
-            lock (OpenTitles) return OpenTitles.ContainsKey(caption);
+            lock (OpenTitles)
+            {
+                return OpenTitles.ContainsKey(caption);
+            }
         }
 
         internal static void Opened(string title)
         {
-            lock (OpenTitles) OpenTitles[title] = OpenTitles.TryGetValue(title, out int n) ? n + 1 : 1;
+            lock (OpenTitles)
+            {
+                OpenTitles[title] = OpenTitles.TryGetValue(title, out int n) ? n + 1 : 1;
+            }
         }
 
         internal static void Closed(string title)

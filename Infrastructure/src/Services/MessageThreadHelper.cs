@@ -79,7 +79,10 @@ namespace Infrastructure.Services
         {
             IHistoryService history = History;
             HistoryMessageThread thread;
-            lock (Lock) thread = FindThread(history, threadId);
+            lock (Lock)
+            {
+                thread = FindThread(history, threadId);
+            }
             if (thread == null)
             {
                 return;

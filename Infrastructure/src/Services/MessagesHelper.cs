@@ -122,12 +122,15 @@ namespace Infrastructure.Services
             AddMessagingEvent(evt, from);
         }
 
-        /// <summary>Counts the incoming messages not yet seen, in every thread, and raises MessageCountChanged.</summary>
+        /// <summary>
+        /// Counts, in every thread, the unseen incoming messages newer than its newest seen one (a conversation
+        /// opened marks the newest it shows seen), and raises MessageCountChanged.
+        /// </summary>
         public void RefreshMessageCountBubble()
         {
             IHistoryService history = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
             int count = (history?.EventsIm ?? new List<HistoryEvent>()).OfType<HistoryMessageThread>()
-                .Sum(t => t.AllEvents.Count(e => e != null && !e.Seen && (e.Status & HistoryEvent.StatusType.Incoming) != 0));
+                .Sum(t => t.AllEvents.TakeWhile(e => e == null || !e.Seen).Count(e => e != null && (e.Status & HistoryEvent.StatusType.Incoming) != 0));
             MessageCountChanged?.Invoke(count);
         }
 

@@ -63,7 +63,10 @@ namespace Infrastructure.Services
             {
                 return null;
             }
-            lock (_presence) return _presence.TryGetValue(key, out PresenceTuple tuple) ? tuple : null;
+            lock (_presence)
+            {
+                return _presence.TryGetValue(key, out PresenceTuple tuple) ? tuple : null;
+            }
         }
 
         public PresenceTuple GetPresenceTuple(Contact contact)
@@ -90,13 +93,19 @@ namespace Infrastructure.Services
             {
                 return;
             }
-            lock (_presence) _presence[key] = new PresenceTuple(status, note, timestamp ?? DateTime.Now, timestamp.HasValue);
+            lock (_presence)
+            {
+                _presence[key] = new PresenceTuple(status, note, timestamp ?? DateTime.Now, timestamp.HasValue);
+            }
             Global.Global._eventAggregator?.GetEvent<RefreshContactsViewEvent>().Publish(uriOrNumber);
         }
 
         public void Clear()
         {
-            lock (_presence) _presence.Clear();
+            lock (_presence)
+            {
+                _presence.Clear();
+            }
         }
     }
 }

@@ -26,7 +26,7 @@ namespace MainModule.ViewModels
         private bool _hasMissedCalls;
         private int _unseenMessages;
 
-        public MainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
+        public MainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator, MessagesHelper messagesHelper)
         {
             _regionManager = regionManager;
             _eventAggregator = eventAggregator;
@@ -35,6 +35,7 @@ namespace MainModule.ViewModels
             _eventAggregator.GetEvent<SelectedMenu>().Subscribe(menu => SelectedMenu = menu, ThreadOption.UIThread, true);
             Global.MissedCallsChanged += missed => HasMissedCalls = missed;
             MessagesHelper.MessageCountChanged += count => UnseenMessages = count;
+            messagesHelper.RefreshMessageCountBubble();
             Win32ServiceManager.SharedManager.HistoryService.onHistoryEvent += (s, e) =>
             {
                 if (e.Type == HistoryEventTypes.ADDED && (e.Item as HistoryEvent)?.Status == HistoryEvent.StatusType.Missed)

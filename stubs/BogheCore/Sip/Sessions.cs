@@ -242,7 +242,10 @@ namespace BogheCore.Sip
             {
                 return false;
             }
-            lock (sent) sent.Append(digit == 10 ? '*' : digit == 11 ? '#' : (char)('0' + digit));
+            lock (sent)
+            {
+                sent.Append(digit == 10 ? '*' : digit == 11 ? '#' : (char)('0' + digit));
+            }
             return true;
         }
     }
@@ -255,22 +258,34 @@ namespace BogheCore.Sip
 
         public static IEnumerable<MyAVSession> getActiveSessions()
         {
-            lock (Sessions) return Sessions.ToList();
+            lock (Sessions)
+            {
+                return Sessions.ToList();
+            }
         }
 
         public static int getNumberOfActiveSessions()
         {
-            lock (Sessions) return Sessions.Count;
+            lock (Sessions)
+            {
+                return Sessions.Count;
+            }
         }
 
         public static MyAVSession getSelectedSession()
         {
-            lock (Sessions) return _selected;
+            lock (Sessions)
+            {
+                return _selected;
+            }
         }
 
         public static void selectSession(MyAVSession session)
         {
-            lock (Sessions) _selected = session != null && Sessions.Contains(session) ? session : _selected;
+            lock (Sessions)
+            {
+                _selected = session != null && Sessions.Contains(session) ? session : _selected;
+            }
         }
 
         /// <summary>Hangs up every call.</summary>

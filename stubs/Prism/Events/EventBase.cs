@@ -25,7 +25,9 @@ namespace Prism.Events
             }
             var token = new SubscriptionToken(Unsubscribe);
             lock (_subscriptions)
+            {
                 _subscriptions.Add(new Subscription(token, action, invoke, threadOption, keepSubscriberReferenceAlive, filter));
+            }
             return token;
         }
 
@@ -74,7 +76,9 @@ namespace Prism.Events
         public virtual void Unsubscribe(SubscriptionToken token)
         {
             lock (_subscriptions)
+            {
                 _subscriptions.RemoveAll(s => s.Token == token);
+            }
         }
 
         private sealed class Subscription

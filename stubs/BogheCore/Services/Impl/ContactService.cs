@@ -84,7 +84,10 @@ namespace BogheCore.Services.Impl
             }
             if (contact.IsCorporate)
             {
-                lock (Sync) _corporate.Add(contact);
+                lock (Sync)
+                {
+                    _corporate.Add(contact);
+                }
             }
             else
             {
@@ -103,7 +106,10 @@ namespace BogheCore.Services.Impl
             int i;
             if ((i = IndexIn(CorporateContacts, contact)) >= 0)
             {
-                lock (Sync) _corporate[i] = contact;
+                lock (Sync)
+                {
+                    _corporate[i] = contact;
+                }
                 Changed(contact, ContactEventTypes.CONTACT_UPDATED);
             }
             else if ((i = IndexIn(Contacts, contact)) >= 0)
@@ -145,7 +151,10 @@ namespace BogheCore.Services.Impl
             int i;
             if ((i = IndexIn(CorporateContacts, contact)) >= 0)
             {
-                lock (Sync) _corporate.RemoveAt(i);
+                lock (Sync)
+                {
+                    _corporate.RemoveAt(i);
+                }
                 Changed(contact, ContactEventTypes.CONTACT_DELETED);
             }
             else if ((i = IndexIn(Contacts, contact)) >= 0)
@@ -170,7 +179,10 @@ namespace BogheCore.Services.Impl
             {
                 return false;
             }
-            lock (Sync) _groups.Add(group);
+            lock (Sync)
+            {
+                _groups.Add(group);
+            }
             GroupChanged(group, ContactEventTypes.GROUP_ADDED);
             return true;
         }
@@ -186,7 +198,10 @@ namespace BogheCore.Services.Impl
             {
                 return false;
             }
-            lock (Sync) _groups[i] = group;
+            lock (Sync)
+            {
+                _groups[i] = group;
+            }
             GroupChanged(group, ContactEventTypes.GROUP_UPDATED);
             return true;
         }
@@ -199,7 +214,10 @@ namespace BogheCore.Services.Impl
             {
                 return false;
             }
-            lock (Sync) _groups.RemoveAt(i);
+            lock (Sync)
+            {
+                _groups.RemoveAt(i);
+            }
             foreach (var c in _contacts)
             {
                 c.GroupIndex = c.GroupIndex == i ? 0 : c.GroupIndex > i ? c.GroupIndex - 1 : c.GroupIndex;
@@ -235,7 +253,13 @@ namespace BogheCore.Services.Impl
             ContactStore store = null;
             if (path != null)
             {
-                try { using (var stream = File.OpenRead(path)) store = (ContactStore)Serializer.Deserialize(stream); }
+                try
+                {
+                    using (var stream = File.OpenRead(path))
+                    {
+                        store = (ContactStore)Serializer.Deserialize(stream);
+                    }
+                }
                 catch (Exception) { store = null; }
             }
             store = store ?? new ContactStore();
@@ -249,7 +273,10 @@ namespace BogheCore.Services.Impl
         protected override void Write(string path)
         {
             var store = new ContactStore { Contacts = _contacts.ToList(), CorporateContacts = _corporate.ToList(), Groups = _groups.ToList() };
-            using (var stream = File.Create(path)) Serializer.Serialize(stream, store);
+            using (var stream = File.Create(path))
+            {
+                Serializer.Serialize(stream, store);
+            }
         }
 
         /// <summary>

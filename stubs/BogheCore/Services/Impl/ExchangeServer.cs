@@ -52,7 +52,13 @@ namespace BogheCore.Services.Impl
         private static List<Mailbox> Read()
         {
             List<Mailbox> mailboxes;
-            try { using (var stream = File.OpenRead(FilePath)) mailboxes = (List<Mailbox>)FileSerializer.Deserialize(stream); }
+            try
+            {
+                using (var stream = File.OpenRead(FilePath))
+                {
+                    mailboxes = (List<Mailbox>)FileSerializer.Deserialize(stream);
+                }
+            }
             catch (Exception) { return new List<Mailbox>(); }
             var given = false;
             foreach (var box in mailboxes)
@@ -80,7 +86,10 @@ namespace BogheCore.Services.Impl
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-                using (var stream = File.Create(FilePath)) FileSerializer.Serialize(stream, mailboxes);
+                using (var stream = File.Create(FilePath))
+                {
+                    FileSerializer.Serialize(stream, mailboxes);
+                }
             }
             catch (Exception) { } // not written: the mailboxes are served as read
         }

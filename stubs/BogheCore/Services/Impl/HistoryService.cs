@@ -36,7 +36,17 @@ namespace BogheCore.Services.Impl
 
         public event EventHandler<HistoryEventArgs> onHistoryEvent;
 
-        public List<HistoryEvent> Events { get { Load(); lock (Sync) return _events.ToList(); } }
+        public List<HistoryEvent> Events
+        {
+            get
+            {
+                Load();
+                lock (Sync)
+                {
+                    return _events.ToList();
+                }
+            }
+        }
         /// <summary>Every message thread (pager messages and files, SMS, chat): the list the Chats screen shows.</summary>
         public List<HistoryEvent> EventsIm => Threads(MediaType.Messaging);
         public List<HistoryEvent> EventsSms => Threads(MediaType.Sms);
@@ -162,7 +172,13 @@ namespace BogheCore.Services.Impl
             HistoryStore store = null;
             if (path != null)
             {
-                try { using (var stream = File.OpenRead(path)) store = (HistoryStore)Serializer.Deserialize(stream); }
+                try
+                {
+                    using (var stream = File.OpenRead(path))
+                    {
+                        store = (HistoryStore)Serializer.Deserialize(stream);
+                    }
+                }
                 catch (Exception) { store = null; }
             }
             _events.Clear();
@@ -179,7 +195,10 @@ namespace BogheCore.Services.Impl
 
         protected override void Write(string path)
         {
-            using (var stream = File.Create(path)) Serializer.Serialize(stream, new HistoryStore { Events = _events.ToList() });
+            using (var stream = File.Create(path))
+            {
+                Serializer.Serialize(stream, new HistoryStore { Events = _events.ToList() });
+            }
         }
 
         /// <summary>Which list a thread of this media belongs to: Sms, Chat, or Message (pager messages and files).</summary>
@@ -190,7 +209,10 @@ namespace BogheCore.Services.Impl
         private List<HistoryEvent> Threads(MediaType list)
         {
             Load();
-            lock (Sync) return _events.Where(e => e is HistoryMessageThread && (ListOf(e.MediaType) & list) != 0).ToList();
+            lock (Sync)
+            {
+                return _events.Where(e => e is HistoryMessageThread && (ListOf(e.MediaType) & list) != 0).ToList();
+            }
         }
 
         /// <summary>The contact of a one-to-one thread: a kept corporate contact, else a personal one; a thread with no name takes the contact's.</summary>
@@ -215,7 +237,10 @@ namespace BogheCore.Services.Impl
         private void ClearWhere(Predicate<HistoryEvent> match)
         {
             Load();
-            lock (Sync) _events.RemoveAll(match);
+            lock (Sync)
+            {
+                _events.RemoveAll(match);
+            }
             Save();
             Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.RESET));
             Raise(onHistoryEvent, new HistoryEventArgs(HistoryEventTypes.CLEARED));

@@ -171,7 +171,10 @@ namespace BogheCore.Services.Impl
             foreach (var watcher in Manager?.SipServiceCollection?.OfType<SipService>().Where(s => s.IsRegistered).ToList() ?? new List<SipService>())
             {
                 List<string> watched;
-                lock (watcher._subscribed) watched = watcher._subscribed.Where(uri => AccountAt(uri) == this).ToList();
+                lock (watcher._subscribed)
+                {
+                    watched = watcher._subscribed.Where(uri => AccountAt(uri) == this).ToList();
+                }
                 foreach (var uri in watched)
                 {
                     watcher.Notify(uri, this);
