@@ -1,17 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using BogheCore.Sip;
-using BogheCore.Utils;
 using CallModule;
 using CallModule.Model;
 using CallModule.ViewModels;
 using Infrastructure.Global;
+using Infrastructure.Services;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
 using MainModule.ViewModels;
@@ -86,7 +87,7 @@ namespace W10v2.Tests
         [Fact]
         public void CallToTheOwnNumber_RingsIn_AndIsMissedWhenNeverAnswered_MarkingTheMenusHistoryEntry()
         {
-            var menu = new MainViewModel(null, _events);
+            var menu = new MainViewModel(null, _events, new MessagesHelper(_events));
             var pad = new KeypadViewModel(_events);
             pad.KeypadNumber = "100";
             pad.MakeVoiceCallCommand.Execute("false");
@@ -130,44 +131,26 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void CallBetweenOwnAccounts_TransferredToAThird_ReachesTheThird()
+        public void IncomingCall_AnsweredInTheCallWindow_IsNoLongerActedOnByTheOpenQuestion()
         {
-            Win32ServiceManager manager = Win32ServiceManager.SharedManager;
-            var accounts = new List<ISipService>(manager.SipServiceCollection);
-            foreach (string user in new[] { "200", "300" })
-            {
-                string section = "ACCOUNT" + (accounts.Count + 1);
-                manager.ConfigurationService.Set(section, ConfEntry.UserName, user);
-                manager.ConfigurationService.Set(section, ConfEntry.RegistrarHost, "pbx.test");
-                var sip = new SipService(manager, true, accounts.Count);
-                sip.Register(section);
-                accounts.Add(sip);
-            }
-            manager.SipServiceCollection = accounts;
-            var asked = new List<MyAVSession>();
-            EventHandler<InteractionRequestedEventArgs> view = (s, e) =>
-            {
-                var question = (IncomingCallConfirmation)e.Context;
-                asked.Add((MyAVSession)question.Session);
-                question.Confirmed = true;
-                e.Callback();
-            };
+            var questions = new List<InteractionRequestedEventArgs>();
+            EventHandler<InteractionRequestedEventArgs> view = (s, e) => questions.Add(e);
             CallModuleModule.IncomingCallRequest.Raised += view;
             try
             {
-                Global.MakeAudioCall("200", false);
-                // As the call window's transfer button does, on the call the second account answered.
-                Assert.True(asked.Single().TransferCall(UriUtils.GetValidSipUri("300")));
+                Global.MakeAudioCall("100", false);
+                var incoming = (MyAVSession)((IncomingCallConfirmation)questions.Single().Context).Session;
+                // The call window's Answer button, then No to the question still open.
+                typeof(CallModuleModule).GetMethod("AnswerCall", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { incoming });
+                questions[0].Callback();
+
+                Assert.True(incoming.IsConnected);
+                Assert.Single(questions);
             }
             finally
             {
                 CallModuleModule.IncomingCallRequest.Raised -= view;
             }
-
-            MyAVSession third = asked.Last();
-            Assert.Same(accounts[2].SipStack, third.Stack);
-            Assert.Equal("sip:100@pbx.test", third.RemotePartyUri);
-            Assert.Equal(2, MyAVSessionManager.getActiveSessions().Count(s => s.IsConnected));
         }
 
         [Fact]

@@ -57,8 +57,10 @@ namespace W10v2.Tests
             Global.currentMessagingUri = string.Empty;
             Constants.RegistrarHost = "pbx.test";
             manager.HistoryService.Clear();
+            manager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
             _helper = new MessagesHelper(_events);
             new SipEvents(_events, _helper);
+            new Global(_events, null);
             // Busy with messages muted then (a settings-page option): no new-message sound, since the wave player of
             // Mono has no sound device here and keeps a thread busy for each sound it is given.
             manager.ConfigurationService.Set("ACCOUNT1", ConfEntry.presenceState, PresenceStatus.Busy.ToString());
@@ -78,19 +80,13 @@ namespace W10v2.Tests
         private static HistoryMessageThread ThreadOf(List<HistoryEvent> list, string uris, MediaType kind = MediaType.Message) =>
             list.OfType<HistoryMessageThread>().Single(t => t.MediaType == kind && MessageThreadHelper.SameParticipants(t.ThreadUris, uris));
 
-        private List<HistoryEvent> Refreshed()
-        {
-            var shown = new List<HistoryEvent>();
-            _events.GetEvent<RefreshMessage>().Subscribe(shown.Add, ThreadOption.PublisherThread, true);
-            return shown;
-        }
-
         [Fact]
         public void Threads_AreOnePerParticipantsAndKind_NewestFirst()
         {
-            // Opening a group conversation makes its thread (ChatViewModel.OpenMessages).
-            int group = MessageThreadHelper.GetThreadId(Bob + "," + Eve, MediaType.Message);
-            MessageThreadHelper.GetMessagingThread(group, "Team", Bob + "," + Eve, "200,300", true, MediaType.Message);
+            // Opening a group conversation makes its thread.
+            var chat = new ChatViewModel(new RegionManager(), _events, _helper);
+            Global.SendInstantMessage(Bob + "," + Eve);
+            int group = ThreadOf(History.EventsIm, Bob + "," + Eve).ThreadId;
             Assert.Equal(group, MessageThreadHelper.GetThreadId(Eve + "," + Bob, MediaType.Message));
 
             var sms = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), Bob, MediaType.Sms)
@@ -114,9 +110,10 @@ namespace W10v2.Tests
         [InlineData(Eve + "," + Bob, Bob + "," + Eve)]
         public void SendInstantMessage_OpensTheConversationOnTheThreadOfThoseParticipants(string numberOrUris, string threadUris)
         {
-            new Global(_events, null);
-            int id = MessageThreadHelper.GetThreadId(threadUris, MediaType.Message);
-            MessageThreadHelper.GetMessagingThread(id, string.Empty, threadUris, null, threadUris.Contains(","), MediaType.Message);
+            // The conversation was opened before, which made its thread.
+            var chat = new ChatViewModel(new RegionManager(), _events, _helper);
+            Global.SendInstantMessage(threadUris);
+            int id = ThreadOf(History.EventsIm, threadUris).ThreadId;
             MessagesData opened = null;
             int details = 0;
             _events.GetEvent<OpenMessagesEvent>().Subscribe(d => opened = d, ThreadOption.PublisherThread, true);
@@ -136,13 +133,11 @@ namespace W10v2.Tests
         [InlineData(false)]
         public void ReceivedMessage_GoesToTheSendersThread_ReadAndShownWhenOnScreen(bool onScreen)
         {
+            var chat = new ChatViewModel(new RegionManager(), _events, _helper);
             if (onScreen)
             {
-                // What ChatViewModel.OpenMessages leaves: Bob's IM conversation opened and on screen.
-                _events.GetEvent<OpenMessagesEvent>().Publish(new MessagesData(0, string.Empty, new List<string> { Bob }, MediaType.Message));
-                Global.currentMessagingUri = Bob;
+                Global.SendInstantMessage(Bob);
             }
-            var shown = Refreshed();
 
             // What SipEvents does with an incoming pager message.
             _helper.OnIncomingMessage(Bob, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes("hi"));
@@ -151,7 +146,7 @@ namespace W10v2.Tests
             Assert.Equal("hi", received.Content);
             Assert.Equal(HistoryEvent.StatusType.Incoming, received.Status);
             Assert.Equal(onScreen, received.Seen);
-            Assert.Equal(onScreen ? 1 : 0, shown.Count);
+            Assert.Equal(onScreen, chat.HistoryDataSource.Contains(received));
         }
 
         [Theory]
@@ -177,15 +172,13 @@ namespace W10v2.Tests
         [Fact]
         public void SmsThread_OpensAsAnSmsConversation_AndIsListedOnTheChatsScreen()
         {
-            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
             _helper.OnIncomingMessage(Bob, "application/vnd.3gpp.sms", Encoding.UTF8.GetBytes("hi"));
             HistoryMessageThread row = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
 
             // Opening the row (ItemHistoryMessageThread) opens the conversation as an SMS one: it shows the
             // thread's message and counts SMS characters under the input.
             var chat = new ChatViewModel(new RegionManager(), _events, _helper);
-            _events.GetEvent<OpenMessagesEvent>().Publish(
-                new MessagesData(row.ThreadId, row.ThreadName, StringUtils.GetListFromString(row.ThreadUris), row.MediaType));
+            Global.OpenMessages(new MessagesData(row.ThreadId, row.ThreadName, StringUtils.GetListFromString(row.ThreadUris), row.MediaType));
             chat.TextBoxInput = "Hello";
             chat.TextBoxInputTextChangedCommand.Execute();
             Assert.Equal("5/160", chat.TextBlockNumberOfCharacters);
@@ -197,17 +190,14 @@ namespace W10v2.Tests
         [Fact]
         public void SendingAFile_InAConversation_TransfersIt_AndFilesItInThatConversationsThread()
         {
-            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
             // The UI thread's dispatcher, which the manager takes when it starts (the transfer's events are handled on it).
             Win32ServiceManager.SharedManager.Dispatcher = Dispatcher.CurrentDispatcher;
-            new Global(_events, null);
             _helper.OnIncomingMessage(Bob, "text/plain", Encoding.UTF8.GetBytes("im"));
             _helper.OnIncomingMessage(Bob, "application/vnd.3gpp.sms", Encoding.UTF8.GetBytes("sms"));
             // The conversation is Bob's SMS one; he also has an IM conversation.
             HistoryMessageThread sms = ThreadOf(History.EventsIm, Bob, MediaType.Sms);
             var chat = new ChatViewModel(new RegionManager(), _events, _helper);
-            _events.GetEvent<OpenMessagesEvent>().Publish(
-                new MessagesData(sms.ThreadId, sms.ThreadName, StringUtils.GetListFromString(sms.ThreadUris), sms.MediaType));
+            Global.OpenMessages(new MessagesData(sms.ThreadId, sms.ThreadName, StringUtils.GetListFromString(sms.ThreadUris), sms.MediaType));
             string file = Path.Combine(TestEnvironment.DataFolder, "report.txt");
             File.WriteAllText(file, "report");
 
@@ -227,18 +217,21 @@ namespace W10v2.Tests
         }
 
         [Fact]
-        public void UnseenCount_RisesWithAMessageForAConversationNotOnScreen_AndFallsOnceItIsOpened()
+        public void UnseenCount_IsShownFromTheStart_RisesWithAMessageForAConversationNotOnScreen_AndClearsOnceItIsOpened()
         {
-            Win32ServiceManager.SharedManager.AccountServiceCollection = new List<IAccount> { new Account(0, _events) };
-            new Global(_events, null);
-            var menu = new MainViewModel(null, _events);
+            // Messages left unseen by an earlier run, more than the 31 newest the conversation shows when opened.
+            for (int i = 0; i < 34; i++)
+            {
+                _helper.OnIncomingMessage(Bob, "text/plain", Encoding.UTF8.GetBytes("hi " + i));
+            }
+            var menu = new MainViewModel(null, _events, _helper);
+            Assert.Equal(34, menu.UnseenMessages);
             var chat = new ChatViewModel(new RegionManager(), _events, _helper);
-            _events.GetEvent<OpenMessagesEvent>().Publish(
-                new MessagesData(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), string.Empty, new List<string> { Bob }, MediaType.Sms));
+            Global.OpenMessages(new MessagesData(MessageThreadHelper.GetThreadId(Bob, MediaType.Sms), string.Empty, new List<string> { Bob }, MediaType.Sms));
 
             // With Bob's SMS conversation on screen, his instant message is for another conversation.
             _helper.OnIncomingMessage(Bob, "text/plain", Encoding.UTF8.GetBytes("hi"));
-            Assert.Equal(1, menu.UnseenMessages);
+            Assert.Equal(35, menu.UnseenMessages);
             Assert.Empty(chat.HistoryDataSource);
 
             Global.SendInstantMessage(Bob);

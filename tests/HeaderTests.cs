@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BogheCore;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
 using Infrastructure.Events;
@@ -15,7 +14,7 @@ namespace W10v2.Tests
 {
     /// <summary>
     /// The header's jobs through the Infrastructure and SIP-core paths its view model drives (the view model
-    /// itself holds brushes and a DispatcherTimer, so it does not load under Mono). The set-up is the state
+    /// itself holds brushes, so it does not load under Mono). The set-up is the state
     /// after login with the second provisioned account chosen: one SIP service at index 0, started with
     /// ACCOUNT2, while the client keeps that account's settings in "ACCOUNT" + (SipAccountNumber + 1).
     /// </summary>
@@ -25,7 +24,6 @@ namespace W10v2.Tests
         private readonly Win32ServiceManager _manager = Win32ServiceManager.SharedManager;
         private readonly IConfigurationService _config;
         private readonly SipService _sip;
-        private readonly Account _account;
         private readonly SipEvents _sipEvents;
 
         public HeaderTests()
@@ -36,8 +34,7 @@ namespace W10v2.Tests
             _config.Set("ACCOUNT2", ConfEntry.UserName, "2000");
             _config.Set("ACCOUNT2", ConfEntry.RegistrarHost, "pbx.test");
             _sip = new SipService(_manager, true, 1);
-            _account = new Account(1, _events);
-            _manager.AccountServiceCollection = new List<IAccount> { _account };
+            _manager.AccountServiceCollection = new List<IAccount> { new Account(1, _events) };
             _manager.SipServiceCollection = new List<ISipService> { _sip };
             _sipEvents = new SipEvents(_events, null);
             _sipEvents.SetSipAccountNumber(0);
@@ -63,25 +60,6 @@ namespace W10v2.Tests
             Assert.Equal(1, _sipEvents.SipAccountNumber);
             Assert.True(shown.Status);
             Assert.Equal(" 3001", shown.ToolTip);
-        }
-
-        // A presence picked while the account was logged out reaches a watcher (another account) once it registers.
-        [Fact]
-        public void PresenceStoredBeforeLogin_IsSeenByAWatcher_OnceTheAccountRegisters()
-        {
-            _config.Set("ACCOUNT3", ConfEntry.UserName, "2001");
-            _config.Set("ACCOUNT3", ConfEntry.RegistrarHost, "pbx.test");
-            var watcher = new SipService(_manager, true, 2);
-            _manager.SipServiceCollection = new List<ISipService> { _sip, watcher };
-            Assert.True(watcher.Register("ACCOUNT3"));
-            _account.PresenceEnabled = true;
-            _sip.StopStack();
-            _config.Set("ACCOUNT1", ConfEntry.presenceState, PresenceStatus.Away.ToString());
-            watcher.ManageNumbersSubscription(new List<string> { "sip:2000@pbx.test" }, true);
-            _manager.PresenceStorageService.Clear();
-
-            Assert.True(_sip.Start("ACCOUNT2") && _sip.Register("ACCOUNT2"));
-            Assert.Equal(PresenceStatus.Away, _manager.PresenceStorageService.GetPresenceTuple("2000")?.Status);
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
+using BogheCore.Sip;
 using IdmsServer;
 using Infrastructure.embedded;
 using Infrastructure.Events;
@@ -16,6 +17,7 @@ using Infrastructure.Support;
 using LoginModule.Model;
 using org.doubango.tinyWRAP;
 using Prism.Events;
+using SettingModule.ViewModels;
 using Xunit;
 using static BogheCore.Model.Configuration;
 
@@ -104,6 +106,26 @@ namespace W10v2.Tests
                 helper.SendIdmsRequest("alice", "secret");
                 Assert.Contains("<license>LIC-7</license>", server.LastRequest);
             }
+        }
+
+        [Fact]
+        public async Task HelpsCallCentreEntry_CallsTheNumberTheSignInNamed()
+        {
+            RegistrationHelper helper = NewHelper();
+            string document = string.Format(Document, "alice-sip").Replace("<upgrade>",
+                "<phone_settings><call_center_call><number>0800</number></call_center_call></phone_settings><upgrade>");
+            using (StartServer(document))
+            {
+                Assert.Equal(string.Empty, await helper.ConnectToIdms("alice", "secret"));
+            }
+            Prepare(helper);
+            Assert.True(SipAccount("alice-sip", new List<string>()).Register("ACCOUNT1"));
+            Global.SipAccountNumber = 0;
+
+            new HelpViewModel().OpenLinkCommand.Execute("6");
+
+            Assert.Equal("sip:0800@pbx.test", MyAVSessionManager.getSelectedSession()?.RemotePartyUri);
+            MyAVSessionManager.hangupCall();
         }
 
         /// <summary>A SIP account as provisioning stores it, and the outcomes the login screen is given (HideLoadingEvent, LoginErrorMessageEvent).</summary>

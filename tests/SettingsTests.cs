@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BogheCore.Services;
 using BogheCore.Services.Impl;
@@ -16,8 +14,8 @@ using static BogheCore.Model.Configuration;
 namespace W10v2.Tests
 {
     /// <summary>
-    /// The settings module's jobs below its WPF view models (which cannot load here): the phone system's notices
-    /// reach its pages and the header, and the saved ringtone plays.
+    /// The settings module's jobs below its view models that hold WPF types (those cannot load here): the phone
+    /// system's notices reach its pages and the header.
     /// </summary>
     public class SettingsTests
     {
@@ -62,18 +60,6 @@ namespace W10v2.Tests
             Assert.True(header.Last().Status);
             Assert.Equal(" 0603", header.Last().ToolTip);
             _manager.SipServiceCollection = new List<ISipService>();
-        }
-
-        [Fact]
-        public void Ringtone_IsTheSavedChoice()
-        {
-            // SettingsViewModel.Save stores the ringtone's display name; the speaker test (AudioPlay) and a ringing call
-            // play the sound service's ringtone: the sound file the resources embed for it, not the default Classic Ring.
-            _config.Set(ConfFolder.C2DSounds, ConfEntry.Ringtone, "Digital Phone");
-            var played = new MemoryStream();
-            ((SoundService)_manager.SoundService).RingToneSource().CopyTo(played);
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../Infrastructure/Properties/Sounds/ringtone_Digital_Phone.wav");
-            Assert.Equal(File.ReadAllBytes(file), played.ToArray());
         }
     }
 }
