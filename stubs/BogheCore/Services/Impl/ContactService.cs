@@ -250,19 +250,7 @@ namespace BogheCore.Services.Impl
 
         protected override void Read(string path)
         {
-            ContactStore store = null;
-            if (path != null)
-            {
-                try
-                {
-                    using (var stream = File.OpenRead(path))
-                    {
-                        store = (ContactStore)Serializer.Deserialize(stream);
-                    }
-                }
-                catch (Exception) { store = null; }
-            }
-            store = store ?? new ContactStore();
+            ContactStore store = (ContactStore)Deserialize(Serializer, path) ?? new ContactStore();
             _contacts.ReplaceRange(store.Contacts);
             _corporate.Clear();
             _corporate.AddRange(store.CorporateContacts);

@@ -169,20 +169,9 @@ namespace BogheCore.Services.Impl
 
         protected override void Read(string path)
         {
-            HistoryStore store = null;
-            if (path != null)
-            {
-                try
-                {
-                    using (var stream = File.OpenRead(path))
-                    {
-                        store = (HistoryStore)Serializer.Deserialize(stream);
-                    }
-                }
-                catch (Exception) { store = null; }
-            }
+            var store = (HistoryStore)Deserialize(Serializer, path) ?? new HistoryStore();
             _events.Clear();
-            _events.AddRange((store ?? new HistoryStore()).Events.Where(e => e != null));
+            _events.AddRange(store.Events.Where(e => e != null));
             foreach (var call in _events.OfType<HistoryAVCallEvent>())
             {
                 call.Resolve(ContactService);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Threading;
+using System.Xml.Serialization;
 
 namespace BogheCore.Services.Impl
 {
@@ -188,6 +189,26 @@ namespace BogheCore.Services.Impl
         protected abstract void Read(string path);
 
         protected abstract void Write(string path);
+
+        /// <summary>What the serializer reads from the file; null when path is null or the file is unreadable.</summary>
+        protected static object Deserialize(XmlSerializer serializer, string path)
+        {
+            if (path == null)
+            {
+                return null;
+            }
+            try
+            {
+                using (var stream = File.OpenRead(path))
+                {
+                    return serializer.Deserialize(stream);
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
 
         protected void Raise<T>(EventHandler<T> handler, T args)
         {
