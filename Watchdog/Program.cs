@@ -67,7 +67,9 @@ namespace DraratorWatchdog
             return Path.Combine(dataFolder.TrimEnd('"'), "heartbeat");
         }
 
-        /// <summary>True when the heartbeat file is missing or was last written too long ago.</summary>
+        /// <summary>
+        /// True when the heartbeat file is missing or was last written too long ago.
+        /// </summary>
         public static bool IsStale(string heartbeatPath, DateTime now)
         {
             return !File.Exists(heartbeatPath) || now - File.GetLastWriteTime(heartbeatPath) > StaleAfter;

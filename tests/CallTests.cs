@@ -23,12 +23,16 @@ using static BogheCore.Model.Configuration;
 
 namespace W10v2.Tests
 {
-    /// <summary>The call module's dial pad, in-call keypad and call placing, on a started SIP account of the SIP core stand-in.</summary>
+    /// <summary>
+    /// The call module's dial pad, in-call keypad and call placing, on a started SIP account of the SIP core stand-in.
+    /// </summary>
     public class CallTests : IDisposable
     {
         private readonly EventAggregator _events = new EventAggregator();
         private readonly string _registrarHost = Constants.RegistrarHost;
-        /// <summary>The call module as the program makes it once: from then on it follows the accounts' calls.</summary>
+        /// <summary>
+        /// The call module as the program makes it once: from then on it follows the accounts' calls.
+        /// </summary>
         private static CallModuleModule _module;
 
         public CallTests()
@@ -119,8 +123,14 @@ namespace W10v2.Tests
                 e.Callback();
             };
             CallModuleModule.IncomingCallRequest.Raised += view;
-            try { Global.MakeAudioCall("100", false); }
-            finally { CallModuleModule.IncomingCallRequest.Raised -= view; }
+            try
+            {
+                Global.MakeAudioCall("100", false);
+            }
+            finally
+            {
+                CallModuleModule.IncomingCallRequest.Raised -= view;
+            }
 
             var incoming = (MyAVSession)asked.Session;
             Assert.Equal("100", asked.Content);

@@ -15,7 +15,9 @@ using Xunit;
 
 namespace W10v2.Tests
 {
-    /// <summary>The contacts module's jobs: sorting, and the contacts screen's search, sort and add relays.</summary>
+    /// <summary>
+    /// The contacts module's jobs: sorting, and the contacts screen's search, sort and add relays.
+    /// </summary>
     public class ContactsTests
     {
         public ContactsTests()
@@ -77,7 +79,9 @@ namespace W10v2.Tests
             Assert.Equal(1, details);
         }
 
-        /// <summary>Records navigation requests.</summary>
+        /// <summary>
+        /// Records navigation requests.
+        /// </summary>
         private sealed class RecordingRegionManager : IRegionManager
         {
             private readonly List<Tuple<string, string, NavigationParameters>> _requests;

@@ -23,7 +23,9 @@ using static BogheCore.Model.Configuration;
 
 namespace W10v2.Tests
 {
-    /// <summary>The login module's provisioning (IDMS) sign-in, its cache and codec ranking, the registration's outcome reaching the login screen and the main view, and the upgrade check.</summary>
+    /// <summary>
+    /// The login module's provisioning (IDMS) sign-in, its cache and codec ranking, the registration's outcome reaching the login screen and the main view, and the upgrade check.
+    /// </summary>
     public class LoginTests : IDisposable
     {
         private const string Document =
@@ -54,7 +56,9 @@ namespace W10v2.Tests
             File.Delete(_cache);
         }
 
-        /// <summary>As the container builds it: Parse and the helper each get their own CodecHelper.</summary>
+        /// <summary>
+        /// As the container builds it: Parse and the helper each get their own CodecHelper.
+        /// </summary>
         private RegistrationHelper NewHelper()
         {
             return new RegistrationHelper(new Parse(new CodecHelper()), new CodecHelper(), _events);
@@ -128,7 +132,9 @@ namespace W10v2.Tests
             MyAVSessionManager.hangupCall();
         }
 
-        /// <summary>A SIP account as provisioning stores it, and the outcomes the login screen is given (HideLoadingEvent, LoginErrorMessageEvent).</summary>
+        /// <summary>
+        /// A SIP account as provisioning stores it, and the outcomes the login screen is given (HideLoadingEvent, LoginErrorMessageEvent).
+        /// </summary>
         private ISipService SipAccount(string userName, List<string> outcomes)
         {
             _config.Set("ACCOUNT1", ConfEntry.UserName, userName);

@@ -16,7 +16,9 @@ using static BogheCore.Model.Configuration;
 
 namespace W10v2.Tests
 {
-    /// <summary>The start: URI links from the launch arguments, the display language, the watchdog's heartbeat.</summary>
+    /// <summary>
+    /// The start: URI links from the launch arguments, the display language, the watchdog's heartbeat.
+    /// </summary>
     public class StartTests : IDisposable
     {
         private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture, _uiCulture = Thread.CurrentThread.CurrentUICulture;

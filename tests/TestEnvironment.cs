@@ -8,7 +8,9 @@ using Xunit;
 
 namespace W10v2.Tests
 {
-    /// <summary>Points the user's application-data folder, where the program keeps its data, at a fresh temporary folder before any service is made.</summary>
+    /// <summary>
+    /// Points the user's application-data folder, where the program keeps its data, at a fresh temporary folder before any service is made.
+    /// </summary>
     public static class TestEnvironment
     {
         public static readonly string DataFolder;
@@ -21,7 +23,9 @@ namespace W10v2.Tests
             Directory.CreateDirectory(DataFolder);
         }
 
-        /// <summary>Call first in every test class's constructor.</summary>
+        /// <summary>
+        /// Call first in every test class's constructor.
+        /// </summary>
         public static void Init() { }
     }
 }

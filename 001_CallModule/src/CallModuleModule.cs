@@ -46,7 +46,9 @@ namespace CallModule
             HookSipServices();
         }
 
-        /// <summary>Asks whether to answer an incoming call; CallMain shows the question and hands the answer back.</summary>
+        /// <summary>
+        /// Asks whether to answer an incoming call; CallMain shows the question and hands the answer back.
+        /// </summary>
         public static InteractionRequest<IncomingCallConfirmation> IncomingCallRequest { get; } = new InteractionRequest<IncomingCallConfirmation>();
 
         /// <summary>
@@ -132,7 +134,9 @@ namespace CallModule
             }
         }
 
-        /// <summary>Answers the call and shows it in the call window.</summary>
+        /// <summary>
+        /// Answers the call and shows it in the call window.
+        /// </summary>
         private static void Answer(MyAVSession session, bool withVideo)
         {
             if (session.AcceptCall(withVideo))

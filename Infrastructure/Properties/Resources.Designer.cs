@@ -27,16 +27,24 @@ namespace Infrastructure.Properties
             }
         }
 
-        /// <summary>log4net XML configuration; format it with {0} = the data folder.</summary>
+        /// <summary>
+        /// log4net XML configuration; format it with {0} = the data folder.
+        /// </summary>
         public static string log4net_xml => ResourceManager.GetString("log4net_xml");
 
-        /// <summary>The default provisioning document (&lt;dmsresponse&gt;) used when none is cached.</summary>
+        /// <summary>
+        /// The default provisioning document (&lt;dmsresponse&gt;) used when none is cached.
+        /// </summary>
         public static string IDMS => ResourceManager.GetString("IDMS");
 
-        /// <summary>"Built yyyy-MM-dd HH:mm UTC", written at build time.</summary>
+        /// <summary>
+        /// "Built yyyy-MM-dd HH:mm UTC", written at build time.
+        /// </summary>
         public static string BuildDate => ResourceManager.GetString("BuildDate")?.Trim();
 
-        /// <summary>The sound prefix + name, "_" standing for each space of the name; else the one of defaultName.</summary>
+        /// <summary>
+        /// The sound prefix + name, "_" standing for each space of the name; else the one of defaultName.
+        /// </summary>
         internal static System.IO.Stream GetSound(string prefix, string name, string defaultName) =>
             ResourceManager.GetStream(prefix + (name ?? string.Empty).Replace(" ", "_")) ?? ResourceManager.GetStream(prefix + defaultName.Replace(" ", "_"));
     }

@@ -5,7 +5,9 @@ using System.Resources;
 
 namespace Infrastructure.embedded
 {
-    /// <summary>The client's display texts (English); a Strings.&lt;culture&gt;.resx beside it would localize them for that culture.</summary>
+    /// <summary>
+    /// The client's display texts (English); a Strings.&lt;culture&gt;.resx beside it would localize them for that culture.
+    /// </summary>
     public class Strings
     {
         private static ResourceManager resourceMan;
@@ -26,7 +28,9 @@ namespace Infrastructure.embedded
             }
         }
 
-        /// <summary>The culture the texts are read for; null = the thread's UI culture.</summary>
+        /// <summary>
+        /// The culture the texts are read for; null = the thread's UI culture.
+        /// </summary>
         [EditorBrowsable(EditorBrowsableState.Advanced)]
         public static CultureInfo Culture
         {

@@ -59,7 +59,9 @@ namespace BogheControls
     {
     }
 
-    /// <summary>Area a video is drawn in; Handle is the native window it sits in (zero until shown).</summary>
+    /// <summary>
+    /// Area a video is drawn in; Handle is the native window it sits in (zero until shown).
+    /// </summary>
     public class VideoDisplay : Border
     {
         public IntPtr Handle => (PresentationSource.FromVisual(this) as HwndSource)?.Handle ?? IntPtr.Zero;
@@ -70,7 +72,9 @@ namespace BogheControls.Utils
 {
     public static class MyImageConverter
     {
-        /// <summary>Shows a base64-encoded picture (as directories store it) in target; callable from any thread. Bad data leaves target as it is.</summary>
+        /// <summary>
+        /// Shows a base64-encoded picture (as directories store it) in target; callable from any thread. Bad data leaves target as it is.
+        /// </summary>
         public static void FromLdapBase64(string base64, Image target)
         {
             if (target == null || string.IsNullOrWhiteSpace(base64))

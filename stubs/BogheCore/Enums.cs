@@ -31,7 +31,9 @@ namespace BogheCore
         LoggedOut,
     }
 
-    /// <summary>Media of a session or history event; AudioVideo and Messaging are unions used as masks.</summary>
+    /// <summary>
+    /// Media of a session or history event; AudioVideo and Messaging are unions used as masks.
+    /// </summary>
     [Flags]
     public enum MediaType
     {

@@ -22,21 +22,31 @@ namespace BogheCore.Helper
 
 namespace BogheCore.Generated.parsedPBx
 {
-    /// <summary>Do-not-disturb state reported by the phone system ("true"/"false").</summary>
+    /// <summary>
+    /// Do-not-disturb state reported by the phone system ("true"/"false").
+    /// </summary>
     public class DoNotDisturbEvent
     {
         public string doNotDisturbOn { get; set; }
     }
 
-    /// <summary>Call forwarding state reported by the phone system.</summary>
+    /// <summary>
+    /// Call forwarding state reported by the phone system.
+    /// </summary>
     public class ForwardingEvent
     {
-        /// <summary>"forwardImmediate", "forwardBusy" or "forwardNoAns".</summary>
+        /// <summary>
+        /// "forwardImmediate", "forwardBusy" or "forwardNoAns".
+        /// </summary>
         public string forwardingType { get; set; }
-        /// <summary>"true" or "false".</summary>
+        /// <summary>
+        /// "true" or "false".
+        /// </summary>
         public string forwardStatus { get; set; }
         public string forwardTo { get; set; }
-        /// <summary>Rings (no-answer delay) before forwarding.</summary>
+        /// <summary>
+        /// Rings (no-answer delay) before forwarding.
+        /// </summary>
         public string ringCount { get; set; }
     }
 }

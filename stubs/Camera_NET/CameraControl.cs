@@ -5,7 +5,9 @@ using System.Windows.Forms;
 
 namespace Camera_NET
 {
-    /// <summary>Takes the camera and frame size it is given; it shows no video.</summary>
+    /// <summary>
+    /// Takes the camera and frame size it is given; it shows no video.
+    /// </summary>
     public class CameraControl : Control
     {
         public void SetCamera(IMoniker moniker, Resolution resolution)

@@ -18,7 +18,9 @@ namespace IdmsServer
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _user, _password, _document;
 
-        /// <summary>Error description answered with 403 instead of the document; null for none.</summary>
+        /// <summary>
+        /// Error description answered with 403 instead of the document; null for none.
+        /// </summary>
         public string Error { get; set; }
 
         public string LastRequest { get; private set; }
@@ -42,8 +44,14 @@ namespace IdmsServer
             while (_listener.IsListening)
             {
                 HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
                 using (var reader = new StreamReader(context.Request.InputStream))
                 {
                     LastRequest = reader.ReadToEnd();

@@ -3,17 +3,25 @@ using global::Unity.Lifetime;
 
 namespace Microsoft.Practices.Unity
 {
-    /// <summary>Says how long a registered object lives; each registration needs its own instance.</summary>
+    /// <summary>
+    /// Says how long a registered object lives; each registration needs its own instance.
+    /// </summary>
     public abstract class LifetimeManager
     {
-        /// <summary>True when one object is kept per registration (a singleton in its container).</summary>
+        /// <summary>
+        /// True when one object is kept per registration (a singleton in its container).
+        /// </summary>
         internal abstract bool IsSingleton { get; }
 
-        /// <summary>The Unity 5 lifetime manager that carries this lifetime out.</summary>
+        /// <summary>
+        /// The Unity 5 lifetime manager that carries this lifetime out.
+        /// </summary>
         internal abstract ITypeLifetimeManager CreateInner();
     }
 
-    /// <summary>One object per registration, kept and disposed by the container.</summary>
+    /// <summary>
+    /// One object per registration, kept and disposed by the container.
+    /// </summary>
     public class ContainerControlledLifetimeManager : LifetimeManager
     {
         internal override bool IsSingleton => true;

@@ -34,7 +34,9 @@ namespace Microsoft.Shell
             return true;
         }
 
-        /// <summary>Stops listening and releases the mutex.</summary>
+        /// <summary>
+        /// Stops listening and releases the mutex.
+        /// </summary>
         public static void Cleanup()
         {
             SingleInstanceChannel c = channel;

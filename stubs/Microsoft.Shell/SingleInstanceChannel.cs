@@ -27,7 +27,9 @@ namespace Microsoft.Shell
             this.pipeName = pipeName;
         }
 
-        /// <summary>Key for both the mutex and the pipe; backslashes would mean a namespace to the OS.</summary>
+        /// <summary>
+        /// Key for both the mutex and the pipe; backslashes would mean a namespace to the OS.
+        /// </summary>
         internal static string MakeKey(string uniqueName, string userName)
         {
             return ((uniqueName ?? "") + (userName ?? "")).Replace('\\', '_');
@@ -49,7 +51,9 @@ namespace Microsoft.Shell
             return list;
         }
 
-        /// <summary>The channel when this process is the first to claim the key; otherwise null.</summary>
+        /// <summary>
+        /// The channel when this process is the first to claim the key; otherwise null.
+        /// </summary>
         internal static SingleInstanceChannel TryClaim(string key)
         {
             var m = new Mutex(true, key, out bool createdNew);
@@ -113,8 +117,14 @@ namespace Microsoft.Shell
                     return;
                 }
 
-                try { onArgs(args); }
-                catch (Exception) { /* the receiver's failure must not stop the listener */ }
+                try
+                {
+                    onArgs(args);
+                }
+                catch (Exception)
+                {
+                    /* the receiver's failure must not stop the listener */
+                }
             }
         }
 
@@ -148,7 +158,9 @@ namespace Microsoft.Shell
             }
         }
 
-        /// <summary>Sends the arguments to the first instance; false when none answers in time.</summary>
+        /// <summary>
+        /// Sends the arguments to the first instance; false when none answers in time.
+        /// </summary>
         internal static bool Send(string key, IList<string> args)
         {
             try
@@ -187,8 +199,14 @@ namespace Microsoft.Shell
                 catch (Exception) { }
             }
 
-            try { mutex.ReleaseMutex(); }
-            catch (ApplicationException) { /* released from a thread that does not own it */ }
+            try
+            {
+                mutex.ReleaseMutex();
+            }
+            catch (ApplicationException)
+            {
+                /* released from a thread that does not own it */
+            }
             mutex.Dispose();
         }
     }

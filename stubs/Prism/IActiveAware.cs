@@ -3,7 +3,9 @@ using System;
 
 namespace Prism
 {
-    /// <summary>Implemented by views or view models that want to know whether their region shows them as active.</summary>
+    /// <summary>
+    /// Implemented by views or view models that want to know whether their region shows them as active.
+    /// </summary>
     public interface IActiveAware
     {
         bool IsActive { get; set; }

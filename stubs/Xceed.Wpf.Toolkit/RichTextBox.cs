@@ -34,7 +34,9 @@ namespace Xceed.Wpf.Toolkit
             set => SetValue(TextProperty, value);
         }
 
-        /// <summary>The converter between Document and Text; a plain-text one unless set.</summary>
+        /// <summary>
+        /// The converter between Document and Text; a plain-text one unless set.
+        /// </summary>
         public ITextFormatter TextFormatter
         {
             get => textFormatter;

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 
 namespace org.doubango.tinyWRAP
 {
-    /// <summary>Audio and video codecs as flag bits, so several can be OR-ed into one value.</summary>
+    /// <summary>
+    /// Audio and video codecs as flag bits, so several can be OR-ed into one value.
+    /// </summary>
     [System.Flags]
     public enum tdav_codec_id_t
     {
@@ -32,7 +34,9 @@ namespace org.doubango.tinyWRAP
         tdav_codec_id_red = 1 << 25,
     }
 
-    /// <summary>Codec ids as the media layer names them.</summary>
+    /// <summary>
+    /// Codec ids as the media layer names them.
+    /// </summary>
     public enum tmedia_codec_id_t
     {
         tmedia_codec_id_none = 0,
@@ -53,10 +57,14 @@ namespace org.doubango.tinyWRAP
         twrap_media_video = 2,
     }
 
-    /// <summary>Media settings of one session and the process-wide default video size: the media engine stood in for here keeps none, so only the arguments are checked.</summary>
+    /// <summary>
+    /// Media settings of one session and the process-wide default video size: the media engine stood in for here keeps none, so only the arguments are checked.
+    /// </summary>
     public class MediaSessionMgr
     {
-        /// <summary>Ranks a media codec (0 = first choice).</summary>
+        /// <summary>
+        /// Ranks a media codec (0 = first choice).
+        /// </summary>
         public static bool setCodecPriority(tmedia_codec_id_t codec, int priority) => codec != tmedia_codec_id_t.tmedia_codec_id_none && priority >= 0;
 
         public static bool defaultsSetPrefVideoSize(tmedia_pref_video_size_t size) => true;
@@ -66,19 +74,25 @@ namespace org.doubango.tinyWRAP
         public bool producerSetInt64(twrap_media_type_t media, string key, long value) => !string.IsNullOrEmpty(key);
     }
 
-    /// <summary>Process-wide stack facts: which codecs exist and their priorities.</summary>
+    /// <summary>
+    /// Process-wide stack facts: which codecs exist and their priorities.
+    /// </summary>
     public class SipStack
     {
         private static readonly object Sync = new object();
         private static readonly Dictionary<tdav_codec_id_t, int> Priorities = new Dictionary<tdav_codec_id_t, int>();
 
-        /// <summary>Codecs this stack offers: every known codec.</summary>
+        /// <summary>
+        /// Codecs this stack offers: every known codec.
+        /// </summary>
         private const tdav_codec_id_t SupportedCodecs = (tdav_codec_id_t)((1 << 26) - 1);
 
         public static bool isCodecSupported(tdav_codec_id_t codec) =>
             codec != tdav_codec_id_t.tdav_codec_id_none && (SupportedCodecs & codec) == codec;
 
-        /// <summary>Sets the rank of one codec (0 = first choice); refused for none, unsupported or several at once.</summary>
+        /// <summary>
+        /// Sets the rank of one codec (0 = first choice); refused for none, unsupported or several at once.
+        /// </summary>
         public static bool setCodecPriority(tdav_codec_id_t codec, int priority)
         {
             if (!isCodecSupported(codec) || ((int)codec & ((int)codec - 1)) != 0 || priority < 0)
@@ -92,7 +106,9 @@ namespace org.doubango.tinyWRAP
             return true;
         }
 
-        /// <summary>Priority set for the codec, or -1 when none was set.</summary>
+        /// <summary>
+        /// Priority set for the codec, or -1 when none was set.
+        /// </summary>
         public static int getCodecPriority(tdav_codec_id_t codec)
         {
             lock (Sync)

@@ -48,7 +48,9 @@ namespace CallModule.Views
             CallModuleModule.IncomingCallRequest.Raised += AskIncomingCall;
         }
 
-        /// <summary>Puts an incoming call to the user (after the event that raised it has returned) and hands the answer back.</summary>
+        /// <summary>
+        /// Puts an incoming call to the user (after the event that raised it has returned) and hands the answer back.
+        /// </summary>
         private void AskIncomingCall(object sender, InteractionRequestedEventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(() =>
@@ -60,7 +62,9 @@ namespace CallModule.Views
             }));
         }
 
-        /// <summary>Opens an SMS thread of the history in the chat screen.</summary>
+        /// <summary>
+        /// Opens an SMS thread of the history in the chat screen.
+        /// </summary>
         private void SmsThread_Click(object sender, MouseButtonEventArgs e)
         {
             if ((sender as FrameworkElement)?.DataContext is HistoryMessageThread thread)

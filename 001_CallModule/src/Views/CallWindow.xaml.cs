@@ -39,7 +39,9 @@ namespace CallModule.Views
             ShowSelectedCall();
         }
 
-        /// <summary>Takes the selected call: its contact, its state and, when open, the keypad on it.</summary>
+        /// <summary>
+        /// Takes the selected call: its contact, its state and, when open, the keypad on it.
+        /// </summary>
         private void ShowSelectedCall()
         {
             MyAVSession selected = MyAVSessionManager.getSelectedSession();
@@ -61,7 +63,9 @@ namespace CallModule.Views
             ShowStatus();
         }
 
-        /// <summary>The call's state, hold and mute, and how long it has been connected.</summary>
+        /// <summary>
+        /// The call's state, hold and mute, and how long it has been connected.
+        /// </summary>
         private void ShowStatus()
         {
             bool active = _session != null && MyAVSessionManager.getActiveSessions().Contains(_session);
@@ -99,7 +103,9 @@ namespace CallModule.Views
             ShowStatus();
         }
 
-        /// <summary>Answers the ringing call as the incoming-call question does.</summary>
+        /// <summary>
+        /// Answers the ringing call as the incoming-call question does.
+        /// </summary>
         private void ButtonCallOrAnswer_Click(object sender, RoutedEventArgs e)
         {
             if (_session != null)
@@ -108,7 +114,9 @@ namespace CallModule.Views
             }
         }
 
-        /// <summary>Transfers the call to a number picked from the contacts.</summary>
+        /// <summary>
+        /// Transfers the call to a number picked from the contacts.
+        /// </summary>
         private void ButtonCallTransfer_Click(object sender, RoutedEventArgs e)
         {
             if (_session == null || !_session.IsConnected)
@@ -122,7 +130,9 @@ namespace CallModule.Views
             }
         }
 
-        /// <summary>Shows or hides the video displays of a video call; shown, they are handed to the call's media.</summary>
+        /// <summary>
+        /// Shows or hides the video displays of a video call; shown, they are handed to the call's media.
+        /// </summary>
         private void ButtonShowVideo_Click(object sender, RoutedEventArgs e)
         {
             MyAVSession session = _session;
@@ -143,7 +153,9 @@ namespace CallModule.Views
             BorderVideoDispalyLocal.Child = local;
         }
 
-        /// <summary>Turns the speaker's sound off, or back on at the volume it had.</summary>
+        /// <summary>
+        /// Turns the speaker's sound off, or back on at the volume it had.
+        /// </summary>
         private void ButtonSound_Click(object sender, RoutedEventArgs e)
         {
             MMDevice speaker = AudioDevicesManager.GetDefaultMMDevice(EDataFlow.eRender);
@@ -173,13 +185,17 @@ namespace CallModule.Views
             }
         }
 
-        /// <summary>Shows the in-call keypad (DTMF on the selected call) while the button is down.</summary>
+        /// <summary>
+        /// Shows the in-call keypad (DTMF on the selected call) while the button is down.
+        /// </summary>
         private void ButtonKeypad_Click(object sender, RoutedEventArgs e)
         {
             Keypad.Content = ButtonKeypad.IsChecked == true ? new CallKeypad() : null;
         }
 
-        /// <summary>Opens the selected call's video full screen (the window shows itself).</summary>
+        /// <summary>
+        /// Opens the selected call's video full screen (the window shows itself).
+        /// </summary>
         private void ButtonFullScreen_Click(object sender, RoutedEventArgs e)
         {
             MyAVSession session = MyAVSessionManager.getSelectedSession();

@@ -54,13 +54,17 @@ namespace Infrastructure.Animations
         }
     }
 
-    /// <summary>The same animation under the name ChatMain.xaml uses.</summary>
+    /// <summary>
+    /// The same animation under the name ChatMain.xaml uses.
+    /// </summary>
     public class GridLengthAnimation : GridLengthAnimationStar
     {
         protected override Freezable CreateInstanceCore() => new GridLengthAnimation();
     }
 
-    /// <summary>The arithmetic of GridLengthAnimationStar, free of WPF types.</summary>
+    /// <summary>
+    /// The arithmetic of GridLengthAnimationStar, free of WPF types.
+    /// </summary>
     public static class GridLengthInterpolation
     {
         /// <summary>

@@ -18,13 +18,17 @@ namespace Infrastructure.BaseClasses
             set { SetProperty(ref _title, value); }
         }
 
-        /// <summary>Bound by views to navigation buttons; the parameter is the target path.</summary>
+        /// <summary>
+        /// Bound by views to navigation buttons; the parameter is the target path.
+        /// </summary>
         public DelegateCommand<string> NavigateCommand
         {
             get { return _navigateCommand ?? (_navigateCommand = new DelegateCommand<string>(Navigate)); }
         }
 
-        /// <summary>Navigates to the given path; view models that navigate override it.</summary>
+        /// <summary>
+        /// Navigates to the given path; view models that navigate override it.
+        /// </summary>
         protected virtual void Navigate(string path)
         {
         }

@@ -34,17 +34,27 @@ namespace Infrastructure.Global
         public static IEventAggregator _eventAggregator { get; private set; }
         public static IRegionManager _regionManager { get; private set; }
 
-        /// <summary>Index of the current account in AccountServiceCollection / SipServiceCollection (kept in step with SipEvents).</summary>
+        /// <summary>
+        /// Index of the current account in AccountServiceCollection / SipServiceCollection (kept in step with SipEvents).
+        /// </summary>
         public static int SipAccountNumber { get; set; }
-        /// <summary>Whether the master (menu) column is open; follows MasterOpenCloseEvent (1 open, 2 collapsed).</summary>
+        /// <summary>
+        /// Whether the master (menu) column is open; follows MasterOpenCloseEvent (1 open, 2 collapsed).
+        /// </summary>
         public static bool masterOpen { get; private set; } = true;
-        /// <summary>Set when DND was just switched by the services page or the header, so the header's presence list skips one toggle.</summary>
+        /// <summary>
+        /// Set when DND was just switched by the services page or the header, so the header's presence list skips one toggle.
+        /// </summary>
         public static bool _toDndByServices;
         public static int NumOfActiveSipServices { get; set; }
         public static bool IsSplashScreenOpen { get; set; }
-        /// <summary>The remote party URIs (joined) of the conversation on screen; empty when none is.</summary>
+        /// <summary>
+        /// The remote party URIs (joined) of the conversation on screen; empty when none is.
+        /// </summary>
         public static string currentMessagingUri { get; set; } = string.Empty;
-        /// <summary>Subscriptions kept for the application's lifetime.</summary>
+        /// <summary>
+        /// Subscriptions kept for the application's lifetime.
+        /// </summary>
         public static List<SubscriptionToken> tokens { get; } = new List<SubscriptionToken>();
         public static event Action<bool> MissedCallsChanged;
 
@@ -55,7 +65,9 @@ namespace Infrastructure.Global
             tokens.Add(eventAggregator.GetEvent<MasterOpenCloseEvent>().Subscribe(state => masterOpen = state != 2, ThreadOption.PublisherThread, true));
         }
 
-        /// <summary>Also brings up the SIP event bridge and the messages helper, so both exist from the start (the container picks this constructor).</summary>
+        /// <summary>
+        /// Also brings up the SIP event bridge and the messages helper, so both exist from the start (the container picks this constructor).
+        /// </summary>
         public Global(IEventAggregator eventAggregator, IRegionManager regionManager, SipEvents sipEvents, MessagesHelper messagesHelper)
             : this(eventAggregator, regionManager)
         {
@@ -73,10 +85,14 @@ namespace Infrastructure.Global
             return services[SipAccountNumber >= 0 && SipAccountNumber < services.Count ? SipAccountNumber : 0];
         }
 
-        /// <summary>An audio call to a number or SIP URI on the current account; <paramref name="remote"/> places it from the desk phone (remote call control). Shows the call window.</summary>
+        /// <summary>
+        /// An audio call to a number or SIP URI on the current account; <paramref name="remote"/> places it from the desk phone (remote call control). Shows the call window.
+        /// </summary>
         public static void MakeAudioCall(string uri, bool remote) => MakeCall(uri, false, remote);
 
-        /// <summary>A video call to a number or SIP URI on the current account. Shows the call window.</summary>
+        /// <summary>
+        /// A video call to a number or SIP URI on the current account. Shows the call window.
+        /// </summary>
         public static void MakeVideoCall(string uri) => MakeCall(uri, true, false);
 
         private static void MakeCall(string uri, bool video, bool remote)
@@ -111,7 +127,9 @@ namespace Infrastructure.Global
             _eventAggregator?.GetEvent<SelectedMenu>().Publish(3);
         }
 
-        /// <summary>Opens the message window for a number, a SIP URI or a thread's joined URIs (instant messages).</summary>
+        /// <summary>
+        /// Opens the message window for a number, a SIP URI or a thread's joined URIs (instant messages).
+        /// </summary>
         public static void SendInstantMessage(string numberOrThreadUris)
         {
             List<string> uris = StringUtils.GetListFromString(numberOrThreadUris ?? string.Empty)
@@ -139,7 +157,9 @@ namespace Infrastructure.Global
 
         private static string ToSipUri(string numberOrUri) => UriUtils.GetValidSipUri(numberOrUri);
 
-        /// <summary>The number to call a contact on: the first of work, short work, mobile, short mobile, home, additional 1–5; null for none.</summary>
+        /// <summary>
+        /// The number to call a contact on: the first of work, short work, mobile, short mobile, home, additional 1–5; null for none.
+        /// </summary>
         public static string GetNumber(Contact contact) => contact?.Numbers().FirstOrDefault(n => !string.IsNullOrWhiteSpace(n));
 
         /// <summary>
@@ -176,7 +196,9 @@ namespace Infrastructure.Global
             return uri.Substring(0, colon + 1) + user + "@" + host + tail;
         }
 
-        /// <summary>A date and/or time as shown in lists: "Today", "Yesterday", the weekday within a week, else the short date; the short time.</summary>
+        /// <summary>
+        /// A date and/or time as shown in lists: "Today", "Yesterday", the weekday within a week, else the short date; the short time.
+        /// </summary>
         public static string GetFriendlyDateString(DateTime date, bool datePart, bool timePart)
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
@@ -208,7 +230,9 @@ namespace Infrastructure.Global
             return string.Join(" ", parts);
         }
 
-        /// <summary>The colour of a presence state, as "#AARRGGBB".</summary>
+        /// <summary>
+        /// The colour of a presence state, as "#AARRGGBB".
+        /// </summary>
         public static string GetPresenceColor(PresenceStatus status)
         {
             switch (status.ToString())
@@ -230,7 +254,9 @@ namespace Infrastructure.Global
             return brush;
         }
 
-        /// <summary>Recomputes whether there are missed calls not yet looked at (the history's missed-event flags) and raises MissedCallsChanged.</summary>
+        /// <summary>
+        /// Recomputes whether there are missed calls not yet looked at (the history's missed-event flags) and raises MissedCallsChanged.
+        /// </summary>
         public static void RefreshMissedCalls()
         {
             IHistoryService history = Manager.HistoryService;
@@ -242,7 +268,9 @@ namespace Infrastructure.Global
         [DllImport("winmm.dll")]
         private static extern int waveOutSetVolume(IntPtr device, uint volume);
 
-        /// <summary>Sets this program's sound output volume, 0 to 100 (the per-application volume in the Windows mixer).</summary>
+        /// <summary>
+        /// Sets this program's sound output volume, 0 to 100 (the per-application volume in the Windows mixer).
+        /// </summary>
         public static void setApplicationVolume(int percent)
         {
             uint level = (uint)(Math.Max(0, Math.Min(100, percent)) * 0xFFFF / 100);
@@ -256,7 +284,9 @@ namespace Infrastructure.Global
             }
         }
 
-        /// <summary>Signs out of every SIP account (unregister, stop the stacks) and releases the VPN tunnel; for exit and Windows sign-off.</summary>
+        /// <summary>
+        /// Signs out of every SIP account (unregister, stop the stacks) and releases the VPN tunnel; for exit and Windows sign-off.
+        /// </summary>
         public static void InitLogOut()
         {
             List<ISipService> services = Manager.SipServiceCollection;

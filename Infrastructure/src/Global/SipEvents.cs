@@ -37,7 +37,9 @@ namespace Infrastructure.Global
 
         public int SipAccountNumber => Global.SipAccountNumber;
 
-        /// <summary>Makes another account the current one and shows its forwarding states.</summary>
+        /// <summary>
+        /// Makes another account the current one and shows its forwarding states.
+        /// </summary>
         public void SetSipAccountNumber(int number)
         {
             Global.SipAccountNumber = number;
@@ -75,7 +77,9 @@ namespace Infrastructure.Global
             }
         }
 
-        /// <summary>The account of a SIP service (the lists are index-parallel); null when it is no longer listed.</summary>
+        /// <summary>
+        /// The account of a SIP service (the lists are index-parallel); null when it is no longer listed.
+        /// </summary>
         private static IAccount AccountOf(object sipService)
         {
             var manager = Win32ServiceManager.SharedManager;
@@ -107,7 +111,9 @@ namespace Infrastructure.Global
             }
         }
 
-        /// <summary>The login error shown for a failed registration: wrong credentials for 401/403, else the generic error.</summary>
+        /// <summary>
+        /// The login error shown for a failed registration: wrong credentials for 401/403, else the generic error.
+        /// </summary>
         public static string RegistrationError(short code)
             => code == 401 || code == 403 || code == 407 ? embedded.Strings.WrongCredentials : embedded.Strings.ErrorServiceCannotBePerformed;
 

@@ -13,7 +13,9 @@ namespace Infrastructure.Networking
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private static readonly ILog Log = LogManager.GetLogger(typeof(AsyncImageWeb));
 
-        /// <summary>The image at the URL, frozen so any thread may use it; null when it cannot be fetched or read.</summary>
+        /// <summary>
+        /// The image at the URL, frozen so any thread may use it; null when it cannot be fetched or read.
+        /// </summary>
         public async Task<ImageSource> MakeAsyncRequest(string url)
         {
             if (string.IsNullOrEmpty(url))

@@ -10,12 +10,20 @@ namespace Infrastructure.Networking
         {
             get
             {
-                try { return NetworkInterface.GetIsNetworkAvailable(); }
-                catch (Exception) { return false; }
+                try
+                {
+                    return NetworkInterface.GetIsNetworkAvailable();
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
             }
         }
 
-        /// <summary>True when a mobile broadband (cellular) connection, such as a USB dongle, is up.</summary>
+        /// <summary>
+        /// True when a mobile broadband (cellular) connection, such as a USB dongle, is up.
+        /// </summary>
         public static bool IsThereADongle()
         {
             try

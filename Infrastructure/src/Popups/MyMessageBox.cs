@@ -61,7 +61,9 @@ namespace Infrastructure.Popups
         }
     }
 
-    /// <summary>Which MyMessageBox titles are open now, so a second box with the same title is not stacked.</summary>
+    /// <summary>
+    /// Which MyMessageBox titles are open now, so a second box with the same title is not stacked.
+    /// </summary>
     public static class MessageBoxCloser
     {
         private static readonly Dictionary<string, int> OpenTitles = new Dictionary<string, int>();

@@ -18,10 +18,14 @@ namespace Infrastructure.Services
 
         private static readonly List<string> Pending = new List<string>();
 
-        /// <summary>True when any argument is a link the client handles.</summary>
+        /// <summary>
+        /// True when any argument is a link the client handles.
+        /// </summary>
         public static bool Check(IList<string> args) => args != null && args.Any(a => Target(a) != null);
 
-        /// <summary>Calls the number or SIP address of each link.</summary>
+        /// <summary>
+        /// Calls the number or SIP address of each link.
+        /// </summary>
         public static void HandleSchemes(IList<string> args)
         {
             if (args == null)
@@ -38,7 +42,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>Carries out the links that waited for a registered SIP account.</summary>
+        /// <summary>
+        /// Carries out the links that waited for a registered SIP account.
+        /// </summary>
         public static void HandlePending()
         {
             List<string> pending;
@@ -53,7 +59,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>The number or SIP address (URL-decoded) of a drarator link; null for any other argument or a link without one.</summary>
+        /// <summary>
+        /// The number or SIP address (URL-decoded) of a drarator link; null for any other argument or a link without one.
+        /// </summary>
         private static string Target(string arg)
         {
             if (arg == null || !arg.StartsWith(Scheme + ":", StringComparison.OrdinalIgnoreCase))

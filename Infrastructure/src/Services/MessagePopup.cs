@@ -6,7 +6,9 @@ using System.Windows.Threading;
 
 namespace Infrastructure.Services
 {
-    /// <summary>The small window in the screen's corner that announces a new message; a click opens the conversation.</summary>
+    /// <summary>
+    /// The small window in the screen's corner that announces a new message; a click opens the conversation.
+    /// </summary>
     internal static class MessagePopup
     {
         // The open window and its closing timer, typed as object so that loading the class needs no WPF type;

@@ -35,7 +35,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>The id of the thread with these participants (joined URIs, any order) and kind; a new id when there is none yet.</summary>
+        /// <summary>
+        /// The id of the thread with these participants (joined URIs, any order) and kind; a new id when there is none yet.
+        /// </summary>
         public static int GetThreadId(string uriOrUris, MediaType type)
         {
             IHistoryService history = History;
@@ -47,7 +49,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>True when the two joined URI lists name the same participants (order, letter case and spaces aside).</summary>
+        /// <summary>
+        /// True when the two joined URI lists name the same participants (order, letter case and spaces aside).
+        /// </summary>
         public static bool SameParticipants(string urisA, string urisB)
         {
             HashSet<string> a = Participants(urisA), b = Participants(urisB);
@@ -57,7 +61,9 @@ namespace Infrastructure.Services
         private static HashSet<string> Participants(string uris)
             => new HashSet<string>(StringUtils.GetListFromString(uris ?? string.Empty).Select(u => u.Trim().ToLowerInvariant()).Where(u => u.Length > 0));
 
-        /// <summary>One more than the highest thread id in use (1 for an empty history).</summary>
+        /// <summary>
+        /// One more than the highest thread id in use (1 for an empty history).
+        /// </summary>
         public static int NextThreadId(IHistoryService history)
         {
             int max = 0;
@@ -74,7 +80,9 @@ namespace Infrastructure.Services
             return max + 1;
         }
 
-        /// <summary>Shows a participant's name and picture on the thread (one-to-one threads take the contact's name).</summary>
+        /// <summary>
+        /// Shows a participant's name and picture on the thread (one-to-one threads take the contact's name).
+        /// </summary>
         public static void UpdateMessagingThreadDisplayName(string displayName, string avatar, MediaType type, int threadId)
         {
             IHistoryService history = History;
@@ -104,7 +112,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>The thread with this id, whatever its kind; it is created with this kind (and added to the history) when it does not exist.</summary>
+        /// <summary>
+        /// The thread with this id, whatever its kind; it is created with this kind (and added to the history) when it does not exist.
+        /// </summary>
         public static HistoryMessageThread GetMessagingThread(int threadId, string threadName, string uris, string numbers, bool isGroup, MediaType type)
         {
             IHistoryService history = History;
@@ -130,10 +140,14 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>File transfers are kept in the instant-message threads.</summary>
+        /// <summary>
+        /// File transfers are kept in the instant-message threads.
+        /// </summary>
         public static MediaType ThreadKind(MediaType type) => type == MediaType.FileTransfer ? MediaType.Message : type;
 
-        /// <summary>A thread id names one thread, of any kind (a file sent from an SMS conversation carries the SMS thread's id).</summary>
+        /// <summary>
+        /// A thread id names one thread, of any kind (a file sent from an SMS conversation carries the SMS thread's id).
+        /// </summary>
         private static HistoryMessageThread FindThread(IHistoryService history, int threadId)
             => (history?.EventsIm ?? new List<HistoryEvent>()).OfType<HistoryMessageThread>().FirstOrDefault(t => t.ThreadId == threadId);
     }

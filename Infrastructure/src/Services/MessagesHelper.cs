@@ -40,10 +40,14 @@ namespace Infrastructure.Services
             _eventAggregator?.GetEvent<OpenMessagesEvent>().Subscribe(data => _openKind = MessageThreadHelper.ThreadKind(data.Type));
         }
 
-        /// <summary>Raised with the number of incoming messages not yet seen (the main menu's Chats entry shows it).</summary>
+        /// <summary>
+        /// Raised with the number of incoming messages not yet seen (the main menu's Chats entry shows it).
+        /// </summary>
         public static event Action<int> MessageCountChanged;
 
-        /// <summary>Messages sent and not yet confirmed delivered.</summary>
+        /// <summary>
+        /// Messages sent and not yet confirmed delivered.
+        /// </summary>
         public List<HistoryEvent> PendingEvents { get; } = new List<HistoryEvent>();
 
         // Delivery reports asked for on outgoing MSRP sessions.
@@ -90,7 +94,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>True when the joined URIs and the kind of thread are those of the conversation on screen.</summary>
+        /// <summary>
+        /// True when the joined URIs and the kind of thread are those of the conversation on screen.
+        /// </summary>
         public bool IsOnScreen(string uris, MediaType kind)
             => !string.IsNullOrEmpty(Global.Global.currentMessagingUri) && MessageThreadHelper.SameParticipants(Global.Global.currentMessagingUri, uris)
                && MessageThreadHelper.ThreadKind(kind) == _openKind;
@@ -134,11 +140,19 @@ namespace Infrastructure.Services
             MessageCountChanged?.Invoke(count);
         }
 
-        /// <summary>Closes the new-message popup if it is open.</summary>
+        /// <summary>
+        /// Closes the new-message popup if it is open.
+        /// </summary>
         public void CloseMessagePopup()
         {
-            try { MessagePopup.Close(); }
-            catch (Exception ex) { Log.Warn("CloseMessagePopup: " + ex.Message); }
+            try
+            {
+                MessagePopup.Close();
+            }
+            catch (Exception ex)
+            {
+                Log.Warn("CloseMessagePopup: " + ex.Message);
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -160,7 +174,9 @@ namespace Infrastructure.Services
             }
         }
 
-        /// <summary>The new-message sound, unless muted on the phone, when busy, or while viewing the conversation (<paramref name="viewing"/>).</summary>
+        /// <summary>
+        /// The new-message sound, unless muted on the phone, when busy, or while viewing the conversation (<paramref name="viewing"/>).
+        /// </summary>
         private static void PlayNotification(bool viewing)
         {
             try

@@ -8,7 +8,9 @@ using Infrastructure.Events;
 
 namespace Infrastructure.Services
 {
-    /// <summary>The last presence known for a remote party.</summary>
+    /// <summary>
+    /// The last presence known for a remote party.
+    /// </summary>
     public class PresenceTuple
     {
         public PresenceTuple(PresenceStatus status, string note, DateTime timestamp, bool obtainedTimestamp)
@@ -21,22 +23,34 @@ namespace Infrastructure.Services
 
         public PresenceStatus Status { get; }
         public string Note { get; }
-        /// <summary>When the status was set (the presence document's time, or when it arrived).</summary>
+        /// <summary>
+        /// When the status was set (the presence document's time, or when it arrived).
+        /// </summary>
         public DateTime Timestamp { get; }
-        /// <summary>True when Timestamp came from the presence document itself.</summary>
+        /// <summary>
+        /// True when Timestamp came from the presence document itself.
+        /// </summary>
         public bool ObtainedTimestamp { get; }
     }
 
-    /// <summary>Presence of remote parties, as received from the presence server.</summary>
+    /// <summary>
+    /// Presence of remote parties, as received from the presence server.
+    /// </summary>
     public interface IPresenceStorageService
     {
-        /// <summary>By number or SIP URI ("sip:1234@host", "1234"); null when unknown.</summary>
+        /// <summary>
+        /// By number or SIP URI ("sip:1234@host", "1234"); null when unknown.
+        /// </summary>
         PresenceTuple GetPresenceTuple(string number);
 
-        /// <summary>By the contact's presence id, then its URIs and numbers; null when unknown.</summary>
+        /// <summary>
+        /// By the contact's presence id, then its URIs and numbers; null when unknown.
+        /// </summary>
         PresenceTuple GetPresenceTuple(Contact contact);
 
-        /// <summary>Stores a presence and tells the views showing that party (RefreshContactsViewEvent).</summary>
+        /// <summary>
+        /// Stores a presence and tells the views showing that party (RefreshContactsViewEvent).
+        /// </summary>
         void SetPresence(string uriOrNumber, PresenceStatus status, string note, DateTime? timestamp);
 
         void Clear();

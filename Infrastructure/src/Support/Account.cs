@@ -26,10 +26,14 @@ namespace Infrastructure.Support
             _eventAggregator = eventAggregator;
         }
 
-        /// <summary>Position in the provisioning.</summary>
+        /// <summary>
+        /// Position in the provisioning.
+        /// </summary>
         public int Index { get; }
 
-        /// <summary>Position in the manager's account list (the current account number refers to it); Index when not listed.</summary>
+        /// <summary>
+        /// Position in the manager's account list (the current account number refers to it); Index when not listed.
+        /// </summary>
         public int Position
         {
             get
@@ -39,7 +43,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>The configuration section of this account's settings, as the header and services page name it: "ACCOUNT" + (Position + 1).</summary>
+        /// <summary>
+        /// The configuration section of this account's settings, as the header and services page name it: "ACCOUNT" + (Position + 1).
+        /// </summary>
         public string Section => "ACCOUNT" + (Position + 1);
 
         // Granted by provisioning
@@ -50,7 +56,9 @@ namespace Infrastructure.Support
         public bool PbxEnabled { get; set; }
         public bool FileTransferEnabled { get; set; }
         public bool ScreenShareEnabled { get; set; }
-        /// <summary>Largest file to send, in MB.</summary>
+        /// <summary>
+        /// Largest file to send, in MB.
+        /// </summary>
         public int FileTransferMaxSize { get; set; }
         public List<Terminal> RccTerminals { get; set; } = new List<Terminal>();
         public UICC_Code UiccIdentifier { get; set; } = new UICC_Code(string.Empty, string.Empty);
@@ -108,7 +116,9 @@ namespace Infrastructure.Support
 
         private bool IsCurrent => Global.Global.SipAccountNumber == Position;
 
-        /// <summary>Republishes this account's forwarding states with the targets now stored (after the services page saves, or a language change).</summary>
+        /// <summary>
+        /// Republishes this account's forwarding states with the targets now stored (after the services page saves, or a language change).
+        /// </summary>
         public void UpdateThisAccount()
         {
             PublishForwarding(ForwardingKind.Unconditional);
@@ -118,7 +128,9 @@ namespace Infrastructure.Support
 
         public enum ForwardingKind { Unconditional, Busy, NoReply }
 
-        /// <summary>The forwarding target stored for this account: the number of the services page (the header toggles with it).</summary>
+        /// <summary>
+        /// The forwarding target stored for this account: the number of the services page (the header toggles with it).
+        /// </summary>
         public string ForwardingTarget(ForwardingKind kind)
         {
             IConfigurationService config = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;

@@ -15,7 +15,9 @@ namespace Infrastructure.Support
         [DllImport("user32.dll")]
         private static extern bool GetLastInputInfo(ref LASTINPUTINFO info);
 
-        /// <summary>Milliseconds since the last input; 0 if the system cannot tell.</summary>
+        /// <summary>
+        /// Milliseconds since the last input; 0 if the system cannot tell.
+        /// </summary>
         public static uint GetIdleTime()
         {
             try

@@ -3,7 +3,9 @@ using System.Windows.Controls;
 
 namespace Infrastructure.Support
 {
-    /// <summary>Gives its child the largest size of the set aspect ratio (width / height, 4:3 unless set) that fits, centred.</summary>
+    /// <summary>
+    /// Gives its child the largest size of the set aspect ratio (width / height, 4:3 unless set) that fits, centred.
+    /// </summary>
     public class AspectRatioLayoutDecorator : Decorator
     {
         public static readonly DependencyProperty AspectRatioProperty = DependencyProperty.Register(

@@ -21,7 +21,9 @@ namespace Infrastructure.Support
         private static Keys _lastKey;
         private static DateTime _lastKeyUp;
 
-        /// <summary>Hooks the keyboard while the option is on, from now and after each change of it; call on the UI thread.</summary>
+        /// <summary>
+        /// Hooks the keyboard while the option is on, from now and after each change of it; call on the UI thread.
+        /// </summary>
         public static void Start()
         {
             IConfigurationService config = Win32ServiceManager.SharedManager.ConfigurationService;
@@ -73,7 +75,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>Whether this key release completes the stored binding (a double press counts within the double-click time).</summary>
+        /// <summary>
+        /// Whether this key release completes the stored binding (a double press counts within the double-click time).
+        /// </summary>
         private static bool IsBinding(IConfigurationService config, KeyEventArgs e)
         {
             // The hook reports left and right Shift and Ctrl apart; a binding names either.

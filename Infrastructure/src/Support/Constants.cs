@@ -11,17 +11,27 @@ namespace Infrastructure.Support
         // Branding and build
         public static string AppName = "Drarator Phone W10";
         public static string CompanyName = "Drarator";
-        /// <summary>Culture names offered in settings, separated by '|'; must contain en-US.</summary>
+        /// <summary>
+        /// Culture names offered in settings, separated by '|'; must contain en-US.
+        /// </summary>
         public static string Languages = "en-US|de-DE|fr-FR|hr-HR";
-        /// <summary>The single argument the watchdog passes when it restarts the client.</summary>
+        /// <summary>
+        /// The single argument the watchdog passes when it restarts the client.
+        /// </summary>
         public static string watchdogAutologin = "-watchdogautologin";
-        /// <summary>An 8-character key encrypts the cached IDMS.xml; any other length keeps it plain.</summary>
+        /// <summary>
+        /// An 8-character key encrypts the cached IDMS.xml; any other length keeps it plain.
+        /// </summary>
         public static string xmlEncryptionKey = "Dr4r4t0r";
-        /// <summary>Identifies this installation to the provisioning server.</summary>
+        /// <summary>
+        /// Identifies this installation to the provisioning server.
+        /// </summary>
         public static string UniqueUserId = MakeUniqueUserId();
 
         // Provisioning server
-        /// <summary>A fixed provisioning URL; empty means the user types the server on the login screen.</summary>
+        /// <summary>
+        /// A fixed provisioning URL; empty means the user types the server on the login screen.
+        /// </summary>
         public static string IdmsServerProvision = string.Empty;
         public static string IdmsServer = string.Empty;
         public static string ForgottenPasswordLink = string.Empty;
@@ -39,7 +49,9 @@ namespace Infrastructure.Support
         public static string MarketingLink = string.Empty;
 
         // From provisioning
-        /// <summary>The provisioned registrar; also the host the SIP core puts on bare numbers (UriUtils.DefaultRealm).</summary>
+        /// <summary>
+        /// The provisioned registrar; also the host the SIP core puts on bare numbers (UriUtils.DefaultRealm).
+        /// </summary>
         public static string RegistrarHost
         {
             get { return _registrarHost; }
@@ -67,7 +79,9 @@ namespace Infrastructure.Support
         public static bool HdVideoEnabled;
         public static bool TestCallEnabled;
         public static bool AreCorporateContacts;
-        /// <summary>How many favourites may be kept; -1 = no limit.</summary>
+        /// <summary>
+        /// How many favourites may be kept; -1 = no limit.
+        /// </summary>
         public static int FavoritesLimit = -1;
 
         // Corporate directory (LDAP) settings

@@ -17,7 +17,9 @@ namespace Infrastructure.Support
     {
         public const string ImageFolderUri = "pack://application:,,,/Infrastructure;component/embedded/Images/Emoticons/";
 
-        /// <summary>Code → image file name. Longer codes are matched first.</summary>
+        /// <summary>
+        /// Code → image file name. Longer codes are matched first.
+        /// </summary>
         public static readonly IReadOnlyList<KeyValuePair<string, string>> Emoticons = new List<KeyValuePair<string, string>>
         {
             new KeyValuePair<string, string>(":'(", "cry.png"),
@@ -92,7 +94,9 @@ namespace Infrastructure.Support
             return pieces;
         }
 
-        /// <summary>A paragraph of the text with each emoticon code shown as its image and line breaks kept.</summary>
+        /// <summary>
+        /// A paragraph of the text with each emoticon code shown as its image and line breaks kept.
+        /// </summary>
         public static Paragraph GetRichTextBoxFromString(string text)
         {
             var paragraph = new Paragraph();

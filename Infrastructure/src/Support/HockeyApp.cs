@@ -20,7 +20,9 @@ namespace Infrastructure.Support
 
         private static readonly ILog Log = LogManager.GetLogger(typeof(HockeyApp));
 
-        /// <summary>True while the registration in progress is the first of this sign-in; sent with each event.</summary>
+        /// <summary>
+        /// True while the registration in progress is the first of this sign-in; sent with each event.
+        /// </summary>
         public static bool IsInitial { private get; set; }
 
         public static void SendEvent(string name, Dictionary<string, string> data)
@@ -35,7 +37,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>"event screen {screen_name=ScreenChat, initial=False}".</summary>
+        /// <summary>
+        /// "event screen {screen_name=ScreenChat, initial=False}".
+        /// </summary>
         public static string FormatEvent(string name, Dictionary<string, string> data, bool initial)
         {
             var parts = (data ?? new Dictionary<string, string>()).Select(kv => kv.Key + "=" + kv.Value).ToList();
@@ -43,13 +47,19 @@ namespace Infrastructure.Support
             return "event " + name + " {" + string.Join(", ", parts) + "}";
         }
 
-        /// <summary>Writes the exception, with program and system versions, to crash_yyyyMMdd_HHmmss.log in the data folder and to the log.</summary>
+        /// <summary>
+        /// Writes the exception, with program and system versions, to crash_yyyyMMdd_HHmmss.log in the data folder and to the log.
+        /// </summary>
         public static void CreateCrashLog(Exception ex)
         {
             string text = string.Format("Crash at {0:u}\r\nVersion: {1}\r\nOS: {2}\r\nCLR: {3}\r\n\r\n{4}\r\n",
                 DateTime.UtcNow, (Assembly.GetEntryAssembly() ?? typeof(HockeyApp).Assembly).GetName().Version,
                 Environment.OSVersion, Environment.Version, ex);
-            try { Log.Fatal(text); } catch (Exception) { }
+            try
+            {
+                Log.Fatal(text);
+            }
+            catch (Exception) { }
             try
             {
                 string folder = DataFolder();

@@ -29,7 +29,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>Connects and binds (anonymously when no user is provisioned); true on success.</summary>
+        /// <summary>
+        /// Connects and binds (anonymously when no user is provisioned); true on success.
+        /// </summary>
         public bool ConnectLdap()
         {
             CloseConnection();
@@ -75,14 +77,18 @@ namespace Infrastructure.Support
 
         public bool IsConnected() => _connected && _connection != null;
 
-        /// <summary>The person with this number (or URI, or exact display name); null when not found.</summary>
+        /// <summary>
+        /// The person with this number (or URI, or exact display name); null when not found.
+        /// </summary>
         public Contact GetContact(string numberOrName)
         {
             string filter = LdapFilters.ExactFilter(numberOrName);
             return filter == null ? null : Search(filter, 1).FirstOrDefault();
         }
 
-        /// <summary>Up to Constants.MaxHits people matching the search text.</summary>
+        /// <summary>
+        /// Up to Constants.MaxHits people matching the search text.
+        /// </summary>
         public MyObservableCollection<Contact> GetContactsList(string search)
         {
             var result = new MyObservableCollection<Contact>();
@@ -96,7 +102,10 @@ namespace Infrastructure.Support
         public void CloseConnection()
         {
             _connected = false;
-            try { _connection?.Dispose(); }
+            try
+            {
+                _connection?.Dispose();
+            }
             catch (Exception) { }
             _connection = null;
         }

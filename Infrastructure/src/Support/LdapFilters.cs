@@ -12,7 +12,9 @@ namespace Infrastructure.Support
     /// </summary>
     public static class LdapFilters
     {
-        /// <summary>"ldaps://dir.example:1636", "dir.example:389" or "dir.example" → host, port and SSL (ldaps:// or useSsl; 636 by default with SSL, else 389).</summary>
+        /// <summary>
+        /// "ldaps://dir.example:1636", "dir.example:389" or "dir.example" → host, port and SSL (ldaps:// or useSsl; 636 by default with SSL, else 389).
+        /// </summary>
         public static (string Host, int Port, bool Ssl) ParseServer(string server, bool useSsl)
         {
             string s = (server ?? string.Empty).Trim();
@@ -42,7 +44,9 @@ namespace Infrastructure.Support
             return (s, port, ssl);
         }
 
-        /// <summary>Escapes a value for an LDAP filter (RFC 4515): \ * ( ) and NUL.</summary>
+        /// <summary>
+        /// Escapes a value for an LDAP filter (RFC 4515): \ * ( ) and NUL.
+        /// </summary>
         public static string Escape(string value)
         {
             var sb = new StringBuilder();
@@ -61,7 +65,9 @@ namespace Infrastructure.Support
             return sb.ToString();
         }
 
-        /// <summary>The number in "sip:1234@host;user=phone" or "tel:1234" ("1234"); other text unchanged (trimmed).</summary>
+        /// <summary>
+        /// The number in "sip:1234@host;user=phone" or "tel:1234" ("1234"); other text unchanged (trimmed).
+        /// </summary>
         public static string NumberOf(string numberOrUri)
         {
             string s = (numberOrUri ?? string.Empty).Trim();
@@ -89,7 +95,9 @@ namespace Infrastructure.Support
             return list.Count == 0 ? null : list.Count == 1 ? list[0] : "(|" + string.Concat(list) + ")";
         }
 
-        /// <summary>One person by number (work, short work, mobile, short mobile) or exact display name; null when nothing can be searched.</summary>
+        /// <summary>
+        /// One person by number (work, short work, mobile, short mobile) or exact display name; null when nothing can be searched.
+        /// </summary>
         public static string ExactFilter(string numberOrName)
         {
             string value = NumberOf(numberOrName);
@@ -106,7 +114,9 @@ namespace Infrastructure.Support
             return Or(terms);
         }
 
-        /// <summary>People whose names, mail or numbers contain the text; everyone with a display name (or any entry) for empty text.</summary>
+        /// <summary>
+        /// People whose names, mail or numbers contain the text; everyone with a display name (or any entry) for empty text.
+        /// </summary>
         public static string SearchFilter(string text)
         {
             string t = (text ?? string.Empty).Trim();
@@ -126,7 +136,9 @@ namespace Infrastructure.Support
                 Constants.Mail, Constants.Title, Constants.Avatar, Constants.UniqueId, Constants.PresenceId
             }.Where(a => !string.IsNullOrEmpty(a)).Distinct().ToArray();
 
-        /// <summary>A corporate contact from an entry: <paramref name="text"/> gives an attribute's text (or null), <paramref name="binary"/> its bytes.</summary>
+        /// <summary>
+        /// A corporate contact from an entry: <paramref name="text"/> gives an attribute's text (or null), <paramref name="binary"/> its bytes.
+        /// </summary>
         public static Contact ToContact(Func<string, string> text, Func<string, byte[]> binary)
         {
             string Get(string attribute) => string.IsNullOrEmpty(attribute) ? string.Empty : (text(attribute) ?? string.Empty);
@@ -160,7 +172,9 @@ namespace Infrastructure.Support
             return contact;
         }
 
-        /// <summary>"sip:number@RegistrarHost", or "" for no number.</summary>
+        /// <summary>
+        /// "sip:number@RegistrarHost", or "" for no number.
+        /// </summary>
         public static string SipUri(string number)
         {
             string n = (number ?? string.Empty).Trim().Replace(" ", string.Empty);

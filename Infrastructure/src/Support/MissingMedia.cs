@@ -4,7 +4,9 @@ namespace Infrastructure.Support
 {
     public static class MissingMedia
     {
-        /// <summary>True when the camera library lists a video input device.</summary>
+        /// <summary>
+        /// True when the camera library lists a video input device.
+        /// </summary>
         public static bool IsThereCamera()
         {
             var cameras = new CameraChoice();

@@ -21,11 +21,19 @@ namespace Infrastructure.Support
         public static bool IsRestart(IEnumerable<string> args)
             => args != null && args.Any(a => string.Equals(a?.Trim(), RestartArgument, StringComparison.OrdinalIgnoreCase));
 
-        /// <summary>Asks Windows to restart the client with RestartArgument; false where that is not possible.</summary>
+        /// <summary>
+        /// Asks Windows to restart the client with RestartArgument; false where that is not possible.
+        /// </summary>
         public static bool Register()
         {
-            try { return RegisterApplicationRestart(RestartArgument, 0) == 0; }
-            catch (Exception) { return false; }
+            try
+            {
+                return RegisterApplicationRestart(RestartArgument, 0) == 0;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }

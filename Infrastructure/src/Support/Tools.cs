@@ -21,10 +21,14 @@ namespace Infrastructure.Support
         private const int SW_RESTORE = 9;
         private const int SW_SHOW = 5;
 
-        /// <summary>True for an absolute http, https or ftp address such as "https://example.org/a".</summary>
+        /// <summary>
+        /// True for an absolute http, https or ftp address such as "https://example.org/a".
+        /// </summary>
         public static bool IsHyperlink(string text) => !string.IsNullOrEmpty(text) && HyperlinkRegex.IsMatch(text.Trim());
 
-        /// <summary>True for a plain address "name@domain.tld" (no display name).</summary>
+        /// <summary>
+        /// True for a plain address "name@domain.tld" (no display name).
+        /// </summary>
         public static bool IsValidEmail(string text)
         {
             if (string.IsNullOrWhiteSpace(text))
@@ -42,7 +46,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>True when a favourites limit is set (Constants.FavoritesLimit ≥ 0) and the favourite contacts reach it.</summary>
+        /// <summary>
+        /// True when a favourites limit is set (Constants.FavoritesLimit ≥ 0) and the favourite contacts reach it.
+        /// </summary>
         public static bool IsFavouritesLimitReached()
         {
             IContactService contacts = Win32ServiceManager.SharedManager.ContactService;
@@ -60,7 +66,9 @@ namespace Infrastructure.Support
 
         public static bool IsFavouritesLimitReached(int favourites, int limit) => limit >= 0 && favourites >= limit;
 
-        /// <summary>Adds or removes the client in the user's Windows start-up list (HKCU Run).</summary>
+        /// <summary>
+        /// Adds or removes the client in the user's Windows start-up list (HKCU Run).
+        /// </summary>
         public static void EnableAutoStart(bool enable)
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RunKey))
@@ -95,7 +103,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>Restores and brings to the front the main window of the other running instance of this program.</summary>
+        /// <summary>
+        /// Restores and brings to the front the main window of the other running instance of this program.
+        /// </summary>
         public static void BringExistingApplicationInstanceUp()
         {
             Process current = Process.GetCurrentProcess();

@@ -18,7 +18,9 @@ namespace Infrastructure.Support
 
         public static bool IsNullOrWhiteSpace(string text) => string.IsNullOrWhiteSpace(text);
 
-        /// <summary>True on Windows 7 (NT 6.1) or newer; false on other systems (no Core Audio there).</summary>
+        /// <summary>
+        /// True on Windows 7 (NT 6.1) or newer; false on other systems (no Core Audio there).
+        /// </summary>
         public static bool IsWindows7OrNewer()
         {
             OperatingSystem os = Environment.OSVersion;
@@ -69,7 +71,9 @@ namespace Infrastructure.Support
             }
         }
 
-        /// <summary>MAC address of the first working non-loopback interface, as "AA:BB:CC:DD:EE:FF"; "" if none.</summary>
+        /// <summary>
+        /// MAC address of the first working non-loopback interface, as "AA:BB:CC:DD:EE:FF"; "" if none.
+        /// </summary>
         public static string GetSystemMacAddress()
         {
             try

@@ -16,7 +16,9 @@ namespace Infrastructure.Support
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(WPClient));
 
-        /// <summary>POSTs with Basic authentication; the answer is the token as plain text or as JSON {"token": "..."}. Null on any failure.</summary>
+        /// <summary>
+        /// POSTs with Basic authentication; the answer is the token as plain text or as JSON {"token": "..."}. Null on any failure.
+        /// </summary>
         public static string ObtainWPToken(string user, string password)
         {
             if (string.IsNullOrEmpty(Constants.WPAuthUrl))

@@ -24,7 +24,9 @@ namespace Infrastructure.Views
         public const string ItemTemplateKey = "ContactSelectionItemTemplate";
         private static WindowContactSelection _current;
 
-        /// <summary>Whether several numbers may be picked (else the first pick closes the window).</summary>
+        /// <summary>
+        /// Whether several numbers may be picked (else the first pick closes the window).
+        /// </summary>
         public static bool _multiple { get; private set; }
         public static bool _work { get; private set; }
         public static bool _mobile { get; private set; }
@@ -94,7 +96,9 @@ namespace Infrastructure.Views
             ShowDialog();
         }
 
-        /// <summary>Adds a picked number to the open window's list (once).</summary>
+        /// <summary>
+        /// Adds a picked number to the open window's list (once).
+        /// </summary>
         public static void ContactListAdd(string number)
         {
             if (_current == null || string.IsNullOrWhiteSpace(number) || _current.ContactList.Contains(number))
@@ -106,7 +110,9 @@ namespace Infrastructure.Views
 
         public static void CloseWindow() => _current?.Close();
 
-        /// <summary>The first number the selection allows: work, short work (when work is allowed), mobile, short mobile (when mobile is); null for none.</summary>
+        /// <summary>
+        /// The first number the selection allows: work, short work (when work is allowed), mobile, short mobile (when mobile is); null for none.
+        /// </summary>
         public static string PickNumber(Contact contact, bool work, bool mobile)
         {
             if (contact == null)

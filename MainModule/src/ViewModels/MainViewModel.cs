@@ -48,7 +48,9 @@ namespace MainModule.ViewModels
         public DelegateCommand<string> MenuCommand { get; }
         public DelegateCommand MasterOpenCloseCommand { get; }
 
-        /// <summary>The marked menu entry, 1 to 5 (0: none).</summary>
+        /// <summary>
+        /// The marked menu entry, 1 to 5 (0: none).
+        /// </summary>
         public int SelectedMenu
         {
             get { return _selectedMenu; }

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 
 namespace BogheCore.Events
 {
-    /// <summary>History changes. RESET (0): the lists were reloaded or cleared.</summary>
+    /// <summary>
+    /// History changes. RESET (0): the lists were reloaded or cleared.
+    /// </summary>
     public enum HistoryEventTypes
     {
         RESET = 0,
@@ -25,11 +27,15 @@ namespace BogheCore.Events
         }
 
         public HistoryEventTypes Type { get; }
-        /// <summary>The event added, changed or removed (null for a reset or clear).</summary>
+        /// <summary>
+        /// The event added, changed or removed (null for a reset or clear).
+        /// </summary>
         public object Item { get; }
     }
 
-    /// <summary>Personal contacts raise Created/Modified/Deleted; corporate ones CONTACT_ADDED/_UPDATED/_DELETED.</summary>
+    /// <summary>
+    /// Personal contacts raise Created/Modified/Deleted; corporate ones CONTACT_ADDED/_UPDATED/_DELETED.
+    /// </summary>
     public enum ContactEventTypes
     {
         Created,
@@ -56,7 +62,9 @@ namespace BogheCore.Events
         }
     }
 
-    /// <summary>Contact change; extra "contact" (or "group") holds the item.</summary>
+    /// <summary>
+    /// Contact change; extra "contact" (or "group") holds the item.
+    /// </summary>
     public class ContactEventArgs : ExtrasEventArgs
     {
         public ContactEventArgs(ContactEventTypes type) => Type = type;
@@ -64,12 +72,16 @@ namespace BogheCore.Events
         public ContactEventTypes Type { get; }
     }
 
-    /// <summary>An item of a MyObservableCollection changed in place.</summary>
+    /// <summary>
+    /// An item of a MyObservableCollection changed in place.
+    /// </summary>
     public class StringEventArgs : EventArgs
     {
     }
 
-    /// <summary>A configuration value was written: folder (or "ACCOUNT"+n section), entry, and the value as set.</summary>
+    /// <summary>
+    /// A configuration value was written: folder (or "ACCOUNT"+n section), entry, and the value as set.
+    /// </summary>
     public class ConfigurationEventArgs : EventArgs
     {
         public ConfigurationEventArgs(string folder, string entry, object value)
@@ -87,7 +99,9 @@ namespace BogheCore.Events
 
 namespace BogheCore.Events.Contact
 {
-    /// <summary>Progress of a contact synchronisation with a mail server.</summary>
+    /// <summary>
+    /// Progress of a contact synchronisation with a mail server.
+    /// </summary>
     public class ContactSyncEventArgs : EventArgs
     {
         public ContactSyncEventArgs(int processedContacts, int allContacts, bool finished)

@@ -14,11 +14,15 @@ namespace BogheCore.Model
                 NETWORK = "NETWORK", GENERAL_SETTINGS = "GENERAL_SETTINGS",
                 SIP_MEDIA_SERVICE = "SIP_MEDIA_SERVICE", TSM_SERVICE = "TSM_SERVICE", VPN = "VPN",
                 VPN_MEDIA_SERVICE = "VPN_MEDIA_SERVICE", Sounds = "Sounds", C2DSounds = "C2DSounds";
-            /// <summary>Spelling variant of GENERAL: the same folder.</summary>
+            /// <summary>
+            /// Spelling variant of GENERAL: the same folder.
+            /// </summary>
             public const string General = GENERAL;
         }
 
-        /// <summary>Entry names; each is stored under its own name.</summary>
+        /// <summary>
+        /// Entry names; each is stored under its own name.
+        /// </summary>
         public static class ConfEntry
         {
             public const string
@@ -88,16 +92,24 @@ namespace BogheCore.Model
         public const bool DEFAULT_NOTIFY_KEY_DOWN = false;
         public const bool DEFAULT_C2D_ENABLE = false;
 
-        /// <summary>Accounts are numbered from 1.</summary>
+        /// <summary>
+        /// Accounts are numbered from 1.
+        /// </summary>
         public const int DEFAULT_SELECTED_ACCOUNT = 1;
-        /// <summary>Minutes of idle input before the user counts as away.</summary>
+        /// <summary>
+        /// Minutes of idle input before the user counts as away.
+        /// </summary>
         public const int DEFAULT_AWAY_TIMEOUT_DELAY = 5;
         public const int DEFAULT_APPLICATION_VOLUME = 100;
-        /// <summary>Seconds a new-message popup stays open.</summary>
+        /// <summary>
+        /// Seconds a new-message popup stays open.
+        /// </summary>
         public const int DEFAULT_NEW_MESSAGE_POPUP_TIMEOUT = 10;
         public const int DEFAULT_CALL_FORWARD_NO_REPLY_DELAY = 1;
 
-        /// <summary>Display names of the sounds (resource key without its prefix, "_" shown as " ").</summary>
+        /// <summary>
+        /// Display names of the sounds (resource key without its prefix, "_" shown as " ").
+        /// </summary>
         public const string DEFAULT_RINGTONE = "Classic Ring";
         public const string DEFAULT_NOTIFICATION_TONE = "Classic Notification";
 

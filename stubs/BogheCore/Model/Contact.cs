@@ -11,7 +11,9 @@ using BogheCore.Utils;
 
 namespace BogheCore.Model
 {
-    /// <summary>A personal contact, or a corporate (directory) contact when IsCorporate is set.</summary>
+    /// <summary>
+    /// A personal contact, or a corporate (directory) contact when IsCorporate is set.
+    /// </summary>
     public class Contact
     {
         private string _contactType;
@@ -25,10 +27,14 @@ namespace BogheCore.Model
         public string Title { get; set; } = string.Empty;
         public string Department { get; set; } = string.Empty;
         public string Company { get; set; } = string.Empty;
-        /// <summary>Picture as base64 text.</summary>
+        /// <summary>
+        /// Picture as base64 text.
+        /// </summary>
         public string Avatar { get; set; } = string.Empty;
 
-        /// <summary>"Corporate" for directory contacts, "Personal" otherwise, unless set.</summary>
+        /// <summary>
+        /// "Corporate" for directory contacts, "Personal" otherwise, unless set.
+        /// </summary>
         public string ContactType
         {
             get => _contactType ?? (IsCorporate ? "Corporate" : "Personal");
@@ -38,9 +44,13 @@ namespace BogheCore.Model
         public bool IsCorporate { get; set; }
         public bool IsFavourite { get; set; }
         public bool Rcs { get; set; }
-        /// <summary>Index of the contact's group (0 = default group).</summary>
+        /// <summary>
+        /// Index of the contact's group (0 = default group).
+        /// </summary>
         public int GroupIndex { get; set; }
-        /// <summary>Group the list sorts it under: GroupIndex, or -1 for favourites.</summary>
+        /// <summary>
+        /// Group the list sorts it under: GroupIndex, or -1 for favourites.
+        /// </summary>
         public int GroupSortingIndex { get; set; }
 
         public string Work1Phone { get; set; } = string.Empty;
@@ -65,7 +75,9 @@ namespace BogheCore.Model
         public string UriStringAdditional4 { get; set; } = string.Empty;
         public string UriStringAdditional5 { get; set; } = string.Empty;
 
-        /// <summary>Last known presence (not stored).</summary>
+        /// <summary>
+        /// Last known presence (not stored).
+        /// </summary>
         [XmlIgnore] public PresenceStatus PresenceStatus { get; set; } = PresenceStatus.Offline;
         [XmlIgnore] public string FreeText { get; set; } = string.Empty;
         [XmlIgnore] public DateTime Timestamp { get; set; }
@@ -80,7 +92,9 @@ namespace BogheCore.Model
                     UriStringAdditional1, UriStringAdditional2, UriStringAdditional3, UriStringAdditional4, UriStringAdditional5 }
             .Where(u => !string.IsNullOrEmpty(u));
 
-        /// <summary>True when one of the contact's numbers or URIs names the same party as the number or URI given.</summary>
+        /// <summary>
+        /// True when one of the contact's numbers or URIs names the same party as the number or URI given.
+        /// </summary>
         public bool HasNumber(string numberOrUri)
         {
             var wanted = UriUtils.NormalizeNumber(UriUtils.GetNumberFromUri(numberOrUri));
@@ -110,7 +124,9 @@ namespace BogheCore.Model
         public override string ToString() => DisplayName;
     }
 
-    /// <summary>A phone a call can be controlled on (remote call control).</summary>
+    /// <summary>
+    /// A phone a call can be controlled on (remote call control).
+    /// </summary>
     public class Terminal
     {
         public Terminal() { }
@@ -127,7 +143,9 @@ namespace BogheCore.Model
         public string Dn { get; set; }
     }
 
-    /// <summary>Codes the phone system takes for call pick-up and transfer.</summary>
+    /// <summary>
+    /// Codes the phone system takes for call pick-up and transfer.
+    /// </summary>
     public class UICC_Code
     {
         public UICC_Code() { }
@@ -147,10 +165,14 @@ namespace BogheCore.Model
         Outgoing,
     }
 
-    /// <summary>An observable collection that can swap its whole content with one reset notification.</summary>
+    /// <summary>
+    /// An observable collection that can swap its whole content with one reset notification.
+    /// </summary>
     public class MyObservableCollection<T> : ObservableCollection<T>
     {
-        /// <summary>Raised when an item's data changed in place (see RaiseItemPropChanged).</summary>
+        /// <summary>
+        /// Raised when an item's data changed in place (see RaiseItemPropChanged).
+        /// </summary>
         public event EventHandler<StringEventArgs> onItemPropChanged;
 
         public void ReplaceRange(IEnumerable<T> items)

@@ -8,7 +8,9 @@ using BogheCore.Utils;
 
 namespace BogheCore.Model
 {
-    /// <summary>One history record; calls and message threads derive from it.</summary>
+    /// <summary>
+    /// One history record; calls and message threads derive from it.
+    /// </summary>
     [XmlInclude(typeof(HistoryAVCallEvent)), XmlInclude(typeof(HistoryMessageThread)),
      XmlInclude(typeof(HistoryShortMessageEvent)), XmlInclude(typeof(HistoryFileTransferEvent))]
     public class HistoryEvent
@@ -54,11 +56,15 @@ namespace BogheCore.Model
         [XmlElement("MediaType")] public int MediaTypeValue { get => (int)MediaType; set => MediaType = (MediaType)value; }
 
         public DateTime Date { get; set; } = DateTime.Now;
-        /// <summary>Name of the other party, URL-encoded.</summary>
+        /// <summary>
+        /// Name of the other party, URL-encoded.
+        /// </summary>
         public string DisplayName { get; set; } = string.Empty;
         public string RemoteParty { get; set; } = string.Empty;
 
-        /// <summary>Number of the other party: the user part of RemoteParty unless set.</summary>
+        /// <summary>
+        /// Number of the other party: the user part of RemoteParty unless set.
+        /// </summary>
         public string Number
         {
             get => _number ?? UriUtils.GetNumberFromUri(RemoteParty);
@@ -66,7 +72,9 @@ namespace BogheCore.Model
         }
 
         public int ThreadId { get; set; }
-        /// <summary>Name of the message thread, URL-encoded.</summary>
+        /// <summary>
+        /// Name of the message thread, URL-encoded.
+        /// </summary>
         public string ThreadName { get; set; } = string.Empty;
         public string ThreadNumbers { get; set; } = string.Empty;
         public bool IsGroup { get; set; }
@@ -86,16 +94,22 @@ namespace BogheCore.Model
 
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
-        /// <summary>True for a call placed on another phone by remote call control.</summary>
+        /// <summary>
+        /// True for a call placed on another phone by remote call control.
+        /// </summary>
         public bool isRemote { get; set; }
         public string Avatar { get; set; } = string.Empty;
 
-        /// <summary>Personal contact of the other party, found when the event is added or loaded.</summary>
+        /// <summary>
+        /// Personal contact of the other party, found when the event is added or loaded.
+        /// </summary>
         [XmlIgnore] public Contact Contact { get; set; }
         [XmlIgnore] public Contact CorporateContact { get; set; }
         [XmlIgnore] public bool IsResolved { get; set; }
 
-        /// <summary>Looks the other party up among the contacts and fills name (encoded) and avatar from them when empty.</summary>
+        /// <summary>
+        /// Looks the other party up among the contacts and fills name (encoded) and avatar from them when empty.
+        /// </summary>
         public void Resolve(IContactService contacts)
         {
             if (contacts == null || string.IsNullOrEmpty(Number))
@@ -121,7 +135,9 @@ namespace BogheCore.Model
         }
     }
 
-    /// <summary>A conversation: its messages, newest first, in AllEvents.</summary>
+    /// <summary>
+    /// A conversation: its messages, newest first, in AllEvents.
+    /// </summary>
     public class HistoryMessageThread : HistoryEvent
     {
         public HistoryMessageThread() { }
@@ -135,13 +151,17 @@ namespace BogheCore.Model
         }
 
         public List<HistoryEvent> AllEvents { get; set; } = new List<HistoryEvent>();
-        /// <summary>URIs of the participants, joined by StringUtils.GetStringFromList.</summary>
+        /// <summary>
+        /// URIs of the participants, joined by StringUtils.GetStringFromList.
+        /// </summary>
         public string ThreadUris { get; set; } = string.Empty;
         public string Avatar { get; set; } = string.Empty;
         [XmlIgnore] public Contact CorporateContact { get; set; }
     }
 
-    /// <summary>A text message (SMS, pager message or chat).</summary>
+    /// <summary>
+    /// A text message (SMS, pager message or chat).
+    /// </summary>
     public class HistoryShortMessageEvent : HistoryEvent
     {
         public HistoryShortMessageEvent() { }
@@ -155,7 +175,9 @@ namespace BogheCore.Model
         public string Content { get; set; } = string.Empty;
     }
 
-    /// <summary>A file sent or received over MSRP.</summary>
+    /// <summary>
+    /// A file sent or received over MSRP.
+    /// </summary>
     public class HistoryFileTransferEvent : HistoryEvent
     {
         public HistoryFileTransferEvent() { }

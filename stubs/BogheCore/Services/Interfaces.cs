@@ -12,7 +12,9 @@ using org.doubango.tinyWRAP;
 
 namespace BogheCore.Services
 {
-    /// <summary>What one SIP account may do, as provisioned, and the state of its phone-system services.</summary>
+    /// <summary>
+    /// What one SIP account may do, as provisioned, and the state of its phone-system services.
+    /// </summary>
     public interface IAccount
     {
         bool PresenceEnabled { get; set; }
@@ -22,7 +24,9 @@ namespace BogheCore.Services
         bool PbxEnabled { get; set; }
         bool FileTransferEnabled { get; set; }
         bool ScreenShareEnabled { get; set; }
-        /// <summary>Largest file to send, in MB.</summary>
+        /// <summary>
+        /// Largest file to send, in MB.
+        /// </summary>
         int FileTransferMaxSize { get; set; }
         bool IsPbxUnconditionalEnabled { get; set; }
         bool IsPbxBusyEnabled { get; set; }
@@ -41,16 +45,22 @@ namespace BogheCore.Services
     {
         T Get<T>(string folder, string entry, T defaultValue);
         bool Set<T>(string folder, string entry, T value);
-        /// <summary>Path of a file in the data folder; "" gives the folder itself (ending in a separator).</summary>
+        /// <summary>
+        /// Path of a file in the data folder; "" gives the folder itself (ending in a separator).
+        /// </summary>
         string GetFullPath(string fileName);
         event EventHandler<ConfigurationEventArgs> onConfigurationEvent;
     }
 
     public interface IContactService
     {
-        /// <summary>Personal contacts.</summary>
+        /// <summary>
+        /// Personal contacts.
+        /// </summary>
         MyObservableCollection<Contact> Contacts { get; }
-        /// <summary>Corporate contacts kept as favourites.</summary>
+        /// <summary>
+        /// Corporate contacts kept as favourites.
+        /// </summary>
         List<Contact> CorporateContacts { get; }
         IList<Group> Groups { get; }
 
@@ -58,10 +68,14 @@ namespace BogheCore.Services
         Contact CorporateContactFind(string numberOrUri);
         Contact CorporateContactFindUris(string uri);
         Contact ContactFindFromFullName(string displayName);
-        /// <summary>Adds to the corporate list when IsCorporate is set, else to the personal one.</summary>
+        /// <summary>
+        /// Adds to the corporate list when IsCorporate is set, else to the personal one.
+        /// </summary>
         bool ContactAdd(Contact contact);
         bool ContactUpdate(Contact contact);
-        /// <summary>Replaces CorporateContacts[index].</summary>
+        /// <summary>
+        /// Replaces CorporateContacts[index].
+        /// </summary>
         bool ContactUpdate(Contact contact, int index);
         bool ContactDelete(Contact contact);
 
@@ -73,7 +87,9 @@ namespace BogheCore.Services
 
         void GetExchangeContacts(string user, string mail, string password);
         void SyncExchangeContacts(string user, string mail, string password);
-        /// <summary>Called once SIP services exist (after login).</summary>
+        /// <summary>
+        /// Called once SIP services exist (after login).
+        /// </summary>
         void StartWithSip();
 
         event EventHandler<ContactEventArgs> onContactEvent;
@@ -83,9 +99,13 @@ namespace BogheCore.Services
 
     public interface IHistoryService
     {
-        /// <summary>Every record (calls and message threads), newest first.</summary>
+        /// <summary>
+        /// Every record (calls and message threads), newest first.
+        /// </summary>
         List<HistoryEvent> Events { get; }
-        /// <summary>Threads of pager messages and file transfers.</summary>
+        /// <summary>
+        /// Threads of pager messages and file transfers.
+        /// </summary>
         List<HistoryEvent> EventsIm { get; }
         List<HistoryEvent> EventsSms { get; }
         List<HistoryEvent> EventsChat { get; }
@@ -97,7 +117,9 @@ namespace BogheCore.Services
         /// Raises ADDED (or UPDATED for a message into an existing thread), then HistoryCompleteAdded.
         /// </summary>
         void AddEvent(HistoryEvent historyEvent);
-        /// <summary>Saves a record changed in place; raises no event (item views call it when shown).</summary>
+        /// <summary>
+        /// Saves a record changed in place; raises no event (item views call it when shown).
+        /// </summary>
         void UpdateEvent(HistoryEvent historyEvent);
         void DeleteEvent(HistoryEvent historyEvent);
         void ClearCalls();
@@ -108,7 +130,9 @@ namespace BogheCore.Services
         event EventHandler<HistoryEventArgs> onHistoryEvent;
     }
 
-    /// <summary>One SIP account's connection to the phone system.</summary>
+    /// <summary>
+    /// One SIP account's connection to the phone system.
+    /// </summary>
     public interface ISipService
     {
         bool IsActive { get; }
@@ -144,7 +168,9 @@ namespace BogheCore.Services
         event EventHandler<MessagingEventArgs> onMessagingEvent;
         event EventHandler<DoNotDisturbEvent> onDoNotDisturbEvent;
         event EventHandler<ForwardingEvent> onForwardingEvent;
-        /// <summary>A presence notified to a subscription of this account.</summary>
+        /// <summary>
+        /// A presence notified to a subscription of this account.
+        /// </summary>
         event EventHandler<PresenceEventArgs> onPresenceEvent;
     }
 

@@ -13,7 +13,9 @@ using org.doubango.tinyWRAP;
 
 namespace BogheCore.Sip
 {
-    /// <summary>The SIP stack of one account (owned by its SipService).</summary>
+    /// <summary>
+    /// The SIP stack of one account (owned by its SipService).
+    /// </summary>
     public class MySipStack
     {
         public enum STACK_STATE { NONE, STARTING, STARTED, STOPPING, STOPPED }
@@ -27,7 +29,9 @@ namespace BogheCore.Sip
 
     public enum InviteState { Incoming, InProgress, InCall, Terminated }
 
-    /// <summary>A session set up by INVITE (calls and MSRP sessions).</summary>
+    /// <summary>
+    /// A session set up by INVITE (calls and MSRP sessions).
+    /// </summary>
     public abstract class MyInviteSession
     {
         private static long _lastId;
@@ -77,11 +81,15 @@ namespace BogheCore.Sip
         }
 
         public MediaSessionMgr MediaSessionMgr { get; } = new MediaSessionMgr();
-        /// <summary>The history record, added to the history when the call ends.</summary>
+        /// <summary>
+        /// The history record, added to the history when the call ends.
+        /// </summary>
         public HistoryAVCallEvent AvHistoryEvent { get; }
         public bool IsLocalHold { get; private set; }
         public bool IsMuted { get; private set; }
-        /// <summary>DTMF digits sent in the media ("*" and "#" for 10 and 11), and those sent by SIP INFO.</summary>
+        /// <summary>
+        /// DTMF digits sent in the media ("*" and "#" for 10 and 11), and those sent by SIP INFO.
+        /// </summary>
         public string DtmfSent => _dtmf.ToString();
         public string DtmfInfoSent => _dtmfInfo.ToString();
 
@@ -113,7 +121,9 @@ namespace BogheCore.Sip
             return session;
         }
 
-        /// <summary>A call coming in from remoteUri, placed by caller; ringing until accepted or hung up.</summary>
+        /// <summary>
+        /// A call coming in from remoteUri, placed by caller; ringing until accepted or hung up.
+        /// </summary>
         private static void CreateIncomingSession(MySipStack stack, string remoteUri, MediaType mediaType, MyAVSession caller)
         {
             var session = new MyAVSession(stack, remoteUri, mediaType, HistoryEvent.StatusType.Incoming) { State = InviteState.Incoming, _peer = caller };
@@ -122,7 +132,9 @@ namespace BogheCore.Sip
             session.RaiseInvite(InviteEventTypes.Incoming);
         }
 
-        /// <summary>Answers a ringing call; when withVideo is false the call is audio only at both ends.</summary>
+        /// <summary>
+        /// Answers a ringing call; when withVideo is false the call is audio only at both ends.
+        /// </summary>
         public bool AcceptCall(bool withVideo)
         {
             if (State != InviteState.Incoming)
@@ -142,12 +154,16 @@ namespace BogheCore.Sip
             return true;
         }
 
-        /// <summary>Ends the call at both ends and adds it to the history (an incoming call never accepted is recorded as rejected, at the far end as missed).</summary>
+        /// <summary>
+        /// Ends the call at both ends and adds it to the history (an incoming call never accepted is recorded as rejected, at the far end as missed).
+        /// </summary>
         public bool HangUpCall() => End(HistoryEvent.StatusType.Rejected);
 
         public bool HoldCall() => SetHold(true);
 
-        /// <summary>Stops or resumes sending the microphone's sound in the call.</summary>
+        /// <summary>
+        /// Stops or resumes sending the microphone's sound in the call.
+        /// </summary>
         public bool SetMute(bool mute)
         {
             if (!IsConnected)
@@ -179,13 +195,19 @@ namespace BogheCore.Sip
 
         public bool ResumeCall() => SetHold(false);
 
-        /// <summary>Sends a DTMF digit in the media: 0-9, 10 = "*", 11 = "#".</summary>
+        /// <summary>
+        /// Sends a DTMF digit in the media: 0-9, 10 = "*", 11 = "#".
+        /// </summary>
         public bool SendDTMF(int digit) => AddDigit(_dtmf, digit);
 
-        /// <summary>Sends a DTMF digit by SIP INFO: 0-9, 10 = "*", 11 = "#".</summary>
+        /// <summary>
+        /// Sends a DTMF digit by SIP INFO: 0-9, 10 = "*", 11 = "#".
+        /// </summary>
         public bool SendDtmfInfo(int digit) => AddDigit(_dtmfInfo, digit);
 
-        /// <summary>Sends a phone-system code (call pick-up or transfer) in the call.</summary>
+        /// <summary>
+        /// Sends a phone-system code (call pick-up or transfer) in the call.
+        /// </summary>
         public bool SendUICC(string code) => IsConnected && !string.IsNullOrEmpty(code);
 
         private void Connect()
@@ -195,7 +217,9 @@ namespace BogheCore.Sip
             RaiseInvite(InviteEventTypes.Connected);
         }
 
-        /// <summary>Makes this end of the call, and its history row, audio only.</summary>
+        /// <summary>
+        /// Makes this end of the call, and its history row, audio only.
+        /// </summary>
         private void DropVideo()
         {
             MediaType &= ~MediaType.Video;
@@ -250,7 +274,9 @@ namespace BogheCore.Sip
         }
     }
 
-    /// <summary>The calls in progress and the one selected in the user interface.</summary>
+    /// <summary>
+    /// The calls in progress and the one selected in the user interface.
+    /// </summary>
     public static class MyAVSessionManager
     {
         private static readonly List<MyAVSession> Sessions = new List<MyAVSession>();
@@ -288,7 +314,9 @@ namespace BogheCore.Sip
             }
         }
 
-        /// <summary>Hangs up every call.</summary>
+        /// <summary>
+        /// Hangs up every call.
+        /// </summary>
         public static void hangupCall()
         {
             foreach (var session in getActiveSessions())
@@ -336,7 +364,9 @@ namespace BogheCore.Sip
         public static MyMsrpSession CreateOutgoingSession(MySipStack stack, MediaType mediaType, string remoteUri) =>
             new MyMsrpSession(stack, mediaType, remoteUri) { State = InviteState.InCall };
 
-        /// <summary>False when the session has ended or its account is not registered.</summary>
+        /// <summary>
+        /// False when the session has ended or its account is not registered.
+        /// </summary>
         public bool SendMessage(string text) => State != InviteState.Terminated && Stack.Service.IsRegistered && text != null;
 
         public bool SendFile(string filePath)
@@ -377,7 +407,9 @@ namespace BogheCore.Sip
         }
     }
 
-    /// <summary>A pager-mode message (SIP MESSAGE); success is reported through the service's messaging event.</summary>
+    /// <summary>
+    /// A pager-mode message (SIP MESSAGE); success is reported through the service's messaging event.
+    /// </summary>
     public class MyMessagingSession : IDisposable
     {
         private static long _lastId;

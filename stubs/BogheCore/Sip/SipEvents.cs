@@ -39,7 +39,9 @@ namespace BogheCore.Sip.Events
         Terminated,
     }
 
-    /// <summary>Call (INVITE) session event. Extras: "session" (MyInviteSession).</summary>
+    /// <summary>
+    /// Call (INVITE) session event. Extras: "session" (MyInviteSession).
+    /// </summary>
     public class InviteEventArgs : ExtrasEventArgs
     {
         public InviteEventArgs(long sessionId, InviteEventTypes type)
@@ -70,7 +72,9 @@ namespace BogheCore.Sip.Events
         }
 
         public RegistrationEventTypes Type { get; }
-        /// <summary>SIP status code of the outcome (200 when it worked).</summary>
+        /// <summary>
+        /// SIP status code of the outcome (200 when it worked).
+        /// </summary>
         public short Code { get; }
     }
 
@@ -81,7 +85,9 @@ namespace BogheCore.Sip.Events
         Failure,
     }
 
-    /// <summary>Pager message event. Extras: "from", "to", "content-type" (string), "data" (byte[]).</summary>
+    /// <summary>
+    /// Pager message event. Extras: "from", "to", "content-type" (string), "data" (byte[]).
+    /// </summary>
     public class MessagingEventArgs : ExtrasEventArgs
     {
         public MessagingEventArgs(MessagingEventTypes type) => Type = type;
@@ -89,7 +95,9 @@ namespace BogheCore.Sip.Events
         public MessagingEventTypes Type { get; }
     }
 
-    /// <summary>A presence notification (NOTIFY) for a subscribed address.</summary>
+    /// <summary>
+    /// A presence notification (NOTIFY) for a subscribed address.
+    /// </summary>
     public class PresenceEventArgs : EventArgs
     {
         public PresenceEventArgs(string uri, PresenceStatus status, string note)
@@ -99,7 +107,9 @@ namespace BogheCore.Sip.Events
             Note = note;
         }
 
-        /// <summary>The address as it was subscribed.</summary>
+        /// <summary>
+        /// The address as it was subscribed.
+        /// </summary>
         public string Uri { get; }
         public PresenceStatus Status { get; }
         public string Note { get; }

@@ -16,12 +16,16 @@ namespace BogheCore.Utils
     {
         private static readonly Regex SipUri = new Regex(@"^(sips?|tel):[^\s@]+(@[^\s@;>]+)?(;[^\s]*)?$", RegexOptions.IgnoreCase);
 
-        /// <summary>Host used to make a SIP URI from a bare number; when unset, the realm of the first started SIP service.</summary>
+        /// <summary>
+        /// Host used to make a SIP URI from a bare number; when unset, the realm of the first started SIP service.
+        /// </summary>
         public static string DefaultRealm { get; set; }
 
         public static ServiceManager ServiceManager => ServiceManager.SharedManager;
 
-        /// <summary>Case-insensitive pattern that finds the search text anywhere (an empty text matches everything).</summary>
+        /// <summary>
+        /// Case-insensitive pattern that finds the search text anywhere (an empty text matches everything).
+        /// </summary>
         public static Regex MakeRegexName(string text) =>
             new Regex(Regex.Escape((text ?? string.Empty).Trim()), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
@@ -56,7 +60,9 @@ namespace BogheCore.Utils
             return SipUri.IsMatch(text) ? text : string.Empty;
         }
 
-        /// <summary>User part of a URI ("\"Bob\" &lt;sip:12@host;x&gt;" → "12", "tel:+12" → "+12"); the text itself when it is no URI; "" for null.</summary>
+        /// <summary>
+        /// User part of a URI ("\"Bob\" &lt;sip:12@host;x&gt;" → "12", "tel:+12" → "+12"); the text itself when it is no URI; "" for null.
+        /// </summary>
         public static string GetNumberFromUri(string uri)
         {
             if (string.IsNullOrEmpty(uri))
@@ -78,7 +84,9 @@ namespace BogheCore.Utils
             return (end >= 0 ? text.Substring(0, end) : text).Trim();
         }
 
-        /// <summary>Name of the party: the display name of a matching contact, else its number.</summary>
+        /// <summary>
+        /// Name of the party: the display name of a matching contact, else its number.
+        /// </summary>
         public static string GetNameFromUri(string uri)
         {
             var contacts = ServiceManager?.ContactService;
@@ -86,7 +94,9 @@ namespace BogheCore.Utils
             return !string.IsNullOrEmpty(contact?.DisplayName) ? contact.DisplayName : GetNumberFromUri(uri);
         }
 
-        /// <summary>Phone number without spaces, dashes, dots or brackets ("+1 (23) 4-5" → "+12345").</summary>
+        /// <summary>
+        /// Phone number without spaces, dashes, dots or brackets ("+1 (23) 4-5" → "+12345").
+        /// </summary>
         public static string NormalizeNumber(string number) =>
             new string((number ?? string.Empty).Where(c => !char.IsWhiteSpace(c) && "-.()/".IndexOf(c) < 0).ToArray());
 
@@ -104,11 +114,15 @@ namespace BogheCore.Utils
     {
         public const string Separator = ",";
 
-        /// <summary>Items joined by ","; "" for null or empty.</summary>
+        /// <summary>
+        /// Items joined by ","; "" for null or empty.
+        /// </summary>
         public static string GetStringFromList(List<string> list) =>
             list == null ? string.Empty : string.Join(Separator, list.Where(s => s != null).Select(s => s.Trim()));
 
-        /// <summary>Reverse of GetStringFromList: items split at "," and trimmed, empty ones dropped.</summary>
+        /// <summary>
+        /// Reverse of GetStringFromList: items split at "," and trimmed, empty ones dropped.
+        /// </summary>
         public static List<string> GetListFromString(string text) =>
             (text ?? string.Empty).Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
@@ -116,11 +130,15 @@ namespace BogheCore.Utils
         public static List<string> GetNumbersFromUris(List<string> uris) =>
             (uris ?? new List<string>()).Select(UriUtils.GetNumberFromUri).ToList();
 
-        /// <summary>Media names joined by "," (e.g. "AudioVideo,Sms").</summary>
+        /// <summary>
+        /// Media names joined by "," (e.g. "AudioVideo,Sms").
+        /// </summary>
         public static string GetStringFromMediaTypeList(List<MediaType> list) =>
             GetStringFromList((list ?? new List<MediaType>()).Select(m => m.ToString()).ToList());
 
-        /// <summary>Reverse of GetStringFromMediaTypeList; unknown names are skipped.</summary>
+        /// <summary>
+        /// Reverse of GetStringFromMediaTypeList; unknown names are skipped.
+        /// </summary>
         public static List<MediaType> GetMediaTypeListFromString(string text) =>
             GetListFromString(text).Select(s => Enum.TryParse(s, true, out MediaType m) ? (MediaType?)m : null)
                 .Where(m => m.HasValue).Select(m => m.Value).ToList();
@@ -141,8 +159,14 @@ namespace BogheCore.Utils
                     continue;
                 }
                 string[] names;
-                try { names = assembly.GetManifestResourceNames(); }
-                catch (Exception) { continue; }
+                try
+                {
+                    names = assembly.GetManifestResourceNames();
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
                 foreach (var name in names.Where(n => n == baseName + ".resources" || n.EndsWith("." + baseName + ".resources")))
                 {
                     try
@@ -153,14 +177,19 @@ namespace BogheCore.Utils
                             return text;
                         }
                     }
-                    catch (Exception) { /* not a readable table */ }
+                    catch (Exception)
+                    {
+                        /* not a readable table */
+                    }
                 }
             }
             return key;
         }
     }
 
-    /// <summary>DES encryption of XML files with an 8-character key (key and IV are the key's bytes).</summary>
+    /// <summary>
+    /// DES encryption of XML files with an 8-character key (key and IV are the key's bytes).
+    /// </summary>
     public static class EncryptionUtils
     {
         private static DES MakeDes(string key)
@@ -176,11 +205,15 @@ namespace BogheCore.Utils
             return des;
         }
 
-        /// <summary>Stream that reads the decrypted content of input (closing it closes input).</summary>
+        /// <summary>
+        /// Stream that reads the decrypted content of input (closing it closes input).
+        /// </summary>
         public static Stream GetDecryptedXmlStream(Stream input, string key) =>
             new CryptoStream(input, MakeDes(key).CreateDecryptor(), CryptoStreamMode.Read);
 
-        /// <summary>Stream whose writes go encrypted into the file (created or overwritten); close it to finish the file.</summary>
+        /// <summary>
+        /// Stream whose writes go encrypted into the file (created or overwritten); close it to finish the file.
+        /// </summary>
         public static Stream GetEncryptedXmlStream(string filePath, string key)
         {
             var des = MakeDes(key);
@@ -193,10 +226,14 @@ namespace BogheCore.Utils
         }
     }
 
-    /// <summary>Short English texts for how long ago something happened.</summary>
+    /// <summary>
+    /// Short English texts for how long ago something happened.
+    /// </summary>
     public static class PrettyTime
     {
-        /// <summary>"just now", "5 minutes ago", "2 hours ago", "yesterday", "3 days ago", or the date; "" for an unset time.</summary>
+        /// <summary>
+        /// "just now", "5 minutes ago", "2 hours ago", "yesterday", "3 days ago", or the date; "" for an unset time.
+        /// </summary>
         public static string GetStringTimeAgo(DateTime time)
         {
             if (time == default(DateTime))
@@ -227,7 +264,9 @@ namespace BogheCore.Utils
             return time.ToString("d", CultureInfo.CurrentCulture);
         }
 
-        /// <summary>Time of a message: the clock time today, "Yesterday HH:mm", or the date and time.</summary>
+        /// <summary>
+        /// Time of a message: the clock time today, "Yesterday HH:mm", or the date and time.
+        /// </summary>
         public static string GetStringTimeAgoForMessage(DateTime time)
         {
             var culture = CultureInfo.CurrentCulture;

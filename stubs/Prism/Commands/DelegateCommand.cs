@@ -4,7 +4,9 @@ using System.Windows.Input;
 
 namespace Prism.Commands
 {
-    /// <summary>An ICommand calling an Action; can execute unless a canExecute function says otherwise.</summary>
+    /// <summary>
+    /// An ICommand calling an Action; can execute unless a canExecute function says otherwise.
+    /// </summary>
     public class DelegateCommand : ICommand
     {
         private readonly Action _execute;
@@ -31,7 +33,9 @@ namespace Prism.Commands
         void ICommand.Execute(object parameter) => Execute();
     }
 
-    /// <summary>An ICommand calling an Action&lt;T&gt; with the command parameter (null gives default(T)).</summary>
+    /// <summary>
+    /// An ICommand calling an Action&lt;T&gt; with the command parameter (null gives default(T)).
+    /// </summary>
     public class DelegateCommand<T> : ICommand
     {
         private readonly Action<T> _execute;

@@ -10,7 +10,9 @@ namespace Prism.Events
         TEventType GetEvent<TEventType>() where TEventType : EventBase, new();
     }
 
-    /// <summary>Holds one event object per event type; UIThread subscribers are called through the SynchronizationContext current when this aggregator was created.</summary>
+    /// <summary>
+    /// Holds one event object per event type; UIThread subscribers are called through the SynchronizationContext current when this aggregator was created.
+    /// </summary>
     public class EventAggregator : IEventAggregator
     {
         private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();

@@ -7,15 +7,21 @@ using System.Threading.Tasks;
 
 namespace Prism.Events
 {
-    /// <summary>Base of all events: keeps the subscriptions and calls them on the thread each one asked for.</summary>
+    /// <summary>
+    /// Base of all events: keeps the subscriptions and calls them on the thread each one asked for.
+    /// </summary>
     public abstract class EventBase
     {
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
-        /// <summary>Where UIThread subscribers are called; null calls them directly.</summary>
+        /// <summary>
+        /// Where UIThread subscribers are called; null calls them directly.
+        /// </summary>
         public SynchronizationContext SynchronizationContext { get; set; }
 
-        /// <summary>Adds a subscription. A weak one holds its delegate's target by a WeakReference and ends when that target is collected.</summary>
+        /// <summary>
+        /// Adds a subscription. A weak one holds its delegate's target by a WeakReference and ends when that target is collected.
+        /// </summary>
         protected SubscriptionToken InternalSubscribe(Delegate action, Action<Delegate, object> invoke, ThreadOption threadOption,
             bool keepSubscriberReferenceAlive, Func<object, bool> filter)
         {
@@ -31,7 +37,9 @@ namespace Prism.Events
             return token;
         }
 
-        /// <summary>Calls every live subscriber whose filter accepts the payload; dead weak subscriptions are dropped.</summary>
+        /// <summary>
+        /// Calls every live subscriber whose filter accepts the payload; dead weak subscriptions are dropped.
+        /// </summary>
         protected void InternalPublish(object payload)
         {
             var calls = new List<KeyValuePair<Subscription, Delegate>>();
@@ -112,7 +120,9 @@ namespace Prism.Events
             public ThreadOption ThreadOption { get; }
             public Func<object, bool> Filter { get; }
 
-            /// <summary>The delegate to call, or null once a weakly held target has been collected.</summary>
+            /// <summary>
+            /// The delegate to call, or null once a weakly held target has been collected.
+            /// </summary>
             public Delegate GetAction()
             {
                 if (_strong != null)

@@ -3,7 +3,9 @@ using System;
 
 namespace Prism.Events
 {
-    /// <summary>An event without payload. Subscriptions are weak unless keepSubscriberReferenceAlive is true.</summary>
+    /// <summary>
+    /// An event without payload. Subscriptions are weak unless keepSubscriberReferenceAlive is true.
+    /// </summary>
     public class PubSubEvent : EventBase
     {
         private static readonly Action<Delegate, object> Call = (action, payload) => ((Action)action)();
@@ -18,7 +20,9 @@ namespace Prism.Events
         public virtual void Publish() => InternalPublish(null);
     }
 
-    /// <summary>An event carrying a payload of type <typeparamref name="TPayload"/>. Subscriptions are weak unless keepSubscriberReferenceAlive is true.</summary>
+    /// <summary>
+    /// An event carrying a payload of type <typeparamref name="TPayload"/>. Subscriptions are weak unless keepSubscriberReferenceAlive is true.
+    /// </summary>
     public class PubSubEvent<TPayload> : EventBase
     {
         private static readonly Action<Delegate, object> Call = (action, payload) => ((Action<TPayload>)action)((TPayload)payload);

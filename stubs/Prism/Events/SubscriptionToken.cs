@@ -3,7 +3,9 @@ using System;
 
 namespace Prism.Events
 {
-    /// <summary>Identifies a subscription; disposing it unsubscribes.</summary>
+    /// <summary>
+    /// Identifies a subscription; disposing it unsubscribes.
+    /// </summary>
     public sealed class SubscriptionToken : IDisposable
     {
         private Action<SubscriptionToken> _unsubscribe;

@@ -4,7 +4,9 @@ namespace Prism.Events
     public enum ThreadOption
     {
         PublisherThread,
-        /// <summary>Through the SynchronizationContext captured when the EventAggregator was created (directly when there was none).</summary>
+        /// <summary>
+        /// Through the SynchronizationContext captured when the EventAggregator was created (directly when there was none).
+        /// </summary>
         UIThread,
         BackgroundThread
     }

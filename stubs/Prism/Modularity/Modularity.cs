@@ -9,7 +9,9 @@ namespace Prism.Modularity
         void Initialize();
     }
 
-    /// <summary>Names a module; informational here.</summary>
+    /// <summary>
+    /// Names a module; informational here.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ModuleAttribute : Attribute
     {
@@ -18,7 +20,9 @@ namespace Prism.Modularity
 
     public interface IModuleCatalog
     {
-        /// <summary>The module types, in the order they were added.</summary>
+        /// <summary>
+        /// The module types, in the order they were added.
+        /// </summary>
         IEnumerable<Type> Modules { get; }
     }
 
@@ -28,7 +32,9 @@ namespace Prism.Modularity
 
         public IEnumerable<Type> Modules => _modules.AsReadOnly();
 
-        /// <summary>Adds a type implementing IModule (a type already present is not added again).</summary>
+        /// <summary>
+        /// Adds a type implementing IModule (a type already present is not added again).
+        /// </summary>
         public ModuleCatalog AddModule(Type moduleType)
         {
             if (moduleType == null)

@@ -9,7 +9,9 @@ namespace Prism.Mvvm
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Stores the value and raises PropertyChanged when it differs; returns whether it changed.</summary>
+        /// <summary>
+        /// Stores the value and raises PropertyChanged when it differs; returns whether it changed.
+        /// </summary>
         protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(storage, value))

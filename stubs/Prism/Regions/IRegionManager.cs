@@ -8,18 +8,24 @@ namespace Prism.Regions
     {
         IRegionCollection Regions { get; }
 
-        /// <summary>Creates a view of the type in the named region, now if the region exists and whenever a region of that name appears.</summary>
+        /// <summary>
+        /// Creates a view of the type in the named region, now if the region exists and whenever a region of that name appears.
+        /// </summary>
         IRegionManager RegisterViewWithRegion(string regionName, Type viewType);
 
         void RequestNavigate(string regionName, string source);
 
-        /// <summary>Navigates the region to the view registered under <paramref name="source"/>; waits for the region if it does not exist yet.</summary>
+        /// <summary>
+        /// Navigates the region to the view registered under <paramref name="source"/>; waits for the region if it does not exist yet.
+        /// </summary>
         void RequestNavigate(string regionName, string source, NavigationParameters navigationParameters);
     }
 
     public interface IRegionCollection : IEnumerable<IRegion>
     {
-        /// <summary>The region of that name; KeyNotFoundException when there is none, ArgumentException for an empty name.</summary>
+        /// <summary>
+        /// The region of that name; KeyNotFoundException when there is none, ArgumentException for an empty name.
+        /// </summary>
         IRegion this[string regionName] { get; }
     }
 
@@ -27,7 +33,9 @@ namespace Prism.Regions
     {
         string Name { get; }
 
-        /// <summary>The views in the region, in the order they were added.</summary>
+        /// <summary>
+        /// The views in the region, in the order they were added.
+        /// </summary>
         IViewsCollection Views { get; }
 
         IRegionNavigationService NavigationService { get; }
@@ -36,7 +44,9 @@ namespace Prism.Regions
 
         void Remove(object view);
 
-        /// <summary>Shows the view (a content control shows one view, a selector selects it, other items controls show all).</summary>
+        /// <summary>
+        /// Shows the view (a content control shows one view, a selector selects it, other items controls show all).
+        /// </summary>
         void Activate(object view);
     }
 
@@ -58,12 +68,16 @@ namespace Prism.Regions
         void GoBack();
     }
 
-    /// <summary>Views and view models (the view's DataContext) implementing this take part in navigation.</summary>
+    /// <summary>
+    /// Views and view models (the view's DataContext) implementing this take part in navigation.
+    /// </summary>
     public interface INavigationAware
     {
         void OnNavigatedTo(NavigationContext navigationContext);
 
-        /// <summary>Whether this existing view is to be shown again for the navigation rather than a new one.</summary>
+        /// <summary>
+        /// Whether this existing view is to be shown again for the navigation rather than a new one.
+        /// </summary>
         bool IsNavigationTarget(NavigationContext navigationContext);
 
         void OnNavigatedFrom(NavigationContext navigationContext);

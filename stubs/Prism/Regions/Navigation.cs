@@ -8,7 +8,9 @@ using System.Windows;
 
 namespace Prism.Regions
 {
-    /// <summary>Named values handed to the navigated views; the indexer gives null for a missing name.</summary>
+    /// <summary>
+    /// Named values handed to the navigated views; the indexer gives null for a missing name.
+    /// </summary>
     public class NavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
         private readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();

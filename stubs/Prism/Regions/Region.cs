@@ -47,7 +47,9 @@ namespace Prism.Regions
 
         internal IReadOnlyList<object> ActiveViews => _active.ToList();
 
-        /// <summary>A plain items control shows every view: all of them are active.</summary>
+        /// <summary>
+        /// A plain items control shows every view: all of them are active.
+        /// </summary>
         private bool AllActive => _host is ItemsControl && !(_host is Selector);
 
         public void Add(object view)
@@ -169,7 +171,9 @@ namespace Prism.Regions
                 _items = items;
             }
 
-            /// <summary>Enumerates a copy, so views can be removed while enumerating.</summary>
+            /// <summary>
+            /// Enumerates a copy, so views can be removed while enumerating.
+            /// </summary>
             public IEnumerator<object> GetEnumerator() => _items.ToList().GetEnumerator();
 
             IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

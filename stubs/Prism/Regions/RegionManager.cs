@@ -28,13 +28,19 @@ namespace Prism.Regions
         private readonly Dictionary<string, List<KeyValuePair<string, NavigationParameters>>> _pendingNavigation =
             new Dictionary<string, List<KeyValuePair<string, NavigationParameters>>>();
 
-        /// <summary>The shared instance regions from XAML register with.</summary>
+        /// <summary>
+        /// The shared instance regions from XAML register with.
+        /// </summary>
         internal static RegionManager Default => _default ?? (_default = new RegionManager());
 
-        /// <summary>Builds views; the bootstrapper sets it to the container's Resolve.</summary>
+        /// <summary>
+        /// Builds views; the bootstrapper sets it to the container's Resolve.
+        /// </summary>
         internal static Func<Type, object> ViewFactory { get; set; } = Activator.CreateInstance;
 
-        /// <summary>Navigation names given by UnityExtensions.RegisterTypeForNavigation.</summary>
+        /// <summary>
+        /// Navigation names given by UnityExtensions.RegisterTypeForNavigation.
+        /// </summary>
         internal static Dictionary<string, Type> NavigationTargets { get; } = new Dictionary<string, Type>();
 
         public IRegionCollection Regions => _regions;

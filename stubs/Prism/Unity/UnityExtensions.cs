@@ -6,7 +6,9 @@ namespace Prism.Unity
 {
     public static class UnityExtensions
     {
-        /// <summary>Makes RequestNavigate(region, name) build a <typeparamref name="T"/> through the container; the name defaults to typeof(T).Name.</summary>
+        /// <summary>
+        /// Makes RequestNavigate(region, name) build a <typeparamref name="T"/> through the container; the name defaults to typeof(T).Name.
+        /// </summary>
         public static IUnityContainer RegisterTypeForNavigation<T>(this IUnityContainer container, string name = null)
         {
             RegionManager.NavigationTargets[name ?? typeof(T).Name] = typeof(T);

@@ -20,7 +20,9 @@ namespace WPFLocalizeExtension.Engine
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>When true, setting <see cref="Culture"/> also sets the current thread's cultures.</summary>
+        /// <summary>
+        /// When true, setting <see cref="Culture"/> also sets the current thread's cultures.
+        /// </summary>
         public bool SetCurrentThreadCulture { get; set; }
 
         public CultureInfo Culture

@@ -37,7 +37,9 @@ namespace Infrastructure.Services.Impl
 
         public IPresenceStorageService PresenceStorageService { get; } = new PresenceStorageService();
 
-        /// <summary>Raised when the SIP services are replaced (after a login or an account choice).</summary>
+        /// <summary>
+        /// Raised when the SIP services are replaced (after a login or an account choice).
+        /// </summary>
         public event EventHandler SipServicesChanged;
 
         public override List<ISipService> SipServiceCollection

@@ -6,14 +6,18 @@ using NAudio.CoreAudioApi;
 
 namespace Infrastructure.Support.Audio
 {
-    /// <summary>Direction of an audio endpoint: playback (eRender) or recording (eCapture).</summary>
+    /// <summary>
+    /// Direction of an audio endpoint: playback (eRender) or recording (eCapture).
+    /// </summary>
     public enum EDataFlow
     {
         eRender,
         eCapture
     }
 
-    /// <summary>An audio endpoint (Windows Core Audio, through NAudio).</summary>
+    /// <summary>
+    /// An audio endpoint (Windows Core Audio, through NAudio).
+    /// </summary>
     public class MMDevice
     {
         private readonly NAudio.CoreAudioApi.MMDevice _device;
@@ -31,7 +35,9 @@ namespace Infrastructure.Support.Audio
         public MeterInformation AudioMeterInformation { get; }
     }
 
-    /// <summary>The endpoint's master volume, 0.0 to 1.0.</summary>
+    /// <summary>
+    /// The endpoint's master volume, 0.0 to 1.0.
+    /// </summary>
     public class EndpointVolume
     {
         private readonly NAudio.CoreAudioApi.MMDevice _device;
@@ -44,7 +50,9 @@ namespace Infrastructure.Support.Audio
         }
     }
 
-    /// <summary>The endpoint's current peak level, 0.0 to 1.0.</summary>
+    /// <summary>
+    /// The endpoint's current peak level, 0.0 to 1.0.
+    /// </summary>
     public class MeterInformation
     {
         private readonly NAudio.CoreAudioApi.MMDevice _device;
@@ -53,7 +61,9 @@ namespace Infrastructure.Support.Audio
         public float MasterPeakValue => _device.AudioMeterInformation.MasterPeakValue;
     }
 
-    /// <summary>Lists audio endpoints, changes the Windows default endpoint, and keeps the microphone open so its meter moves.</summary>
+    /// <summary>
+    /// Lists audio endpoints, changes the Windows default endpoint, and keeps the microphone open so its meter moves.
+    /// </summary>
     public static class AudioDevicesManager
     {
         private static readonly object CaptureLock = new object();
@@ -61,7 +71,9 @@ namespace Infrastructure.Support.Audio
 
         private static DataFlow ToNAudio(EDataFlow flow) => flow == EDataFlow.eRender ? DataFlow.Render : DataFlow.Capture;
 
-        /// <summary>The default endpoint (multimedia role) for the direction; null when there is none.</summary>
+        /// <summary>
+        /// The default endpoint (multimedia role) for the direction; null when there is none.
+        /// </summary>
         public static MMDevice GetDefaultMMDevice(EDataFlow flow)
         {
             try
@@ -92,7 +104,9 @@ namespace Infrastructure.Support.Audio
             }
         }
 
-        /// <summary>Makes the endpoint with this id the Windows default for all roles (console, multimedia, communications).</summary>
+        /// <summary>
+        /// Makes the endpoint with this id the Windows default for all roles (console, multimedia, communications).
+        /// </summary>
         public static void SetDefaultDevice(string id)
         {
             var policy = (IPolicyConfig)new PolicyConfigClient();
@@ -109,7 +123,9 @@ namespace Infrastructure.Support.Audio
             }
         }
 
-        /// <summary>Opens the default microphone and discards what it records (the meter only shows peaks while capturing).</summary>
+        /// <summary>
+        /// Opens the default microphone and discards what it records (the meter only shows peaks while capturing).
+        /// </summary>
         public static void startRecordingFromDefaultIntoVoid()
         {
             lock (CaptureLock)
@@ -140,7 +156,11 @@ namespace Infrastructure.Support.Audio
                 {
                     return;
                 }
-                try { _capture.StopRecording(); } catch (Exception) { }
+                try
+                {
+                    _capture.StopRecording();
+                }
+                catch (Exception) { }
                 _capture.Dispose();
                 _capture = null;
             }

@@ -111,7 +111,9 @@ namespace BogheCore.Services.Impl
                     f.Value.Select(e => new XElement("entry", new XAttribute("name", e.Key), e.Value)))))).Save(path);
         }
 
-        /// <summary>Text form of a value: invariant culture, null for null.</summary>
+        /// <summary>
+        /// Text form of a value: invariant culture, null for null.
+        /// </summary>
         public static string ToText(object value)
         {
             switch (value)
@@ -123,7 +125,9 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Reads text as T (string, bool incl. "1"/"0", enum by name or number, number, date …).</summary>
+        /// <summary>
+        /// Reads text as T (string, bool incl. "1"/"0", enum by name or number, number, date …).
+        /// </summary>
         public static bool TryParse<T>(string text, out T value)
         {
             value = default(T);

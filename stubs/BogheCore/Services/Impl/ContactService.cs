@@ -10,7 +10,9 @@ using BogheCore.Model;
 
 namespace BogheCore.Services.Impl
 {
-    /// <summary>File content of the contact service.</summary>
+    /// <summary>
+    /// File content of the contact service.
+    /// </summary>
     public class ContactStore
     {
         public List<Contact> Contacts { get; set; } = new List<Contact>();
@@ -206,7 +208,9 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Removes a group; its contacts move to the default group and later groups move up one place.</summary>
+        /// <summary>
+        /// Removes a group; its contacts move to the default group and later groups move up one place.
+        /// </summary>
         public bool GroupDelete(Group group)
         {
             var i = group == null ? -1 : Groups.IndexOf(group);
@@ -230,7 +234,9 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Stores every contact of the mailbox and moves ExchangeServer.SyncState on to them.</summary>
+        /// <summary>
+        /// Stores every contact of the mailbox and moves ExchangeServer.SyncState on to them.
+        /// </summary>
         public void GetExchangeContacts(string user, string mail, string password)
         {
             string state = null;
@@ -238,7 +244,9 @@ namespace BogheCore.Services.Impl
             ExchangeServer.SyncState = state ?? ExchangeServer.SyncState;
         }
 
-        /// <summary>Stores the mailbox's changes since ExchangeServer.SyncState and moves that state on.</summary>
+        /// <summary>
+        /// Stores the mailbox's changes since ExchangeServer.SyncState and moves that state on.
+        /// </summary>
         public void SyncExchangeContacts(string user, string mail, string password)
         {
             var state = ExchangeServer.SyncState;
@@ -284,7 +292,9 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Position of the same object, else of a contact with the same UniqueId; -1 if none.</summary>
+        /// <summary>
+        /// Position of the same object, else of a contact with the same UniqueId; -1 if none.
+        /// </summary>
         private static int IndexIn(IList<Contact> list, Contact contact)
         {
             var items = list.ToList();

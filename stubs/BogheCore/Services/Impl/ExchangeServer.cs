@@ -20,7 +20,9 @@ namespace BogheCore.Services.Impl
         private static readonly XmlSerializer FileSerializer = new XmlSerializer(typeof(List<Mailbox>), new XmlRootAttribute("Mailboxes"));
         private static readonly object Lock = new object();
 
-        /// <summary>The client's incremental-sync state (Infrastructure.Exchange.ExchangeWebService.SyncState).</summary>
+        /// <summary>
+        /// The client's incremental-sync state (Infrastructure.Exchange.ExchangeWebService.SyncState).
+        /// </summary>
         public static string SyncState { get; set; }
 
         private static string FilePath => Path.Combine(ServiceManager.SharedManager?.ApplicationDataPath ?? ServiceManager.DefaultApplicationDataPath, FileName);
@@ -48,7 +50,9 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>The file's mailboxes (none when it is missing or unreadable); entries written without a change number or UniqueId get them, and the file is written back.</summary>
+        /// <summary>
+        /// The file's mailboxes (none when it is missing or unreadable); entries written without a change number or UniqueId get them, and the file is written back.
+        /// </summary>
         private static List<Mailbox> Read()
         {
             List<Mailbox> mailboxes;
@@ -59,7 +63,10 @@ namespace BogheCore.Services.Impl
                     mailboxes = (List<Mailbox>)FileSerializer.Deserialize(stream);
                 }
             }
-            catch (Exception) { return new List<Mailbox>(); }
+            catch (Exception)
+            {
+                return new List<Mailbox>();
+            }
             var given = false;
             foreach (var box in mailboxes)
             {
@@ -102,7 +109,9 @@ namespace BogheCore.Services.Impl
             [XmlElement("Item")] public List<Item> Items = new List<Item>();
         }
 
-        /// <summary>A contact of a mailbox with the change number it was last put in with.</summary>
+        /// <summary>
+        /// A contact of a mailbox with the change number it was last put in with.
+        /// </summary>
         public class Item
         {
             [XmlAttribute] public int Change;

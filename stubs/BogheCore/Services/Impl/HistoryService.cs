@@ -11,7 +11,9 @@ using static BogheCore.Model.Configuration;
 
 namespace BogheCore.Services.Impl
 {
-    /// <summary>File content of the history service.</summary>
+    /// <summary>
+    /// File content of the history service.
+    /// </summary>
     public class HistoryStore
     {
         public List<HistoryEvent> Events { get; set; } = new List<HistoryEvent>();
@@ -47,7 +49,9 @@ namespace BogheCore.Services.Impl
                 }
             }
         }
-        /// <summary>Every message thread (pager messages and files, SMS, chat): the list the Chats screen shows.</summary>
+        /// <summary>
+        /// Every message thread (pager messages and files, SMS, chat): the list the Chats screen shows.
+        /// </summary>
         public List<HistoryEvent> EventsIm => Threads(MediaType.Messaging);
         public List<HistoryEvent> EventsSms => Threads(MediaType.Sms);
         public List<HistoryEvent> EventsChat => Threads(MediaType.Chat);
@@ -157,7 +161,9 @@ namespace BogheCore.Services.Impl
 
         public void ClearSMS() => ClearWhere(e => e is HistoryMessageThread && ListOf(e.MediaType) == MediaType.Sms);
 
-        /// <summary>Clears the pager-message, file-transfer and chat threads.</summary>
+        /// <summary>
+        /// Clears the pager-message, file-transfer and chat threads.
+        /// </summary>
         public void ClearIM() => ClearWhere(e => e is HistoryMessageThread && ListOf(e.MediaType) != MediaType.Sms);
 
         public void Clear()
@@ -190,11 +196,15 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Which list a thread of this media belongs to: Sms, Chat, or Message (pager messages and files).</summary>
+        /// <summary>
+        /// Which list a thread of this media belongs to: Sms, Chat, or Message (pager messages and files).
+        /// </summary>
         private static MediaType ListOf(MediaType media) =>
             media == MediaType.Sms ? MediaType.Sms : media == MediaType.Chat ? MediaType.Chat : MediaType.Message;
 
-        /// <summary>The threads of one list (Sms, Chat or Message), or of all three for Messaging.</summary>
+        /// <summary>
+        /// The threads of one list (Sms, Chat or Message), or of all three for Messaging.
+        /// </summary>
         private List<HistoryEvent> Threads(MediaType list)
         {
             Load();
@@ -204,7 +214,9 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>The contact of a one-to-one thread: a kept corporate contact, else a personal one; a thread with no name takes the contact's.</summary>
+        /// <summary>
+        /// The contact of a one-to-one thread: a kept corporate contact, else a personal one; a thread with no name takes the contact's.
+        /// </summary>
         private void Resolve(HistoryMessageThread thread)
         {
             if (!thread.IsGroup)

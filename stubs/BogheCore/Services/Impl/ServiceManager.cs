@@ -15,11 +15,15 @@ namespace BogheCore.Services.Impl
     /// </summary>
     public class ServiceManager
     {
-        /// <summary>Data folder of managers that were given none: Drarator in the user's application-data folder (%APPDATA%).</summary>
+        /// <summary>
+        /// Data folder of managers that were given none: Drarator in the user's application-data folder (%APPDATA%).
+        /// </summary>
         public static string DefaultApplicationDataPath =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Drarator");
 
-        /// <summary>The manager made last.</summary>
+        /// <summary>
+        /// The manager made last.
+        /// </summary>
         public static ServiceManager SharedManager { get; protected set; }
 
         private string _applicationDataPath;
@@ -48,22 +52,37 @@ namespace BogheCore.Services.Impl
         public virtual IHistoryService HistoryService => Once(ref _historyService, () => new HistoryService(this));
         public virtual ISoundService SoundService => Once(ref _soundService, () => new SoundService());
 
-        /// <summary>Accounts, index-parallel to SipServiceCollection.</summary>
+        /// <summary>
+        /// Accounts, index-parallel to SipServiceCollection.
+        /// </summary>
         public virtual List<IAccount> AccountServiceCollection { get; set; } = new List<IAccount>();
         public virtual List<ISipService> SipServiceCollection { get; set; } = new List<ISipService>();
 
-        /// <summary>Dispatcher of the thread that called Start (null before).</summary>
+        /// <summary>
+        /// Dispatcher of the thread that called Start (null before).
+        /// </summary>
         public virtual Dispatcher Dispatcher { get; set; }
 
-        /// <summary>Context that service events raised on other threads are posted to (taken by Start).</summary>
+        /// <summary>
+        /// Context that service events raised on other threads are posted to (taken by Start).
+        /// </summary>
         public SynchronizationContext UiContext { get; set; }
 
-        /// <summary>Takes the calling thread as the UI thread and loads the local services.</summary>
+        /// <summary>
+        /// Takes the calling thread as the UI thread and loads the local services.
+        /// </summary>
         public virtual bool Start()
         {
             _uiThread = Thread.CurrentThread;
             UiContext = UiContext ?? SynchronizationContext.Current;
-            try { TakeDispatcher(); } catch (Exception) { /* no WPF here */ }
+            try
+            {
+                TakeDispatcher();
+            }
+            catch (Exception)
+            {
+                /* no WPF here */
+            }
             try
             {
                 Directory.CreateDirectory(ApplicationDataPath);
@@ -78,13 +97,22 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Stops every SIP stack and writes the local services' files.</summary>
+        /// <summary>
+        /// Stops every SIP stack and writes the local services' files.
+        /// </summary>
         public virtual bool Stop()
         {
             var ok = true;
             foreach (var sip in SipServiceCollection ?? new List<ISipService>())
             {
-                try { sip?.StopStack(); } catch (Exception) { ok = false; }
+                try
+                {
+                    sip?.StopStack();
+                }
+                catch (Exception)
+                {
+                    ok = false;
+                }
             }
             foreach (var service in new object[] { _configurationService, _contactService, _historyService })
             {
@@ -102,7 +130,9 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Runs a handler now, or posts it to UiContext when called off the UI thread.</summary>
+        /// <summary>
+        /// Runs a handler now, or posts it to UiContext when called off the UI thread.
+        /// </summary>
         internal void Raise(Action action)
         {
             var context = UiContext;
@@ -126,7 +156,9 @@ namespace BogheCore.Services.Impl
         }
     }
 
-    /// <summary>Base of the services that keep a file in the data folder.</summary>
+    /// <summary>
+    /// Base of the services that keep a file in the data folder.
+    /// </summary>
     public abstract class LocalService
     {
         private readonly ServiceManager _manager;
@@ -143,7 +175,9 @@ namespace BogheCore.Services.Impl
 
         public string FilePath => Path.Combine(DataFolder, FileName);
 
-        /// <summary>Reads the file (once; later calls do nothing).</summary>
+        /// <summary>
+        /// Reads the file (once; later calls do nothing).
+        /// </summary>
         public void Load()
         {
             lock (Sync)
@@ -157,7 +191,9 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Writes the file; false when it could not be written.</summary>
+        /// <summary>
+        /// Writes the file; false when it could not be written.
+        /// </summary>
         public bool Save()
         {
             lock (Sync)
@@ -185,12 +221,16 @@ namespace BogheCore.Services.Impl
             }
         }
 
-        /// <summary>Reads the state from the file, or starts empty when path is null or the file is unreadable.</summary>
+        /// <summary>
+        /// Reads the state from the file, or starts empty when path is null or the file is unreadable.
+        /// </summary>
         protected abstract void Read(string path);
 
         protected abstract void Write(string path);
 
-        /// <summary>What the serializer reads from the file; null when path is null or the file is unreadable.</summary>
+        /// <summary>
+        /// What the serializer reads from the file; null when path is null or the file is unreadable.
+        /// </summary>
         protected static object Deserialize(XmlSerializer serializer, string path)
         {
             if (path == null)

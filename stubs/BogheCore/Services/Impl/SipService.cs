@@ -24,7 +24,9 @@ namespace BogheCore.Services.Impl
         private readonly ServiceManager _manager;
         private readonly HashSet<string> _subscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> _unsubscribed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        /// <summary>The URIs subscribed to as the corporate list.</summary>
+        /// <summary>
+        /// The URIs subscribed to as the corporate list.
+        /// </summary>
         private List<string> _corporate = new List<string>();
 
         public SipService(ServiceManager manager, bool active, int accountIndex)
@@ -42,7 +44,9 @@ namespace BogheCore.Services.Impl
         public string DefaultIdentity { get; private set; }
         public int AccNum { get; }
         public MySipStack SipStack { get; }
-        /// <summary>Configuration section of the account, as given to Start.</summary>
+        /// <summary>
+        /// Configuration section of the account, as given to Start.
+        /// </summary>
         private string AccountSection { get; set; }
 
         private PresenceStatus PublishedStatus { get; set; } = PresenceStatus.Offline;
@@ -60,7 +64,9 @@ namespace BogheCore.Services.Impl
         internal IHistoryService HistoryService => Manager?.HistoryService;
         internal IContactService ContactService => Manager?.ContactService;
         private string Section => AccountSection ?? "ACCOUNT" + (AccNum + 1);
-        /// <summary>The account of this service (the manager's lists are index-parallel); null when it has none.</summary>
+        /// <summary>
+        /// The account of this service (the manager's lists are index-parallel); null when it has none.
+        /// </summary>
         private IAccount Account
         {
             get
@@ -70,7 +76,9 @@ namespace BogheCore.Services.Impl
                 return accounts != null && index >= 0 && index < accounts.Count ? accounts[index] : null;
             }
         }
-        /// <summary>Section the client keeps the account's presence and mood in: "ACCOUNT" + (position in the manager's list + 1).</summary>
+        /// <summary>
+        /// Section the client keeps the account's presence and mood in: "ACCOUNT" + (position in the manager's list + 1).
+        /// </summary>
         private string PresenceSection { get { var i = Manager?.SipServiceCollection?.IndexOf(this) ?? -1; return i >= 0 ? "ACCOUNT" + (i + 1) : Section; } }
 
         public bool Start(string accountSection)
@@ -131,7 +139,9 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Hangs up this account's calls, unregisters and stops the stack; its subscriptions are sent again on the next registration.</summary>
+        /// <summary>
+        /// Hangs up this account's calls, unregisters and stops the stack; its subscriptions are sent again on the next registration.
+        /// </summary>
         public bool StopStack()
         {
             foreach (var session in MyAVSessionManager.getActiveSessions().Where(s => s.Stack == SipStack))
@@ -148,10 +158,14 @@ namespace BogheCore.Services.Impl
             return true;
         }
 
-        /// <summary>Ranks a codec: hands the rank to the stack (tinyWRAP SipStack).</summary>
+        /// <summary>
+        /// Ranks a codec: hands the rank to the stack (tinyWRAP SipStack).
+        /// </summary>
         public bool SetCodecPriority(tdav_codec_id_t codec, int priority) => org.doubango.tinyWRAP.SipStack.setCodecPriority(codec, priority);
 
-        /// <summary>Publishes the stored presence of the account (presenceState, pref_freetext), or Offline when removing.</summary>
+        /// <summary>
+        /// Publishes the stored presence of the account (presenceState, pref_freetext), or Offline when removing.
+        /// </summary>
         public bool PresencePublish(bool removing)
         {
             var status = removing || !Enum.TryParse(Config?.Get(PresenceSection, ConfEntry.presenceState, DEFAULT_RCS_STATUS.ToString()), out PresenceStatus stored)
@@ -207,7 +221,9 @@ namespace BogheCore.Services.Impl
             NotifyCurrent(added);
         }
 
-        /// <summary>The corporate presence list, which is the accounts registered in this process: subscribes to each of them, or ends those subscriptions.</summary>
+        /// <summary>
+        /// The corporate presence list, which is the accounts registered in this process: subscribes to each of them, or ends those subscriptions.
+        /// </summary>
         public void SubscribeToCorporate(bool subscribe)
         {
             if (subscribe)
@@ -266,7 +282,9 @@ namespace BogheCore.Services.Impl
             return (end >= 0 ? text.Substring(at + 1, end - at - 1) : text.Substring(at + 1)).Trim();
         }
 
-        /// <summary>The first notification of new subscriptions to accounts of this process: their current presence.</summary>
+        /// <summary>
+        /// The first notification of new subscriptions to accounts of this process: their current presence.
+        /// </summary>
         private void NotifyCurrent(IEnumerable<string> uris)
         {
             foreach (var uri in uris)
@@ -306,10 +324,14 @@ namespace BogheCore.Services.Impl
         public bool SubscibeToPbxNoReply(bool enable, string target, string delay) =>
             Forward("forwardNoAns", enable, target, delay, a => a.IsPbxNoReplyEnabled = enable);
 
-        /// <summary>Remote call control needs registration; no desk phone answers it here.</summary>
+        /// <summary>
+        /// Remote call control needs registration; no desk phone answers it here.
+        /// </summary>
         public bool SubscibeToRcc(bool enable, int accountIndex) => IsRegistered;
 
-        /// <summary>Forwarding is refused when not registered, or when switching on with no target; the state is reported, not stored here.</summary>
+        /// <summary>
+        /// Forwarding is refused when not registered, or when switching on with no target; the state is reported, not stored here.
+        /// </summary>
         private bool Forward(string type, bool enable, string target, string delay, Action<IAccount> setFlag)
         {
             if (!IsRegistered || (enable && string.IsNullOrEmpty(target)))

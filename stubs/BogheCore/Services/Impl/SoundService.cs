@@ -5,12 +5,16 @@ using System.Media;
 
 namespace BogheCore.Services.Impl
 {
-    /// <summary>Plays sounds with the framework's wave player; the ringtone comes from RingToneSource (nothing plays without it).</summary>
+    /// <summary>
+    /// Plays sounds with the framework's wave player; the ringtone comes from RingToneSource (nothing plays without it).
+    /// </summary>
     public class SoundService : ISoundService
     {
         private SoundPlayer _ringTone, _sample;
 
-        /// <summary>Gives the ringtone as a wave stream.</summary>
+        /// <summary>
+        /// Gives the ringtone as a wave stream.
+        /// </summary>
         public Func<Stream> RingToneSource { get; set; }
 
         public virtual void PlayRingTone(bool loop)
@@ -62,7 +66,11 @@ namespace BogheCore.Services.Impl
 
         private static void Stop(ref SoundPlayer player)
         {
-            try { player?.Stop(); } catch (Exception) { }
+            try
+            {
+                player?.Stop();
+            }
+            catch (Exception) { }
             player = null;
         }
     }

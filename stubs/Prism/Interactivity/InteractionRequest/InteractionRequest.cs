@@ -5,7 +5,9 @@ namespace Prism.Interactivity.InteractionRequest
 {
     public class InteractionRequest<T> where T : Confirmation
     {
-        /// <summary>The view shows Context and calls Callback once the user has answered.</summary>
+        /// <summary>
+        /// The view shows Context and calls Callback once the user has answered.
+        /// </summary>
         public event EventHandler<InteractionRequestedEventArgs> Raised;
 
         public void Raise(T context, Action<T> callback) =>
