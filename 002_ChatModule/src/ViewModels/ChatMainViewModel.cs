@@ -157,7 +157,7 @@ namespace ChatModule.ViewModels
                             var regexName = UriUtils.MakeRegexName(searchItem);
                             // The search text is lowercased and matched against the lowercased
                             // name or the raw number.
-                            return regexName.IsMatch(tmp.DisplayName.ToLower()) || regexName.IsMatch(tmp.Number);
+                            return regexName.IsMatch(tmp.DisplayName.ToLower()) || regexName.IsMatch(tmp.Number ?? string.Empty);
                         }
                     }
                     return false;

@@ -161,9 +161,9 @@ namespace ChatModule.ViewModels
 			}
 			set
 			{
-				// The value is URL-decoded before it is shown, so an encoded party string like
-				// "a%20b" displays as "a b".
-				this._participantString = System.Web.HttpUtility.UrlDecode(value);
+				// The value is unescaped before it is shown, so an encoded party string like
+				// "a%20b" displays as "a b" and a number's leading plus stays.
+				this._participantString = System.Uri.UnescapeDataString(value);
 				this.ParticipantName = this._participantString;
 				// Exact, case-sensitive match only; SendText refuses to send while this flag is
 				// set.
@@ -601,7 +601,6 @@ namespace ChatModule.ViewModels
 			// Read elsewhere to tell which conversation is on screen; ScreenUnloaded clears it.
 			Infrastructure.Global.Global.currentMessagingUri = StringUtils.GetStringFromList(this._remotePartyUris);
 			this.FillData();
-			this.ResolveAllParticipants();
 			this._regionManager.RequestNavigate("ContentRegion", "ChatMain");
 			this.UpdateData();
 		}
@@ -864,7 +863,7 @@ namespace ChatModule.ViewModels
 					MyMessageBox.Show("", Strings.ErrorChatUnavalible);
 					return;
 				case PresenceStatus.DND:
-					MyMessageBox.Show("", Strings.ErrorChatInvisible);
+					MyMessageBox.Show("", Strings.ErrorChatDND);
 					return;
 				}
 			}

@@ -113,9 +113,11 @@ namespace ChatModule.Views
                     .ApplyPropertyValue(TextElement.ForegroundProperty, Brushes.Black);
                 // The original paste is cancelled because Paste() above already inserted the text.
                 e.CancelCommand();
-                // Restores the user's clipboard, which may have been replaced with the trimmed
-                // text.
-                Clipboard.SetText(currClipboardText);
+                // Restores the user's clipboard where it was replaced with the trimmed text.
+                if (pastedText.Length >= 1000)
+                {
+                    Clipboard.SetText(currClipboardText);
+                }
                 return;
             }
 

@@ -271,6 +271,8 @@ namespace ChatModule.Views
                         localContact.GroupSortingIndex = -1;
                         _contactService.ContactUpdate(localContact);
                         Global._eventAggregator.GetEvent<ChangeContactIsFavouriteEvent>().Publish(localContact);
+                        _contact = localContact;
+                        SetFavouriteStar();
                     }
                 }
                 else
@@ -362,7 +364,7 @@ namespace ChatModule.Views
 				// names.
 				Dispatcher.BeginInvoke(new ThreadStart(delegate
 				{
-					LabelDisplayName.Content = HttpUtility.UrlDecode(StringUtils.GetStringFromList(_participantNames));
+					LabelDisplayName.Content = Uri.UnescapeDataString(StringUtils.GetStringFromList(_participantNames));
 				}));
 			}
 			else

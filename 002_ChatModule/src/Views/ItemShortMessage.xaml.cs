@@ -140,22 +140,23 @@ namespace ChatModule.Views
                         {
                             if (start.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
                             {
-                                // Only the first match within each run is linked. If any text run
-                                // lacks the word, scanning stops for the whole paragraph.
+                                // Only the first match within each run is linked. A text run that
+                                // lacks the word is passed over.
                                 int offset = start.GetTextInRun(LogicalDirection.Forward).IndexOf(str);
                                 if(offset == -1)
                                 {
-                                    return;
+                                    continue;
                                 }
 
                                 TextPointer tpStart = start.GetPositionAtOffset(offset);
                                 TextPointer tpEnd = tpStart.GetPositionAtOffset(str.Length);
-                                // Creating the Hyperlink splits the run, which changes the
-                                // positions the enclosing loop walks next.
+                                // Creating the Hyperlink splits the run, so the walk goes on
+                                // after the new link, not into it.
                                 Hyperlink hyperLink = new Hyperlink(tpStart, tpEnd);
 
                                 hyperLink.Click += Hyperlink_Click;
                                 hyperLink.NavigateUri = UriStr;
+                                start = hyperLink.ElementEnd;
                             }
                         }
                     }
