@@ -259,8 +259,9 @@ namespace W10_v2
             catch (Exception ex)
             {
                 MyMessageBox.Show("",ex.ToString());
-                _log.Debug("Startup error: " + ex);
+                _log?.Debug("Startup error: " + ex);
                 this.Shutdown();
+                return;
             }
             _log.Debug("====================================================");
             _log.Debug(string.Format("====== Starting Drarator Sip Client v{0} ======", Assembly.GetEntryAssembly().GetName().Version));
@@ -272,6 +273,7 @@ namespace W10_v2
                 MyMessageBox.Show("","Failed to start service manager");
                 _log.Debug("Startup error: Failed to start service manager");
                 this.Shutdown();
+                return;
             }
 
             // Start heartbeat and watchdog
