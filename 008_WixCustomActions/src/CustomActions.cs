@@ -23,6 +23,10 @@ namespace WixCustomActions
                 session["VCREDISTINSTALLED"] = "0";
             else
                 session["VCREDISTINSTALLED"] = "1";
+            regVso2012x86?.Close();
+            regVso2015x86?.Close();
+            regVso2012x64?.Close();
+            regVso2015x64?.Close();
             // The action always reports success, so a missing runtime never stops the setup.
             return ActionResult.Success;
         }
