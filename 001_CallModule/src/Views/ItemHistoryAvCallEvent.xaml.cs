@@ -166,9 +166,8 @@ namespace CallModule.Views
                    string numberToSort = string.Empty;
                    if (!string.IsNullOrEmpty(_contact.PresenceId))
                    {
-                       // When a presence id exists the work number is still the one compared, so a
-                       // contact with an empty work number never matches.
-                       numberToSort = _contact.Work1Phone;
+                       // When a presence id exists it is the one compared, in number or URI form.
+                       numberToSort = UriUtils.GetNumberFromUri(_contact.PresenceId);
                    }
                    else if (!string.IsNullOrEmpty(_contact.Work1Phone))
                    {
@@ -340,6 +339,9 @@ namespace CallModule.Views
             catch (Exception e)
             {
                 Log.Debug($"Task for LDAP contact with ID {Task.CurrentId} timeouted with exception: {e}");
+                // The connect goes on after the timeout; its connection is closed once it ends.
+                t?.ContinueWith(task => ldapClient.CloseConnection());
+                cts.Dispose();
                 return false;
             }
 
