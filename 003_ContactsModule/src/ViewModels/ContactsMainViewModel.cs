@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using ContactsModule.Events;
 using Infrastructure.BaseClasses;
 using Infrastructure.embedded;
@@ -133,7 +134,7 @@ namespace ContactsModule.ViewModels {
             // shows.
             if (!Constants.AreCorporateContacts) {
                 var tab = _regionManager.Regions["ContactsTabControlRegion"];
-                foreach (var view in tab.Views) {
+                foreach (var view in tab.Views.ToList()) {
                     if (view.GetType() == typeof (Views.CorporateContacts)) {
                         tab.Remove(view);
                     }
@@ -212,11 +213,11 @@ namespace ContactsModule.ViewModels {
         string _searchCriteriaText;
 
         /// <summary>
-        /// Keeps the previous selected index across the rebuild; when presence is off the list
-        /// holds three entries, so index 3 no longer maps to an option.
+        /// Keeps the selected index when the corporate list is rebuilt (a culture change); coming
+        /// from the personal list, whose indices mean other options, it starts at 0.
         /// </summary>
         public void ConstructComboBoxCorporate() {
-            var index = SortingComboBoxSelectedIndex;
+            var index = PersonalVisibility ? 0 : SortingComboBoxSelectedIndex;
             _sortingOptions = new ObservableCollection<string>(new[] {
                 Strings.SortingAlphabet,
                 Strings.SortingStatus,

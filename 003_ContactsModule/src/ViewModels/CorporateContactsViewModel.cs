@@ -335,7 +335,7 @@ namespace ContactsModule.ViewModels
        
         private void ImageSearchCriteriaClearMouseUp()
         {
-            TextBoxSearchCriteriaText = string.Empty;
+            ContactsMainViewModel.Instance.SearchCriteriaText = string.Empty;
         }
 
         private void SearchTimer_Tick()
@@ -544,11 +544,17 @@ namespace ContactsModule.ViewModels
             {
                 PresentContacts(thisSearch);
             }
+            else
+            {
+                // No directory to search: the loading indicator set by ShowContacts is cleared.
+                Application.Current.Dispatcher.BeginInvoke(new ThreadStart(delegate { LoadingVisibility = false; }));
+            }
         }
 
         private void PresentContacts(string thisSearch)
         {
-            // Results are fetched only if no newer search started while connecting.
+            // Results are fetched only if no newer search started while connecting, and shown only
+            // if none started while fetching.
             if (thisSearch == _searchItem)
             {
                 MyObservableCollection<Contact> sLdap = _ldapClient.GetContactsList(thisSearch);
@@ -556,6 +562,12 @@ namespace ContactsModule.ViewModels
                 // The list is bound to the UI, so it is replaced on the dispatcher thread.
                 Application.Current.Dispatcher.BeginInvoke(new ThreadStart(delegate
                 {
+                    // A newer search started while these results were fetched; its own results
+                    // will be shown instead.
+                    if (thisSearch != _searchItem)
+                    {
+                        return;
+                    }
                     _dataSource.ReplaceRange(sLdap);
                     UpdateSearchHintPosition();
                     EmptyListBoxLabelVisibility = ListBoxItemsSource.Count > 0 ? Visibility.Collapsed : Visibility.Visible;

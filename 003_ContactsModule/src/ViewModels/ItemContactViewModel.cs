@@ -28,10 +28,9 @@ namespace ContactsModule.ViewModels
         private readonly IEventAggregator _eventAggregator;
 
         /// <summary>
-        /// The default is an HTML-style escape string, while the favourite state sets the actual
-        /// icon character; the two values differ in form.
+        /// The outline star; the favourite state sets the filled one.
         /// </summary>
-        private string _favouriteStar_text = "&#xf006;";
+        private string _favouriteStar_text = "\uF006";
 
         public string FavouriteStar_Text
         {
@@ -105,13 +104,18 @@ namespace ContactsModule.ViewModels
 
             if (_contactValue == null) return;
 
-            // Only the favourite state is set here; a row reused for a non-favourite keeps any
-            // earlier favourite look.
+            // A row reused for a non-favourite gets the star, tooltip and opacity it starts with.
             if (_contactValue.IsFavourite)
             {
                 FavouriteStar_Text = "\uF005";
                 FavouriteContactsTooltip = Infrastructure.embedded.Strings.CorporateRemoveFromFavourites;
                 FavouriteContactsOpacity = .5;
+            }
+            else
+            {
+                FavouriteStar_Text = "\uF006";
+                FavouriteContactsTooltip = Infrastructure.embedded.Strings.CorporateAddToFavourites;
+                FavouriteContactsOpacity = 0;
             }
             LabelDisplayName_Content = _contactValue.DisplayName;
             bool hasDepartment = !string.IsNullOrEmpty(_contactValue.Department);

@@ -302,17 +302,17 @@ namespace ContactsModule.ViewModels{
 
 		
 		private void contactService_onContactEvent(object sender, ContactEventArgs e) {
-			// This reapplies the current sort and grouping on every contact event, before the
-			// event type is checked.
-			ComboBoxSelectionChanged(_sortingIndex);
-			if(e.Type != ContactEventTypes.Created && e.Type != ContactEventTypes.Modified && e.Type != ContactEventTypes.Deleted){return;}
 			// Contact events can be raised off the UI thread, so the handler queues itself on the
-			// dispatcher with the same arguments and returns. Only the dispatcher pass rebuilds
-			// the source.
+			// dispatcher with the same arguments and returns. Only the dispatcher pass touches the
+			// view.
 			if (Application.Current.Dispatcher.Thread != Thread.CurrentThread) {
 				Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventHandler<ContactEventArgs>(contactService_onContactEvent), sender, e);
 				return;
 			}
+			// This reapplies the current sort and grouping on every contact event, before the
+			// event type is checked.
+			ComboBoxSelectionChanged(_sortingIndex);
+			if(e.Type != ContactEventTypes.Created && e.Type != ContactEventTypes.Modified && e.Type != ContactEventTypes.Deleted){return;}
 			UpdateSource();
 		}
 		
@@ -363,7 +363,7 @@ namespace ContactsModule.ViewModels{
 		private string _searchItem;
 
 		private void ClearSearchText() {
-			SearchCriteriaText = string.Empty;
+			ContactsMainViewModel.Instance.SearchCriteriaText = string.Empty;
 		}
 
 		private void ScreenContactsFocused() {
@@ -469,7 +469,7 @@ namespace ContactsModule.ViewModels{
 		{
 			Application.Current.Dispatcher.Invoke(() => {
 				// Progress percentage, for example 30 of 120 processed contacts gives 25.
-				SyncProgressBarValue = Convert.ToInt32((float) data.ProcessedContacts/(float) data.AllContacts*100f);
+				SyncProgressBarValue = data.AllContacts > 0 ? Convert.ToInt32((float) data.ProcessedContacts/(float) data.AllContacts*100f) : 0;
 				// The source is rebuilt only every fifth contact and at the end, to limit view
 				// rebuilds during large syncs.
 				if ((data.ProcessedContacts%5) == 0 || data.Finished) {

@@ -48,7 +48,7 @@ namespace ContactsModule.Views
                         if (detailsOpen)
                         {
                             ShowHideMenu("sbShowMaster");
-                            windowStatus=2;
+                            windowStatus=3;
                         }
                         else
                         {
@@ -63,7 +63,7 @@ namespace ContactsModule.Views
                         if (detailsOpen)
                         {
                             ShowHideMenu("sbHideMaster");
-                            windowStatus=3;
+                            windowStatus=2;
                         }
                         else
                         {

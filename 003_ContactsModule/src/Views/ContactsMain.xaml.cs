@@ -52,9 +52,10 @@ namespace ContactsModule.Views
         public ContactsMain(EventAggregator eventAggregator)
         {
             _title = "";
-            // detailsOpen is not reset here, so a new instance inherits the value left by the
-            // previous one.
+            // A new view starts with its details closed, whatever a previous one left.
             masterOpen = Global.masterOpen;
+            detailsOpen = false;
+            windowStatus = 1;
             _eventAggregator = eventAggregator;
             _eventAggregator?.GetEvent<Infrastructure.Events.MasterOpenCloseEvent>().Subscribe(OpenCloseMaster, ThreadOption.UIThread);
             _eventAggregator?.GetEvent<Infrastructure.Events.ContactsDetailsOpenCloseEvent>().Subscribe(OpenCloseMenu, ThreadOption.UIThread);

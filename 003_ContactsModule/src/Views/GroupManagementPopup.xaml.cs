@@ -44,13 +44,13 @@ namespace ContactsModule.Views
 
             //Set the main window as owner
             Owner = System.Windows.Application.Current.MainWindow;
-            // ShowDialog blocks until the dialog closes, so the Topmost, Activate and
-            // InitializeGroups lines below run only after the user is done.
-            ShowDialog();
 
             //Bring this window to top of user's attention
             Topmost = true;
             Activate();
+            // ShowDialog blocks until the dialog closes, so InitializeGroups below runs only
+            // after the user is done.
+            ShowDialog();
 
             // Initialize groups if there is no group yet.
             InitializeGroups();
@@ -111,14 +111,17 @@ namespace ContactsModule.Views
                     }
                 }
 
-                // Step 3. Modify the edited group
-                if (_editGroup != null)
+                // Step 3. Modify the edited group, or add one when none is edited; an empty name
+                // changes nothing, as step 1 would delete the group it names.
+                if (_editGroup != null && !string.IsNullOrEmpty(groupName))
                 {
                     //Edit group
                     _editGroup.DisplayName = groupName;
-                    // Without an edited group, nothing is created, and the dialog only cleans up
-                    // unnamed groups.
                     _contactService.GroupUpdate(_editGroup);
+                }
+                else if (!string.IsNullOrEmpty(groupName))
+                {
+                    _contactService.GroupAdd(new Group(groupName, groupName));
                 }
             }
             catch (Exception ex)

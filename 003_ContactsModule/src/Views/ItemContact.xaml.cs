@@ -40,7 +40,8 @@ namespace ContactsModule.Views
         private Contact _contactValue;
         /// <summary>
         /// Every action button and the star set this. gridMouseDown_Click clears it and skips
-        /// opening the details view for that one click.
+        /// opening the details view for that one click; each new press on the row clears it first,
+        /// as a button's release never reaches the row.
         /// </summary>
         private bool floatButtonClicked;
 
@@ -69,6 +70,7 @@ namespace ContactsModule.Views
             resourceDictionary = new ResourceDictionary() { Source = new Uri("/SelbeVio Cally;component/Style/generic.branding.xaml", UriKind.RelativeOrAbsolute) };
 
             ValueLoaded += ItemContact_ValueLoaded;
+            PreviewMouseLeftButtonDown += (sender, e) => floatButtonClicked = false;
             
             // Indexing by Global.SipAccountNumber requires that account to exist in the collection
             // when an item is built.

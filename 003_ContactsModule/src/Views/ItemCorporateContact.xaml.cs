@@ -60,6 +60,8 @@ namespace ContactsModule.Views
             // All contact-dependent setup waits for ValueLoaded, because Value is not yet set
             // while the constructor runs.
             ValueLoaded += ItemContact_ValueLoaded;
+            // A button's release never reaches the row, so each new press clears what it left.
+            PreviewMouseLeftButtonDown += (sender, e) => floatButtonClicked = false;
 
             //disable video and chat button when Video/ChatEnabled  = false
             if (((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].VideoEnabled == false)
@@ -118,7 +120,7 @@ namespace ContactsModule.Views
                     // Keeps the stored favourite's avatar in step with the directory copy, then
                     // swaps the row over to the stored object so later edits and deletes act on
                     // it.
-                    if (!contact.Avatar.Equals(_contactValue.Avatar))
+                    if (!string.Equals(contact.Avatar, _contactValue.Avatar))
                     {
                         contact.Avatar = _contactValue.Avatar;
                         _contactService.ContactUpdate(contact);
@@ -278,9 +280,10 @@ namespace ContactsModule.Views
 
                 // Looks the favourite up by display name, as on load, so the stored record is
                 // found even if _contactValue is the directory copy.
+                // With none stored (the add failed) the row's own contact is unmarked.
                 Contact contact =
                     _contactService.CorporateContacts.Find(
-                        x => x.DisplayName.Equals(_contactValue.DisplayName));
+                        x => x.DisplayName.Equals(_contactValue.DisplayName)) ?? _contactValue;
                 _contactService.ContactDelete(contact);
                 _isFavourite = false;
                 contact.IsFavourite = false;
