@@ -205,12 +205,12 @@ namespace SettingModule.ViewModels
             additionalData.Add("status", Convert.ToString(DNDCheckBoxIsChecked));
             HockeyApp.SendEvent(HockeyApp.EVENT_SET_DND, additionalData);
 
-            // If the server refuses the change, the checkbox falls back to off whichever way the
-            // user was switching, and that off state is then stored below.
+            // If the server refuses the change, the checkbox goes back to the state the server
+            // still has, and that state is then stored below.
             if (!_sipServiceCollection[Global.SipAccountNumber].SubscibeToDnd(DNDCheckBoxIsChecked, Global.SipAccountNumber))
             {
                 MyMessageBox.Show(Strings.MessageBox_Confirmation, Strings.ErrorDND, MessageBoxButton.OK);
-                DNDCheckBoxIsChecked = false;
+                DNDCheckBoxIsChecked = !DNDCheckBoxIsChecked;
             }
 
             // Both the global flag and the account are written after the server call, so they hold

@@ -59,8 +59,8 @@ namespace SettingModule.Views
 
             Log.Info("Going to start camera...");
 
-            // Runs on a separate STA thread, but SetCamera marshals the control work back to the
-            // UI thread with Dispatcher.Invoke while holding Lock.
+            // Runs on a separate STA thread, which hands SetCamera to the UI thread, so Lock is only
+            // taken there and Unloaded cannot wait on it while the thread waits for the UI thread.
             var threadPreviewCamera = new System.Threading.Thread(StartCameraPreviewThreaded);
             threadPreviewCamera.SetApartmentState(System.Threading.ApartmentState.STA);
             threadPreviewCamera.Start();
@@ -81,7 +81,7 @@ namespace SettingModule.Views
 
         private void StartCameraPreviewThreaded()
         {
-            SetCamera(true);
+            Dispatcher.Invoke((Action)(() => SetCamera(true)));
         }
 
         private void SetCamera(bool stream)
@@ -161,14 +161,14 @@ namespace SettingModule.Views
                 // catch leaves the text unchanged.
                 Resolution.Text = Strings.LocalCameraHDResolutionNo + " (" + resolutions[0] + ")";
 
-                // The loop does not break, so the last 1280x720 entry wins and Title gets one
-                // suffix per matching entry.
+                // The loop does not break, so the last 1280x720 entry wins; Title is the camera
+                // name with that entry's suffix only.
                 for (int i = 0; i < resolutions.Count; i++)
                     if (resolutions[i].Width == 1280 && resolutions[i].Height == 720)
                     {
                         resolutionIndex = i;
                         Resolution.Text = Strings.LocalCameraHDResolutionYes + " (" + resolutions[i] + ")";
-                        Title += " (" + resolutions[i] + ")";
+                        Title = CameraName.Text + " (" + resolutions[i] + ")";
                     }
             }
             catch { }

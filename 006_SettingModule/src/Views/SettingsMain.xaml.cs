@@ -134,7 +134,7 @@ namespace SettingModule.Views
                         GridMenuColumn.Width = new GridLength(1, GridUnitType.Star);
                         ShowHideMenu("sbHideDetail");
 
-                        if (masterOpen == false && windowStatus == 2)
+                        if (masterOpen == false && windowStatus == 3)
                         {
                             ShowHideMenu("sbShowMaster");
                         }
