@@ -87,13 +87,13 @@ namespace ContactsModule.Views
             if (_contactValue == null) return;
 
             // The filter keeps a refresh to the row whose number equals the one in the event's
-            // URI. With PresenceId set the work number is used even if empty, and with no number
+            // URI. With PresenceId set that id is used, in number or URI form, and with no number
             // at all only an empty extracted number can match.
             Global._eventAggregator.GetEvent<RefreshContactsViewEvent>().Subscribe(RefreshView, ThreadOption.UIThread, false, uri =>
             {
                 string number = string.Empty;
                 if (!string.IsNullOrEmpty(_contactValue.PresenceId))
-                    number = _contactValue.Work1Phone;
+                    number = UriUtils.GetNumberFromUri(_contactValue.PresenceId);
                 else if (!string.IsNullOrEmpty(_contactValue.Work1Phone))
                     number = _contactValue.Work1Phone;
                 else if (!string.IsNullOrEmpty(_contactValue.Work1PhoneShort))

@@ -869,7 +869,6 @@ namespace SettingModule.ViewModels
             CheckBoxMuteIMAndSMSWhenBusy = _configurationService.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, BogheCore.Model.Configuration.DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY);
             CheckBoxMuteIMAndSMSWhenOnThePhone = _configurationService.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenOnThePhone, BogheCore.Model.Configuration.DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_ON_THE_PHONE);
             CheckBoxMuteVoiceWhenBusy = _configurationService.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenBusy, BogheCore.Model.Configuration.DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_BUSY);
-            CheckBoxMuteVoiceWhenOnThePhone = _configurationService.Get(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenOnThePhone, BogheCore.Model.Configuration.DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_ON_THE_PHONE);
             CheckBoxSoundOnKeyDown = _configurationService.Get(ConfFolder.C2DSounds, ConfEntry.EnableC2DSounds, BogheCore.Model.Configuration.DEFAULT_NOTIFY_KEY_DOWN);
             CheckBoxSyncWithExchangeIsChecked = _configurationService.Get(ConfFolder.GUI, ConfEntry.SyncWithExchangeIsChecked, false);
             CheckBoxC2DEnable = _configurationService.Get(ConfFolder.GUI, ConfEntry.EnableC2D, BogheCore.Model.Configuration.DEFAULT_C2D_ENABLE);
@@ -1455,7 +1454,6 @@ namespace SettingModule.ViewModels
                 _configurationService.Set(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenBusy, CheckBoxMuteIMAndSMSWhenBusy);
                 _configurationService.Set(ConfFolder.Sounds, ConfEntry.MuteSoundForIMAndSMSWhenOnThePhone, CheckBoxMuteIMAndSMSWhenOnThePhone);
                 _configurationService.Set(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenBusy, CheckBoxMuteVoiceWhenBusy);
-                _configurationService.Set(ConfFolder.Sounds, ConfEntry.MuteSoundForVoiceWhenOnThePhone, CheckBoxMuteVoiceWhenOnThePhone);
 
                 _configurationService.Set(ConfFolder.C2DSounds, ConfEntry.Ringtone, ComboBoxRingtoneSelectedItem);
                 _configurationService.Set(ConfFolder.C2DSounds, ConfEntry.NotificationTone, ComboBoxNotificationToneSelectedItem);

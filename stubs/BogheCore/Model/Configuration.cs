@@ -59,7 +59,6 @@ namespace BogheCore.Model
                 MuteSoundForIMAndSMSWhenBusy = "MuteSoundForIMAndSMSWhenBusy",
                 MuteSoundForIMAndSMSWhenOnThePhone = "MuteSoundForIMAndSMSWhenOnThePhone",
                 MuteSoundForVoiceWhenBusy = "MuteSoundForVoiceWhenBusy",
-                MuteSoundForVoiceWhenOnThePhone = "MuteSoundForVoiceWhenOnThePhone",
                 NewMessagePopupTimeout = "NewMessagePopupTimeout", EnableC2DSounds = "EnableC2DSounds",
                 Ringtone = "Ringtone", NotificationTone = "NotificationTone", presenceState = "presenceState",
                 pref_freetext = "pref_freetext", CallControlTerminal = "CallControlTerminal",
@@ -90,7 +89,6 @@ namespace BogheCore.Model
         public const bool DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_BUSY = false;
         public const bool DEFAULT_MUTE_SOUND_FOR_IM_AND_SMS_WHEN_ON_THE_PHONE = false;
         public const bool DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_BUSY = false;
-        public const bool DEFAULT_MUTE_SOUND_FOR_VOICE_WHEN_ON_THE_PHONE = false;
         public const bool DEFAULT_NOTIFY_KEY_DOWN = false;
         public const bool DEFAULT_C2D_ENABLE = false;
 
