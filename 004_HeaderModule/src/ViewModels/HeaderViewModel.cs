@@ -300,10 +300,9 @@ namespace HeaderModule.ViewModels
             {
                 this.ComboBoxChooseAccountEnabled = true;
             }
-            // The stored account number is reused as the combo-box index even though inactive
-            // services are filtered out of the list. The two only line up when the services before
-            // it are active.
-            ComboBoxChooseAccountSelectedIndex = _sipEvents.SipAccountNumber;
+            // The stored account number indexes the full service list; the combo box lists active
+            // services only, so its index is the number of active services before that account.
+            ComboBoxChooseAccountSelectedIndex = _sipServiceCollection.Take(_sipEvents.SipAccountNumber).Count(s => s.IsActive);
 
         }
         #endregion
