@@ -188,6 +188,9 @@ namespace W10v2.Tests
                 Assert.Equal(Strings.ErrorServiceCannotBePerformed, NewHelper().SendIdmsRequest("alice", "secret"));
             // The server is gone now: nothing answers on its port.
             Assert.Equal(Strings.ErrorNoConnectionToInternet, NewHelper().SendIdmsRequest("alice", "secret"));
+            // A server field the login screen makes no address of (a space in the host) is an error, not a sign-in.
+            Constants.IdmsServer = "https://bad host/sa/dms/itphonew/provision";
+            Assert.Equal(Strings.ErrorServiceCannotBePerformed, NewHelper().SendIdmsRequest("alice", "secret"));
         }
 
         [Theory]

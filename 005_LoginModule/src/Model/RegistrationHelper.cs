@@ -292,7 +292,7 @@ namespace LoginModule.Model
                     _accountServiceCollection.RemoveAt(i);
                 }
             }
-            if (_sipServiceCollection.Count < (SelectedAccount))
+            if (_sipServiceCollection.Count == 0)
             {
                 return;
             }
@@ -455,7 +455,7 @@ namespace LoginModule.Model
             catch (Exception e)
             {
                 Log.Error("SendIdmsRequest. IDMS Exception, which is not WebException: " + e);
-                return resultStr;
+                return embedded.Strings.ErrorServiceCannotBePerformed;
             }
         }
 

@@ -304,7 +304,8 @@ namespace LoginModule.ViewModels
 				DoAutoLogin();
 			}
 
-			if ( RestartManager.IsRestart() && !LoginDone )
+			// A restart recovers the login only where the auto-login has not already started it.
+			if ( RestartManager.IsRestart() && !LoginDone && !AutoLogin && !WatchdogRecover )
 			{
 				DoRecover();
 			}

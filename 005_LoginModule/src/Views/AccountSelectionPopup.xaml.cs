@@ -40,11 +40,11 @@ namespace LoginModule.Views
             ConstructComboBox();
 
             this.Owner = Application.Current.MainWindow;
+            this.Topmost = true;
+            this.Activate();
             // ShowDialog blocks until the popup closes, so the choice has already been applied or
             // cancelled when the constructor returns.
             this.ShowDialog();
-            this.Topmost = true;
-            this.Activate();
         }
 
         /// <summary>
