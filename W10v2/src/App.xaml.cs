@@ -52,7 +52,7 @@ namespace W10_v2
         internal static CultureInfo CurrentCulture;
         EventAggregator _eventAggregator;
         public System.Windows.SplashScreen AppSplash { get; private set; }
-        SubscriptionToken _splashScreenSubscribtion;
+        SubscriptionToken _splashScreenSubscription;
         public static NotifyIcon _myNotifyIcon;
         /// <summary>
         /// Key for SingleInstance; a second launch with the same key hands its arguments to the
@@ -339,7 +339,7 @@ namespace W10_v2
                 var global = bootstrapper.Container.Resolve<Global>();
 
                 //event and start shutdown - splash screen
-                _splashScreenSubscribtion = _eventAggregator.GetEvent<CloseSplashScreenEvent>().Subscribe(FuncCloseSplashScreen);
+                _splashScreenSubscription = _eventAggregator.GetEvent<CloseSplashScreenEvent>().Subscribe(FuncCloseSplashScreen);
 
             }
             catch (Exception ex)
@@ -409,8 +409,8 @@ namespace W10_v2
             }
             catch (Exception) { }
 
-            if (_splashScreenSubscribtion != null)
-                _splashScreenSubscribtion.Dispose();
+            if (_splashScreenSubscription != null)
+                _splashScreenSubscription.Dispose();
         }
 
         public static void SetWindowIcon(Window window)
