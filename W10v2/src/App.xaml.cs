@@ -14,7 +14,6 @@ using System.Text;
 using System.Windows.Media.Imaging;
 using Microsoft.Shell;
 using Microsoft.Practices.Unity;
-using BogheCore.Services.Impl;
 using Prism.Events;
 using Prism.Modularity;
 using Prism.Commands;
@@ -189,10 +188,10 @@ namespace W10_v2
         private void StartWatchdog()
         {
             var psi = new ProcessStartInfo();
-            var fullDataPath = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.GetFullPath("");
+            var fullDataPath = Win32ServiceManager.SharedManager.ConfigurationService.GetFullPath("");
             psi.FileName = Path.GetFileName(watchdogName);
             // Arguments are the quoted assembly name, the watchdog id and the quoted data folder,
-            // e.g. "W10_v2" DraratorWatchdog "C:\data\".
+            // e.g. "SelbeVio Cally" DraratorWatchdog "C:\data\".
             psi.Arguments = $"\"{Assembly.GetExecutingAssembly().GetName().Name}\" {watchdogId} \"{fullDataPath}\"";
 
             _log.Info($"Starting watchdog with arguments: {psi.Arguments}");
@@ -208,7 +207,7 @@ namespace W10_v2
 
             heartbeatStarted = true;
 
-            string heartbeatPath = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.GetFullPath(HEARTBEAT_FILE_NAME);
+            string heartbeatPath = Win32ServiceManager.SharedManager.ConfigurationService.GetFullPath(HEARTBEAT_FILE_NAME);
 
             var thread = new Thread(() => 
             {
@@ -248,7 +247,7 @@ namespace W10_v2
             {
                 // The log4net XML resource is a format template whose {0} becomes the application
                 // data path.
-                string log4net_xml = string.Format(Infrastructure.Properties.Resources.log4net_xml, ((ServiceManager)Win32ServiceManager.SharedManager).ApplicationDataPath);
+                string log4net_xml = string.Format(Infrastructure.Properties.Resources.log4net_xml, Win32ServiceManager.SharedManager.ApplicationDataPath);
                 using (Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(log4net_xml)))
                 {
                     XmlConfigurator.Configure(stream);
@@ -291,7 +290,7 @@ namespace W10_v2
             // set language
             try
             {
-                _setCulture = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Get(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, string.Empty);
+                _setCulture = Win32ServiceManager.SharedManager.ConfigurationService.Get(ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, string.Empty);
                 // Empty config means first run: the OS culture is stored, or en-US when the OS
                 // culture name is empty.
                 if (_setCulture == string.Empty)
@@ -299,18 +298,18 @@ namespace W10_v2
                     _setCulture = System.Globalization.CultureInfo.CurrentCulture.ToString();
                     if (string.IsNullOrEmpty(_setCulture))
                     {
-                        ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Set(
+                        Win32ServiceManager.SharedManager.ConfigurationService.Set(
                                 ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, "en-US");
                     }
                     else
                     {
-                        ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Set(
+                        Win32ServiceManager.SharedManager.ConfigurationService.Set(
                                 ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, _setCulture);
                     }
                 }
                 CurrentCulture = Util.SetLanguage(_setCulture);
 
-                ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Set(
+                Win32ServiceManager.SharedManager.ConfigurationService.Set(
                         ConfFolder.GENERAL, ConfEntry.DISPLAY_LANGUAGE, CurrentCulture.Name);
                 // Makes the localization engine also set the current thread culture, so formatting
                 // follows the chosen language.
@@ -336,7 +335,7 @@ namespace W10_v2
                 // Both resolutions happen after Run, because the container is configured only
                 // inside it.
                 _eventAggregator = bootstrapper.Container.Resolve<EventAggregator>();
-                var global = bootstrapper.Container.Resolve<Global>();
+                bootstrapper.Container.Resolve<Global>();
 
                 //event and start shutdown - splash screen
                 _splashScreenSubscription = _eventAggregator.GetEvent<CloseSplashScreenEvent>().Subscribe(FuncCloseSplashScreen);
