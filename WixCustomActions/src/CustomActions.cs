@@ -13,20 +13,20 @@ namespace WixCustomActions
             session.Log("Begin CheckVcredistInstalled");
             // OpenSubKey returns null when the key is absent, so each variable records whether
             // that runtime's key exists; the keys are opened read-only.
-            RegistryKey regVso2012x86 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\12.0\\VC\\Runtimes\\x86");
-            RegistryKey regVso2015x86 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x86");
-            RegistryKey regVso2012x64 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\12.0\\VC\\Runtimes\\x64");
-            RegistryKey regVso2015x64 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x64");
+            RegistryKey regVs2013x86 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\12.0\\VC\\Runtimes\\x86");
+            RegistryKey regVs2015x86 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x86");
+            RegistryKey regVs2013x64 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\12.0\\VC\\Runtimes\\x64");
+            RegistryKey regVs2015x64 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x64");
             // The property is "1" as soon as any one of the four keys exists, and "0" only when
             // all are missing.
-            if ((regVso2015x64 == null) && (regVso2012x64 == null) && (regVso2015x86 == null) && (regVso2012x86 == null))
+            if ((regVs2015x64 == null) && (regVs2013x64 == null) && (regVs2015x86 == null) && (regVs2013x86 == null))
                 session["VCREDISTINSTALLED"] = "0";
             else
                 session["VCREDISTINSTALLED"] = "1";
-            regVso2012x86?.Close();
-            regVso2015x86?.Close();
-            regVso2012x64?.Close();
-            regVso2015x64?.Close();
+            regVs2013x86?.Close();
+            regVs2015x86?.Close();
+            regVs2013x64?.Close();
+            regVs2015x64?.Close();
             // The action always reports success, so a missing runtime never stops the setup.
             return ActionResult.Success;
         }
