@@ -316,7 +316,7 @@ namespace HeaderModule.ViewModels
             _eventAggregator.GetEvent<RefreshPresenceEvent>().Subscribe(PresenceEventHandler, ThreadOption.PublisherThread, true);
             _eventAggregator.GetEvent<CallForwardingUnconditionalEvent>().Subscribe(this.CallForwardingUnconditionalHandler, ThreadOption.UIThread, false);
             _eventAggregator.GetEvent<CallForwardingBusyEvent>().Subscribe(this.CallForwardingBusyHandler, ThreadOption.UIThread, false);
-            _eventAggregator.GetEvent<CallForwardingNoReplyEvent>().Subscribe(this.CallForwardingNoReplylHandler, ThreadOption.UIThread, false);
+            _eventAggregator.GetEvent<CallForwardingNoReplyEvent>().Subscribe(this.CallForwardingNoReplyHandler, ThreadOption.UIThread, false);
             _eventAggregator.GetEvent<ReLoginEvent>().Subscribe(this.ReLoginHandler, ThreadOption.UIThread, false);
            
             _eventAggregator.GetEvent<CultureChangeEvent>().Subscribe(ViewPresenceGraphics);
@@ -352,7 +352,7 @@ namespace HeaderModule.ViewModels
             CallForwardingBusyTooltip = Infrastructure.embedded.Strings.ForwardBusy + obj.ToolTip;
         }
 
-        private void CallForwardingNoReplylHandler(ForwardingStatus obj)
+        private void CallForwardingNoReplyHandler(ForwardingStatus obj)
         {
             CallForwardingNoReplyChecked = obj.Status;
             CallForwardingNoReplyTooltip = Infrastructure.embedded.Strings.ForwardNoReply + obj.ToolTip;
