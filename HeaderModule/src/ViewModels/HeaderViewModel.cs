@@ -340,22 +340,22 @@ namespace HeaderModule.ViewModels
             ViewPresenceGraphics();
         }
 
-        private void CallForwardingUnconditionalHandler(ForwardingStatus obj)
+        private void CallForwardingUnconditionalHandler(ForwardingStatus forwardingStatus)
         {
-            CallForwardingUnconditionalChecked = obj.Status;
-            CallForwardingUnconditionalTooltip = Infrastructure.embedded.Strings.ForwardUnconditional + obj.ToolTip;
+            CallForwardingUnconditionalChecked = forwardingStatus.Status;
+            CallForwardingUnconditionalTooltip = Infrastructure.embedded.Strings.ForwardUnconditional + forwardingStatus.ToolTip;
         }
 
-        private void CallForwardingBusyHandler(ForwardingStatus obj)
+        private void CallForwardingBusyHandler(ForwardingStatus forwardingStatus)
         {
-            CallForwardingBusyChecked = obj.Status;
-            CallForwardingBusyTooltip = Infrastructure.embedded.Strings.ForwardBusy + obj.ToolTip;
+            CallForwardingBusyChecked = forwardingStatus.Status;
+            CallForwardingBusyTooltip = Infrastructure.embedded.Strings.ForwardBusy + forwardingStatus.ToolTip;
         }
 
-        private void CallForwardingNoReplyHandler(ForwardingStatus obj)
+        private void CallForwardingNoReplyHandler(ForwardingStatus forwardingStatus)
         {
-            CallForwardingNoReplyChecked = obj.Status;
-            CallForwardingNoReplyTooltip = Infrastructure.embedded.Strings.ForwardNoReply + obj.ToolTip;
+            CallForwardingNoReplyChecked = forwardingStatus.Status;
+            CallForwardingNoReplyTooltip = Infrastructure.embedded.Strings.ForwardNoReply + forwardingStatus.ToolTip;
         }
 
         #endregion
