@@ -30,7 +30,7 @@ namespace HeaderModule.Views
             }
         }
 
-        private void MoveCarretToEnd(object sender, RoutedEventArgs e)
+        private void MoveCaretToEnd(object sender, RoutedEventArgs e)
         {
             ViewModel?.LabelFreeTextGotFocusCommand.Execute();
             // Background priority runs this after queued input and layout work from the focus
@@ -42,7 +42,7 @@ namespace HeaderModule.Views
                 }));
         }
 
-        private void MoveCarretToStart(object sender, RoutedEventArgs e)
+        private void MoveCaretToStart(object sender, RoutedEventArgs e)
         {
             ViewModel?.SendMoodMessageCommand.Execute();
             LabelFreeText.CaretIndex = 0;
