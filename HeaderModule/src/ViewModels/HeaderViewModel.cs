@@ -46,7 +46,7 @@ namespace HeaderModule.ViewModels
         private DispatcherTimer _activityTimer;
         private bool _awaySent;
         private bool _unsubscribed;
-        private bool _RSCVisibility = true;
+        private bool _RCSVisibility = true;
         private bool _uiccVisibility = true;
         private bool _maskFreeTextVisibility = true;
         private string _labelFreeText = "";
@@ -94,10 +94,10 @@ namespace HeaderModule.ViewModels
         #region Properties
 
 
-        public bool RSCVisibility
+        public bool RCSVisibility
         {
-            get { return _RSCVisibility; }
-            set { SetProperty(ref _RSCVisibility, value); }
+            get { return _RCSVisibility; }
+            set { SetProperty(ref _RCSVisibility, value); }
         }
 
         private bool _comboBoxChooseAccountEnabled;
@@ -531,7 +531,7 @@ namespace HeaderModule.ViewModels
                     }
                 }
 
-                RSCVisibility = _accountServiceCollection[_sipEvents.SipAccountNumber].PresenceEnabled;
+                RCSVisibility = _accountServiceCollection[_sipEvents.SipAccountNumber].PresenceEnabled;
                 ViewPresenceGraphics();
 
                 InitializeUICCButton();
