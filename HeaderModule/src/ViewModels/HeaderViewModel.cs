@@ -270,8 +270,7 @@ namespace HeaderModule.ViewModels
         {
             if (!String.IsNullOrEmpty(Constants.avatarUrl))
             {
-                AsyncImageWeb imagew = new AsyncImageWeb();
-                var img = await imagew.MakeAsyncRequest(Constants.avatarUrl);
+                var img = await new AsyncImageWeb().MakeAsyncRequest(Constants.avatarUrl);
                 if (img != null)
                 {
                     AvatarSource = img;
@@ -707,9 +706,8 @@ namespace HeaderModule.ViewModels
                 PresenceBackground = status.Color;
             }
 
-            string freeText = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1),
+            this.LabelFreeText = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1),
                 Configuration.ConfEntry.pref_freetext, Infrastructure.embedded.Strings.DefaultFreeText);
-            this.LabelFreeText = freeText;
 
             // The mask, meaning the placeholder shown over the empty mood field, is hidden
             // whenever there is text to show.
@@ -744,8 +742,7 @@ namespace HeaderModule.ViewModels
         /// </summary>
         private void FillOnThePhonePresenceOption(bool enabled)
         {
-            Uri _resourceStatusLocation = new Uri("pack://application:,,,/Infrastructure;component/embedded/Images/presence_phone.png", UriKind.Absolute);
-            BitmapImage b = new BitmapImage(_resourceStatusLocation);
+            BitmapImage b = new BitmapImage(new Uri("pack://application:,,,/Infrastructure;component/embedded/Images/presence_phone.png", UriKind.Absolute));
 
             if (enabled && _statuses.Count == 5)
             {
