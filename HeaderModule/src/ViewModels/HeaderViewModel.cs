@@ -46,7 +46,7 @@ namespace HeaderModule.ViewModels
         private DispatcherTimer _activityTimer;
         private bool _awaySent;
         private bool _unsubscribed;
-        private bool _RSCVisibility = true;
+        private bool _RCSVisibility = true;
         private bool _uiccVisibility = true;
         private bool _maskFreeTextVisibility = true;
         private string _labelFreeText = "";
@@ -94,10 +94,10 @@ namespace HeaderModule.ViewModels
         #region Properties
 
 
-        public bool RSCVisibility
+        public bool RCSVisibility
         {
-            get { return _RSCVisibility; }
-            set { SetProperty(ref _RSCVisibility, value); }
+            get { return _RCSVisibility; }
+            set { SetProperty(ref _RCSVisibility, value); }
         }
 
         private bool _comboBoxChooseAccountEnabled;
@@ -270,8 +270,7 @@ namespace HeaderModule.ViewModels
         {
             if (!String.IsNullOrEmpty(Constants.avatarUrl))
             {
-                AsyncImageWeb imagew = new AsyncImageWeb();
-                var img = await imagew.MakeAsyncRequest(Constants.avatarUrl);
+                var img = await new AsyncImageWeb().MakeAsyncRequest(Constants.avatarUrl);
                 if (img != null)
                 {
                     AvatarSource = img;
@@ -316,7 +315,7 @@ namespace HeaderModule.ViewModels
             _eventAggregator.GetEvent<RefreshPresenceEvent>().Subscribe(PresenceEventHandler, ThreadOption.PublisherThread, true);
             _eventAggregator.GetEvent<CallForwardingUnconditionalEvent>().Subscribe(this.CallForwardingUnconditionalHandler, ThreadOption.UIThread, false);
             _eventAggregator.GetEvent<CallForwardingBusyEvent>().Subscribe(this.CallForwardingBusyHandler, ThreadOption.UIThread, false);
-            _eventAggregator.GetEvent<CallForwardingNoReplyEvent>().Subscribe(this.CallForwardingNoReplylHandler, ThreadOption.UIThread, false);
+            _eventAggregator.GetEvent<CallForwardingNoReplyEvent>().Subscribe(this.CallForwardingNoReplyHandler, ThreadOption.UIThread, false);
             _eventAggregator.GetEvent<ReLoginEvent>().Subscribe(this.ReLoginHandler, ThreadOption.UIThread, false);
            
             _eventAggregator.GetEvent<CultureChangeEvent>().Subscribe(ViewPresenceGraphics);
@@ -340,22 +339,22 @@ namespace HeaderModule.ViewModels
             ViewPresenceGraphics();
         }
 
-        private void CallForwardingUnconditionalHandler(ForwardingStatus obj)
+        private void CallForwardingUnconditionalHandler(ForwardingStatus forwardingStatus)
         {
-            CallForwardingUnconditionalChecked = obj.Status;
-            CallForwardingUnconditionalTooltip = Infrastructure.embedded.Strings.ForwardUnconditional + obj.ToolTip;
+            CallForwardingUnconditionalChecked = forwardingStatus.Status;
+            CallForwardingUnconditionalTooltip = Infrastructure.embedded.Strings.ForwardUnconditional + forwardingStatus.ToolTip;
         }
 
-        private void CallForwardingBusyHandler(ForwardingStatus obj)
+        private void CallForwardingBusyHandler(ForwardingStatus forwardingStatus)
         {
-            CallForwardingBusyChecked = obj.Status;
-            CallForwardingBusyTooltip = Infrastructure.embedded.Strings.ForwardBusy + obj.ToolTip;
+            CallForwardingBusyChecked = forwardingStatus.Status;
+            CallForwardingBusyTooltip = Infrastructure.embedded.Strings.ForwardBusy + forwardingStatus.ToolTip;
         }
 
-        private void CallForwardingNoReplylHandler(ForwardingStatus obj)
+        private void CallForwardingNoReplyHandler(ForwardingStatus forwardingStatus)
         {
-            CallForwardingNoReplyChecked = obj.Status;
-            CallForwardingNoReplyTooltip = Infrastructure.embedded.Strings.ForwardNoReply + obj.ToolTip;
+            CallForwardingNoReplyChecked = forwardingStatus.Status;
+            CallForwardingNoReplyTooltip = Infrastructure.embedded.Strings.ForwardNoReply + forwardingStatus.ToolTip;
         }
 
         #endregion
@@ -531,7 +530,7 @@ namespace HeaderModule.ViewModels
                     }
                 }
 
-                RSCVisibility = _accountServiceCollection[_sipEvents.SipAccountNumber].PresenceEnabled;
+                RCSVisibility = _accountServiceCollection[_sipEvents.SipAccountNumber].PresenceEnabled;
                 ViewPresenceGraphics();
 
                 InitializeUICCButton();
@@ -707,9 +706,8 @@ namespace HeaderModule.ViewModels
                 PresenceBackground = status.Color;
             }
 
-            string freeText = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1),
+            this.LabelFreeText = _configurationService.Get("ACCOUNT" + (_sipEvents.SipAccountNumber + 1),
                 Configuration.ConfEntry.pref_freetext, Infrastructure.embedded.Strings.DefaultFreeText);
-            this.LabelFreeText = freeText;
 
             // The mask, meaning the placeholder shown over the empty mood field, is hidden
             // whenever there is text to show.
@@ -744,8 +742,7 @@ namespace HeaderModule.ViewModels
         /// </summary>
         private void FillOnThePhonePresenceOption(bool enabled)
         {
-            Uri _resourceStatusLocation = new Uri("pack://application:,,,/Infrastructure;component/embedded/Images/presence_phone.png", UriKind.Absolute);
-            BitmapImage b = new BitmapImage(_resourceStatusLocation);
+            BitmapImage b = new BitmapImage(new Uri("pack://application:,,,/Infrastructure;component/embedded/Images/presence_phone.png", UriKind.Absolute));
 
             if (enabled && _statuses.Count == 5)
             {
