@@ -1,7 +1,6 @@
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Sip;
 using BogheCore.Utils;
 using HeaderModule.Model;
@@ -233,9 +232,9 @@ namespace HeaderModule.ViewModels
 
             SubscribeToEvents();
 
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
 
 
             FillComboboxes();
@@ -251,9 +250,9 @@ namespace HeaderModule.ViewModels
 
         private void AccountChanged()
         {
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
 
             FillComboboxes();
 
@@ -323,9 +322,9 @@ namespace HeaderModule.ViewModels
 
         private void ReLoginHandler()
         {
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
 
             FillComboboxes();
 
@@ -640,9 +639,9 @@ namespace HeaderModule.ViewModels
         /// </summary>
         private void ScreenLoaded()
         {
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
             SystemEvents.PowerModeChanged += OnPowerChange;
         }
 
@@ -796,7 +795,7 @@ namespace HeaderModule.ViewModels
         void OnGlobalInactivity(object sender, EventArgs e)
         {
             uint idletime = ActivityManager.GetIdleTime();
-            var awayTimeout = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.AwayTimeoutDelay, Configuration.DEFAULT_AWAY_TIMEOUT_DELAY);
+            var awayTimeout = Win32ServiceManager.SharedManager.ConfigurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.AwayTimeoutDelay, Configuration.DEFAULT_AWAY_TIMEOUT_DELAY);
             // Idle time is compared in milliseconds against a timeout read in minutes, so a
             // timeout of 5 means more than 300000 ms of idle input before the account is treated
             // as inactive. Every tick that falls under this threshold calls DeclareActivity
