@@ -298,7 +298,7 @@ namespace LoginModule.ViewModels
 				LabelForgottenPasswordVisibility = false;
 			}
 
-			loginCancellableTask = new CancellableTask( e => { ChangeProgressVibility( false ); } );
+			loginCancellableTask = new CancellableTask( e => { ChangeProgressVisibility( false ); } );
 			if ( !LoginDone )
 			{
 				DoAutoLogin();
@@ -311,13 +311,13 @@ namespace LoginModule.ViewModels
 			}
 
 			_eventAggregator.GetEvent<UpdateTrayIconPresenceEvent>().Publish( PresenceStatus.LoggedOut );
-			_eventAggregator.GetEvent<LoginProgressVisibilityEvent>().Subscribe( ChangeProgressVibility );
+			_eventAggregator.GetEvent<LoginProgressVisibilityEvent>().Subscribe( ChangeProgressVisibility );
 			_eventAggregator.GetEvent<HideLoadingEvent>().Subscribe( HideLoading );
 			SubscribeToEvents();
 		}
 
 
-		private void ChangeProgressVibility( bool show )
+		private void ChangeProgressVisibility( bool show )
 		{
 			if ( show )
 			{
@@ -384,9 +384,9 @@ namespace LoginModule.ViewModels
 			_eventAggregator.GetEvent<LoginErrorMessageEvent>().Subscribe( ShowErrorMessage );
 		}
 
-		private void ShowErrorMessage( string obj )
+		private void ShowErrorMessage( string error )
 		{
-			HideLoading( obj );
+			HideLoading( error );
 		}
 
 		private void CloseSplashScreen()
