@@ -32,7 +32,7 @@ namespace LoginModule.Model
             MissingMedia.IsThereCamera();
             // With HD enabled the index is 2, otherwise 1, into
             // PrefVideoSize._prefVideoSizeValues.
-            PreferedVideoSize = Constants.HdVideoEnabled ? 2 : 1;
+            PreferredVideoSize = Constants.HdVideoEnabled ? 2 : 1;
             try
             {
                 return SaveVideoSettings();
@@ -44,7 +44,7 @@ namespace LoginModule.Model
             }
         }
 
-        private int PreferedVideoSize { get; set; }
+        private int PreferredVideoSize { get; set; }
 
         private string SaveVideoSettings()
         {
@@ -52,14 +52,14 @@ namespace LoginModule.Model
             {
                 // An index outside the table throws here. The catch turns that into an empty
                 // result.
-                tmedia_pref_video_size_t tmedia_pref_video_size = PrefVideoSize._prefVideoSizeValues[PreferedVideoSize].Value;
+                tmedia_pref_video_size_t videoSize = PrefVideoSize._prefVideoSizeValues[PreferredVideoSize].Value;
 
                 // The size is saved to the NETWORK settings and also set as the media session
                 // default, so both agree. The text returned is the same enum name that gets
                 // stored.
-                _configurationService.Set(ConfFolder.NETWORK, ConfEntry.pref_video_size, tmedia_pref_video_size.ToString());
-                MediaSessionMgr.defaultsSetPrefVideoSize(tmedia_pref_video_size);
-                return tmedia_pref_video_size.ToString();
+                _configurationService.Set(ConfFolder.NETWORK, ConfEntry.pref_video_size, videoSize.ToString());
+                MediaSessionMgr.defaultsSetPrefVideoSize(videoSize);
+                return videoSize.ToString();
             }
             catch (Exception ex)
             {
@@ -97,12 +97,12 @@ namespace LoginModule.Model
 
             foreach (string codec in _serverCodecs)
             {
-                foreach (Codec codecc in _codecs)
+                foreach (Codec knownCodec in _codecs)
                 {
-                    if (codecc.Name.ToLower().Equals(codec.ToLower()))
+                    if (knownCodec.Name.ToLower().Equals(codec.ToLower()))
                     {
-                        codecc.IsEnabled = true;
-                        codecid = codecid | codecc.Id;
+                        knownCodec.IsEnabled = true;
+                        codecid = codecid | knownCodec.Id;
                     }
                 }
             }
@@ -136,30 +136,30 @@ namespace LoginModule.Model
                 
 
                 // Ranks count up only on a match, so "PCMU,XYZ,PCMA" gives PCMU 0 and PCMA 1.
-                int aggrement = 0;
+                int priority = 0;
                 foreach (string codec in codecPriority.Split(sep, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    foreach (Codec codecc in _codecs)
+                    foreach (Codec knownCodec in _codecs)
                     {
-                        if (codecc.Name.ToLower() == codec.ToLower())
+                        if (knownCodec.Name.ToLower() == codec.ToLower())
                         {
-                            _sipServiceCollection[i].SetCodecPriority(codecc.Id, aggrement);
-                            aggrement++;
+                            _sipServiceCollection[i].SetCodecPriority(knownCodec.Id, priority);
+                            priority++;
                         }
                     }
                 }
 
                 // Video ranks restart at 0, so a video codec can share a rank number with an audio
                 // codec.
-                aggrement = 0;
+                priority = 0;
                 foreach (string video in videoPriority.Split(sep, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    foreach (Codec codecc in _codecs)
+                    foreach (Codec knownCodec in _codecs)
                     {
-                        if (codecc.Name.ToLower() == video.ToLower())
+                        if (knownCodec.Name.ToLower() == video.ToLower())
                         {
-                            _sipServiceCollection[i].SetCodecPriority(codecc.Id, aggrement);
-                            aggrement++;
+                            _sipServiceCollection[i].SetCodecPriority(knownCodec.Id, priority);
+                            priority++;
                         }
                     }
                 }
