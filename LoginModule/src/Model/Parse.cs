@@ -251,10 +251,9 @@ namespace LoginModule.Model
                     }
                     if (account.SelectSingleNode("authentication_username") != null)
                     {
-                        // The variable name aside, this holds the authentication user name, not a
-                        // password.
-                        string userPassword = account.SelectSingleNode("authentication_username").InnerText;
-                        _configurationService.Set(accountName, ConfEntry.AuthUserName, userPassword);
+                        // This holds the authentication user name, not a password.
+                        string authUserName = account.SelectSingleNode("authentication_username").InnerText;
+                        _configurationService.Set(accountName, ConfEntry.AuthUserName, authUserName);
                     }
                     if (account.SelectSingleNode("authentication_password") != null)
                     {
@@ -287,8 +286,8 @@ namespace LoginModule.Model
                         var value = account.SelectSingleNode("registration_timeout").InnerText;
                         // Same rule as favorites_limit. Non-numeric text throws, and the rest of
                         // this and later accounts is never stored.
-                        int registrarTimeout = Convert.ToInt32(value);
-                        _configurationService.Set(accountName, ConfEntry.RegistrationTimeout, registrarTimeout);
+                        int registrationTimeout = Convert.ToInt32(value);
+                        _configurationService.Set(accountName, ConfEntry.RegistrationTimeout, registrationTimeout);
                     }
                     if (account.SelectSingleNode("use_stun_for_sip") != null)
                     {
@@ -321,18 +320,18 @@ namespace LoginModule.Model
                     }
                     if (account.SelectSingleNode("stun_port") != null)
                     {
-                        string stunServer = account.SelectSingleNode("stun_port").InnerText;
-                        _configurationService.Set(accountName, ConfEntry.StunPort, stunServer);
+                        string stunPort = account.SelectSingleNode("stun_port").InnerText;
+                        _configurationService.Set(accountName, ConfEntry.StunPort, stunPort);
                     }
                     if (account.SelectSingleNode("stun_username") != null)
                     {
-                        string stunServer = account.SelectSingleNode("stun_username").InnerText;
-                        _configurationService.Set(accountName, ConfEntry.StunUserName, stunServer);
+                        string stunUserName = account.SelectSingleNode("stun_username").InnerText;
+                        _configurationService.Set(accountName, ConfEntry.StunUserName, stunUserName);
                     }
                     if (account.SelectSingleNode("stun_password") != null)
                     {
-                        string stunServer = account.SelectSingleNode("stun_password").InnerText;
-                        _configurationService.Set(accountName, ConfEntry.StunPassword, stunServer);
+                        string stunPassword = account.SelectSingleNode("stun_password").InnerText;
+                        _configurationService.Set(accountName, ConfEntry.StunPassword, stunPassword);
                     }
                     if (account.SelectSingleNode("use_symetric_rtp") != null)
                     {
@@ -599,14 +598,14 @@ namespace LoginModule.Model
                     }
                     // ************ CODECS ************
                     _serverCodecs = new List<string>();
-                    var audioCodes = account.SelectSingleNode("audio_codecs");
-                    if (audioCodes != null)
+                    var audioCodecsNode = account.SelectSingleNode("audio_codecs");
+                    if (audioCodecsNode != null)
                     {
-                        var audioCodesNodeList = audioCodes.SelectNodes("audio_codec");
-                        if (audioCodesNodeList != null)
+                        var audioCodecsNodeList = audioCodecsNode.SelectNodes("audio_codec");
+                        if (audioCodecsNodeList != null)
                         {
                             string audioCodecs = string.Empty;
-                            foreach (XmlNode audioNode in audioCodesNodeList)
+                            foreach (XmlNode audioNode in audioCodecsNodeList)
                             {
                                 // G729A from the server is stored as G729AB. The match ignores
                                 // letter case. Every other name is kept exactly as sent.
@@ -632,11 +631,11 @@ namespace LoginModule.Model
                     // the VideoCodecs entry keeps the empty value from the clear.
                     if (videoCodecsNode != null && _accountServiceCollection[accountId].VideoEnabled)
                     {
-                        var videoCodesNodeList = videoCodecsNode.SelectNodes("video_codec");
-                        if (videoCodesNodeList != null)
+                        var videoCodecsNodeList = videoCodecsNode.SelectNodes("video_codec");
+                        if (videoCodecsNodeList != null)
                         {
                             string videoCodecs = string.Empty;
-                            foreach (XmlNode videoNode in videoCodesNodeList)
+                            foreach (XmlNode videoNode in videoCodecsNodeList)
                             {
                                 _serverCodecs.Add(videoNode.InnerText);
                                 videoCodecs = videoCodecs + "," + videoNode.InnerText;
