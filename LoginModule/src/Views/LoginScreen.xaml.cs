@@ -60,7 +60,7 @@ namespace LoginModule.Views
             {
                 // trigger the storyboard
                 this.IDMSsection.Opacity = 0;
-                (this.Resources["sbShowdIDMS"] as System.Windows.Media.Animation.Storyboard).Begin(this);
+                (this.Resources["sbShowIDMS"] as System.Windows.Media.Animation.Storyboard).Begin(this);
             }
         }
 
