@@ -21,10 +21,9 @@ namespace LoginModule.Model
         public CodecHelper()
         {
             _codecs = new List<Codec>();
-            // Both services come from the shared manager, which has to be a ServiceManager or the
-            // cast throws.
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+            // Both services come from the shared manager.
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
         }
 
         public string UpdateVideo()
@@ -118,7 +117,7 @@ namespace LoginModule.Model
             char[] sep = new char[1] { ',' };
             // The services are made at login, after this helper: take the current list. The
             // container gives Parse its own helper, so this one may not have loaded the codecs yet.
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
             if (_codecs.Count == 0)
             {
                 LoadAllCodecList();

@@ -23,7 +23,7 @@ namespace LoginModule.Model
     public class Parse
     {
         private CodecHelper _codecHelper;
-        private IConfigurationService _configurationService = ((BogheCore.Services.Impl.ServiceManager)Infrastructure.Services.Impl.Win32ServiceManager.SharedManager).ConfigurationService;
+        private IConfigurationService _configurationService = Infrastructure.Services.Impl.Win32ServiceManager.SharedManager.ConfigurationService;
         private static readonly ILog Log = LogManager.GetLogger(typeof(Parse));
 
 

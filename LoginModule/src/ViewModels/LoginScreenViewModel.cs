@@ -245,8 +245,8 @@ namespace LoginModule.ViewModels
 			_registrationHelper = regHelper;
 			_serviceManager = Win32ServiceManager.SharedManager;
 			_eventAggregator = eventAggregator;
-			_configurationService = (IConfigurationService)_serviceManager.ConfigurationService;
-			_sipServiceCollection = (List<ISipService>)_serviceManager.SipServiceCollection;
+			_configurationService = _serviceManager.ConfigurationService;
+			_sipServiceCollection = _serviceManager.SipServiceCollection;
 
 			LoginDelegateCommand = new DelegateCommand<object>( Login );
 			ScreenLoadedDelegateCommand = new DelegateCommand( ScreenLoaded );

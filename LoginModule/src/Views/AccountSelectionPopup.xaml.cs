@@ -33,9 +33,9 @@ namespace LoginModule.Views
             InitializeComponent();
             _NumOfSipServices = NumOfSipServices;
 
-            _accountServiceCollection = ((ServiceManager) Win32ServiceManager.SharedManager).AccountServiceCollection;
-            _sipServiceCollection = ((ServiceManager) Win32ServiceManager.SharedManager).SipServiceCollection;
-            _configurationService = ((ServiceManager) Win32ServiceManager.SharedManager).ConfigurationService;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
 
             ConstructComboBox();
 
@@ -93,8 +93,8 @@ namespace LoginModule.Views
             }
 
             // Set the SipServices and AccountServices to their Lists
-            ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection = _accountServiceCollection;
-            ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection = _sipServiceCollection;
+            Win32ServiceManager.SharedManager.AccountServiceCollection = _accountServiceCollection;
+            Win32ServiceManager.SharedManager.SipServiceCollection = _sipServiceCollection;
 
             // Pass value about the new session to the authenticationvM
             Global.NumOfActiveSipServices = 1;
