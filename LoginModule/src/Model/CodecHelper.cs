@@ -1,7 +1,6 @@
 using BogheCore.Helper;
 using static BogheCore.Model.Configuration;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure.Support;
 using Infrastructure.Services;
 using Infrastructure.Services.Impl;

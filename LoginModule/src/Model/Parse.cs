@@ -251,7 +251,6 @@ namespace LoginModule.Model
                     }
                     if (account.SelectSingleNode("authentication_username") != null)
                     {
-                        // This holds the authentication user name, not a password.
                         string authUserName = account.SelectSingleNode("authentication_username").InnerText;
                         _configurationService.Set(accountName, ConfEntry.AuthUserName, authUserName);
                     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using static BogheCore.Model.Configuration;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure.Global;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;
