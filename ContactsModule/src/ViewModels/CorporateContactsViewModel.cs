@@ -99,14 +99,14 @@ namespace ContactsModule.ViewModels
             }
         }
 
-        private IEnumerable _comboBoxItemsSourceame;
+        private IEnumerable _comboBoxItemsSource;
 
         public IEnumerable ComboBoxItemsSource
         {
-            get { return _comboBoxItemsSourceame; }
+            get { return _comboBoxItemsSource; }
             set
             {
-                SetProperty(ref _comboBoxItemsSourceame, value);
+                SetProperty(ref _comboBoxItemsSource, value);
             }
         }
 
@@ -181,14 +181,14 @@ namespace ContactsModule.ViewModels
 
         #region Commands
 
-        private DelegateCommand _screenLoadedCommandCommand;
+        private DelegateCommand _screenLoadedCommand;
 
         public DelegateCommand ScreenLoadedCommand
         {
             get
             {
-                return _screenLoadedCommandCommand ??
-                       (_screenLoadedCommandCommand = new DelegateCommand(ScreenLoaded));
+                return _screenLoadedCommand ??
+                       (_screenLoadedCommand = new DelegateCommand(ScreenLoaded));
             }
         }
 
@@ -303,10 +303,10 @@ namespace ContactsModule.ViewModels
             _contactsView = CollectionViewSource.GetDefaultView(ListBoxItemsSource);
             _sortingIndex = 0; ConstructComboBox();
 
-            SubsribeToEvents();
+            SubscribeToEvents();
         }
 
-        private void SubsribeToEvents()
+        private void SubscribeToEvents()
         {
             // Runs on a background thread, so it only swaps the service lists and touches no bound
             // state.
@@ -391,7 +391,7 @@ namespace ContactsModule.ViewModels
 
             if (IsVisible)
             {
-                ListCollectionView _listItemView = _contactsView as ListCollectionView;
+                ListCollectionView listItemView = _contactsView as ListCollectionView;
                 // With 52 px rows, a 600 px window holds 11 rows and an offset of 520 px puts row
                 // 10 at the top, so rows 10 to 21 are taken, one past the window to cover a partly
                 // shown row.
@@ -399,14 +399,14 @@ namespace ContactsModule.ViewModels
                 int listItemOnTop = (int)(verticalOffset / 52);
                 // When fewer rows remain below the top row than fit on screen, the range stops at
                 // the last item.
-                int lastVisibleItem = _listItemView != null && _listItemView.Count - listItemOnTop > listItemsOnScreen ? listItemOnTop + listItemsOnScreen : _listItemView.Count - 1;
+                int lastVisibleItem = listItemView != null && listItemView.Count - listItemOnTop > listItemsOnScreen ? listItemOnTop + listItemsOnScreen : listItemView.Count - 1;
 
                 List<string> visibleContacts = new List<string>();
                 // Each contact contributes at most one URI, in order work, work short, mobile,
                 // mobile short; contacts with none of these are skipped.
                 for (int i = listItemOnTop; i <= lastVisibleItem; i++)
                 {
-                    Contact c = (Contact)_listItemView.GetItemAt(i);
+                    Contact c = (Contact)listItemView.GetItemAt(i);
 
                     if (!string.IsNullOrEmpty(c.UriStringWork))
                     {
@@ -470,11 +470,11 @@ namespace ContactsModule.ViewModels
             // A negative index, as sent by a combo box with nothing selected, falls back to the
             // first criterion.
             _sortingIndex = ComboBoxSelectedIndex >= 0 ? ComboBoxSelectedIndex : 0;
-            ListCollectionView _listItemView = _contactsView as ListCollectionView;
-            if (_listItemView != null)
+            ListCollectionView listItemView = _contactsView as ListCollectionView;
+            if (listItemView != null)
             {
                 // Without presence the list lacks "Status", so Title and Department sit one index below the sorter's.
-                _listItemView.CustomSort = new ContactsSorterCorporate(_sortingMode.Count == 3 && _sortingIndex > 0 ? _sortingIndex + 1 : _sortingIndex);
+                listItemView.CustomSort = new ContactsSorterCorporate(_sortingMode.Count == 3 && _sortingIndex > 0 ? _sortingIndex + 1 : _sortingIndex);
             }
         }
 
@@ -557,7 +557,7 @@ namespace ContactsModule.ViewModels
             // if none started while fetching.
             if (thisSearch == _searchItem)
             {
-                MyObservableCollection<Contact> sLdap = _ldapClient.GetContactsList(thisSearch);
+                MyObservableCollection<Contact> ldapContacts = _ldapClient.GetContactsList(thisSearch);
 
                 // The list is bound to the UI, so it is replaced on the dispatcher thread.
                 Application.Current.Dispatcher.BeginInvoke(new ThreadStart(delegate
@@ -568,7 +568,7 @@ namespace ContactsModule.ViewModels
                     {
                         return;
                     }
-                    _dataSource.ReplaceRange(sLdap);
+                    _dataSource.ReplaceRange(ldapContacts);
                     UpdateSearchHintPosition();
                     EmptyListBoxLabelVisibility = ListBoxItemsSource.Count > 0 ? Visibility.Collapsed : Visibility.Visible;
 

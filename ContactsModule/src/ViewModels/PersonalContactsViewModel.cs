@@ -247,9 +247,9 @@ namespace ContactsModule.ViewModels{
 			EmptyListBoxLabelVisibility = ListBoxItemSource.Count > 0 && ContactsMain.windowStatus != 3 ? Visibility.Collapsed : Visibility.Visible;
 			_contactsView?.Refresh();
 		}
-		public void ShowHideErrorLabel(int t) {
-			// A value of 1 for t hides the empty label even when the list is empty.
-			EmptyListBoxLabelVisibility = ListBoxItemSource.Count > 0 || 1 == t ? Visibility.Collapsed : Visibility.Visible;
+		public void ShowHideErrorLabel(int type) {
+			// A value of 1 for type hides the empty label even when the list is empty.
+			EmptyListBoxLabelVisibility = ListBoxItemSource.Count > 0 || 1 == type ? Visibility.Collapsed : Visibility.Visible;
 		}
 
 		protected override void Navigate(string path) {
@@ -419,10 +419,10 @@ namespace ContactsModule.ViewModels{
 			if (exchangeCreds == null) {
 				exchangeCreds = new ExchangeCredentialsPopup();
 			}
-			string never = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
+			string savedUserName = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
 			// The popup is shown only when no username is stored and it is not already open. A
 			// stored NeverAsk value or any stored username suppresses it.
-			if (exchangeCreds == null || exchangeCreds.IsLoaded || never.Equals(ExchangeCredentialsPopup.NeverAsk) || !never.Equals(string.Empty)) {
+			if (exchangeCreds == null || exchangeCreds.IsLoaded || savedUserName.Equals(ExchangeCredentialsPopup.NeverAsk) || !savedUserName.Equals(string.Empty)) {
 				//Si ya está siendo visualizada o si no se necesita no la mostramos de nuevo.
 				return;
 			}

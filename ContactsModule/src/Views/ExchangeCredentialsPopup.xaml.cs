@@ -67,14 +67,14 @@ namespace ContactsModule.Views
                     return;
 	            }
                 //Saves credentials
-                var usr = _configurationService.Set(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, TextBoxExchangeEmail.Text);
+                var userNameSaved = _configurationService.Set(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, TextBoxExchangeEmail.Text);
                 // The non-short-circuit & below still checks both results, and the password is
                 // written even if the email save fails.
-                var pss = _configurationService.Set(ConfFolder.USER, ConfEntry.exchangePass, PasswordBoxExchange.Password);
+                var passwordSaved = _configurationService.Set(ConfFolder.USER, ConfEntry.exchangePass, PasswordBoxExchange.Password);
 
                 // Sync runs only when both values were stored, so a failed save never triggers a
                 // login with credentials that weren't persisted.
-                if (usr & pss)
+                if (userNameSaved & passwordSaved)
                 {
                     var service = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
                     //Try to login

@@ -59,7 +59,7 @@ namespace ContactsModule.Views
 
             // All contact-dependent setup waits for ValueLoaded, because Value is not yet set
             // while the constructor runs.
-            ValueLoaded += ItemContact_ValueLoaded;
+            ValueLoaded += ItemCorporateContact_ValueLoaded;
             // A button's release never reaches the row, so each new press clears what it left.
             PreviewMouseLeftButtonDown += (sender, e) => floatButtonClicked = false;
 
@@ -74,14 +74,14 @@ namespace ContactsModule.Views
         /// The event payload is ignored; only rows whose filter matched get here, so only their own
         /// presence is redrawn.
         /// </summary>
-        private void RefreshView(string t)
+        private void RefreshView(string uri)
         {
             SetPresenceStuff();
         }
         /// <summary>
         /// Runs each time a contact is bound; a null Value leaves the row blank and unsubscribed.
         /// </summary>
-        private void ItemContact_ValueLoaded(object sender, EventArgs e)
+        private void ItemCorporateContact_ValueLoaded(object sender, EventArgs e)
         {
             _contactValue = Value;
             if (_contactValue == null) return;
@@ -152,7 +152,7 @@ namespace ContactsModule.Views
         /// </summary>
         public void SetPresenceStuff()
         {
-            bool ObtainedTimestamp = false;
+            bool obtainedTimestamp = false;
 
             PresenceTuple presenceTuple = _presenceStorageService.GetPresenceTuple(_contactValue);
             if (presenceTuple != null)
@@ -162,7 +162,7 @@ namespace ContactsModule.Views
                 _contactValue.Timestamp = presenceTuple.Timestamp;
                 // Without a real timestamp from the presence source the "time ago" text is blanked
                 // below rather than showing a default time.
-                ObtainedTimestamp = presenceTuple.ObtainedTimestamp; //if we got also timestamp  made from_LYNC_
+                obtainedTimestamp = presenceTuple.ObtainedTimestamp; //if we got also timestamp  made from_LYNC_
             }
 
             //SHOW NOTE
@@ -171,7 +171,7 @@ namespace ContactsModule.Views
             //SHOW TIMESTAMP
             string timestampString = PrettyTime.GetStringTimeAgo(_contactValue.Timestamp);
 
-            if (!ObtainedTimestamp) timestampString = string.Empty;
+            if (!obtainedTimestamp) timestampString = string.Empty;
 
             // Last-seen time is pointless for someone available or on the phone, so it is hidden
             // then even when known.
