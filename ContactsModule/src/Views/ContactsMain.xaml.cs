@@ -64,7 +64,7 @@ namespace ContactsModule.Views
 
             // The sort list and the search box hand their events to the view model's commands.
             var viewModel = (ViewModels.ContactsMainViewModel)DataContext;
-            SortinComboBox.SelectionChanged += (sender, e) => viewModel.ComboBoxSortingSelectionChangedCommand.Execute();
+            SortingComboBox.SelectionChanged += (sender, e) => viewModel.ComboBoxSortingSelectionChangedCommand.Execute();
             SearchTermTextBox.GotFocus += (sender, e) => viewModel.SearchBoxGotFocus.Execute();
             SearchTermTextBox.LostFocus += (sender, e) => viewModel.SearchBoxLostFocus.Execute();
         }
@@ -190,7 +190,7 @@ namespace ContactsModule.Views
                 SearchBar.Visibility = System.Windows.Visibility.Hidden;
                 SearchBox.Visibility = System.Windows.Visibility.Hidden;
                 BigTitle.Visibility = System.Windows.Visibility.Hidden;
-                SortinComboBox.Visibility = System.Windows.Visibility.Hidden;
+                SortingComboBox.Visibility = System.Windows.Visibility.Hidden;
                 SearchAndAddGrid.Visibility = System.Windows.Visibility.Collapsed;
                 DeleteSearchQueryBt.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -218,7 +218,7 @@ namespace ContactsModule.Views
                 // expanding.
                 DeleteSearchQueryBt.Visibility = SearchTermTextBox.Visibility;
                 BigTitle.Visibility = System.Windows.Visibility.Visible;
-                SortinComboBox.Visibility = System.Windows.Visibility.Visible;
+                SortingComboBox.Visibility = System.Windows.Visibility.Visible;
                 SearchAndAddGrid.Visibility = System.Windows.Visibility.Visible;
                 ContentTabControl.ItemContainerStyle = this.Resources["TabItem"] as Style;
                 SelectedTabItem.Visibility = System.Windows.Visibility.Collapsed;
