@@ -751,7 +751,7 @@ namespace ContactsModule.ViewModels
 
                     // Tells the shared combo box to switch its contents for this screen; the value
                     // 2 is what the handler of that event reads.
-                    _eventAggregator.GetEvent<ComboBoxChangedEvent>().Publish(2);
+                    _eventAggregator.GetEvent<ComboBoxChangedEvent>().Publish(ComboBoxChangedEvent.FromCorporateContacts);
 
                     // Restores the search text that was saved when this tab was last left, so each
                     // tab keeps its own search.

@@ -497,7 +497,7 @@ namespace ContactsModule.ViewModels{
 					// weak reference.
 					indexSubToken = _eventAggregator.GetEvent<SelectionIndexChangedEvent>().Subscribe(ComboBoxSelectionChanged, ThreadOption.UIThread, false);
 					textChangedSubToken =_eventAggregator.GetEvent<TextChangedEvent>().Subscribe(UpdateSource, ThreadOption.UIThread, false);
-					_eventAggregator.GetEvent<ComboBoxChangedEvent>().Publish(1);
+					_eventAggregator.GetEvent<ComboBoxChangedEvent>().Publish(ComboBoxChangedEvent.FromPersonalContacts);
 					// The search text saved on deactivation is restored into the shared search
 					// box.
 					if (tempSearch != null) {
