@@ -44,16 +44,13 @@ namespace ContactsModule.Model {
 
                     }
                     if (SortingIndex == 2) {
-                        var result = string.CompareOrdinal(xValue.Title, yValue.Title);
-                        return result;
+                        return string.CompareOrdinal(xValue.Title, yValue.Title);
                     }
                     if (SortingIndex == 3) {
-                        var result = string.CompareOrdinal(xValue.Company, yValue.Company);
-                        return result;
+                        return string.CompareOrdinal(xValue.Company, yValue.Company);
                     }
                     if (SortingIndex == 4) {
-                        var result = string.CompareOrdinal(xValue.Department, yValue.Department);
-                        return result;
+                        return string.CompareOrdinal(xValue.Department, yValue.Department);
                     }
             }
             return 0;
