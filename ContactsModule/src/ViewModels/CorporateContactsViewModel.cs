@@ -446,7 +446,7 @@ namespace ContactsModule.ViewModels
         {
             // The status sort is offered only when the primary SIP account has presence enabled,
             // so the same index can name different criteria depending on that setting.
-            bool hasPresence = ((ServiceManager)Win32ServiceManager.SharedManager)
+            bool hasPresence = Win32ServiceManager.SharedManager
                 .AccountServiceCollection[Infrastructure.Global.Global.SipAccountNumber]
                 .PresenceEnabled;
 

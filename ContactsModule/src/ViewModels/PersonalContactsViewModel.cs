@@ -395,8 +395,8 @@ namespace ContactsModule.ViewModels{
 		}
 
 		private void ScreenLoadedCmd() {
-			_contactService = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
-			_configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
+			_contactService = Win32ServiceManager.SharedManager.ContactService;
+			_configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
 			Dictionary<string, string> screen = new Dictionary<string, string>();
 			screen.Add("screen_name", "ScreenContacts");
 			HockeyApp.SendEvent(HockeyApp.EVENT_SCREEN, screen);

@@ -32,7 +32,7 @@ namespace ContactsModule.Views
         {
             InitializeComponent();
             // Asign service references
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
             // Sets Owner to be displayed on top
             Owner = System.Windows.Application.Current.MainWindow;
             // Sets no effect for the PassWordBox
@@ -76,7 +76,7 @@ namespace ContactsModule.Views
                 // login with credentials that weren't persisted.
                 if (userNameSaved & passwordSaved)
                 {
-                    var service = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
+                    var service = Win32ServiceManager.SharedManager.ContactService;
                     //Try to login
                     service.SyncExchangeContacts(TextBoxExchangeEmail.Text, TextBoxExchangeEmail.Text, PasswordBoxExchange.Password);
                     // result is set only after the sync call returns without throwing.

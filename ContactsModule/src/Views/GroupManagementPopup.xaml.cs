@@ -33,7 +33,7 @@ namespace ContactsModule.Views
         public GroupManagementPopup(string editGroup)
         {
             InitializeComponent();
-            _contactService = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
+            _contactService = Win32ServiceManager.SharedManager.ContactService;
             _editGroup = _contactService.GroupFind(editGroup);
             if (!string.IsNullOrEmpty(editGroup))
             {

@@ -61,9 +61,9 @@ namespace ContactsModule.Views
         {
             InitializeComponent();
 
-            _contactService = ((ServiceManager) Win32ServiceManager.SharedManager).ContactService;
-            _accountServiceCollection = ((ServiceManager) Win32ServiceManager.SharedManager).AccountServiceCollection;
-            _configurationService = ((ServiceManager) Win32ServiceManager.SharedManager).ConfigurationService;
+            _contactService = Win32ServiceManager.SharedManager.ContactService;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
 
             // The item loads its own branding dictionary. PrimaryColor and PrimaryDarkColor are
             // cast to SolidColorBrush, so they must be that type or the cast throws.
@@ -74,10 +74,10 @@ namespace ContactsModule.Views
             
             // Indexing by Global.SipAccountNumber requires that account to exist in the collection
             // when an item is built.
-            if (!((ServiceManager) Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].VideoEnabled)
+            if (!Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].VideoEnabled)
                 StartVideoButton.Visibility = Visibility.Collapsed;
 
-            if (!((ServiceManager) Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].ImEnabled)
+            if (!Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].ImEnabled)
                 StartChatButton.Visibility = Visibility.Collapsed;
         }
 

@@ -44,11 +44,11 @@ namespace ContactsModule.Views
         {
             InitializeComponent();
 
-            _contactService = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
+            _contactService = Win32ServiceManager.SharedManager.ContactService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
 
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
-            _sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
             _presenceStorageService = Win32ServiceManager.SharedManager.PresenceStorageService;
             // Favourite-star colours come from this branding dictionary; a missing PrimaryColor or
             // PrimaryDarkColor key makes the brush casts below throw.
@@ -64,9 +64,9 @@ namespace ContactsModule.Views
             PreviewMouseLeftButtonDown += (sender, e) => floatButtonClicked = false;
 
             //disable video and chat button when Video/ChatEnabled  = false
-            if (((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].VideoEnabled == false)
+            if (Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].VideoEnabled == false)
                 StartVideoButton.Visibility = Visibility.Hidden;
-            if (((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].ImEnabled == false)
+            if (Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].ImEnabled == false)
                 StartChatButton.Visibility = Visibility.Hidden;
         }
 

@@ -34,7 +34,7 @@ namespace ContactsModule.Views
         {
             InitializeComponent();
             _eventAggregator = Global._eventAggregator;
-            _contactService = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
+            _contactService = Win32ServiceManager.SharedManager.ContactService;
             ValueLoaded += ItemGroup_ValueLoaded;
         }
 
