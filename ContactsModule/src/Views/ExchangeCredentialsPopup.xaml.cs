@@ -32,7 +32,7 @@ namespace ContactsModule.Views
         {
             InitializeComponent();
             // Asign service references
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
             // Sets Owner to be displayed on top
             Owner = System.Windows.Application.Current.MainWindow;
             // Sets no effect for the PassWordBox
@@ -67,16 +67,16 @@ namespace ContactsModule.Views
                     return;
 	            }
                 //Saves credentials
-                var usr = _configurationService.Set(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, TextBoxExchangeEmail.Text);
+                var userNameSaved = _configurationService.Set(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, TextBoxExchangeEmail.Text);
                 // The non-short-circuit & below still checks both results, and the password is
                 // written even if the email save fails.
-                var pss = _configurationService.Set(ConfFolder.USER, ConfEntry.exchangePass, PasswordBoxExchange.Password);
+                var passwordSaved = _configurationService.Set(ConfFolder.USER, ConfEntry.exchangePass, PasswordBoxExchange.Password);
 
                 // Sync runs only when both values were stored, so a failed save never triggers a
                 // login with credentials that weren't persisted.
-                if (usr & pss)
+                if (userNameSaved & passwordSaved)
                 {
-                    var service = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
+                    var service = Win32ServiceManager.SharedManager.ContactService;
                     //Try to login
                     service.SyncExchangeContacts(TextBoxExchangeEmail.Text, TextBoxExchangeEmail.Text, PasswordBoxExchange.Password);
                     // result is set only after the sync call returns without throwing.
