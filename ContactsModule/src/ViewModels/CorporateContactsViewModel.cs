@@ -12,7 +12,6 @@ using Prism.Events;
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Prism.Regions;
 using Infrastructure.ApplicationEvents.ScreenEvents;
 using Infrastructure.ApplicationEvents.ScreenEvents.Payloads;

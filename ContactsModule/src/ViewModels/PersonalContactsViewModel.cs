@@ -16,7 +16,6 @@ using BogheCore.Events.Contact;
 using BogheCore.Model;
 using static BogheCore.Model.Configuration;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Utils;
 using ContactsModule.Events;
 using ContactsModule.Model;

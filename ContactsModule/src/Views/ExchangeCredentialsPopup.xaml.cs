@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media.Effects;
 using static BogheCore.Model.Configuration;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure.Popups;
 using Infrastructure.Services.Impl;
 using Infrastructure.Support;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure.embedded;
 using Infrastructure.Services.Impl;
 using log4net;

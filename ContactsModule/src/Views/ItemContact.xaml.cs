@@ -12,7 +12,6 @@ using System.Windows.Media.Animation;
 using BogheCore.Model;
 using static BogheCore.Model.Configuration;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using ContactsModule;
 
 

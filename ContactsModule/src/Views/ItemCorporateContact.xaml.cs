@@ -7,7 +7,6 @@ using System.Windows.Media;
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Utils;
 using BogheControls;
 using BogheControls.Utils;

@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 
 using BogheControls;
 
