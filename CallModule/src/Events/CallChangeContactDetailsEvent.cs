@@ -6,7 +6,7 @@ namespace CallModule.Events
     /// <summary>
     /// Carries no logic: subscribers receive the parameters object as published.
     /// </summary>
-    public class CallChangeContactDetailsEvent : PubSubEvent<CallChangeContatctsDetailsParameters>
+    public class CallChangeContactDetailsEvent : PubSubEvent<CallChangeContactDetailsParameters>
     {
     }
 }

@@ -25,7 +25,7 @@ namespace CallModule.Views
             eventAggregator?.GetEvent<CallChangeContactDetailsEvent>().Subscribe(ChangeContactDetails, ThreadOption.UIThread, false);
         }
 
-        private void ChangeContactDetails(CallChangeContatctsDetailsParameters parameters)
+        private void ChangeContactDetails(CallChangeContactDetailsParameters parameters)
         {
             string number = _number = parameters.Number;
             ShowContact(parameters.Contact);

@@ -616,20 +616,20 @@ namespace CallModule.Views
 
                 Global._regionManager.RequestNavigate("CallContent", "CallContactDetails");
                 Global._eventAggregator.GetEvent<CallDetailsOpenCloseEvent>().Publish(1);
-                Global._eventAggregator.GetEvent<CallChangeContactDetailsEvent>().Publish(new CallChangeContatctsDetailsParameters { Contact = currentContact, Number = _event.Number, LoadLdap = true, Clicked=true });
+                Global._eventAggregator.GetEvent<CallChangeContactDetailsEvent>().Publish(new CallChangeContactDetailsParameters { Contact = currentContact, Number = _event.Number, LoadLdap = true, Clicked=true });
             }
             else if(_contact != null)
             {
                 Global._regionManager.RequestNavigate("CallContent", "CallContactDetails");
                 Global._eventAggregator.GetEvent<CallDetailsOpenCloseEvent>().Publish(1);
 
-                Global._eventAggregator.GetEvent<CallChangeContactDetailsEvent>().Publish(new CallChangeContatctsDetailsParameters { Contact = _contact, Number = _event.Number, LoadLdap = false, Clicked=true });
+                Global._eventAggregator.GetEvent<CallChangeContactDetailsEvent>().Publish(new CallChangeContactDetailsParameters { Contact = _contact, Number = _event.Number, LoadLdap = false, Clicked=true });
             }
             else if(_event.CorporateContact != null)
             {
                 Global._regionManager.RequestNavigate("CallContent", "CallContactDetails");
                 Global._eventAggregator.GetEvent<CallDetailsOpenCloseEvent>().Publish(1);
-                Global._eventAggregator.GetEvent<CallChangeContactDetailsEvent>().Publish(new CallChangeContatctsDetailsParameters { Contact = _event.CorporateContact, Number = _event.Number, LoadLdap = false, Clicked = true });
+                Global._eventAggregator.GetEvent<CallChangeContactDetailsEvent>().Publish(new CallChangeContactDetailsParameters { Contact = _event.CorporateContact, Number = _event.Number, LoadLdap = false, Clicked = true });
             }
 		}
     }

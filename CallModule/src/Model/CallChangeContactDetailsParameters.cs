@@ -5,7 +5,7 @@ namespace CallModule.Model
     /// <summary>
     /// All properties are freely settable; Contact may be left null.
     /// </summary>
-    public class CallChangeContatctsDetailsParameters
+    public class CallChangeContactDetailsParameters
     {
         public Contact Contact { get; set; }
         public string Number { get; set; }
