@@ -47,7 +47,7 @@ namespace CallModule.Views
             MyAVSession selected = MyAVSessionManager.getSelectedSession();
             if (selected != _session)
             {
-                BorderVideoDisplayRemote.Child = BorderVideoDispalyLocal.Child = null;
+                BorderVideoDisplayRemote.Child = BorderVideoDisplayLocal.Child = null;
                 _session = selected;
                 if (Keypad.Content != null)
                 {
@@ -142,7 +142,7 @@ namespace CallModule.Views
             }
             if (BorderVideoDisplayRemote.Child != null)
             {
-                BorderVideoDisplayRemote.Child = BorderVideoDispalyLocal.Child = null;
+                BorderVideoDisplayRemote.Child = BorderVideoDisplayLocal.Child = null;
                 return;
             }
             var remote = new VideoDisplay();
@@ -150,7 +150,7 @@ namespace CallModule.Views
             remote.Loaded += (s, a) => session.MediaSessionMgr.consumerSetInt64(twrap_media_type_t.twrap_media_video, "remote-hwnd", remote.Handle.ToInt64());
             local.Loaded += (s, a) => session.MediaSessionMgr.producerSetInt64(twrap_media_type_t.twrap_media_video, "local-hwnd", local.Handle.ToInt64());
             BorderVideoDisplayRemote.Child = remote;
-            BorderVideoDispalyLocal.Child = local;
+            BorderVideoDisplayLocal.Child = local;
         }
 
         /// <summary>

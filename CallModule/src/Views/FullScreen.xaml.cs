@@ -32,8 +32,8 @@ namespace CallModule.Views
             _videoDisplayLocal = new VideoDisplay();
             _videoDisplayRemote = new VideoDisplay();
 
-            BorderVideoDispalyLocal.Child = _videoDisplayLocal;
-            BorderVideoDispalyRemote.Child = _videoDisplayRemote;
+            BorderVideoDisplayLocal.Child = _videoDisplayLocal;
+            BorderVideoDisplayRemote.Child = _videoDisplayRemote;
 
 
             _videoDisplayLocal.Visibility = System.Windows.Visibility.Hidden;
