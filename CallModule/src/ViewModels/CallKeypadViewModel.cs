@@ -70,10 +70,10 @@ namespace CallModule.ViewModels
 			}
 			else
 			{
-				// A key that does not parse leaves result at 0, so tone 0 is sent.
-				int.TryParse(number, out var result);
-				_session.SendDTMF(result);
-				_session.SendDtmfInfo(result);
+				// A key that does not parse leaves digit at 0, so tone 0 is sent.
+				int.TryParse(number, out var digit);
+				_session.SendDTMF(digit);
+				_session.SendDtmfInfo(digit);
 				KeypadNumber += number;
 			}
 		}

@@ -340,25 +340,25 @@ namespace CallModule.ViewModels
 			{
 				return;
 			}
-			ListCollectionView obj = _historyView as ListCollectionView;
+			ListCollectionView view = _historyView as ListCollectionView;
 			// Rows are taken to be 52 px tall. For example, a height of 600 and an offset of 1040
 			// give 11 visible rows starting at row 20, so rows 20 to 31 are covered.
-			int num = (int)(ScreenHeight / 52.0);
-			int num2 = (int)(verticalOffset / 52.0);
+			int visibleRows = (int)(ScreenHeight / 52.0);
+			int firstRow = (int)(verticalOffset / 52.0);
 			// Near the end of the list, the range is clipped to the last item.
-			int num3 = ((obj.Count - num2 <= num) ? (obj.Count - 1) : (num2 + num));
-			List<string> list = new List<string>();
-			for (int i = num2; i <= num3; i++)
+			int lastRow = ((view.Count - firstRow <= visibleRows) ? (view.Count - 1) : (firstRow + visibleRows));
+			List<string> uris = new List<string>();
+			for (int i = firstRow; i <= lastRow; i++)
 			{
-				HistoryEvent historyEvent = (HistoryEvent)obj.GetItemAt(i);
+				HistoryEvent historyEvent = (HistoryEvent)view.GetItemAt(i);
 				if (!string.IsNullOrEmpty(historyEvent.Number))
 				{
-					list.Add(UriUtils.GetValidSipUri(historyEvent.Number));
+					uris.Add(UriUtils.GetValidSipUri(historyEvent.Number));
 				}
 			}
-			foreach (string item in list)
+			foreach (string uri in uris)
 			{
-				Log.Info("URI: " + item);
+				Log.Info("URI: " + uri);
 			}
 			// The SIP service and account lists are indexed in parallel, so position j must refer
 			// to the same account in both.
@@ -366,7 +366,7 @@ namespace CallModule.ViewModels
 			{
 				if (_sipServiceCollection[j].IsActive && _accountServiceCollection[j].PresenceEnabled)
 				{
-					_sipServiceCollection[j].ManageNumbersSubscription(list, true);
+					_sipServiceCollection[j].ManageNumbersSubscription(uris, true);
 				}
 			}
 		}
@@ -408,9 +408,9 @@ namespace CallModule.ViewModels
 			_configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
 			_accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
 			_sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("screen_name", "ScreenHistory");
-			HockeyApp.SendEvent(HockeyApp.EVENT_SCREEN, dictionary);
+			Dictionary<string, string> data = new Dictionary<string, string>();
+			data.Add("screen_name", "ScreenHistory");
+			HockeyApp.SendEvent(HockeyApp.EVENT_SCREEN, data);
 			_eventAggregator.GetEvent<SelectedMenu>().Publish(3);
 			Log.Debug("Loaded");
 			IsVisible = true;

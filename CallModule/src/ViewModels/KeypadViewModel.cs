@@ -159,10 +159,10 @@ namespace CallModule.ViewModels
             {
                 // Voice refill takes the newest entry carrying audio, which includes calls that
                 // also had video.
-                HistoryEvent vidEvent = _historyService.Events.FirstOrDefault(x => (x.MediaType & MediaType.Audio) != 0);
-                if (vidEvent != null && !String.IsNullOrEmpty(vidEvent.RemoteParty))
+                HistoryEvent audioEvent = _historyService.Events.FirstOrDefault(x => (x.MediaType & MediaType.Audio) != 0);
+                if (audioEvent != null && !String.IsNullOrEmpty(audioEvent.RemoteParty))
                 {
-                    KeypadNumber = UriUtils.GetNumberFromUri(vidEvent.RemoteParty);
+                    KeypadNumber = UriUtils.GetNumberFromUri(audioEvent.RemoteParty);
                 }               
             }
         }
