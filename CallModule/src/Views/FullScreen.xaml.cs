@@ -17,14 +17,14 @@ namespace CallModule.Views
         private static readonly ILog Log =
             LogManager.GetLogger(typeof(FullScreen));
 
-        public FullScreen(MyAVSession aVSession)
+        public FullScreen(MyAVSession avSession)
         {
             InitializeComponent();
 
             // Constructing a FullScreen displays it at once.
             Show();
             Log.Debug("Loaded");
-            AvSession = aVSession;
+            AvSession = avSession;
 
             WindowStyle = WindowStyle.None;
             WindowState = WindowState.Maximized;

@@ -256,7 +256,7 @@ namespace CallModule.Views
             }
         }
 
-        private void RefreshView(string obj)
+        private void RefreshView(string uri)
         {
             SetPresenceStuff();
         }
