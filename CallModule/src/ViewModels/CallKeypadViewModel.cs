@@ -43,7 +43,7 @@ namespace CallModule.ViewModels
 			_session = MyAVSessionManager.getSelectedSession();
 			KeypadPressDelegateCommand = new DelegateCommand<string>(KeyPressed);
 			KeypadLongPressDelegateCommand = new DelegateCommand<string>(KeyLongPressed);
-			_soundService = ((ServiceManager)Win32ServiceManager.SharedManager).SoundService;
+			_soundService = Win32ServiceManager.SharedManager.SoundService;
 			KeypadNumber = string.Empty;
 		}
 

@@ -216,10 +216,10 @@ namespace CallModule.ViewModels
 
 		public CallMainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
 		{
-			_historyService = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-			_configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-			_accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
-			_sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+			_historyService = Win32ServiceManager.SharedManager.HistoryService;
+			_configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+			_accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+			_sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
 			_regionManager = regionManager;
 			_eventAggregator = eventAggregator;
 			LoadListBox();
@@ -318,9 +318,9 @@ namespace CallModule.ViewModels
 			}
 			// History events can arrive off the UI thread, so the handler posts itself to the
 			// dispatcher and runs again there before it touches the bound collection.
-			if (((ServiceManager)Win32ServiceManager.SharedManager).Dispatcher.Thread != Thread.CurrentThread)
+			if (Win32ServiceManager.SharedManager.Dispatcher.Thread != Thread.CurrentThread)
 			{
-				((ServiceManager)Win32ServiceManager.SharedManager).Dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventHandler<HistoryEventArgs>(historyService_onHistoryEvent), sender, e);
+				Win32ServiceManager.SharedManager.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventHandler<HistoryEventArgs>(historyService_onHistoryEvent), sender, e);
 			}
 			else
 			{
@@ -404,10 +404,10 @@ namespace CallModule.ViewModels
 
 		private void ScreenLoaded()
 		{
-			_historyService = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-			_configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-			_accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
-			_sipServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+			_historyService = Win32ServiceManager.SharedManager.HistoryService;
+			_configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+			_accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+			_sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
 			Dictionary<string, string> data = new Dictionary<string, string>();
 			data.Add("screen_name", "ScreenHistory");
 			HockeyApp.SendEvent(HockeyApp.EVENT_SCREEN, data);
@@ -424,7 +424,7 @@ namespace CallModule.ViewModels
 			else
 			{
 				_historyService.MissedEventTypes.Clear();
-				_configurationService.Set(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, StringUtils.GetStringFromMediaTypeList(((ServiceManager)Win32ServiceManager.SharedManager).HistoryService.MissedEventTypes));
+				_configurationService.Set(ConfFolder.GUI, ConfEntry.MISSED_EVENT_TYPES, StringUtils.GetStringFromMediaTypeList(Win32ServiceManager.SharedManager.HistoryService.MissedEventTypes));
 				_historyService.AreMissedEvents = false;
 			}
 			Global.RefreshMissedCalls();

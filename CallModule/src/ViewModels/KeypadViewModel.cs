@@ -54,7 +54,7 @@ namespace CallModule.ViewModels
             _firstTimeLoaded = true;
             KeypadNumber = string.Empty;
 
-            _historyService = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
+            _historyService = Win32ServiceManager.SharedManager.HistoryService;
 
             KeypadPressDelegateCommand = new DelegateCommand<string>(KeyPressed);
             KeypadLongPressDelegateCommand = new DelegateCommand<string>(KeyLongPressed);
@@ -233,9 +233,9 @@ namespace CallModule.ViewModels
             _firstTimeLoaded = false;
             // Service and video setting are read again on every load, so an account change since
             // the last visit is picked up.
-            _historyService = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
+            _historyService = Win32ServiceManager.SharedManager.HistoryService;
             // Indexing by SipAccountNumber throws if that account is not in the collection.
-            VideoButtonVisibility = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Infrastructure.Global.Global.SipAccountNumber].VideoEnabled;
+            VideoButtonVisibility = Win32ServiceManager.SharedManager.AccountServiceCollection[Infrastructure.Global.Global.SipAccountNumber].VideoEnabled;
         }
 
         protected override void Navigate(string path)
