@@ -64,7 +64,7 @@ namespace CallModule.ViewModels
 				_session.SendDtmfInfo(11);
 				KeypadNumber += number;
 			}
-			else if (timeSpan.TotalMilliseconds >= 500.0 && number == "0")
+			else if (timeSpan.TotalMilliseconds >= longPressTimeMs && number == "0")
 			{
 				KeypadNumber += "+";
 			}

@@ -312,7 +312,7 @@ namespace CallModule.ViewModels
 		private void historyService_onHistoryEvent(object sender, HistoryEventArgs e)
 		{
 			// Only these four event types reload the list; every other type is ignored.
-			if (e.Type != 0 && e.Type != HistoryEventTypes.ADDED && e.Type != HistoryEventTypes.REMOVING && e.Type != HistoryEventTypes.UPDATED)
+			if (e.Type != HistoryEventTypes.RESET && e.Type != HistoryEventTypes.ADDED && e.Type != HistoryEventTypes.REMOVING && e.Type != HistoryEventTypes.UPDATED)
 			{
 				return;
 			}
