@@ -43,7 +43,7 @@ namespace CallModule.ViewModels
 			_session = MyAVSessionManager.getSelectedSession();
 			KeypadPressDelegateCommand = new DelegateCommand<string>(KeyPressed);
 			KeypadLongPressDelegateCommand = new DelegateCommand<string>(KeyLongPressed);
-			_soundService = ((ServiceManager)Win32ServiceManager.SharedManager).SoundService;
+			_soundService = Win32ServiceManager.SharedManager.SoundService;
 			KeypadNumber = string.Empty;
 		}
 
@@ -64,16 +64,16 @@ namespace CallModule.ViewModels
 				_session.SendDtmfInfo(11);
 				KeypadNumber += number;
 			}
-			else if (timeSpan.TotalMilliseconds >= 500.0 && number == "0")
+			else if (timeSpan.TotalMilliseconds >= longPressTimeMs && number == "0")
 			{
 				KeypadNumber += "+";
 			}
 			else
 			{
-				// A key that does not parse leaves result at 0, so tone 0 is sent.
-				int.TryParse(number, out var result);
-				_session.SendDTMF(result);
-				_session.SendDtmfInfo(result);
+				// A key that does not parse leaves digit at 0, so tone 0 is sent.
+				int.TryParse(number, out var digit);
+				_session.SendDTMF(digit);
+				_session.SendDtmfInfo(digit);
 				KeypadNumber += number;
 			}
 		}

@@ -17,14 +17,14 @@ namespace CallModule.Views
         private static readonly ILog Log =
             LogManager.GetLogger(typeof(FullScreen));
 
-        public FullScreen(MyAVSession aVSession)
+        public FullScreen(MyAVSession avSession)
         {
             InitializeComponent();
 
             // Constructing a FullScreen displays it at once.
             Show();
             Log.Debug("Loaded");
-            AvSession = aVSession;
+            AvSession = avSession;
 
             WindowStyle = WindowStyle.None;
             WindowState = WindowState.Maximized;
@@ -32,8 +32,8 @@ namespace CallModule.Views
             _videoDisplayLocal = new VideoDisplay();
             _videoDisplayRemote = new VideoDisplay();
 
-            BorderVideoDispalyLocal.Child = _videoDisplayLocal;
-            BorderVideoDispalyRemote.Child = _videoDisplayRemote;
+            BorderVideoDisplayLocal.Child = _videoDisplayLocal;
+            BorderVideoDisplayRemote.Child = _videoDisplayRemote;
 
 
             _videoDisplayLocal.Visibility = System.Windows.Visibility.Hidden;
