@@ -1,7 +1,6 @@
 using System;
 using BogheCore.Sip;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure;
 using Infrastructure.Global;
 using Infrastructure.Services.Impl;

@@ -17,7 +17,6 @@ using BogheCore.Model;
 using static BogheCore.Model.Configuration;
 using static BogheCore.Model.HistoryEvent;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Sip;
 using BogheCore.Utils;
 using CallModule.Events;

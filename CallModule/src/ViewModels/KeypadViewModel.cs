@@ -4,7 +4,6 @@ using System.Linq;
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Utils;
 using BogheCore.ViewModels.Impl;
 using Infrastructure.BaseClasses;
