@@ -94,7 +94,7 @@ namespace CallModule.ViewModels
 
 		private DelegateCommand<object> _sizeChangedCommand;
 
-		private DelegateCommand _screenLoadedCommandCommand;
+		private DelegateCommand _screenLoadedCommand;
 
 		public bool NoHistoryVisibility
 		{
@@ -211,7 +211,7 @@ namespace CallModule.ViewModels
 
 		public DelegateCommand<object> SizeChangedCommand => _sizeChangedCommand ?? (_sizeChangedCommand = new DelegateCommand<object>(SizeChanged));
 
-		public DelegateCommand ScreenLoadedCommand => _screenLoadedCommandCommand ?? (_screenLoadedCommandCommand = new DelegateCommand(ScreenLoaded));
+		public DelegateCommand ScreenLoadedCommand => _screenLoadedCommand ?? (_screenLoadedCommand = new DelegateCommand(ScreenLoaded));
 
 		public CallMainViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
 		{
