@@ -355,26 +355,26 @@ namespace ChatModule.ViewModels
 			{
 				while (enumerator.MoveNext())
 				{
-					ISipService current = enumerator.Current;
-					if (current.IsActive)
+					ISipService sipService = enumerator.Current;
+					if (sipService.IsActive)
 					{
-						current.onInviteEvent += new EventHandler<InviteEventArgs>(this.sipService_onInviteEvent);
+						sipService.onInviteEvent += new EventHandler<InviteEventArgs>(this.sipService_onInviteEvent);
 					}
 				}
 			}
-			DispatcherTimer dispatcherTimer = new DispatcherTimer();
-			dispatcherTimer.Tick += new EventHandler(this.dispatcherTimer_Tick);
+			DispatcherTimer presenceTimer = new DispatcherTimer();
+			presenceTimer.Tick += new EventHandler(this.dispatcherTimer_Tick);
 			// Presence is polled every 5 seconds, and the direct call below fills it once without
 			// waiting for the first tick.
-			dispatcherTimer.Interval = new TimeSpan(0, 0, 5);
-			dispatcherTimer.Start();
+			presenceTimer.Interval = new TimeSpan(0, 0, 5);
+			presenceTimer.Start();
 			this.dispatcherTimer_Tick(null, null);
-			DispatcherTimer dispatcherTimer2 = new DispatcherTimer();
-			dispatcherTimer2.Tick += new EventHandler(this.dispatcherTimer1_Tick);
+			DispatcherTimer historyTimer = new DispatcherTimer();
+			historyTimer.Tick += new EventHandler(this.dispatcherTimer1_Tick);
 			// History is reloaded once a minute, in addition to the reloads on open and on screen
 			// load.
-			dispatcherTimer2.Interval = new TimeSpan(0, 1, 0);
-			dispatcherTimer2.Start();
+			historyTimer.Interval = new TimeSpan(0, 1, 0);
+			historyTimer.Start();
 			// The flag is read once here, from the global SIP account rather than from
 			// AccountNumber.
 			this.FileTransferVisibility = this._accountServiceCollection[Infrastructure.Global.Global.SipAccountNumber].FileTransferEnabled;
@@ -433,22 +433,22 @@ namespace ChatModule.ViewModels
 				}
 			}
 			this.HistoryDataSource.Clear();
-			int num = 0;
+			int shownCount = 0;
 			using (List<HistoryEvent>.Enumerator enumerator = historyMessageThread.AllEvents.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					HistoryEvent current = enumerator.Current;
-					// The check runs before the insert, so at most 31 events are shown (num 0
+					HistoryEvent threadEvent = enumerator.Current;
+					// The check runs before the insert, so at most 31 events are shown (shownCount 0
 					// through 30).
-					if (num > 30)
+					if (shownCount > 30)
 					{
 						break;
 					}
 					// Inserting at index 0 reverses the stored order: the first event of AllEvents
 					// ends up last in the list.
-					this.HistoryDataSource.Insert(0, current);
-					num++;
+					this.HistoryDataSource.Insert(0, threadEvent);
+					shownCount++;
 				}
 			}
 			// Only the first stored event decides this flag.
@@ -482,12 +482,12 @@ namespace ChatModule.ViewModels
 		{
 			// Becomes false when any URI has no directory contact, which triggers the LDAP lookup
 			// below.
-			bool flag = true;
+			bool allInDirectory = true;
 			this._participantNames = new List<string>();
 			this._participantContacts = new List<Contact>();
-			foreach (string current in this._remotePartyUris)
+			foreach (string remotePartyUri in this._remotePartyUris)
 			{
-				Contact contact = this._contactService.CorporateContactFindUris(current);
+				Contact contact = this._contactService.CorporateContactFindUris(remotePartyUri);
 				if (contact != null)
 				{
 					this._participantNames.Add(contact.DisplayName);
@@ -496,16 +496,16 @@ namespace ChatModule.ViewModels
 				}
 				else
 				{
-					this._participantNames.Add(UriUtils.GetNumberFromUri(current));
+					this._participantNames.Add(UriUtils.GetNumberFromUri(remotePartyUri));
 					// A placeholder keeps _participantContacts index-aligned with
 					// _participantNames and _remotePartyUris; GetLdapData relies on that
 					// alignment.
 					this._participantContacts.Add(new Contact());
-					flag = false;
+					allInDirectory = false;
 				}
 			}
 			this.ParticipantString = StringUtils.GetStringFromList(this._participantNames);
-			if (!flag)
+			if (!allInDirectory)
 			{
 				new Thread(new ThreadStart(this.GetLdapData)).Start();
 			}
@@ -520,26 +520,26 @@ namespace ChatModule.ViewModels
 			LdapConnect ldapConnect = new LdapConnect();
 			if (ldapConnect.IsConnected())
 			{
-				int num = 0;
+				int index = 0;
 				try
 				{
 					// The names are copied so the loop is not disturbed when entries of
 					// _participantNames are overwritten inside it.
-					List<string> list = new List<string>();
-					list.AddRange(this._participantNames);
-					foreach (string current in list)
+					List<string> names = new List<string>();
+					names.AddRange(this._participantNames);
+					foreach (string name in names)
 					{
 						// Names already resolved from the directory are looked up again too, since
 						// every entry is queried.
-						Contact contact = ldapConnect.GetContact(current);
+						Contact contact = ldapConnect.GetContact(name);
 						if (contact != null)
 						{
-							this._participantContacts[num] = contact;
+							this._participantContacts[index] = contact;
 							MessageThreadHelper.UpdateMessagingThreadDisplayName(contact.DisplayName, contact.Avatar, MediaType.Message, this._threadId);
 							string displayName = contact.DisplayName;
 							try
 							{
-								this._participantNames[num] = displayName;
+								this._participantNames[index] = displayName;
 							}
 							catch (Exception ex)
 							{
@@ -548,15 +548,15 @@ namespace ChatModule.ViewModels
 						}
 						// The index advances for every name, found or not, so it stays aligned
 						// with both lists.
-						num++;
+						index++;
 					}
 					// Refreshes presence straight away with the contacts just resolved instead of
 					// waiting for the next timer tick.
 					this.dispatcherTimer_Tick(null, null);
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					ChatViewModel.Log.Error("ScreenChat, GetLdapName: " + ex2);
+					ChatViewModel.Log.Error("ScreenChat, GetLdapName: " + ex);
 				}
 			}
 			// Called whether or not the connection succeeded.
@@ -573,9 +573,9 @@ namespace ChatModule.ViewModels
 			Infrastructure.Global.Global.tokens.Add(this._eventAggregator.GetEvent<RefreshMessage>().Subscribe(new Action<HistoryEvent>(this.AddEvent)));
 		}
 
-		private void AddEvent(HistoryEvent obj)
+		private void AddEvent(HistoryEvent historyEvent)
 		{
-			this.HistoryDataSource.Add(obj);
+			this.HistoryDataSource.Add(historyEvent);
 			// The count is checked after the add, so the update is published only when the list
 			// now holds one or two events.
 			if (this.HistoryDataSource.Count > 0 && this.HistoryDataSource.Count < 3)
@@ -631,7 +631,7 @@ namespace ChatModule.ViewModels
 			// Subscribe before SendFile so no early event from the session is missed.
 			myMsrpSession.mOnMsrpEvent += new EventHandler<MsrpEventArgs>(this.FileTransfer_onMsrpEvent);
 			myMsrpSession.SendFile(filePath);
-			HistoryFileTransferEvent x = new HistoryFileTransferEvent(this._threadId, filePath, remoteUri, TransferStatus.Outgoing)
+			HistoryFileTransferEvent historyFileTransferEvent = new HistoryFileTransferEvent(this._threadId, filePath, remoteUri, TransferStatus.Outgoing)
 			{
 				Status = HistoryEvent.StatusType.Outgoing,
 				SipSessionId = myMsrpSession.Id,
@@ -640,7 +640,7 @@ namespace ChatModule.ViewModels
 				ThreadName = this._threadName,
 				Seen = true
 			};
-			this._messagesHelper.AddMessagingEvent(x, remoteUri);
+			this._messagesHelper.AddMessagingEvent(historyFileTransferEvent, remoteUri);
 		}
 
 		private MyMsrpSession CreateOutgoingSession(MediaType mediaType, string remoteUri)
@@ -679,15 +679,15 @@ namespace ChatModule.ViewModels
 				{
 					if (type == MsrpEventTypes.DataTransfer)
 					{
-						long? num = e.GetExtra("byte-end") as long?;
-						long? num2 = e.GetExtra("byte-total") as long?;
+						long? byteEnd = e.GetExtra("byte-end") as long?;
+						long? byteTotal = e.GetExtra("byte-total") as long?;
 						// Both values must be present and non-negative; otherwise the range is
 						// only logged and the session kept.
-						if (num.HasValue && num2.HasValue && num.Value >= 0L && num2.Value >= 0L)
+						if (byteEnd.HasValue && byteTotal.HasValue && byteEnd.Value >= 0L && byteTotal.Value >= 0L)
 						{
 							// A byte-end that reaches the total means the last chunk went out; for
 							// example 1000 of 1000 bytes hangs the session up.
-							if (num.Value >= num2.Value)
+							if (byteEnd.Value >= byteTotal.Value)
 							{
 								myMsrpSession.HangUp();
 								return;
@@ -695,7 +695,7 @@ namespace ChatModule.ViewModels
 						}
 						else
 						{
-							ChatViewModel.Log.Error(string.Format("Invalid MSRP byte-range: {0}-{1}", num, num2));
+							ChatViewModel.Log.Error(string.Format("Invalid MSRP byte-range: {0}-{1}", byteEnd, byteTotal));
 						}
 					}
 				}
@@ -759,44 +759,44 @@ namespace ChatModule.ViewModels
 			{
 				if (type == MsrpEventTypes.Data)
 				{
-					byte[] array = e.GetExtra("data") as byte[];
-					if (array != null)
+					byte[] data = e.GetExtra("data") as byte[];
+					if (data != null)
 					{
-						string text = e.GetExtra("content-type") as string;
-						if (text != null)
+						string contentType = e.GetExtra("content-type") as string;
+						if (contentType != null)
 						{
 							// Media-type parameters are dropped; "text/plain; charset=UTF-8"
 							// becomes "text/plain".
-							text = text.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)[0];
+							contentType = contentType.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)[0];
 							// For CPIM the wrapped content type decides how the payload is
 							// treated.
-							if (text.Equals("message/CPIM", StringComparison.InvariantCultureIgnoreCase))
+							if (contentType.Equals("message/CPIM", StringComparison.InvariantCultureIgnoreCase))
 							{
                                 object extra = e.GetExtra("w-content-type");
-								text = ((extra == null) ? "UnknowWrappedType" : (extra as string));
+								contentType = ((extra == null) ? "UnknowWrappedType" : (extra as string));
 							}
 						}
 						// Typing notifications are not stored as messages.
-						if ("application/im-iscomposing+xml".Equals(text, StringComparison.InvariantCultureIgnoreCase))
+						if ("application/im-iscomposing+xml".Equals(contentType, StringComparison.InvariantCultureIgnoreCase))
 						{
 							return;
 						}
-						string numberFromUri = UriUtils.GetNumberFromUri(e.GetExtra("to") as string);
-						string numberFromUri2 = UriUtils.GetNumberFromUri(e.GetExtra("from") as string);
-						ChatViewModel.Log.Info("receiveParty: " + numberFromUri + ". remoteParty: " + numberFromUri2);
+						string receiveParty = UriUtils.GetNumberFromUri(e.GetExtra("to") as string);
+						string remoteParty = UriUtils.GetNumberFromUri(e.GetExtra("from") as string);
+						ChatViewModel.Log.Info("receiveParty: " + receiveParty + ". remoteParty: " + remoteParty);
 						HistoryShortMessageEvent historyShortMessageEvent = new HistoryShortMessageEvent(this._threadId, StringUtils.GetStringFromList(this._remotePartyUris), MediaType.Chat)
 						{
 							Status = HistoryEvent.StatusType.Incoming
 						};
 						// Only plain text is decoded, as UTF-8; any other type is stored as a
 						// notice naming the type.
-						if (text != null && text.Equals("text/plain", StringComparison.InvariantCultureIgnoreCase))
+						if (contentType != null && contentType.Equals("text/plain", StringComparison.InvariantCultureIgnoreCase))
 						{
-                            historyShortMessageEvent.Content = Encoding.UTF8.GetString(array);
+                            historyShortMessageEvent.Content = Encoding.UTF8.GetString(data);
 						}
 						else
 						{
-							historyShortMessageEvent.Content = string.Format("{0} not supported as content type", text);
+							historyShortMessageEvent.Content = string.Format("{0} not supported as content type", contentType);
 							ChatViewModel.Log.Warn(historyShortMessageEvent.Content);
 						}
 						this._messagesHelper.AddMessagingEvent(historyShortMessageEvent, e.GetExtra("from") as string);
@@ -871,14 +871,14 @@ namespace ChatModule.ViewModels
 			{
 				Multiselect = false
 			};
-			bool? flag = openFileDialog.ShowDialog();
-			if (flag.GetValueOrDefault() == true && flag.HasValue)
+			bool? dialogResult = openFileDialog.ShowDialog();
+			if (dialogResult.GetValueOrDefault() == true && dialogResult.HasValue)
 			{
 				using (List<string>.Enumerator enumerator = this._remotePartyUris.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
-						string current = enumerator.Current;
+						string remoteUri = enumerator.Current;
 						// The same file is checked and sent once per recipient.
 						FileInfo fileInfo = new FileInfo(openFileDialog.FileName);
 						if (fileInfo != null)
@@ -887,7 +887,7 @@ namespace ChatModule.ViewModels
 							// passes a limit of 6.
 							if (fileInfo.Length / 1048576L < this._accountServiceCollection[Infrastructure.Global.Global.SipAccountNumber].FileTransferMaxSize)
 							{
-								this.SendFile(openFileDialog.FileName, current);
+								this.SendFile(openFileDialog.FileName, remoteUri);
 							}
 							else if (!MessageBoxCloser.IsOpened(Strings.MessageBox_Confirmation))
 							{
@@ -1005,32 +1005,32 @@ namespace ChatModule.ViewModels
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
 					dictionary.Add("recipient_uri", this._remotePartyUris[i]);
 					HockeyApp.SendEvent(HockeyApp.EVENT_SEND_MESSAGE, dictionary);
-					HistoryShortMessageEvent historyShortMessageEvent2 = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(this._remotePartyUris[i], MediaType.Message), this._remotePartyUris[i], MediaType.Message)
+					HistoryShortMessageEvent historyShortMessageEvent = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(this._remotePartyUris[i], MediaType.Message), this._remotePartyUris[i], MediaType.Message)
 					{
 						IsGroup = false,
 						Status = HistoryEvent.StatusType.Outgoing,
 						Content = this.TextBoxInput,
 						Seen = true
 					};
-					this._messagesHelper.PendingEvents.Add(historyShortMessageEvent2);
-					this._messagesHelper.AddMessagingEvent(historyShortMessageEvent2, StringUtils.GetStringFromList(this._remotePartyUris));
+					this._messagesHelper.PendingEvents.Add(historyShortMessageEvent);
+					this._messagesHelper.AddMessagingEvent(historyShortMessageEvent, StringUtils.GetStringFromList(this._remotePartyUris));
 				}
 				break;
 			case MediaType.Sms:
 				for (int j = 0; j < this._remotePartyUris.Count; j++)
 				{
-					MyMessagingSession myMessagingSession2 = new MyMessagingSession(this._sipServiceCollection[this.AccountNumber].SipStack, this._remotePartyUris[j]);
-					myMessagingSession2.SendTextMessage(this.TextBoxInput, "application/vnd.3gpp.sms");
-					myMessagingSession2.Dispose();
-					HistoryShortMessageEvent historyShortMessageEvent3 = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(this._remotePartyUris[j], MediaType.Sms), this._remotePartyUris[j], MediaType.Sms)
+					MyMessagingSession myMessagingSession = new MyMessagingSession(this._sipServiceCollection[this.AccountNumber].SipStack, this._remotePartyUris[j]);
+					myMessagingSession.SendTextMessage(this.TextBoxInput, "application/vnd.3gpp.sms");
+					myMessagingSession.Dispose();
+					HistoryShortMessageEvent historyShortMessageEvent = new HistoryShortMessageEvent(MessageThreadHelper.GetThreadId(this._remotePartyUris[j], MediaType.Sms), this._remotePartyUris[j], MediaType.Sms)
 					{
 						IsGroup = false,
 						Status = HistoryEvent.StatusType.Outgoing,
 						Content = this.TextBoxInput,
 						Seen = true
 					};
-					this._messagesHelper.PendingEvents.Add(historyShortMessageEvent3);
-					this._messagesHelper.AddMessagingEvent(historyShortMessageEvent3, StringUtils.GetStringFromList(this._remotePartyUris));
+					this._messagesHelper.PendingEvents.Add(historyShortMessageEvent);
+					this._messagesHelper.AddMessagingEvent(historyShortMessageEvent, StringUtils.GetStringFromList(this._remotePartyUris));
 				}
 				break;
 			default:
@@ -1070,12 +1070,12 @@ namespace ChatModule.ViewModels
 			{
 				while (enumerator.MoveNext())
 				{
-					Contact current = enumerator.Current;
-					if (!current.IsCorporate && !current.ContactType.Equals("Corporate"))
+					Contact contact = enumerator.Current;
+					if (!contact.IsCorporate && !contact.ContactType.Equals("Corporate"))
 					{
 						return PresenceStatus.Unknown;
 					}
-					result = current.PresenceStatus;
+					result = contact.PresenceStatus;
 				}
 			}
 			return result;
@@ -1091,8 +1091,8 @@ namespace ChatModule.ViewModels
 			{
 				while (enumerator.MoveNext())
 				{
-					Contact current = enumerator.Current;
-					result = current.PresenceStatus;
+					Contact contact = enumerator.Current;
+					result = contact.PresenceStatus;
 				}
 			}
 			return result;
