@@ -42,8 +42,8 @@ namespace ChatModule.ViewModels
 		private int _threadId;
 		private string _threadName;
 		private List<string> _remotePartyUris;
-		private bool _prevMessageIncomming;
-		private int _numParticipats;
+		private bool _prevMessageIncoming;
+		private int _numParticipants;
 		private bool _isGroup;
 		private bool currentlyOpen;
 		private MessagesHelper _messagesHelper;
@@ -68,7 +68,7 @@ namespace ChatModule.ViewModels
 		private MediaType _messagingType;
 		private string _participantString = string.Empty;
 		private MyObservableCollection<HistoryEvent> _historyDataSource = new MyObservableCollection<HistoryEvent>();
-		private bool _emoticonsBoxVisiblity;
+		private bool _emoticonsBoxVisibility;
 		private string _textBoxInput = "";
 		private string _isTypingText;
 		private static readonly ILog Log = LogManager.GetLogger(typeof(ChatViewModel));
@@ -211,11 +211,11 @@ namespace ChatModule.ViewModels
 		{
 			get
 			{
-				return this._emoticonsBoxVisiblity;
+				return this._emoticonsBoxVisibility;
 			}
 			set
 			{
-				base.SetProperty<bool>(ref this._emoticonsBoxVisiblity, value, "EmoticonsBoxVisibility");
+				base.SetProperty<bool>(ref this._emoticonsBoxVisibility, value, "EmoticonsBoxVisibility");
 			}
 		}
 
@@ -223,14 +223,14 @@ namespace ChatModule.ViewModels
 		{
 			get
 			{
-				return this._numParticipats;
+				return this._numParticipants;
 			}
 			set
 			{
-				this._numParticipats = value;
+				this._numParticipants = value;
 				// Only the first change to more than one participant recomputes the thread id and
 				// reloads history; later calls just re-resolve names.
-				if (this._numParticipats > 1)
+				if (this._numParticipants > 1)
 				{
 					if (!this._isGroup)
 					{
@@ -454,10 +454,10 @@ namespace ChatModule.ViewModels
 			// Only the first stored event decides this flag.
 			if (historyMessageThread.AllEvents.Count > 0 && historyMessageThread.AllEvents[0].Status == HistoryEvent.StatusType.Incoming)
 			{
-				this._prevMessageIncomming = true;
+				this._prevMessageIncoming = true;
 				return;
 			}
-			this._prevMessageIncomming = false;
+			this._prevMessageIncoming = false;
 		}
 
 		public void UpdateData()
