@@ -363,14 +363,14 @@ namespace ChatModule.ViewModels
 				}
 			}
 			DispatcherTimer presenceTimer = new DispatcherTimer();
-			presenceTimer.Tick += new EventHandler(this.dispatcherTimer_Tick);
+			presenceTimer.Tick += new EventHandler(this.presenceTimer_Tick);
 			// Presence is polled every 5 seconds, and the direct call below fills it once without
 			// waiting for the first tick.
 			presenceTimer.Interval = new TimeSpan(0, 0, 5);
 			presenceTimer.Start();
-			this.dispatcherTimer_Tick(null, null);
+			this.presenceTimer_Tick(null, null);
 			DispatcherTimer historyTimer = new DispatcherTimer();
-			historyTimer.Tick += new EventHandler(this.dispatcherTimer1_Tick);
+			historyTimer.Tick += new EventHandler(this.historyTimer_Tick);
 			// History is reloaded once a minute, in addition to the reloads on open and on screen
 			// load.
 			historyTimer.Interval = new TimeSpan(0, 1, 0);
@@ -380,7 +380,7 @@ namespace ChatModule.ViewModels
 			this.FileTransferVisibility = this._accountServiceCollection[Infrastructure.Global.Global.SipAccountNumber].FileTransferEnabled;
 		}
 
-		private void dispatcherTimer_Tick(object sender, EventArgs e)
+		private void presenceTimer_Tick(object sender, EventArgs e)
 		{
 			// Presence is refreshed only for a one-to-one conversation; with zero or several
 			// contacts the tick does nothing.
@@ -392,7 +392,7 @@ namespace ChatModule.ViewModels
 			this.SetPresenceStuff(contact);
 		}
 
-		private void dispatcherTimer1_Tick(object sender, EventArgs e)
+		private void historyTimer_Tick(object sender, EventArgs e)
 		{
 			this.FillData();
 		}
@@ -552,7 +552,7 @@ namespace ChatModule.ViewModels
 					}
 					// Refreshes presence straight away with the contacts just resolved instead of
 					// waiting for the next timer tick.
-					this.dispatcherTimer_Tick(null, null);
+					this.presenceTimer_Tick(null, null);
 				}
 				catch (Exception ex)
 				{
@@ -944,7 +944,7 @@ namespace ChatModule.ViewModels
 				default:
 					// Reached only when the corporate check gave no blocking status; the last
 					// participant's presence then decides.
-					presenceStatus = this.GetParticipantContacts();
+					presenceStatus = this.GetLastParticipantStatus();
 					switch (presenceStatus)
 					{
 					case PresenceStatus.Offline:
@@ -1084,7 +1084,7 @@ namespace ChatModule.ViewModels
 		/// <summary>
 		/// Returns the status of the last participant only, or Unknown when there are none.
 		/// </summary>
-		private PresenceStatus GetParticipantContacts()
+		private PresenceStatus GetLastParticipantStatus()
 		{
 			PresenceStatus result = PresenceStatus.Unknown;
 			using (List<Contact>.Enumerator enumerator = this._participantContacts.GetEnumerator())
