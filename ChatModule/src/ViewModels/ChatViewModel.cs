@@ -388,8 +388,7 @@ namespace ChatModule.ViewModels
 			{
 				return;
 			}
-			Contact contact = this._participantContacts[0];
-			this.SetPresenceStuff(contact);
+			this.SetPresenceStuff(this._participantContacts[0]);
 		}
 
 		private void historyTimer_Tick(object sender, EventArgs e)
@@ -850,8 +849,7 @@ namespace ChatModule.ViewModels
 			{
 				// Only a conversation where every participant is corporate can be blocked here;
 				// any other returns Unknown and the file is offered.
-				PresenceStatus presenceStatus = this.AreAllCorporateAndStatus();
-				switch (presenceStatus)
+				switch (this.AreAllCorporateAndStatus())
 				{
 				case PresenceStatus.Offline:
 					MyMessageBox.Show("", Strings.ErrorChatOffline);
@@ -964,8 +962,7 @@ namespace ChatModule.ViewModels
 				}
 			}
 			string defaultIdentity = this._sipServiceCollection[this.AccountNumber].DefaultIdentity;
-			MediaType messagingType = this.MessagingType;
-			switch (messagingType)
+			switch (this.MessagingType)
 			{
 			case MediaType.Chat:
 				if (this.ChatSession == null)
