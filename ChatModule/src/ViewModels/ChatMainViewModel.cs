@@ -129,35 +129,35 @@ namespace ChatModule.ViewModels
             if (_chatsView != null)
                 _chatsView.Filter = (@event) =>
                 {
-                    var tmp = @event as HistoryEvent;
-                    if (tmp == null) return false;
+                    var historyEvent = @event as HistoryEvent;
+                    if (historyEvent == null) return false;
 
                     string searchItem;
                     // Both Status and MediaType are flag masks. An event is shown only if its
                     // flags are a subset of the allowed ones.
-                    if ((tmp.Status & _statusToDisplay) == tmp.Status && (tmp.MediaType & _mediaTypeToDisplay) == tmp.MediaType)
+                    if ((historyEvent.Status & _statusToDisplay) == historyEvent.Status && (historyEvent.MediaType & _mediaTypeToDisplay) == historyEvent.MediaType)
                     {
                         searchItem = TextBoxSearchCriteriaText.ToLower();
-                        if ((tmp.MediaType & MediaType.Messaging) != 0)
+                        if ((historyEvent.MediaType & MediaType.Messaging) != 0)
                         {
                             // Messaging threads (each carries its kind: Message, Sms or Chat) with no
                             // display name fall back to the URL-decoded thread name. This writes into
                             // the history event itself.
-                            if (string.IsNullOrEmpty(tmp.DisplayName.ToLower()))
+                            if (string.IsNullOrEmpty(historyEvent.DisplayName.ToLower()))
                             {
-                                tmp.DisplayName = System.Web.HttpUtility.UrlDecode(tmp.ThreadName);
+                                historyEvent.DisplayName = System.Web.HttpUtility.UrlDecode(historyEvent.ThreadName);
                             }
-                            tmp.Number = tmp.ThreadNumbers;
+                            historyEvent.Number = historyEvent.ThreadNumbers;
                         }
 
                         // Events with neither a number nor a name are always hidden, even when the
                         // search text is empty.
-                        if (!string.IsNullOrEmpty(tmp.Number) || !string.IsNullOrEmpty(tmp.DisplayName.ToLower()))
+                        if (!string.IsNullOrEmpty(historyEvent.Number) || !string.IsNullOrEmpty(historyEvent.DisplayName.ToLower()))
                         {
                             var regexName = UriUtils.MakeRegexName(searchItem);
                             // The search text is lowercased and matched against the lowercased
                             // name or the raw number.
-                            return regexName.IsMatch(tmp.DisplayName.ToLower()) || regexName.IsMatch(tmp.Number ?? string.Empty);
+                            return regexName.IsMatch(historyEvent.DisplayName.ToLower()) || regexName.IsMatch(historyEvent.Number ?? string.Empty);
                         }
                     }
                     return false;
@@ -193,11 +193,11 @@ namespace ChatModule.ViewModels
 
                     // Every EventsIm item is cast to HistoryMessageThread, so a non-thread entry
                     // throws here.
-                    var test =
+                    var threadsToShow =
                         _historyService.EventsIm.FindAll(
                             e => ((HistoryMessageThread) e).AllEvents.Count > 0 ||
                                  ((HistoryMessageThread) e).ThreadId == _currentOpenedMessageThreadId);
-                    _currentEvents.ReplaceRange(test);
+                    _currentEvents.ReplaceRange(threadsToShow);
                     break;
                 case MediaType.Sms:
                     _currentEvents.ReplaceRange(_historyService.EventsSms);
@@ -353,9 +353,9 @@ namespace ChatModule.ViewModels
                 {
                     // Indices come from pixel offsets of the filtered view, so the items read are
                     // the ones currently displayed.
-                    var evanet = ((HistoryEvent)view.GetItemAt(i));
-                    if (!string.IsNullOrEmpty(evanet.Number)) 
-                        numbersToSubscribe.Add(UriUtils.GetValidSipUri(evanet.Number));
+                    var historyEvent = ((HistoryEvent)view.GetItemAt(i));
+                    if (!string.IsNullOrEmpty(historyEvent.Number)) 
+                        numbersToSubscribe.Add(UriUtils.GetValidSipUri(historyEvent.Number));
                 }
                 foreach (string uri in numbersToSubscribe)
                 {
