@@ -55,7 +55,7 @@ namespace ChatModule.Views
             // Hides the limit notice when its delay runs out; ShowMaxCharsNotice(false) goes
             // through the Dispatcher because the task may finish off the UI thread.
             showNoticeTask = new CancellableTask(e => ShowMaxCharsNotice(false));
-            _eventAggregator?.GetEvent<ParticipiantChangedEvent>().Subscribe(ParticipiantChanged, ThreadOption.UIThread);
+            _eventAggregator?.GetEvent<ParticipiantChangedEvent>().Subscribe(ParticipantChanged, ThreadOption.UIThread);
         }
 
         /// <summary>
@@ -228,9 +228,9 @@ namespace ChatModule.Views
                 // Assumes the ListBox template puts the ScrollViewer two levels down (ListBox,
                 // Border, ScrollViewer); any other template throws and the handler returns
                 // quietly.
-                var scrollBorder = (ScrollViewer) VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(Scroll, 0), 0);
-                var verticalOffset = scrollBorder.VerticalOffset;
-                var maxVerticalOffset = scrollBorder.ScrollableHeight;
+                var scrollViewer = (ScrollViewer) VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(Scroll, 0), 0);
+                var verticalOffset = scrollViewer.VerticalOffset;
+                var maxVerticalOffset = scrollViewer.ScrollableHeight;
 
                 // Within 1 px of ScrollableHeight counts as scrolled to the bottom.
                 if (Math.Abs(verticalOffset - maxVerticalOffset) < 1)
@@ -269,7 +269,7 @@ namespace ChatModule.Views
             Dispatcher.BeginInvoke(new Action(() => vm?.TextBoxInputTextChangedCommand.Execute()));
         }
 
-        private void ParticipiantChanged()
+        private void ParticipantChanged()
         {
             TextBoxInput.Focus();
         }

@@ -54,10 +54,10 @@ namespace ChatModule.Views
 			_accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
 			_contactService = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
 			_presenceStorageService = Win32ServiceManager.SharedManager.PresenceStorageService;
-			base.ValueLoaded += ItemHistoryChatEvent_ValueLoaded;
+			base.ValueLoaded += ItemHistoryMessageThread_ValueLoaded;
 		}
 
-		private void ItemHistoryChatEvent_ValueLoaded(object sender, EventArgs e)
+		private void ItemHistoryMessageThread_ValueLoaded(object sender, EventArgs e)
 		{
 			_event = Value;
 
@@ -407,9 +407,9 @@ namespace ChatModule.Views
                     // The loop runs over a copy while it writes into the original list. The index
                     // i moves on even when no contact is found, so each name stays at its own
                     // position.
-                    foreach (string uri in _participantNames.ToList())
+                    foreach (string name in _participantNames.ToList())
                     {
-                        Contact c = ldapConnect.GetContact(uri);
+                        Contact c = ldapConnect.GetContact(name);
                         if (c != null)
                         {
                             string dispName = c.DisplayName;

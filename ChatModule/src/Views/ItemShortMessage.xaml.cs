@@ -125,14 +125,14 @@ namespace ChatModule.Views
                 if (Tools.IsHyperlink(str) || (str.StartsWith("www.") && str.Length > 5))
                 {
 
-                    var UriStr = new Uri(str, UriKind.RelativeOrAbsolute);
-                    if (!UriStr.IsAbsoluteUri)
+                    var uri = new Uri(str, UriKind.RelativeOrAbsolute);
+                    if (!uri.IsAbsoluteUri)
                     {
-                        UriStr = new Uri("http://" + str, UriKind.Absolute);
+                        uri = new Uri("http://" + str, UriKind.Absolute);
                     }
                     // Only http and https targets become links; other absolute schemes are left as
                     // plain text.
-                    if (UriStr != null && IsWebUri(UriStr))
+                    if (uri != null && IsWebUri(uri))
                     {
                         for (TextPointer start = par.ContentStart;
                              start != null;
@@ -155,7 +155,7 @@ namespace ChatModule.Views
                                 Hyperlink hyperLink = new Hyperlink(tpStart, tpEnd);
 
                                 hyperLink.Click += Hyperlink_Click;
-                                hyperLink.NavigateUri = UriStr;
+                                hyperLink.NavigateUri = uri;
                                 start = hyperLink.ElementEnd;
                             }
                         }
