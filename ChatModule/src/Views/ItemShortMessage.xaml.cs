@@ -95,11 +95,10 @@ namespace ChatModule.Views
         {
             // Emoticons are rendered into the paragraph first, so link detection only scans the
             // text runs that remain.
-            Paragraph p = EmoticonRender.GetRichTextBoxFromString(Value.Content);
-            Paragraph x = LoadText(p);
+            Paragraph paragraph = LoadText(EmoticonRender.GetRichTextBoxFromString(Value.Content));
 
             LabelContent.Document.Blocks.Clear();
-            LabelContent.Document.Blocks.Add(x);
+            LabelContent.Document.Blocks.Add(paragraph);
         }
         private Paragraph LoadText(Paragraph paragraph)
         {
