@@ -95,11 +95,10 @@ namespace ChatModule.Views
         {
             // Emoticons are rendered into the paragraph first, so link detection only scans the
             // text runs that remain.
-            Paragraph p = EmoticonRender.GetRichTextBoxFromString(Value.Content);
-            Paragraph x = LoadText(p);
+            Paragraph paragraph = LoadText(EmoticonRender.GetRichTextBoxFromString(Value.Content));
 
             LabelContent.Document.Blocks.Clear();
-            LabelContent.Document.Blocks.Add(x);
+            LabelContent.Document.Blocks.Add(paragraph);
         }
         private Paragraph LoadText(Paragraph paragraph)
         {
@@ -125,14 +124,14 @@ namespace ChatModule.Views
                 if (Tools.IsHyperlink(str) || (str.StartsWith("www.") && str.Length > 5))
                 {
 
-                    var UriStr = new Uri(str, UriKind.RelativeOrAbsolute);
-                    if (!UriStr.IsAbsoluteUri)
+                    var uri = new Uri(str, UriKind.RelativeOrAbsolute);
+                    if (!uri.IsAbsoluteUri)
                     {
-                        UriStr = new Uri("http://" + str, UriKind.Absolute);
+                        uri = new Uri("http://" + str, UriKind.Absolute);
                     }
                     // Only http and https targets become links; other absolute schemes are left as
                     // plain text.
-                    if (UriStr != null && IsWebUri(UriStr))
+                    if (uri != null && IsWebUri(uri))
                     {
                         for (TextPointer start = par.ContentStart;
                              start != null;
@@ -155,7 +154,7 @@ namespace ChatModule.Views
                                 Hyperlink hyperLink = new Hyperlink(tpStart, tpEnd);
 
                                 hyperLink.Click += Hyperlink_Click;
-                                hyperLink.NavigateUri = UriStr;
+                                hyperLink.NavigateUri = uri;
                                 start = hyperLink.ElementEnd;
                             }
                         }
