@@ -113,9 +113,9 @@ namespace ChatModule.ViewModels
 
 
 
-            _historyService = ((BogheCore.Services.Impl.ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-            _accountServiceCollection = ((BogheCore.Services.Impl.ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
-            _sipServiceCollection = ((BogheCore.Services.Impl.ServiceManager)Win32ServiceManager.SharedManager).SipServiceCollection;
+            _historyService = Win32ServiceManager.SharedManager.HistoryService;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+            _sipServiceCollection = Win32ServiceManager.SharedManager.SipServiceCollection;
             // History events may arrive off the UI thread; the handler marshals itself back onto
             // the dispatcher.
             _historyService.onHistoryEvent += historyService_onHistoryEvent;
@@ -294,7 +294,7 @@ namespace ChatModule.ViewModels
 
         public DelegateCommand ScreenLoadedCommand
         {
-            get { return _screenLoadedCommandCommand ?? (_screenLoadedCommandCommand = new DelegateCommand(ScreenLoaded)); }
+            get { return _screenLoadedCommand ?? (_screenLoadedCommand = new DelegateCommand(ScreenLoaded)); }
         }
 
         public DelegateCommand ScreenUnloadedCommand
@@ -377,7 +377,7 @@ namespace ChatModule.ViewModels
 
         #region UI events
 
-        private DelegateCommand _screenLoadedCommandCommand;
+        private DelegateCommand _screenLoadedCommand;
         private DelegateCommand _screenUnloadedCommand;
         private void ScreenLoaded()
         {
@@ -422,9 +422,9 @@ namespace ChatModule.ViewModels
 
             // If called from another thread, the handler re-posts itself to the service dispatcher
             // without waiting and returns. The rebuild then runs on the dispatcher thread.
-            if (((BogheCore.Services.Impl.ServiceManager)Win32ServiceManager.SharedManager).Dispatcher.Thread != System.Threading.Thread.CurrentThread)
+            if (Win32ServiceManager.SharedManager.Dispatcher.Thread != System.Threading.Thread.CurrentThread)
             {
-                ((BogheCore.Services.Impl.ServiceManager)Win32ServiceManager.SharedManager).Dispatcher.BeginInvoke(
+                Win32ServiceManager.SharedManager.Dispatcher.BeginInvoke(
                     System.Windows.Threading.DispatcherPriority.Normal, new EventHandler<HistoryEventArgs>(historyService_onHistoryEvent),
                     sender, new object[] { e });
                 return;

@@ -72,7 +72,7 @@ namespace ChatModule.ViewModels
 		private string _textBoxInput = "";
 		private string _isTypingText;
 		private static readonly ILog Log = LogManager.GetLogger(typeof(ChatViewModel));
-		private DelegateCommand _screenLoadedCommandCommand;
+		private DelegateCommand _screenLoadedCommand;
 		private DelegateCommand _screenUnloadedCommand;
 		private DelegateCommand _textBoxInputTextChangedCommand;
 		private DelegateCommand _emoticonsCommand;
@@ -260,7 +260,7 @@ namespace ChatModule.ViewModels
 		{
 			get
 			{
-				return this._screenLoadedCommandCommand ?? (this._screenLoadedCommandCommand = new DelegateCommand(new Action(this.ScreenLoaded)));
+				return this._screenLoadedCommand ?? (this._screenLoadedCommand = new DelegateCommand(new Action(this.ScreenLoaded)));
 			}
 		}
 

@@ -8,7 +8,6 @@ using Infrastructure.Services.Impl;
 using Prism.Events;
 using System;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
@@ -58,7 +57,7 @@ namespace ChatModule.Views
             masterOpen = Global.masterOpen;
             vm = (ChatMainViewModel) DataContext;
 
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
             // Saved widths are used as star weights, so only their ratio counts; the default 1
             // splits the two columns evenly.
             _menuColumnWidth = new GridLength(_configurationService.Get(Configuration.ConfFolder.GUI, Configuration.ConfEntry.masterColumnWidth, 1), GridUnitType.Star);

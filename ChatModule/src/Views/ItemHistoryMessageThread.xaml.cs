@@ -12,7 +12,6 @@ using BogheControls.Utils;
 using BogheCore;
 using BogheCore.Model;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using BogheCore.Utils;
 using Infrastructure.Events;
 using Infrastructure.Events.Model;
@@ -50,9 +49,9 @@ namespace ChatModule.Views
 		public ItemHistoryMessageThread()
 		{
 			InitializeComponent();
-			_historyService = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-			_accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
-			_contactService = ((ServiceManager)Win32ServiceManager.SharedManager).ContactService;
+			_historyService = Win32ServiceManager.SharedManager.HistoryService;
+			_accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
+			_contactService = Win32ServiceManager.SharedManager.ContactService;
 			_presenceStorageService = Win32ServiceManager.SharedManager.PresenceStorageService;
 			base.ValueLoaded += ItemHistoryMessageThread_ValueLoaded;
 		}

@@ -31,7 +31,7 @@ namespace ChatModule.Views
         {
             InitializeComponent();
             _historyService =
-                ((BogheCore.Services.Impl.ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
+                Win32ServiceManager.SharedManager.HistoryService;
 
             ValueLoaded += ItemShortMessage_ValueLoaded;
         }
