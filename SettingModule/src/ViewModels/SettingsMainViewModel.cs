@@ -136,13 +136,12 @@ namespace SettingModule.ViewModels
             }
         }
 
-        private void OpenLink(string n)
+        private void OpenLink(string option)
         {
             string toOpen = string.Empty;
             // int.Parse throws on a null or non-numeric parameter. Only option 0 maps to a link,
             // so any other number opens nothing.
-            int option = int.Parse(n);
-            if (option == 0)
+            if (int.Parse(option) == 0)
             {
                 toOpen = Constants.wacUrl;
             }
@@ -256,8 +255,7 @@ namespace SettingModule.ViewModels
         {
             // Any value that contains "true" in any letter case counts as on; null would throw
             // here.
-            bool isDnd = subDnd.doNotDisturbOn.ToLower().Contains("true");
-            DNDCheckBoxIsChecked = isDnd;
+            DNDCheckBoxIsChecked = subDnd.doNotDisturbOn.ToLower().Contains("true");
         }
 
         protected override void Navigate(string path)

@@ -1243,8 +1243,7 @@ namespace SettingModule.ViewModels
             if (LimitAvailableKeys(lastKey) && !lastKey.Equals(System.Windows.Forms.Keys.LShiftKey) && !lastKey.Equals(System.Windows.Forms.Keys.RShiftKey) && !lastKey.Equals(System.Windows.Forms.Keys.RControlKey) && !lastKey.Equals(System.Windows.Forms.Keys.LControlKey) && (ctrl || shift || ((int)lastKey <= (int)System.Windows.Forms.Keys.F24 && (int)lastKey >= (int)System.Windows.Forms.Keys.F1)))
             {
                 string lKey;
-                System.Windows.Forms.Keys tKey = lastKey;
-                lKey = tKey.ToString();
+                lKey = lastKey.ToString();
                 // Builds text such as "Ctrl + Shift + K", "Shift + F5" or "F5"; the separator
                 // after the modifiers is added only when at least one modifier is held.
                 KeybindingsText = (ctrl ? "Ctrl" : "") + ((ctrl && shift) ? " + " : "") + (shift ? "Shift" : "") + ((ctrl || shift) ? " + " : "") + lKey;
@@ -1261,8 +1260,7 @@ namespace SettingModule.ViewModels
         {
             // Only the letters A to Z and the keys F1 to F24 are accepted, tested as ranges of the
             // Keys enum values.
-            var normalKeys = ((int)keycode <= (int)System.Windows.Forms.Keys.Z && (int)keycode >= (int)System.Windows.Forms.Keys.A) || ((int)keycode <= (int)System.Windows.Forms.Keys.F24 && (int)keycode >= (int)System.Windows.Forms.Keys.F1);
-            return normalKeys;
+            return ((int)keycode <= (int)System.Windows.Forms.Keys.Z && (int)keycode >= (int)System.Windows.Forms.Keys.A) || ((int)keycode <= (int)System.Windows.Forms.Keys.F24 && (int)keycode >= (int)System.Windows.Forms.Keys.F1);
         }
 
         private void AudioPlay()
@@ -1309,8 +1307,7 @@ namespace SettingModule.ViewModels
         {
             // The slider runs from 0 to 100 and the endpoint scalar from 0.0 to 1.0; for example
             // 65 gives 0.65.
-            float levelVol = SliderAudioRecordingDeviceLevelValue / 100;
-            currentAudioRecordingDevice.AudioEndpointVolume.MasterVolumeLevelScalar = levelVol;
+            currentAudioRecordingDevice.AudioEndpointVolume.MasterVolumeLevelScalar = SliderAudioRecordingDeviceLevelValue / 100;
             // The change flag is raised only when the device level really differs from the level
             // read on load, so Cancel restores the level only when needed.
             if (!audioHasBeenChanged && currentAudioRecordingDevice.AudioEndpointVolume.MasterVolumeLevelScalar != initialAudioRecordingDeviceLevel)
