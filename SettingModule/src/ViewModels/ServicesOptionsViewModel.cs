@@ -337,8 +337,8 @@ namespace SettingModule.ViewModels
             }
             ComboBoxRemoteCallControlItemsSource = _controlTerminals;
             // Configuration sections are 1-based: account index 0 is stored as "ACCOUNT1".
-            string text = "ACCOUNT" + (Global.SipAccountNumber + 1);
-            string configRccSelectedServer = _configurationService.Get(text, ConfEntry.CallControlTerminal, (string)null);
+            string accountName = "ACCOUNT" + (Global.SipAccountNumber + 1);
+            string configRccSelectedServer = _configurationService.Get(accountName, ConfEntry.CallControlTerminal, (string)null);
             // With only one active service, "apply to all accounts" means nothing, so those
             // checkboxes are hidden.
             if (Global.NumOfActiveSipServices == 1)

@@ -232,11 +232,11 @@ namespace SettingModule.ViewModels
             }
             // Only services that are both registered and active are unregistered; the rest are
             // left as they are.
-            foreach (ISipService ss in _sipServiceCollection)
+            foreach (ISipService sipService in _sipServiceCollection)
             {
-                if (ss.IsRegistered && ss.IsActive)
+                if (sipService.IsRegistered && sipService.IsActive)
                 {
-                    ss.UnRegister();
+                    sipService.UnRegister();
                 }
             }
             // Set before the events are published, so the login screen can tell this sign-out was

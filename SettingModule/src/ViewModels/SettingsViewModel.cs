@@ -793,10 +793,10 @@ namespace SettingModule.ViewModels
             }
             if (checkIfAdded)
             {
-                string response = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
+                string savedUserName = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
                 // NeverAsk means the user chose not to be asked again; any stored name means
                 // credentials already exist. In both cases no popup is shown.
-                if (response.Equals(ExchangeCredentialsPopup.NeverAsk) || !response.Equals(string.Empty))
+                if (savedUserName.Equals(ExchangeCredentialsPopup.NeverAsk) || !savedUserName.Equals(string.Empty))
                 {
                     return;
                 }
@@ -1230,7 +1230,7 @@ namespace SettingModule.ViewModels
         }
 
 
-        private void HookManagerOnKeyUp(object o, System.Windows.Forms.KeyEventArgs keyEventArgs)
+        private void HookManagerOnKeyUp(object sender, System.Windows.Forms.KeyEventArgs keyEventArgs)
         {
 
             var lastKey = keyEventArgs.KeyCode;

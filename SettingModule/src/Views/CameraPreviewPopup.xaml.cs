@@ -135,16 +135,16 @@ namespace SettingModule.Views
 
             CameraName.Text = "";
 
-            CameraChoice c = new CameraChoice();
+            CameraChoice cameraChoice = new CameraChoice();
 
-            c.UpdateDeviceList();
+            cameraChoice.UpdateDeviceList();
 
             // With no devices, moniker stays null and ObtainResolutions leaves resolutions null.
-            if (c.Devices.Count > 0)
+            if (cameraChoice.Devices.Count > 0)
             {
-                CameraName.Text = c.Devices[0].Name;
-                Title = c.Devices[0].Name;
-                this.moniker = c.Devices[0].Mon;
+                CameraName.Text = cameraChoice.Devices[0].Name;
+                Title = cameraChoice.Devices[0].Name;
+                this.moniker = cameraChoice.Devices[0].Mon;
             }
         }
 

@@ -12,13 +12,13 @@ namespace SettingModule.Views
     /// </summary>
     public partial class Settings : UserControl
     {
-        public Settings(EventAggregator _eventAggregator)
+        public Settings(EventAggregator eventAggregator)
         {
             InitializeComponent();
 
             // Runs on the UI thread because focus calls need it; the weak subscription doesn't
             // keep this view alive.
-            _eventAggregator.GetEvent<KeybindingsTextBoxChangeFocus>().Subscribe(KeybindingsFocusChange,
+            eventAggregator.GetEvent<KeybindingsTextBoxChangeFocus>().Subscribe(KeybindingsFocusChange,
                 ThreadOption.UIThread, false);
         }
 

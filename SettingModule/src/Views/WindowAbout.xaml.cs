@@ -27,11 +27,11 @@ namespace SettingModule.Views
             String versionName = "";
             // The shown version is that of the loaded Infrastructure assembly; if it is not loaded
             // the label ends in a bare " v".
-            foreach (var ad in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (ad.GetName().Name.Equals("Infrastructure"))
+                if (assembly.GetName().Name.Equals("Infrastructure"))
                 {
-                    versionName = ad.GetName().Version.ToString();
+                    versionName = assembly.GetName().Version.ToString();
                 }
             }
             LabelVersion.MouseDoubleClick += LabelVersionOnMouseDoubleClick;
