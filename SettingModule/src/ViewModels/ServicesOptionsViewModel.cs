@@ -45,7 +45,7 @@ namespace SettingModule.ViewModels
         private SipEvents _sipEvents;
         private IEventAggregator _eventAggregator;
 
-        private DispatcherTimer dispatcherTimer10Sec;
+        private DispatcherTimer errorPopupTimer;
 
         private DelegateCommand _screenLoadedCommandCommand;
         public DelegateCommand ScreenLoadedCommand
@@ -290,10 +290,10 @@ namespace SettingModule.ViewModels
             _eventAggregator.GetEvent<CallForwardingServiceEvent>().Subscribe(ParseCallForwardingNotify);
 
             /// Set timer for button error visibility
-            dispatcherTimer10Sec = new DispatcherTimer();
+            errorPopupTimer = new DispatcherTimer();
             // The interval is 20 seconds; each tick hides all three error popups at once.
-            dispatcherTimer10Sec.Interval = new TimeSpan(0, 0, 20);
-            dispatcherTimer10Sec.Tick += dispatcherTimer10Sec_Tick;
+            errorPopupTimer.Interval = new TimeSpan(0, 0, 20);
+            errorPopupTimer.Tick += errorPopupTimer_Tick;
 
             Log.Debug("ScreenOptions: Initialized");
         }
@@ -385,7 +385,7 @@ namespace SettingModule.ViewModels
         /// <summary>
         /// Timer for closing popup error.
         /// </summary>
-        private void dispatcherTimer10Sec_Tick(object sender, EventArgs e)
+        private void errorPopupTimer_Tick(object sender, EventArgs e)
         {
             ErrorForwardUnconditionalVisibility = Visibility.Collapsed;
             ErrorForwardBusyVisibility = Visibility.Collapsed;
@@ -393,7 +393,7 @@ namespace SettingModule.ViewModels
 
             // The timer is stopped after one tick, so a later empty-number click has to start it
             // again.
-            dispatcherTimer10Sec.IsEnabled = false;
+            errorPopupTimer.IsEnabled = false;
         }
 
         private void UpdateRccSubscription()
@@ -424,7 +424,7 @@ namespace SettingModule.ViewModels
                 ForwardNoReplyIsChecked = false; /// ToggleButton should not be checked
                 ErrorForwardNoReplyVisibility = Visibility.Visible;
 
-                dispatcherTimer10Sec.Start();
+                errorPopupTimer.Start();
             }
 
             // The usage event carries the state after the empty-number check, so it reports what
@@ -452,7 +452,7 @@ namespace SettingModule.ViewModels
                 ForwardBusyIsChecked = false; /// ToggleButton should not be checked
                 ErrorForwardBusyVisibility = Visibility.Visible;
 
-                dispatcherTimer10Sec.Start();
+                errorPopupTimer.Start();
             }
 
             Dictionary<string, string> eventValue = new Dictionary<string, string>();
@@ -477,7 +477,7 @@ namespace SettingModule.ViewModels
                 ForwardUnconditionalIsChecked = false; /// ToggleButton should not be checked
                 ErrorForwardUnconditionalVisibility = Visibility.Visible;
 
-                dispatcherTimer10Sec.Start();
+                errorPopupTimer.Start();
             }
             Dictionary<string, string> eventValue = new Dictionary<string, string>();
             eventValue.Add("forwarding_type", "unconditional");
