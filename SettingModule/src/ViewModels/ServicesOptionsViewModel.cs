@@ -375,7 +375,7 @@ namespace SettingModule.ViewModels
             }
             catch
             {
-                timeDelay = 1;
+                timeDelay = Configuration.DEFAULT_CALL_FORWARD_NO_REPLY_DELAY;
             }
             ComboBoxForwardNoReplyDelayText = timeDelay.ToString();
             CheckBoxForwardNoReplyAllIsChecked = false;
