@@ -28,8 +28,8 @@ namespace SettingModule.ViewModels
         {
             // Services come from the shared service manager, not the constructor, so they must
             // exist before this view model is built.
-            _historyService = ((ServiceManager)Win32ServiceManager.SharedManager).HistoryService;
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
+            _historyService = Win32ServiceManager.SharedManager.HistoryService;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
             _sipEvents = sipEvents;
             InitializeHistoryButtons();
         }

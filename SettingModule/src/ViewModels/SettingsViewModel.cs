@@ -719,8 +719,8 @@ namespace SettingModule.ViewModels
 
             _regionManager = regionManager;
             _eventAggregator = eventAggregator;
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _soundService = ((ServiceManager)Win32ServiceManager.SharedManager).SoundService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _soundService = Win32ServiceManager.SharedManager.SoundService;
 
             CheckBoxClickDelegateCommand = new DelegateCommand(CheckBox_Click);
             HasBeenChangedDelegateCommand = new DelegateCommand(HasBeenChanged);
@@ -834,8 +834,8 @@ namespace SettingModule.ViewModels
         {
             // Services are fetched again on every load so the screen uses the manager's current
             // instances.
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _soundService = ((ServiceManager)Win32ServiceManager.SharedManager).SoundService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _soundService = Win32ServiceManager.SharedManager.SoundService;
 
             var keyvaluepairs = new Dictionary<string, string>();
             keyvaluepairs.Add("screen_name", "ScreenSettings");
@@ -911,7 +911,7 @@ namespace SettingModule.ViewModels
 
         public void HideVideoSettings()
         {
-            if (!((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].VideoEnabled)
+            if (!Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].VideoEnabled)
             {
                 VideoSettingsVisibility = false;
                 // Value 3 marks video as unavailable for this account; it is written straight to
@@ -932,7 +932,7 @@ namespace SettingModule.ViewModels
 
         public void HideRCSSettings()
         {
-            RCSSettingsVisibility = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].PresenceEnabled;
+            RCSSettingsVisibility = Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].PresenceEnabled;
         }
 
         private void LoadAudioSettings()
@@ -1513,7 +1513,7 @@ namespace SettingModule.ViewModels
             // views; accounts are refreshed so their text follows the new language.
             LocalizeDictionary.Instance.Culture = new CultureInfo(culture);
             _eventAggregator.GetEvent<CultureChangeEvent>().Publish();
-            foreach (IAccount service in ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection)
+            foreach (IAccount service in Win32ServiceManager.SharedManager.AccountServiceCollection)
             {
                 ((Infrastructure.Support.Account)service).UpdateThisAccount();
             }

@@ -33,7 +33,7 @@ namespace SettingModule.Views
         {
             InitializeComponent();
 
-            _accountServiceCollection = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection;
+            _accountServiceCollection = Win32ServiceManager.SharedManager.AccountServiceCollection;
 
             ValueLoaded += ItemContact_ValueLoaded;
         }

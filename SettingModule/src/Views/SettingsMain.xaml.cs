@@ -31,7 +31,7 @@ namespace SettingModule.Views
         public SettingsMain(IEventAggregator eventAggregator)
         {
             InitializeComponent();
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
             masterOpen = Global.masterOpen;
             _eventAggregator = eventAggregator;
             _eventAggregator?.GetEvent<SettingsDetailsOpenCloseEvent>().Subscribe(OpenCloseMenu, ThreadOption.UIThread, false);
