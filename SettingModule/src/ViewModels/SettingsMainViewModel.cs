@@ -136,13 +136,12 @@ namespace SettingModule.ViewModels
             }
         }
 
-        private void OpenLink(string n)
+        private void OpenLink(string option)
         {
             string toOpen = string.Empty;
             // int.Parse throws on a null or non-numeric parameter. Only option 0 maps to a link,
             // so any other number opens nothing.
-            int option = int.Parse(n);
-            if (option == 0)
+            if (int.Parse(option) == 0)
             {
                 toOpen = Constants.wacUrl;
             }
@@ -233,11 +232,11 @@ namespace SettingModule.ViewModels
             }
             // Only services that are both registered and active are unregistered; the rest are
             // left as they are.
-            foreach (ISipService ss in _sipServiceCollection)
+            foreach (ISipService sipService in _sipServiceCollection)
             {
-                if (ss.IsRegistered && ss.IsActive)
+                if (sipService.IsRegistered && sipService.IsActive)
                 {
-                    ss.UnRegister();
+                    sipService.UnRegister();
                 }
             }
             // Set before the events are published, so the login screen can tell this sign-out was
@@ -256,8 +255,7 @@ namespace SettingModule.ViewModels
         {
             // Any value that contains "true" in any letter case counts as on; null would throw
             // here.
-            bool isDnd = subDnd.doNotDisturbOn.ToLower().Contains("true");
-            DNDCheckBoxIsChecked = isDnd;
+            DNDCheckBoxIsChecked = subDnd.doNotDisturbOn.ToLower().Contains("true");
         }
 
         protected override void Navigate(string path)

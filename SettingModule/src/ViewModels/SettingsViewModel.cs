@@ -719,8 +719,8 @@ namespace SettingModule.ViewModels
 
             _regionManager = regionManager;
             _eventAggregator = eventAggregator;
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _soundService = ((ServiceManager)Win32ServiceManager.SharedManager).SoundService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _soundService = Win32ServiceManager.SharedManager.SoundService;
 
             CheckBoxClickDelegateCommand = new DelegateCommand(CheckBox_Click);
             HasBeenChangedDelegateCommand = new DelegateCommand(HasBeenChanged);
@@ -793,10 +793,10 @@ namespace SettingModule.ViewModels
             }
             if (checkIfAdded)
             {
-                string response = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
+                string savedUserName = _configurationService.Get(ConfFolder.GUI, ConfEntry.SavedUserNameExchange, string.Empty);
                 // NeverAsk means the user chose not to be asked again; any stored name means
                 // credentials already exist. In both cases no popup is shown.
-                if (response.Equals(ExchangeCredentialsPopup.NeverAsk) || !response.Equals(string.Empty))
+                if (savedUserName.Equals(ExchangeCredentialsPopup.NeverAsk) || !savedUserName.Equals(string.Empty))
                 {
                     return;
                 }
@@ -834,8 +834,8 @@ namespace SettingModule.ViewModels
         {
             // Services are fetched again on every load so the screen uses the manager's current
             // instances.
-            _configurationService = ((ServiceManager)Win32ServiceManager.SharedManager).ConfigurationService;
-            _soundService = ((ServiceManager)Win32ServiceManager.SharedManager).SoundService;
+            _configurationService = Win32ServiceManager.SharedManager.ConfigurationService;
+            _soundService = Win32ServiceManager.SharedManager.SoundService;
 
             var keyvaluepairs = new Dictionary<string, string>();
             keyvaluepairs.Add("screen_name", "ScreenSettings");
@@ -911,7 +911,7 @@ namespace SettingModule.ViewModels
 
         public void HideVideoSettings()
         {
-            if (!((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].VideoEnabled)
+            if (!Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].VideoEnabled)
             {
                 VideoSettingsVisibility = false;
                 // Value 3 marks video as unavailable for this account; it is written straight to
@@ -932,7 +932,7 @@ namespace SettingModule.ViewModels
 
         public void HideRCSSettings()
         {
-            RCSSettingsVisibility = ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection[Global.SipAccountNumber].PresenceEnabled;
+            RCSSettingsVisibility = Win32ServiceManager.SharedManager.AccountServiceCollection[Global.SipAccountNumber].PresenceEnabled;
         }
 
         private void LoadAudioSettings()
@@ -1230,7 +1230,7 @@ namespace SettingModule.ViewModels
         }
 
 
-        private void HookManagerOnKeyUp(object o, System.Windows.Forms.KeyEventArgs keyEventArgs)
+        private void HookManagerOnKeyUp(object sender, System.Windows.Forms.KeyEventArgs keyEventArgs)
         {
 
             var lastKey = keyEventArgs.KeyCode;
@@ -1243,8 +1243,7 @@ namespace SettingModule.ViewModels
             if (LimitAvailableKeys(lastKey) && !lastKey.Equals(System.Windows.Forms.Keys.LShiftKey) && !lastKey.Equals(System.Windows.Forms.Keys.RShiftKey) && !lastKey.Equals(System.Windows.Forms.Keys.RControlKey) && !lastKey.Equals(System.Windows.Forms.Keys.LControlKey) && (ctrl || shift || ((int)lastKey <= (int)System.Windows.Forms.Keys.F24 && (int)lastKey >= (int)System.Windows.Forms.Keys.F1)))
             {
                 string lKey;
-                System.Windows.Forms.Keys tKey = lastKey;
-                lKey = tKey.ToString();
+                lKey = lastKey.ToString();
                 // Builds text such as "Ctrl + Shift + K", "Shift + F5" or "F5"; the separator
                 // after the modifiers is added only when at least one modifier is held.
                 KeybindingsText = (ctrl ? "Ctrl" : "") + ((ctrl && shift) ? " + " : "") + (shift ? "Shift" : "") + ((ctrl || shift) ? " + " : "") + lKey;
@@ -1261,8 +1260,7 @@ namespace SettingModule.ViewModels
         {
             // Only the letters A to Z and the keys F1 to F24 are accepted, tested as ranges of the
             // Keys enum values.
-            var normalKeys = ((int)keycode <= (int)System.Windows.Forms.Keys.Z && (int)keycode >= (int)System.Windows.Forms.Keys.A) || ((int)keycode <= (int)System.Windows.Forms.Keys.F24 && (int)keycode >= (int)System.Windows.Forms.Keys.F1);
-            return normalKeys;
+            return ((int)keycode <= (int)System.Windows.Forms.Keys.Z && (int)keycode >= (int)System.Windows.Forms.Keys.A) || ((int)keycode <= (int)System.Windows.Forms.Keys.F24 && (int)keycode >= (int)System.Windows.Forms.Keys.F1);
         }
 
         private void AudioPlay()
@@ -1309,8 +1307,7 @@ namespace SettingModule.ViewModels
         {
             // The slider runs from 0 to 100 and the endpoint scalar from 0.0 to 1.0; for example
             // 65 gives 0.65.
-            float levelVol = SliderAudioRecordingDeviceLevelValue / 100;
-            currentAudioRecordingDevice.AudioEndpointVolume.MasterVolumeLevelScalar = levelVol;
+            currentAudioRecordingDevice.AudioEndpointVolume.MasterVolumeLevelScalar = SliderAudioRecordingDeviceLevelValue / 100;
             // The change flag is raised only when the device level really differs from the level
             // read on load, so Cancel restores the level only when needed.
             if (!audioHasBeenChanged && currentAudioRecordingDevice.AudioEndpointVolume.MasterVolumeLevelScalar != initialAudioRecordingDeviceLevel)
@@ -1516,7 +1513,7 @@ namespace SettingModule.ViewModels
             // views; accounts are refreshed so their text follows the new language.
             LocalizeDictionary.Instance.Culture = new CultureInfo(culture);
             _eventAggregator.GetEvent<CultureChangeEvent>().Publish();
-            foreach (IAccount service in ((ServiceManager)Win32ServiceManager.SharedManager).AccountServiceCollection)
+            foreach (IAccount service in Win32ServiceManager.SharedManager.AccountServiceCollection)
             {
                 ((Infrastructure.Support.Account)service).UpdateThisAccount();
             }
