@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure.BaseClasses;
 using Infrastructure.Global;
 using Infrastructure.Popups;

@@ -47,10 +47,10 @@ namespace SettingModule.ViewModels
 
         private DispatcherTimer errorPopupTimer;
 
-        private DelegateCommand _screenLoadedCommandCommand;
+        private DelegateCommand _screenLoadedCommand;
         public DelegateCommand ScreenLoadedCommand
         {
-            get { return _screenLoadedCommandCommand ?? (_screenLoadedCommandCommand = new DelegateCommand(ScreenLoaded)); }
+            get { return _screenLoadedCommand ?? (_screenLoadedCommand = new DelegateCommand(ScreenLoaded)); }
         }
 
         private DelegateCommand _forwardUnconditionalClickCommand;

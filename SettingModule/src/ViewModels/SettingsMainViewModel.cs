@@ -50,8 +50,8 @@ namespace SettingModule.ViewModels
         private DelegateCommand _openWebPortalCommand;
         public DelegateCommand OpenWebPortalCommand => _openWebPortalCommand ?? (_openWebPortalCommand = new DelegateCommand(OpenWebPortal));
 
-        private DelegateCommand _screenLoadedCommandCommand;
-        public DelegateCommand ScreenLoadedCommand => _screenLoadedCommandCommand ?? (_screenLoadedCommandCommand = new DelegateCommand(ScreenLoaded));
+        private DelegateCommand _screenLoadedCommand;
+        public DelegateCommand ScreenLoadedCommand => _screenLoadedCommand ?? (_screenLoadedCommand = new DelegateCommand(ScreenLoaded));
 
         private DelegateCommand<string> _openLinkCommand;
         public DelegateCommand<string> OpenLinkCommand => _openLinkCommand ?? (_openLinkCommand = new DelegateCommand<string>(OpenLink));

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Input;
 using static BogheCore.Model.Configuration;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using ContactsModule.Views;
 using Infrastructure.BaseClasses;
 using Infrastructure.Events;

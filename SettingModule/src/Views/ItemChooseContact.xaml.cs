@@ -1,5 +1,4 @@
 using BogheCore.Model;
-using BogheCore.Services.Impl;
 using BogheControls;
 using BogheControls.Utils;
 using Infrastructure.embedded;

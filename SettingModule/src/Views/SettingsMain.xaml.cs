@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using BogheControls.Contacts.Pictures.Microsoft;
 using BogheCore.Services;
-using BogheCore.Services.Impl;
 using Infrastructure.Animations;
 using Infrastructure.Events;
 using Infrastructure.Global;
