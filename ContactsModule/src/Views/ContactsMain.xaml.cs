@@ -20,6 +20,7 @@ using System.Windows.Media.Animation;
 using BogheCore.Services;
 using Microsoft.Practices.ObjectBuilder2;
 using System.Windows.Threading;
+using BogheCore.Services.Impl;
 using BogheControls.Utils;
 using Infrastructure.Utilities;
 
