@@ -60,7 +60,7 @@ namespace Infrastructure.embedded
         public static string ErrorChatDND => ResourceManager.GetString("ErrorChatDND", resourceCulture);
         public static string ErrorChatInvisible => ResourceManager.GetString("ErrorChatInvisible", resourceCulture);
         public static string ErrorChatOffline => ResourceManager.GetString("ErrorChatOffline", resourceCulture);
-        public static string ErrorChatUnavalible => ResourceManager.GetString("ErrorChatUnavalible", resourceCulture);
+        public static string ErrorChatUnavailable => ResourceManager.GetString("ErrorChatUnavailable", resourceCulture);
         public static string ErrorDND => ResourceManager.GetString("ErrorDND", resourceCulture);
         public static string ErrorDisconectDongle => ResourceManager.GetString("ErrorDisconectDongle", resourceCulture);
         public static string ErrorMissingCredentials => ResourceManager.GetString("ErrorMissingCredentials", resourceCulture);

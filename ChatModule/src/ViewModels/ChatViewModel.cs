@@ -473,7 +473,7 @@ namespace ChatModule.ViewModels
 			Task.Delay(1000).ContinueWith(delegate(Task _)
 			{
 				this._messagesHelper.RefreshMessageCountBubble();
-				this._eventAggregator.GetEvent<ParticipiantChangedEvent>().Publish();
+				this._eventAggregator.GetEvent<ParticipantChangedEvent>().Publish();
 			});
 		}
 
@@ -858,7 +858,7 @@ namespace ChatModule.ViewModels
 					MyMessageBox.Show("", Strings.ErrorChatInvisible);
 					return;
 				case PresenceStatus.Away:
-					MyMessageBox.Show("", Strings.ErrorChatUnavalible);
+					MyMessageBox.Show("", Strings.ErrorChatUnavailable);
 					return;
 				case PresenceStatus.DND:
 					MyMessageBox.Show("", Strings.ErrorChatDND);
@@ -934,7 +934,7 @@ namespace ChatModule.ViewModels
 					MyMessageBox.Show("", Strings.ErrorChatInvisible);
 					return;
 				case PresenceStatus.Away:
-					MyMessageBox.Show("", Strings.ErrorChatUnavalible);
+					MyMessageBox.Show("", Strings.ErrorChatUnavailable);
 					return;
 				case PresenceStatus.DND:
 					MyMessageBox.Show("", Strings.ErrorChatDND);
@@ -952,7 +952,7 @@ namespace ChatModule.ViewModels
 						MyMessageBox.Show("", Strings.ErrorChatInvisible);
 						return;
 					case PresenceStatus.Away:
-						MyMessageBox.Show("", Strings.ErrorChatUnavalible);
+						MyMessageBox.Show("", Strings.ErrorChatUnavailable);
 						return;
 					case PresenceStatus.DND:
 						MyMessageBox.Show("", Strings.ErrorChatDND);

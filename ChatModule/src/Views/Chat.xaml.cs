@@ -55,7 +55,7 @@ namespace ChatModule.Views
             // Hides the limit notice when its delay runs out; ShowMaxCharsNotice(false) goes
             // through the Dispatcher because the task may finish off the UI thread.
             showNoticeTask = new CancellableTask(e => ShowMaxCharsNotice(false));
-            _eventAggregator?.GetEvent<ParticipiantChangedEvent>().Subscribe(ParticipantChanged, ThreadOption.UIThread);
+            _eventAggregator?.GetEvent<ParticipantChangedEvent>().Subscribe(ParticipantChanged, ThreadOption.UIThread);
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace Infrastructure.Events
     /// <summary>
     /// The participants of the open chat changed (name kept as the code spells it).
     /// </summary>
-    public class ParticipiantChangedEvent : PubSubEvent { }
+    public class ParticipantChangedEvent : PubSubEvent { }
 
     public class RefreshCallWindow : PubSubEvent { }
 
