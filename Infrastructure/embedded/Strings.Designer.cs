@@ -62,7 +62,7 @@ namespace Infrastructure.embedded
         public static string ErrorChatOffline => ResourceManager.GetString("ErrorChatOffline", resourceCulture);
         public static string ErrorChatUnavailable => ResourceManager.GetString("ErrorChatUnavailable", resourceCulture);
         public static string ErrorDND => ResourceManager.GetString("ErrorDND", resourceCulture);
-        public static string ErrorDisconectDongle => ResourceManager.GetString("ErrorDisconectDongle", resourceCulture);
+        public static string ErrorDisconnectDongle => ResourceManager.GetString("ErrorDisconnectDongle", resourceCulture);
         public static string ErrorMissingCredentials => ResourceManager.GetString("ErrorMissingCredentials", resourceCulture);
         public static string ErrorNoCameras => ResourceManager.GetString("ErrorNoCameras", resourceCulture);
         public static string ErrorNoConnectionToInternet => ResourceManager.GetString("ErrorNoConnectionToInternet", resourceCulture);

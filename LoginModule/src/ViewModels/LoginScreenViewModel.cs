@@ -447,7 +447,7 @@ namespace LoginModule.ViewModels
 
 			if ( !CellularData && NetworkStatus.IsThereADongle() )
 			{
-				HideLoading( Strings.ErrorDisconectDongle );
+				HideLoading( Strings.ErrorDisconnectDongle );
 				return;
 			}
 
