@@ -102,7 +102,7 @@ namespace SettingModule.ViewModels
 
         #endregion
 
-        #region Button Visiblity Properties
+        #region Button Visibility Properties
 
         private Visibility _deleteCallHistoryBtVisibility;
 
